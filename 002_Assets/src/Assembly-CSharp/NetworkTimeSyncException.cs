@@ -1,0 +1,12 @@
+using System;
+
+public class NetworkTimeSyncException : Exception
+{
+	public NetworkTimeSyncException(string message) : base(message)
+	{
+	}
+
+	public NetworkTimeSyncException(string message, Exception innerException) : base(message, innerException)
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace VelveNo.DDay.DataModels
+{
+	public class PlayerIsland : Island
+	{
+		public ResourceExpress Plunder;
+	}
+}

@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+namespace VelveNo.DDay.DataModels
+{
+	public class Precondition : Dictionary<string, int>
+	{
+	}
+}

@@ -1,0 +1,8 @@
+namespace VelveNo.DDay.DataModels
+{
+	public class ResourceIsland:Island
+	{
+		public ResourceExpress Plunder;
+		public int Step;
+	}
+}

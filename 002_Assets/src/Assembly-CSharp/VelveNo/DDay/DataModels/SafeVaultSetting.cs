@@ -1,0 +1,12 @@
+namespace VelveNo.DDay.DataModels
+{
+	public class SafeVaultSetting : ClassSetting, ILife
+	{
+		public ResourceExpress Capacity;
+		public int Life {
+			get;
+			set;
+		}
+		public double ProtectRate;
+	}
+}

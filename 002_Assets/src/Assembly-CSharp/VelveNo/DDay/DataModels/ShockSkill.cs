@@ -1,0 +1,6 @@
+namespace VelveNo.DDay.DataModels
+{
+	public class ShockSkill : DDaySkill
+	{
+	}
+}

@@ -1,0 +1,20 @@
+namespace VelveNo.DDay.DataModels
+{
+	public class WoodyardSetting : ClassSetting, ILife, IResourceProvider
+	{
+		public int Life {
+			get;
+			set;
+		}
+
+		public ResourceExpress MaxOutput {
+			get;
+			set;
+		}
+
+		public ResourceExpress Ops {
+			get;
+			set;
+		}
+	}
+}

@@ -1,0 +1,6 @@
+public class DecorativeBuildingsConfig
+{
+    public float HitPoints { get; set; }
+
+    public string Prefab { get; set; }
+}

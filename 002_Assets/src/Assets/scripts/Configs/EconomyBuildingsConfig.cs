@@ -1,0 +1,4 @@
+public class EconomyBuildingsConfig
+{
+    public EconomyBuildingLevel[] Levels { get; set; }
+}

@@ -1,0 +1,5 @@
+public class GemTechnologyRequire
+{
+    public int GemId;
+    public int Count;
+}

@@ -1,0 +1,4 @@
+public class NaturalProductsConfig
+{
+    public NaturalProductLevel[] Levels { get; set; }
+}

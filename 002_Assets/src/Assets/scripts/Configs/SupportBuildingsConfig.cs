@@ -1,0 +1,4 @@
+public class SupportBuildingsConfig
+{
+    public SupportBuildingLevel[] Levels { get; set; }
+}

@@ -1,0 +1,29 @@
+using GameServer.Network;
+
+using ClientDataModels;
+using UnityEngine;
+
+namespace GameServer.Requests
+{
+    internal class DownloadCombatListRequest : NetworkEntity
+    {
+        public int StartTimestamp;
+        public int EndTimestamp;
+
+        public DownloadCombatListRequest()
+        {
+        }
+
+        public override void WriteToStream(NetworkEntityStream stream)
+        {
+            stream.WriteInt(StartTimestamp);
+            stream.WriteInt(EndTimestamp);
+        }
+
+        public override void ReadFromStream(NetworkEntityStream stream)
+        {
+            StartTimestamp = stream.ReadInt();
+            EndTimestamp = stream.ReadInt();
+        }
+    }
+}

@@ -1,0 +1,22 @@
+using GameServer.Network;
+
+using ClientDataModels;
+using UnityEngine;
+
+namespace GameServer.Requests
+{
+    internal class DownloadResourceIslandRequest : NetworkEntity
+    {
+        public DownloadResourceIslandRequest()
+        {
+        }
+
+        public override void WriteToStream(NetworkEntityStream stream)
+        {
+        }
+
+        public override void ReadFromStream(NetworkEntityStream stream)
+        {
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using GameServer.Network;
+using GameServer.Network;
+using ClientDataModels;
+using UnityEngine;
+
+namespace GameServer.Responses
+{
+    /// <summary>
+    /// 服务器返回集
+    /// </summary>
+    internal class LogoutResponse : Response
+    {
+        public LogoutResponse()
+        {
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using ClientDataModels;
+using GameServer.Network;
+using GameServer.DataObjects;
+using UnityEngine;
+
+namespace GameServer.Responses
+{
+    internal class UpdatePlayerInfoResponse : Response
+    {
+        public UpdatePlayerInfoResponse()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using ClientDataModels;
+using GameServer.Network;
+
+namespace GameServer.Responses
+{
+    internal class UpdateResourceIslandResponse : Response
+    {
+        public UpdateResourceIslandResponse()
+        {
+        }
+    }
+}

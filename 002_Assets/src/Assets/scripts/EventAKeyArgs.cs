@@ -1,0 +1,6 @@
+using System;
+
+public class EventAKeyArgs : EventArgs
+{
+    public bool CanShow;
+}

@@ -1,0 +1,7 @@
+namespace SolneLia.Utilities.Silverlight
+{
+    public class MD5CryptoServiceProvider : MD5
+    {
+    }
+
+}

@@ -1,0 +1,12 @@
+using System;
+using AddForBattleServer;
+
+public class TroopDeadEventArgs : EventArgs
+{
+    public TroopDeadEventArgs(TroopProperties troopProperties)
+    {
+        this.TroopProperties = troopProperties;
+    }
+
+    public TroopProperties TroopProperties { get; set; }
+}

@@ -1,0 +1,12 @@
+using System;
+
+// Assembly-CSharp, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null
+namespace VelveNo.DDay.DataModels
+{
+	// CollectDailyRewardRequest
+	public class CollectDailyRewardRequest
+	{
+		// Fields
+		public ResourceExpress Reward;
+	}
+}

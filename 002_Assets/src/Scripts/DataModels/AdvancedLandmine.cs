@@ -1,0 +1,10 @@
+using System;
+
+// Assembly-CSharp, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null
+namespace VelveNo.DDay.DataModels
+{
+	// AdvancedLandmine
+	public class AdvancedLandmine : DDayMObject
+	{
+	}
+}

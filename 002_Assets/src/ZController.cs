@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class ZController : MonoBehaviour
+{
+
+    void Start()
+    {
+
+    }
+
+    void Update()
+    {
+
+    }
+}
