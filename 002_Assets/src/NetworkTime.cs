@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using NTP;
 using UnityEngine;
 
 public class NetworkTime : MonoBehaviour

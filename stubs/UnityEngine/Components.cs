@@ -157,6 +157,7 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
+        public int direction { get; set; } = 1;
 
         public override Bounds bounds
         {
@@ -273,6 +274,11 @@ namespace UnityEngine
 
     public enum NavMeshPathStatus { PathComplete, PathPartial, PathInvalid }
 
+    public sealed class NavMeshPath
+    {
+        public Vector3[] corners { get; internal set; } = new Vector3[0];
+    }
+
     /// <summary>Navigation agent (Unity 4, namespace UnityEngine): walks straight to its destination.</summary>
     public sealed class NavMeshAgent : Behaviour
     {
@@ -288,6 +294,8 @@ namespace UnityEngine
         public bool isStopped { get; set; }
         public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
         public bool hasPath { get; private set; }
+        public Vector3 velocity { get; private set; }
+        public NavMeshPath path { get; } = new NavMeshPath();
 
         public Vector3 destination
         {
@@ -300,6 +308,7 @@ namespace UnityEngine
         public bool SetDestination(Vector3 target)
         {
             _destination = target;
+            path.corners = new[] { transform.position, target };
             hasPath = true;
             isStopped = false;
             return true;
@@ -313,9 +322,13 @@ namespace UnityEngine
 
         internal void Tick()
         {
-            if (!enabled || isStopped || !hasPath) return;
-            transform.position = Vector3.MoveTowards(transform.position, _destination, speed * Time.deltaTime);
-            if (Vector3.Distance(transform.position, _destination) <= stoppingDistance) hasPath = false;
+            Vector3 before = transform.position;
+            if (enabled && !isStopped && hasPath)
+            {
+                transform.position = Vector3.MoveTowards(before, _destination, speed * Time.deltaTime);
+                if (Vector3.Distance(transform.position, _destination) <= stoppingDistance) hasPath = false;
+            }
+            velocity = Time.deltaTime > 0f ? (transform.position - before) / Time.deltaTime : Vector3.zero;
         }
     }
 

@@ -263,6 +263,16 @@ namespace UnityEngine
         public override string ToString() { return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w); }
     }
 
+    public struct Matrix4x4
+    {
+        internal Quaternion rotation;
+        internal Vector3 scale, translation;
+
+        public Vector3 MultiplyVector(Vector3 v) { return rotation * Vector3.Scale(scale, v); }
+
+        public Vector3 MultiplyPoint(Vector3 p) { return translation + MultiplyVector(p); }
+    }
+
     public static class Mathf
     {
         public const float PI = (float)Math.PI;
@@ -360,6 +370,8 @@ namespace UnityEngine
             return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
         }
 
+        public static Color operator -(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
+        public static Color operator /(Color a, float d) { return new Color(a.r / d, a.g / d, a.b / d, a.a / d); }
         public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
         public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
         public static bool operator ==(Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }

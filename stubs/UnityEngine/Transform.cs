@@ -112,6 +112,11 @@ namespace UnityEngine
         public Vector3 right { get { return rotation * Vector3.right; } }
         public Vector3 up { get { return rotation * Vector3.up; } }
 
+        public Matrix4x4 localToWorldMatrix
+        {
+            get { return new Matrix4x4 { rotation = rotation, scale = lossyScale, translation = position }; }
+        }
+
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 local = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
@@ -187,6 +192,7 @@ namespace UnityEngine
     {
         public Vector2 anchoredPosition { get; set; }
         public Vector2 sizeDelta { get; set; }
+        public Vector3 anchoredPosition3D { get; set; }
         public Vector2 anchorMin { get; set; }
         public Vector2 anchorMax { get; set; }
         public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);

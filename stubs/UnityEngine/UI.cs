@@ -118,6 +118,7 @@ namespace UnityEngine.UI
         public Sprite sprite { get; set; }
         public Type type { get; set; }
         public float fillAmount { get; set; } = 1f;
+        public float preferredWidth { get { return sprite == null ? 0f : sprite.rect.width; } }
     }
 
     public class Text : MaskableGraphic
@@ -127,6 +128,7 @@ namespace UnityEngine.UI
         public int fontSize { get; set; } = 14;
         public FontStyle fontStyle { get; set; }
         public TextAnchor alignment { get; set; }
+        public float lineSpacing { get; set; } = 1f;
     }
 
     public class Selectable : Behaviour

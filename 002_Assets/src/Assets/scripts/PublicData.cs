@@ -1,9 +1,10 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AddForBattleServer;
 
 public class PublicData
 {
+    public enum BuildingArmyType { Headquarters, HomeIslandHeadquarters, Barbette, AchievementAchieve }
+
     // 改为公开，公开性质较强，请勿修改。
     public static List<FacilityBehavior> Facilitys;
     // 改为公开，公开性质较强，请勿修改。

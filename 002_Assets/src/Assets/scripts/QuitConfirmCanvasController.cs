@@ -1,6 +1,5 @@
 using System;
 
-using LightBox.NetNgin;
 
 using UnityEngine;
 

@@ -2,22 +2,8 @@ using UnityEngine;
 using System.Collections.Generic;
 using System;
 using System.Text;
-using Assets.Scripts.Extend;
-using Assets.Helpers;
 using System.Diagnostics;
 using System.Linq;
-using Assets.Scripts.Attack;
-using Assets.Scripts.Attack.Behavior;
-using Assets.Scripts.Attack.Ability;
-using Assets.Scripts.Component.Extend;
-using Assets.Scripts.Attack.Data;
-using Assets.Scripts.Component.Utility;
-using Assets.Scripts.UI.Extend;
-using Assets.Scripts.Common.DataBase;
-using Assets.Scripts.Common.Scripts.UI.Notice;
-using Assets.Scripts.Component.GameCommon;
-using Assets.Scripts.Common;
-using Assets.Scripts.UI.Battle.Loading;
 
 
 public class WarShipBehavior : FacilityBehavior

@@ -545,4 +545,26 @@ public static class TypeManager
             return TypeManager.ItemGroup.UnKnown;
         }
     }
+
+    public enum Army { Hammerman, HoverBoard, MachinegunSoldier, RifleSoldier, ShotgunSoldier, TacticalCopter }
+
+    public enum Buildings { Bank, BattleCenter, CapturePoint, Commandcenter, DefenseGenerator, EnergyStore, GoldFactory, IronMine, LumberMill, QuarryMill, Radar, RepairBase, ResourcePoint, ResourcesVault, ServerFarm, StoreHouse, SupportStation, TrainingCenter, TrapCenter, Warehouse }
+
+    public enum GroupAssembly { ElectricTower, EnergyCenter, GoldFactory, GoldMine, HeadQuarter, IronMine, LumberMill, QuarryMine, Radar, ResourceBase, RpBase, StarPort, WarChest }
+
+    public enum FacilityType { AIT_Cannon2, AIT_MachineGun2, AIT_Mortar2, Bunker, DefenseMissile, DirectFire, Flamer, Headquarters, Mortar, RocketLauncher, Sniper }
+
+    public enum Technologies { AdvanceResourcesCapacityMask, BuildingHealth, EnergyCapacity, PrimaryResourcesCapacityMask, RareResourcesCapacityMask, TankDamage, TradResourcesCapacityMask }
+
+    public enum AttackToolType { Flare, GrenadeLauncher, Medkit, Mortar, ShockBomb, SmokeScreen }
+
+    public enum TroopTypes { Archer, Artillery, Chief, Lacrrosseman, Militiaman, Ranger }
+
+    public enum TroopsType { Medic, Shocker }
+
+    public enum DefensiveBuildingType { Mines, SmartMines }
+
+    public enum ItemPlayer { LandingCraft, WarShip }
+
+    public enum MineType { headquarters }
 }

@@ -1,8 +1,5 @@
 using VelveNo.DDay.DataModels;
-using BoomBeach.DDay;
-using BoomBeach.View.Scene;
-using Com.AlmostEngine;
-using Com.AlmostEngine.Tracking;
+using BoomBeach;
 using GameServer;
 using GameServer.DataObjects;
 using GameServer.Requests;

@@ -5,8 +5,6 @@ using System.Text;
 using UnityEngine;
 using GameServer.DataObjects;
 using Newtonsoft.Json;
-using GameServer.Messages;
-using GameServer.Resources.Reward;
 
 public class ActiveLogMessage
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using VelveNo.DataModels;
 using VelveNo.DDay.DataModels;
 using GameServer;
 using GameServer.DataObjects;

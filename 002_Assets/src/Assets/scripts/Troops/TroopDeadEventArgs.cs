@@ -1,5 +1,4 @@
 using System;
-using AddForBattleServer;
 
 public class TroopDeadEventArgs : EventArgs
 {

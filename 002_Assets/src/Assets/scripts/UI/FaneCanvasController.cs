@@ -1,4 +1,3 @@
-using DDay.Common;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

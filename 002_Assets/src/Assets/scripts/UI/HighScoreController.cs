@@ -1,7 +1,5 @@
 using UnityEngine;
-using DDay.Common;
 using UnityEngine.EventSystems;
-using DDay.Config;
 using UnityEngine.UI;
 
 public class HighScoreController : MonoBehaviour {

@@ -3,6 +3,12 @@ using Newtonsoft.Json;
 
 public class AccountPanel : PanelCommon {
 
+    public static class ACCOUNT_OPERATE_TYPE
+    {
+        public const int CHANGE = 0;
+        public const int BING = 1;
+    }
+
     public static AccountPanel Instance;
     public GameObject BindAccount;
     public GameObject ChangeAccount;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using VelveNo.DDay.DataModels;
-using VelveNo.UnityClient.Common.Events;
 using GameServer;
 
 public class OnlineActionHelper

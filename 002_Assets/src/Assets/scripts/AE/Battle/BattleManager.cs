@@ -4,13 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ExitGames.Client.Photon;
 
 using Messages;
-using ProtocolModel;
-using ProtocolType;
 
-using PhotonTest;
 
 using BattleCommond;
 

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
-using Dday.NetworkImplementation;
-using Dday.GameManager;
 using System;
 using System.Globalization;
 using System.Linq.Expressions;

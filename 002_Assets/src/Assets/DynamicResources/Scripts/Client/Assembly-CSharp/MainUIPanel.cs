@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using GameClient;
 
 ///  主界面Panel
 ///  负责界面快捷按钮显示和功能操作

@@ -1,8 +1,6 @@
 using UnityEngine;
 
 using Messages;
-using ProtocolModel;
-using ProtocolType;
 
 namespace BattleCommond
 {

@@ -1,7 +1,6 @@
 using System;
 using GameServer.Network;
 
-using ClientDataModels;
 using UnityEngine;
 
 namespace GameServer.Requests

@@ -1,6 +1,5 @@
 using GameServer.Network;
 
-using ClientDataModels;
 using UnityEngine;
 
 namespace GameServer.Requests

@@ -1,6 +1,5 @@
 using GameServer.Network;
 
-using ClientDataModels;
 using Newtonsoft.Json;
 
 namespace GameServer.Requests

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ClientDataModels;
 using GameServer.Network;
 using GameServer.DataObjects;
 using UnityEngine;

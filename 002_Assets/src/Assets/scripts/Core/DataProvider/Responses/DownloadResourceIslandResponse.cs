@@ -1,5 +1,4 @@
 using System;
-using ClientDataModels;
 using GameServer.Network;
 using GameServer.DataObjects;
 using UnityEngine;

@@ -1,4 +1,3 @@
-using ClientDataModels;
 using GameServer.Network;
 
 namespace GameServer.Responses

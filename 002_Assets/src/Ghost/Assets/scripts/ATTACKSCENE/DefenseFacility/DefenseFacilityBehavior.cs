@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TECH.Center;
 using Newtonsoft.Json;
 using System.Linq;
 using System.Globalization;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using TECH.Center;
 
 public class HeavyMachineGunBehavior : DefenseFacilityBehavior
 {

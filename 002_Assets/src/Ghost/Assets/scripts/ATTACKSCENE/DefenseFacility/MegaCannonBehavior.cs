@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using TECH.Center;
 
 /// <summary>
 /// 熔毁机甲
