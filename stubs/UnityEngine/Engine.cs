@@ -437,10 +437,33 @@ namespace UnityEngine
             foreach (FieldInfo f in SerializedFields(c.GetType()))
             {
                 Type ft = f.FieldType;
-                if (!typeof(Object).IsAssignableFrom(ft) || f.GetValue(c) as Object != null) continue;
-                object value = Placeholder(c, f.Name, ft);
-                if (value != null) f.SetValue(c, value);
+                object current = f.GetValue(c);
+                if (typeof(Object).IsAssignableFrom(ft))
+                {
+                    if (current as Object != null) continue;
+                    object value = Placeholder(c, f.Name, ft);
+                    if (value != null) f.SetValue(c, value);
+                }
+                else if (current == null) f.SetValue(c, Deserialized(ft, 0));
             }
+        }
+
+        /// <summary>What Unity's deserializer leaves in a serialized field that the scene leaves empty.</summary>
+        private static object Deserialized(Type type, int depth)
+        {
+            if (type == typeof(string)) return string.Empty;
+            if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+            if (depth < 7 && type.IsClass && !type.IsAbstract && type.IsSerializable && type.Namespace?.StartsWith("System") != true && !typeof(Delegate).IsAssignableFrom(type)
+                && type.GetConstructor(Type.EmptyTypes) != null)
+            {
+                object value = Activator.CreateInstance(type);
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+                    if (!f.IsNotSerialized && !f.IsInitOnly && !typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(value) == null)
+                        f.SetValue(value, Deserialized(f.FieldType, depth + 1));
+                return value;
+            }
+            return null;
         }
 
         private static object Placeholder(Component owner, string name, Type type)
