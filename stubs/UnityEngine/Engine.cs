@@ -480,7 +480,7 @@ namespace UnityEngine
                 if (type == typeof(GameObject)) return go;
                 if (type == typeof(Transform)) return go.transform;
                 if (type == typeof(RectTransform)) return go.AddComponentInternal(typeof(RectTransform), false);
-                return go.AddComponentInternal(type, false);
+                return go.AddComponentInternal(type, true);
             }
             if (!typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
             {
