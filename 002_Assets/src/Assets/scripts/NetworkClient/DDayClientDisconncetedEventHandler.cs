@@ -1,0 +1,4 @@
+namespace GameServer
+{
+    public delegate void DDayClientDisconncetedEventHandler(object sender);
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace GameServer
+{
+    public delegate void DDayNetClientConncetedEventHandler(object sender, Exception error);
+}

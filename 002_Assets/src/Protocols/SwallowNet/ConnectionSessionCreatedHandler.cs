@@ -1,0 +1,5 @@
+using System;
+
+namespace SwallowNet {
+    public delegate void ConnectionSessionCreatedHandler<TSession>(TSession session, Exception error, object state);
+}

@@ -1,0 +1,3 @@
+namespace SwallowNet {
+    public delegate void HandleSentHandler(object userToken);
+}

@@ -1,0 +1,5 @@
+namespace SwallowNet {
+    public interface IConnectionSession {
+        void Start();
+    }
+}

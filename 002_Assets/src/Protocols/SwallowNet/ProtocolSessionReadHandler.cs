@@ -1,0 +1,3 @@
+namespace SwallowNet {
+    public delegate void ProtocolSessionReadHandler<TData>(IConnectionSession session, TData data);
+}

@@ -1,0 +1,3 @@
+namespace SwallowNet {
+    public delegate void ProtocolSessionWriteHandler(IConnectionSession session, object userToken);
+}
