@@ -65,7 +65,7 @@ namespace SwallowNet
                         break;
                     }
                 }
-                
+                if (endPoint == null) endPoint = new DnsEndPoint(host, port);
                 socket.BeginConnect(endPoint, ConnectCompleted, info);
             }
             catch

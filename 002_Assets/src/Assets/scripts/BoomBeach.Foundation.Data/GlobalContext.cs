@@ -227,7 +227,7 @@ public class GlobalContext : MonoBehaviour
     }
     public void GetCombatListAction()
     {
-        var getActiveLogRequest = OnlineActionHelper.GetCombatList(GetCombatListActionCallback);
+        OnlineActionHelper.GetCombatList(GetCombatListActionCallback);
     }
     private void GetActiveLog(DownloadCombatListResponse x, Exception e)
     {
@@ -545,7 +545,7 @@ public class GlobalContext : MonoBehaviour
             return;
         }
 
-        var refreshInvadeLogsStatus = OnlineActionHelper.RefreshInvadeLogsStatus(RefreshInvadeLogsStatusList);
+        OnlineActionHelper.RefreshInvadeLogsStatus(RefreshInvadeLogsStatusList);
         //为了安全考虑的，无论返回值如何，这个刷新状态信息都不会在发送第二次
         RefreshInvadeLogsStatusList = null;
     }
@@ -971,7 +971,7 @@ public class GlobalContext : MonoBehaviour
         
         AEStorageClientManager.MakeFile(NetworkDataAcquisition.LogonUserJson.UserId, islandId, null);
 
-        var refreshEnemyPlayerRequest = OnlineActionHelper.RefreshEnemyPlayer(islandId, null, (content => {
+        OnlineActionHelper.RefreshEnemyPlayer(islandId, null, (content => {
             Loom.QueueOnMainThread(() => {
                 if (_islandIds.Contains(islandId))
                 {
@@ -2658,7 +2658,7 @@ public class GlobalContext : MonoBehaviour
 
     private void DownloadGlobalRankAction()
     {
-        var downloadGlobalRank = OnlineActionHelper.DownloadRank(DDayRankType.Global, DownloadGlobalRankActionCallback);
+        OnlineActionHelper.DownloadRank(DDayRankType.Global, DownloadGlobalRankActionCallback);
     }
     private void DownloadGlobalRankActionCallback(string content)
     {
@@ -2696,7 +2696,7 @@ public class GlobalContext : MonoBehaviour
 
     private void DownloadLocalRankAction()
     {
-        var downloadGlobalRank = OnlineActionHelper.DownloadRank(DDayRankType.Local, DownloadLocalRankActionCallback);
+        OnlineActionHelper.DownloadRank(DDayRankType.Local, DownloadLocalRankActionCallback);
     }
 
     private void DownloadLocalRankActionCallback(string content)

@@ -197,6 +197,7 @@ namespace BoomBeach
             else
             {
                 Delegate callback = null;
+                Type responseType = null;
                 lock (_Callbacks)
                 {
                     RequestRecord record;
@@ -207,12 +208,22 @@ namespace BoomBeach
                     }
 
                     callback = record.Callback;
+                    responseType = record.ResponseType;
                     _Callbacks.Remove(flag);
                 }
 
 
 
                 string content = data.ReadString(data.stringLength);
+                if (responseType != null)
+                {
+                    //Answer to an entity request: base64(bzip2(bytes of the matching Response's WriteToStream)).
+                    var response = (NetworkEntity)Activator.CreateInstance(responseType);
+                    response.ReadFromStream(new NetworkEntityStream(DecompressBytes(content)));
+                    if (callback != null)
+                        callback.DynamicInvoke(response, null);
+                    return;
+                }
                 content = GZipHelper.Decompress(content);
                 JObject obj = JObject.Parse(content);
                 string ErrorCode = obj["ErrorCode"].ToString();
@@ -241,13 +252,25 @@ namespace BoomBeach
             }
         }
 
+        /// <summary>
+        /// Sends the request's WriteToStream bytes as the payload of the frame. The server answers in the frame of the
+        /// JSON replies (same flag) with the text base64(bzip2(bytes)), the bytes being what the WriteToStream of the
+        /// Response class that the callback (Action&lt;XResponse, Exception&gt;) takes writes (Int16 ErrorCode first).
+        /// </summary>
         public void SendCommand(DDayCommand command, NetworkEntity request, Delegate callback)
         {
+            var requestStream = new NetworkEntityStream();
+            request.WriteToStream(requestStream);
+            Send(command, requestStream.GetData(), callback, callback == null ? typeof(Response) : callback.GetType().GetGenericArguments()[0]);
         }
-        public void SendCommand(DDayCommand command, string content, Delegate callback, bool reload = false)
+        public void SendCommand(DDayCommand command, string content, Delegate callback = null, bool reload = false)
+        {
+            Send(command, Encoding.UTF8.GetBytes(content), callback, null);
+        }
+        void Send(DDayCommand command, byte[] buffer, Delegate callback, Type responseType)
         {
             if (ClientStatus != ClientStatus.Login && command != DDayCommand.None && command != DDayCommand.GetBindStatus
-                && command != DDayCommand.Binding)
+                && command != DDayCommand.Binding && command != DDayCommand.Login)
                 return;
 
             if (_Session == null)
@@ -267,7 +290,6 @@ namespace BoomBeach
             bodyStream.WriteInt(flag);//Flag
             bodyStream.WriteInt((int)command);//Command
             //Write request data.
-            var buffer = Encoding.UTF8.GetBytes(content);
             bodyStream.Write(buffer, 0, buffer.Length);
             bodyStream.Reset();
             //Write packet header.
@@ -279,7 +301,8 @@ namespace BoomBeach
                 {
                     RequestTime = DateTime.Now,
                     Callback = callback,
-                    Command = command
+                    Command = command,
+                    ResponseType = responseType
                 };
             }
             _Session.NetworkWrite(bodyStream);
@@ -297,6 +320,24 @@ namespace BoomBeach
             public DateTime RequestTime;
             public Delegate Callback;
             public DDayCommand Command;
+            public Type ResponseType;
+        }
+
+        static byte[] DecompressBytes(string input)
+        {
+            using (var bzip2 = new Ionic.BZip2.BZip2InputStream(new System.IO.MemoryStream(Convert.FromBase64String(input))))
+            {
+                using (var output = new System.IO.MemoryStream())
+                {
+                    int len = 0;
+                    byte[] buffer = new byte[2048];
+                    while ((len = bzip2.Read(buffer, 0, buffer.Length)) > 0)
+                    {
+                        output.Write(buffer, 0, len);
+                    }
+                    return output.ToArray();
+                }
+            }
         }
     }
 }

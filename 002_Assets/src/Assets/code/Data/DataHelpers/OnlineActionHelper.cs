@@ -34,7 +34,7 @@ public class OnlineActionHelper
         GlobalContext.DDayNetClient.SendCommand(DDayCommand.Login, JsonHelper.ToString(msgObj), callback);
     }
 
-    public static void LoadPlayer(int? dataId, Delegate callback)
+    public static void LoadPlayer(int? dataId, Action<string> callback)
     {
         Dictionary<string, int?> msgObj = new Dictionary<string, int?>() { { "Id", dataId } };
         GlobalContext.DDayNetClient.SendCommand(DDayCommand.LoadPlayer, JsonHelper.ToString(msgObj), callback);
@@ -175,7 +175,7 @@ public class OnlineActionHelper
     /// <summary>
     /// 刷新敌人
     /// </summary>
-    public static void RefreshEnemyPlayer(string islandId, ResourceExpress cost, Delegate callback)
+    public static void RefreshEnemyPlayer(string islandId, ResourceExpress cost, Action<string> callback)
     {
         Dictionary<string, object> msgObj = new Dictionary<string, object>() { { "IslandId", islandId }, { "Cost", cost } };
         GlobalContext.DDayNetClient.SendCommand(DDayCommand.RefreshEnemyPlayer, JsonHelper.ToString(msgObj), callback);
@@ -184,7 +184,7 @@ public class OnlineActionHelper
     /// <summary>
     /// 出兵攻略
     /// </summary>
-    public static void BeginIslandCombat(string islandId, ResourceExpress cost, Dictionary<string, int> troopInfo, Delegate callback)
+    public static void BeginIslandCombat(string islandId, ResourceExpress cost, Dictionary<string, int> troopInfo, Action<string> callback)
     {
         Dictionary<string, object> msgObj = new Dictionary<string, object>() { { "IslandId", islandId }, { "Cost", cost }, { "Force", troopInfo } };
         GlobalContext.DDayNetClient.SendCommand(DDayCommand.BeginIslandCombat, JsonHelper.ToString(msgObj), callback);
@@ -210,7 +210,7 @@ public class OnlineActionHelper
     /// <summary>
     /// 地图探查
     /// </summary>
-    public static void DetectIsland(string islandId, Delegate callback)
+    public static void DetectIsland(string islandId, Action<string> callback)
     {
         Dictionary<string, object> msgObj = new Dictionary<string, object>() { { "IslandId", islandId } };
         GlobalContext.DDayNetClient.SendCommand(DDayCommand.DetectIsland, JsonHelper.ToString(msgObj), callback);
@@ -345,7 +345,7 @@ public class OnlineActionHelper
         Dictionary<string, int> msgObj = new Dictionary<string, int>() { { "TargetId", targetId }, { "TargetCount", targetCount } };
         GlobalContext.DDayNetClient.SendCommand(DDayCommand.CompoundGem, JsonHelper.ToString(msgObj));
     }
-    public static void UpgradeIdol(int idolId, int targetLevel, bool immediately, int costDiamond, Dictionary<int, int> costGem)
+    public static void UpgradeIdol(int idolId, int targetLevel, bool immediately, int costDiamond, Dictionary<int, int> costGem = null)
     {
         Dictionary<string, object> msgObj = new Dictionary<string, object>() {
             { "TargetIdolId", idolId },
