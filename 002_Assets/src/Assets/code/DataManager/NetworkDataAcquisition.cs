@@ -2976,7 +2976,7 @@ public class NetworkDataAcquisition
     /// <param name="islandId"></param>
     /// <param name="jsonData"></param>
     /// <param name="callBack"></param>
-    public static void UploadResourceData(string islandId, string jsonData, Action<bool> callBack)
+    public static void UploadResourceData(string islandId, string jsonData, Action<bool> callBack = null)
     {
         if (GlobalContext.Current.IsTest)
         {

@@ -1966,7 +1966,7 @@ public class GlobalContext : MonoBehaviour
                     kickOutUser = true;
                     Loom.QueueOnMainThread(() =>
                     {
-                        UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/New/KickUserCanvas"), Vector3.zero, Quaternion.identity)
+                        (UnityEngine.Object.Instantiate(UnityEngine.Resources.Load("Prefabs/New/KickUserCanvas"), Vector3.zero, Quaternion.identity) as GameObject)
                         .transform.FindChild("Frame").FindChild("Button")
                         .GetComponent<Button>()
                         .onClick.AddListener(OnButtonAFKClick);
@@ -2010,7 +2010,7 @@ public class GlobalContext : MonoBehaviour
     /// <summary>
     /// 立即上传用户数据
     /// </summary>
-    public void UploadDataImmediately(Action<bool> callback)
+    public void UploadDataImmediately(Action<bool> callback = null)
     {
         StartCoroutine(UploadUserData(callback));
     }
