@@ -1,0 +1,9 @@
+public enum GameState
+{
+    View,
+    Control,
+    Attack,
+    ViewAsBelong,
+    AttackReplay,
+    AttackView
+}
