@@ -76,26 +76,71 @@ namespace UnityEngine
                 .FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == file || Path.GetFileName(f) == file);
         }
 
-        private static GameObject LoadPrefab(string name, string[] scripts)
+        /// <summary>
+        /// A prefab file names, one a line, what the prefab holds: `Script` (a script on its root),
+        /// `Child/Path: Script` (a child object, with a script or none) and `Script.field = Prefabs/Path`
+        /// (a reference to another prefab). Lines starting with # are comments.
+        /// </summary>
+        private static GameObject LoadPrefab(string name, string[] lines)
         {
             bool outer = Engine.BuildingAsset;
             Engine.BuildingAsset = true;
             try
             {
                 var go = new GameObject(name);
-                foreach (string line in scripts.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+                var links = new List<string>();
+                foreach (string line in lines.Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
                 {
-                    Type t = Engine.FindType(line);
-                    if (t == null) throw new InvalidOperationException("prefab " + name + " names an unknown script " + line);
-                    Component c = go.AddComponent(t);
-                    Engine.FillSerializedFields(c);
+                    if (line.Contains("=")) links.Add(line);
+                    else if (line.Contains(":"))
+                    {
+                        string[] parts = line.Split(new[] { ':' }, 2);
+                        GameObject child = Child(go, parts[0].Trim());
+                        if (parts[1].Trim().Length > 0) child.AddComponent(Script(name, parts[1].Trim()));
+                    }
+                    else go.AddComponent(Script(name, line));
                 }
+                foreach (string link in links)
+                {
+                    string[] parts = link.Split(new[] { '=' }, 2);
+                    string target = parts[0].Trim();
+                    int dot = target.LastIndexOf('.');
+                    Component owner = go.GetComponentsInChildren(typeof(Component), true).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot) || c.GetType().FullName == target.Substring(0, dot));
+                    var field = owner?.GetType().GetField(target.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+                    if (field == null) throw new InvalidOperationException("prefab " + name + " links an unknown field " + target);
+                    var linked = (GameObject)Load(parts[1].Trim(), typeof(GameObject));
+                    field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)linked : linked.GetComponent(field.FieldType));
+                }
+                foreach (Component c in go.GetComponentsInChildren(typeof(Component), true)) Engine.FillSerializedFields(c);
                 return go;
             }
             finally
             {
                 Engine.BuildingAsset = outer;
             }
+        }
+
+        private static Type Script(string prefab, string name)
+        {
+            Type t = Engine.FindType(name);
+            if (t == null) throw new InvalidOperationException("prefab " + prefab + " names an unknown script " + name);
+            return t;
+        }
+
+        private static GameObject Child(GameObject root, string path)
+        {
+            Transform t = root.transform;
+            foreach (string part in path.Split('/'))
+            {
+                Transform next = t.Find(part);
+                if (next == null)
+                {
+                    next = new GameObject(part).transform;
+                    next.SetParent(t, false);
+                }
+                t = next;
+            }
+            return t.gameObject;
         }
 
         public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation { isDone = true, progress = 1f }; }
