@@ -34,7 +34,7 @@ public class ClickEffectControl : MonoBehaviour
         moveObject.transform.parent = transform;
         moveObject.transform.localRotation = Quaternion.identity;
         moveObject.transform.localPosition = Vector3.zero;
-        moveObject.transform.localScale = GameHelper.GetRandomVector3();
+        moveObject.transform.localScale = Helper.GetRandomVector3();
         moveObject.gameObject.SetActive(true);
     }
 }

@@ -3,7 +3,7 @@ using Newtonsoft.Json;
 /// <summary>
 /// Json helper.
 /// </summary>
-public class JsonHelper
+public static class JsonHelper
 {
 	/// <summary>
 	/// 获取对象的Json字符串
@@ -29,7 +29,7 @@ public class JsonHelper
 	/// <returns>The objects.</returns>
 	/// <param name="text">字符串</param>
 	/// <typeparam name="T">模型类型</typeparam>
-	public static T ToObjects<T>(string text)
+	public static T ToObjects<T>(this string text)
 	{
 		JsonSerializer js = new JsonSerializer();
 		StringReader reader = new StringReader(text);

@@ -443,7 +443,7 @@ public class HomeIslands : MonoBehaviour
 			}
 			else
 			{
-				MelviRia.Info("创建失败," + e.Message);
+				AEDebugger.Info("创建失败," + e.Message);
 				if (0 < _islandIds.Count)
 				{
 					_islandIds.RemoveAt(0);
@@ -757,7 +757,7 @@ public class HomeIslands : MonoBehaviour
 
 	public void OnButtonMapClick()
 	{
-		MelviRia.Info("Map button clicked");
+		AEDebugger.Info("Map button clicked");
 		if ((bool)_islands.OnPendingBuilding)
 		{
 			_islands.OnPendingBuilding.CancelBuild(true);
