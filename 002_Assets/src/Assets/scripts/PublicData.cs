@@ -3,7 +3,14 @@ using System.Collections.Generic;
 
 public class PublicData
 {
-    public enum BuildingArmyType { Headquarters, HomeIslandHeadquarters, Barbette, AchievementAchieve }
+    // Buildings whose battle display differs, by building type id (see TypeManager).
+    public enum BuildingArmyType
+    {
+        Headquarters = TypeManager.Headquarters,
+        HomeIslandHeadquarters = TypeManager.Outpost,
+        AchievementAchieve = TypeManager.BossHeadquarters,
+        Barbette = TypeManager.Cannon
+    }
 
     // 改为公开，公开性质较强，请勿修改。
     public static List<FacilityBehavior> Facilitys;

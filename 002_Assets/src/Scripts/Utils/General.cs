@@ -117,7 +117,7 @@ public static class TypeManager
     public const int Sherman = 2000005;//坦克
     public const int Medic = 2000006;//医务兵
 
-    //攻击道具
+    // Attack tools
     public const int Artillery = 3000001;//加特林（可开火的加特林）
     public const int Flare = 3000002;//信号弹 
     public const int Medkit = 3000003;//医疗箱
@@ -546,25 +546,134 @@ public static class TypeManager
         }
     }
 
-    public enum Army { Hammerman, HoverBoard, MachinegunSoldier, RifleSoldier, ShotgunSoldier, TacticalCopter }
+    // The groups below name the type ids above by the names their callers use.
+    // Troops (AttackScene)
+    public static class Army
+    {
+        public const int RifleSoldier = Infantry;
+        public const int MachinegunSoldier = Shield;
+        public const int ShotgunSoldier = Miss1;
+        public const int Hammerman = Hammer;
+        public const int HoverBoard = Sherman;
+        public const int TacticalCopter = TypeManager.Medic;
+    }
 
-    public enum Buildings { Bank, BattleCenter, CapturePoint, Commandcenter, DefenseGenerator, EnergyStore, GoldFactory, IronMine, LumberMill, QuarryMill, Radar, RepairBase, ResourcePoint, ResourcesVault, ServerFarm, StoreHouse, SupportStation, TrainingCenter, TrapCenter, Warehouse }
+    // Buildings (BuildingInfoPanel)
+    public static class Buildings
+    {
+        public const int Commandcenter = Headquarters;
+        public const int GoldFactory = Residence;
+        public const int LumberMill = Sawmill;
+        public const int QuarryMill = Quarry;
+        public const int IronMine = TypeManager.IronMine;
+        public const int StoreHouse = GoldStorage;
+        public const int Warehouse = WoodStorage;
+        public const int Bank = StoneStorage;
+        public const int ResourcesVault = IronStorage;
+        public const int ResourcePoint = Vault;
+        public const int Radar = TypeManager.Radar;
+        public const int EnergyStore = Gunboat;
+        public const int TrainingCenter = LandingCraft;
+        public const int RepairBase = Armory;
+        public const int DefenseGenerator = Outpost;
+        public const int SupportStation = GemResearch;
+        public const int ServerFarm = GemWorkShop;
+        public const int BattleCenter = Mine;
+        public const int TrapCenter = BoomMine;
+        public const int CapturePoint = ShockLauncher;
+    }
 
-    public enum GroupAssembly { ElectricTower, EnergyCenter, GoldFactory, GoldMine, HeadQuarter, IronMine, LumberMill, QuarryMine, Radar, ResourceBase, RpBase, StarPort, WarChest }
+    // Buildings (BuildingUpgradePanel)
+    public static class GroupAssembly
+    {
+        public const int HeadQuarter = Headquarters;
+        public const int GoldFactory = Residence;
+        public const int LumberMill = Sawmill;
+        public const int QuarryMine = Quarry;
+        public const int IronMine = TypeManager.IronMine;
+        public const int WarChest = Vault;
+        public const int Radar = TypeManager.Radar;
+        public const int ResourceBase = Sculptor;
+        public const int EnergyCenter = Gunboat;
+        public const int StarPort = LandingCraft;
+        public const int RpBase = Armory;
+        public const int GoldMine = Outpost;
+        public const int ElectricTower = ShockLauncher;
+    }
 
-    public enum FacilityType { AIT_Cannon2, AIT_MachineGun2, AIT_Mortar2, Bunker, DefenseMissile, DirectFire, Flamer, Headquarters, Mortar, RocketLauncher, Sniper }
+    // Defensive buildings (AttackScene)
+    public static class FacilityType
+    {
+        public const int Headquarters = TypeManager.Headquarters;
+        public const int Sniper = SniperTower;
+        public const int Mortar = TypeManager.Mortar;
+        public const int Bunker = MachineGun;
+        public const int RocketLauncher = TypeManager.RocketLauncher;
+        public const int Flamer = Flamethrower;
+        public const int DirectFire = Cannon;
+        public const int AIT_Cannon2 = BoomCannon;
+        public const int AIT_MachineGun2 = MMG9000;
+        public const int AIT_Mortar2 = SuperMortars;
+        public const int DefenseMissile = ShockLauncher;
+    }
 
-    public enum Technologies { AdvanceResourcesCapacityMask, BuildingHealth, EnergyCapacity, PrimaryResourcesCapacityMask, RareResourcesCapacityMask, TankDamage, TradResourcesCapacityMask }
+    // Idol technologies (UserAllInfo.GetIdolTechnologyGain)
+    public static class Technologies
+    {
+        public const int PrimaryResourcesCapacityMask = ProductionGold;
+        public const int TradResourcesCapacityMask = ProductionWood;
+        public const int AdvanceResourcesCapacityMask = ProductionStone;
+        public const int RareResourcesCapacityMask = ProductionIron;
+        public const int BuildingHealth = DefenceHP;
+        public const int TankDamage = DefenceAttack;
+        public const int EnergyCapacity = DarkWarshipEnergy;
+    }
 
-    public enum AttackToolType { Flare, GrenadeLauncher, Medkit, Mortar, ShockBomb, SmokeScreen }
+    // Attack tools
+    public static class AttackToolType
+    {
+        public const int GrenadeLauncher = Artillery;
+        public const int Flare = TypeManager.Flare;
+        public const int Medkit = TypeManager.Medkit;
+        public const int ShockBomb = TypeManager.ShockBomb;
+        public const int Mortar = Barrage;
+        public const int SmokeScreen = SmokeBomb;
+    }
 
-    public enum TroopTypes { Archer, Artillery, Chief, Lacrrosseman, Militiaman, Ranger }
+    // Troops (BuildingInfoPanel)
+    public static class TroopTypes
+    {
+        public const int Militiaman = Infantry;
+        public const int Archer = Shield;
+        public const int Lacrrosseman = Miss1;
+        public const int Artillery = Hammer;
+        public const int Chief = Sherman;
+        public const int Ranger = TypeManager.Medic;
+    }
 
-    public enum TroopsType { Medic, Shocker }
+    // Troops (ArmoryDetailsCanvasContoller)
+    public static class TroopsType
+    {
+        public const int Shocker = Hammer;
+        public const int Medic = TypeManager.Medic;
+    }
 
-    public enum DefensiveBuildingType { Mines, SmartMines }
+    // Mines
+    public static class DefensiveBuildingType
+    {
+        public const int Mines = Mine;
+        public const int SmartMines = BoomMine;
+    }
 
-    public enum ItemPlayer { LandingCraft, WarShip }
+    // Gunboat and landing craft
+    public static class ItemPlayer
+    {
+        public const int WarShip = Gunboat;
+        public const int LandingCraft = TypeManager.LandingCraft;
+    }
 
-    public enum MineType { headquarters }
+    public static class MineType
+    {
+        public const int headquarters = Headquarters;
+    }
 }

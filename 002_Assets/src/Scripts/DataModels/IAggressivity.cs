@@ -1,0 +1,8 @@
+namespace VelveNo.DDay.DataModels
+{
+	// Settings of what deals damage
+	public interface IAggressivity
+	{
+		double Damage {get;set;}
+	}
+}

@@ -1,0 +1,8 @@
+namespace VelveNo.DDay.DataModels
+{
+	// Settings of what can be destroyed
+	public interface ILife
+	{
+		int Life {get;set;}
+	}
+}

@@ -1,0 +1,8 @@
+namespace VelveNo.DDay.DataModels
+{
+	// Settings of what stores resources
+	public interface IResourceDepot
+	{
+		ResourceExpress Capacity {get;set;}
+	}
+}
