@@ -3,6 +3,5 @@ namespace VelveNo.DDay.DataModels
 	// Settings of what deals damage
 	public interface IAggressivity
 	{
-		double Damage {get;set;}
 	}
 }

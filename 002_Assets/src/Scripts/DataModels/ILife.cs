@@ -3,6 +3,5 @@ namespace VelveNo.DDay.DataModels
 	// Settings of what can be destroyed
 	public interface ILife
 	{
-		int Life {get;set;}
 	}
 }

@@ -3,6 +3,5 @@ namespace VelveNo.DDay.DataModels
 	// Settings of what keeps attacking at an interval
 	public interface IPersistentAggressivity
 	{
-		double AttackInterval {get;set;}
 	}
 }

@@ -3,6 +3,5 @@ namespace VelveNo.DDay.DataModels
 	// Settings of what stores resources
 	public interface IResourceDepot
 	{
-		ResourceExpress Capacity {get;set;}
 	}
 }
