@@ -471,16 +471,19 @@ namespace UnityEngine
             if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform)
                 || (typeof(Component).IsAssignableFrom(type) && IsStub(type) && !type.IsAbstract))
             {
-                bool asset = owner.gameObject.isAsset;
-                bool outer = BuildingAsset;
-                BuildingAsset = asset;
-                var go = new GameObject(name);
-                BuildingAsset = outer;
-                go.transform.SetParent(owner.transform, false);
+                GameObject go = owner.transform.Find(name)?.gameObject;
+                if (go == null)
+                {
+                    bool outer = BuildingAsset;
+                    BuildingAsset = owner.gameObject.isAsset;
+                    go = new GameObject(name);
+                    BuildingAsset = outer;
+                    go.transform.SetParent(owner.transform, false);
+                }
                 if (type == typeof(GameObject)) return go;
                 if (type == typeof(Transform)) return go.transform;
                 if (type == typeof(RectTransform)) return go.AddComponentInternal(typeof(RectTransform), false);
-                return go.AddComponentInternal(type, true);
+                return go.GetComponent(type) ?? go.AddComponentInternal(type, true);
             }
             if (!typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
             {
