@@ -51,7 +51,7 @@ public class WorldMapModeHandler : InputHandler
 
     public override void OnDrag(Vector2 delta)
     {
-        if (GlobalContext.Current.ShowLeaderType == ShowLeaderType.None)
+        if (GlobalContext.Current.ShowLeaderType == LeaderType.None)
         {
             base.OnDrag(delta);
             worldSceneController.ClearUI();
@@ -74,7 +74,7 @@ public class WorldMapModeHandler : InputHandler
 
     public override void OnScroll(float delta)
     {
-        if (GlobalContext.Current.ShowLeaderType == ShowLeaderType.None)
+        if (GlobalContext.Current.ShowLeaderType == LeaderType.None)
         {
             if (worldSceneController == null)
             {

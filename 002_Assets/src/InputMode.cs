@@ -1,0 +1,7 @@
+/// <summary>
+/// 输入模式，见 InputManager.SetMode
+/// </summary>
+public enum InputMode
+{
+    WorldMap
+}
