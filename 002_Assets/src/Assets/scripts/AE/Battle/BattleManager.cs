@@ -75,7 +75,7 @@ public class BattleManager : MonoBehaviour
             return;
         }
 
-        BattleScheduler.Instance.SchedulerAfterDelay(null);
+        BattleScheduler.Instance.SchedulerAfterDelay(null, 0);
 
         if (Instance.mode == LandingType.Attack)
         {
@@ -201,7 +201,7 @@ public class BattleManager : MonoBehaviour
 
 	public void DeployTroop(string collider, Vector3 point, int index)
 	{
-        CreateTroop lcmd = new CreateTroop()
+        BattleCommond.CreateTroop lcmd = new BattleCommond.CreateTroop()
         {
             index = index,
             x = point.x,

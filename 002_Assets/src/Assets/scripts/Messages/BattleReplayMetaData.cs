@@ -1,0 +1,9 @@
+namespace Messages
+{
+	public class BattleReplayMetaData
+	{
+		public string id;
+		public string version;
+		public string serializedResult;
+	}
+}
