@@ -950,7 +950,7 @@ public class ConfirmCanvasController : MonoBehaviour
 			_islands.RemoveNullLanding();
 			_refoundGold = NetworkDataAcquisition.TroopsConfigs[_troopType].Levels[_logonUser.ArmoryTechnologies[_troopType].Level - 1].TrainingCost * _logonUser.Troops.TrainingTroops[_landingCraftIndex].Amount;
 			Vector3 temp = Camera.main.WorldToScreenPoint(_islands.LandingCraftList[_landingCraftIndex].transform.localPosition);
-			ResourcesManager.Instance.AddResource(AwardsType.Gold, _refoundGold, _islands.LandingCraftList[_landingCraftIndex].gameObject, true);
+			Menu.AddRecource(AwardsType.Gold, _refoundGold, temp, true);
 			break;
 		}
 		case ConfirmAction.CancleTechnology:

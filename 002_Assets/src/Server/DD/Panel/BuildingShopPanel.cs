@@ -216,7 +216,7 @@ public class BuildingShopPanel : PanelCommon
 
                 go.GetComponent<BuildingShopCard>().Load(NetworkDataAcquisition.BuildingsConfigs[i], btnCallback, 1, i);
 
-                if (go.GetComponent<BuildingShopCard>().BoardType > 2)
+                if (go.GetComponent<BuildingShopCard>().BoardType > BuildBoardType.Lock)
                 {
                     activeList.Add(go.GetComponent<BuildingShopCard>());
                 }
@@ -249,7 +249,7 @@ public class BuildingShopPanel : PanelCommon
 
                 go.GetComponent<BuildingShopCard>().Load(NetworkDataAcquisition.BuildingsConfigs[i], btnCallback, 2, i);
 
-                if (go.GetComponent<BuildingShopCard>().BoardType > 2)
+                if (go.GetComponent<BuildingShopCard>().BoardType > BuildBoardType.Lock)
                 {
                     activeList.Add(go.GetComponent<BuildingShopCard>());
                 }
@@ -281,7 +281,7 @@ public class BuildingShopPanel : PanelCommon
 
                 go.GetComponent<BuildingShopCard>().Load(NetworkDataAcquisition.BuildingsConfigs[i], btnCallback, 3, i);
 
-                if (go.GetComponent<BuildingShopCard>().BoardType > 2)
+                if (go.GetComponent<BuildingShopCard>().BoardType > BuildBoardType.Lock)
                 {
                     activeList.Add(go.GetComponent<BuildingShopCard>());
                 }
@@ -390,7 +390,7 @@ public class BuildingShopPanel : PanelCommon
 
         foreach (var economy in economyBuildBoard)
         {
-            if (economy.BoardType > 2)
+            if (economy.BoardType > BuildBoardType.Lock)
             {
                 economy.transform.SetSiblingIndex(index);
                 index++;
@@ -400,7 +400,7 @@ public class BuildingShopPanel : PanelCommon
         index = 0;
         foreach (var defense in defenseBuildBoard)
         {
-            if (defense.BoardType > 2)
+            if (defense.BoardType > BuildBoardType.Lock)
             {
                 defense.transform.SetSiblingIndex(index);
                 index++;
@@ -410,7 +410,7 @@ public class BuildingShopPanel : PanelCommon
         index = 0;
         foreach (var support in supportBuildBoard)
         {
-            if (support.BoardType > 2)
+            if (support.BoardType > BuildBoardType.Lock)
             {
                 support.transform.SetSiblingIndex(index);
                 index++;
@@ -426,7 +426,7 @@ public class BuildingShopPanel : PanelCommon
         {
             return;
         }
-        if (buildCard.BoardType <= 2)
+        if (buildCard.BoardType <= BuildBoardType.Lock)
         {
             GlobalContext.WaringMessager.NewMessage(buildCard.UnLock.text, false);
         }

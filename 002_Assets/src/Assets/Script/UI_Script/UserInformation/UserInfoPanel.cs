@@ -403,7 +403,7 @@ public class UserInfoPanel : PanelCommon {
 		{
 			AudioManager.Current.PlaySound("Audio/HomeScene/ding_diamond");
 		};
-		ResourcesManager.Instance.AddResource(AwardsType.Diamonds, count, target, true, act);
+		Menu.AddRecource(AwardsType.Diamonds, count, position, true, act);
     }
 
 	private void AddDiamond(GameObject diamond)

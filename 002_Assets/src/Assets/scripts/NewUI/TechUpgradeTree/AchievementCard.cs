@@ -159,7 +159,7 @@ public class AchievementCard : MonoBehaviour
 	{
 		AudioManager.Current.PlayButtonClickSound();
         TrackingHelper.DiamondCost("24", -currentReward);
-		ResourcesManager.Instance.AddResource(AwardsType.Diamonds, currentReward, BtnGetReward);
+		Menu.AddRecource(AwardsType.Diamonds, currentReward, UICamera.mainCamera.WorldToScreenPoint(BtnGetReward.transform.position), true);
 		CollectAchievementRewardAction((int)data.Level1Type, NetworkDataAcquisition.LogonUserJson.UserAchievement.AllUserAchievementInfos[(int)data.Level1Type].GetStep);
 
 		NetworkDataAcquisition.LogonUserJson.UserAchievement.AllUserAchievementInfos[(int)data.Level1Type].GetStep++;

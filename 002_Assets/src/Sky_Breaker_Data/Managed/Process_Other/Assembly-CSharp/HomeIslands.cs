@@ -611,7 +611,7 @@ public class HomeIslands : MonoBehaviour
 		int num = 0;
 		foreach (BuildBoardController item in list)
 		{
-			if (item.BoardType > BoardType.Lock)
+			if (item.BoardType > BuildBoardType.Lock)
 			{
 				item.transform.SetSiblingIndex(num);
 				num++;
@@ -620,7 +620,7 @@ public class HomeIslands : MonoBehaviour
 		num = 0;
 		foreach (BuildBoardController item2 in list2)
 		{
-			if (item2.BoardType > BoardType.Lock)
+			if (item2.BoardType > BuildBoardType.Lock)
 			{
 				item2.transform.SetSiblingIndex(num);
 				num++;
@@ -629,7 +629,7 @@ public class HomeIslands : MonoBehaviour
 		num = 0;
 		foreach (BuildBoardController item3 in list3)
 		{
-			if (item3.BoardType > BoardType.Lock)
+			if (item3.BoardType > BuildBoardType.Lock)
 			{
 				item3.transform.SetSiblingIndex(num);
 				num++;
@@ -1078,7 +1078,7 @@ public class HomeIslands : MonoBehaviour
 				component.BuildType = key;
 				_buildBoardControllerList.Add(component);
 				gameObject.GetComponent<Button>().onClick.AddListener(OnCreateClick);
-				if (component.BoardType > BoardType.Lock)
+				if (component.BoardType > BuildBoardType.Lock)
 				{
 					activeList.Add(component);
 				}
@@ -1108,7 +1108,7 @@ public class HomeIslands : MonoBehaviour
 				_buildBoardControllerList.Add(component2);
 				gameObject2.GetComponent<Button>().onClick.AddListener(OnCreateClick);
 				num++;
-				if (component2.BoardType > BoardType.Lock)
+				if (component2.BoardType > BuildBoardType.Lock)
 				{
 					activeList.Add(component2);
 				}
@@ -1137,7 +1137,7 @@ public class HomeIslands : MonoBehaviour
 					_buildBoardControllerList.Add(component3);
 					gameObject3.GetComponent<Button>().onClick.AddListener(OnCreateClick);
 					num++;
-					if (component3.BoardType > BoardType.Lock)
+					if (component3.BoardType > BuildBoardType.Lock)
 					{
 						activeList.Add(component3);
 					}
@@ -1164,7 +1164,7 @@ public class HomeIslands : MonoBehaviour
 		{
 			return;
 		}
-		if (component2.BoardType <= BoardType.Lock)
+		if (component2.BoardType <= BuildBoardType.Lock)
 		{
 			GlobalContext.WaringMessager.NewMessage(component2.DisabledLayer.transform.GetChild(1).GetComponent<Text>().text, false);
 			return;
