@@ -151,7 +151,7 @@ public class IdolResearchPanel : PanelCommon
         {
             NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds -= diamondCost;
             NetworkDataAcquisition.LogonUserJson.IdolTechnologyInfos[Id] += 1;
-            OnlineActionHelper.UpgradeIdol(Id, NetworkDataAcquisition.LogonUserJson.IdolTechnologyInfos[Id], true, diamondCost, new Dictionary<int, int>());
+            OnlineActionHelper.UpgradeIdol(Id, NetworkDataAcquisition.LogonUserJson.IdolTechnologyInfos[Id], true, diamondCost);
             Refresh();
         }
         else
