@@ -1,0 +1,77 @@
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace DDay.Player
+{
+    /// <summary>
+    /// The scenes the game loads by name, as their root objects and scripts. Each script's other serialized
+    /// references are left to the engine, which fills them with blank objects as the scene's wiring would.
+    /// </summary>
+    public static class Scenes
+    {
+        public static void Load(string name)
+        {
+            switch (name)
+            {
+                case "Loading":
+                    GameObject loadingRoot = UIRoot();
+                    loadingRoot.AddComponent<DynamicPanelController>();
+                    Child(loadingRoot, "Loading").AddComponent<Loading>();
+                    new GameObject("AndroidManager").AddComponent<AndroidManager>();
+                    break;
+                case "LoadingCloud":
+                    var cloudRoot = new GameObject("LoadingCloudRoot");
+                    Child(cloudRoot, "LoadingCloud").AddComponent<LoadingCloud>().Root = cloudRoot;
+                    break;
+                case "HomeIslands":
+                    MainCamera().AddComponent<Islands>();
+                    new GameObject("Initializer").AddComponent<HomeIslands>();
+                    GameObject homeRoot = UIRoot();
+                    homeRoot.AddComponent<CommonRoot>();
+                    homeRoot.AddComponent<DynamicPanelController>();
+                    new GameObject("EventSystem").AddComponent<EventSystem>();
+                    new GameObject("NewerGuideManager").AddComponent<NewerGuideManager>();
+                    break;
+                case "newplayerbase":
+                case "newnpcbase":
+                    Island(name);
+                    break;
+            }
+        }
+
+        /// <summary>The island terrain: its root, named as the scene, with the landing points.</summary>
+        private static void Island(string name)
+        {
+            var island = new GameObject(name);
+            GameObject startPoint = Child(island, "StartPoint");
+            for (int i = 0; i < 3; i++)
+            {
+                Child(Child(startPoint, "Point" + i), "Sand").AddComponent<SpriteRenderer>();
+            }
+        }
+
+        private static GameObject MainCamera()
+        {
+            var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+            camera.AddComponent<Camera>();
+            return camera;
+        }
+
+        /// <summary>NGUI's root with its camera.</summary>
+        private static GameObject UIRoot()
+        {
+            var root = new GameObject("UI Root");
+            GameObject camera = Child(root, "Camera");
+            camera.AddComponent<Camera>().orthographic = true;
+            camera.AddComponent<UICamera>();
+            return root;
+        }
+
+        private static GameObject Child(GameObject parent, string name)
+        {
+            var child = new GameObject(name);
+            child.transform.SetParent(parent.transform, false);
+            return child;
+        }
+    }
+}
