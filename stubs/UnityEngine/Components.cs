@@ -11,10 +11,7 @@ namespace UnityEngine
         public float fieldOfView { get; set; } = 60f;
         public float orthographicSize { get; set; } = 5f;
         public bool orthographic { get; set; }
-        public float nearClipPlane { get; set; } = 0.3f;
-        public float farClipPlane { get; set; } = 1000f;
         public float depth { get; set; }
-        public int cullingMask { get; set; } = -1;
 
         /// <summary>The enabled camera tagged MainCamera.</summary>
         public static Camera main
@@ -92,7 +89,6 @@ namespace UnityEngine
             set { _material = value; }
         }
 
-        public Material sharedMaterial { get { return material; } set { material = value; } }
 
         public Material[] materials { get { return new[] { material }; } set { material = value.FirstOrDefault(); } }
 
@@ -110,7 +106,6 @@ namespace UnityEngine
     public sealed class MeshFilter : Component
     {
         public Mesh mesh { get; set; } = new Mesh();
-        public Mesh sharedMesh { get { return mesh; } set { mesh = value; } }
     }
 
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
@@ -123,9 +118,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public int fontSize { get; set; }
         public Font font { get; set; }
-        public TextAnchor anchor { get; set; }
         public FontStyle fontStyle { get; set; }
-        public float characterSize { get; set; } = 1f;
     }
 
     public class Collider : Component
@@ -170,7 +163,6 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public Vector3 velocity { get; set; }
-        public float mass { get; set; } = 1f;
     }
 
     public struct RaycastHit
@@ -236,16 +228,7 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public float speed { get; set; } = 1f;
-        public string CurrentState { get; private set; }
 
-        public void Play(string stateName) { CurrentState = stateName; }
-        public void Play(string stateName, int layer, float normalizedTime) { CurrentState = stateName; }
-        public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out object v) && v is bool b && b; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
     }
 
     /// <summary>Legacy particle emitter (Unity 4).</summary>
@@ -262,8 +245,6 @@ namespace UnityEngine
         public Vector3 worldVelocity { get; set; }
         public Vector3 localVelocity { get; set; }
 
-        public void Emit() { }
-        public void ClearParticles() { }
     }
 
     /// <summary>Legacy particle animator (Unity 4).</summary>
@@ -288,8 +269,6 @@ namespace UnityEngine
         public float height { get; set; } = 2f;
         public float stoppingDistance { get; set; }
         public float acceleration { get; set; } = 8f;
-        public float angularSpeed { get; set; } = 120f;
-        public int avoidancePriority { get; set; } = 50;
         public bool updateRotation { get; set; } = true;
         public bool isStopped { get; set; }
         public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
@@ -316,10 +295,6 @@ namespace UnityEngine
 
         public void Stop() { isStopped = true; }
 
-        public void Resume() { isStopped = false; }
-
-        public void ResetPath() { hasPath = false; }
-
         internal void Tick()
         {
             Vector3 before = transform.position;
@@ -337,7 +312,6 @@ namespace UnityEngine
     {
         public float radius { get; set; } = 0.5f;
         public float height { get; set; } = 2f;
-        public bool carving { get; set; }
     }
 
     public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
@@ -347,7 +321,6 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; }
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public float planeDistance { get; set; } = 100f;
     }
 
     public static class GUI

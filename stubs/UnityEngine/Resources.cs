@@ -178,11 +178,6 @@ namespace UnityEngine
     {
         public Texture2D() { }
 
-        public Texture2D(int width, int height)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
     public class Sprite : Object
@@ -220,12 +215,9 @@ namespace UnityEngine
         public Shader shader { get; set; }
         public Color color { get; set; } = Color.white;
         public Texture mainTexture { get; set; }
-        public Vector2 mainTextureOffset { get; set; }
         public Vector2 mainTextureScale { get; set; } = Vector2.one;
 
-        public void SetColor(string propertyName, Color value) { if (propertyName == "_Color") color = value; }
-
-        public Color GetColor(string propertyName) { return color; }
+        public Vector2 mainTextureOffset { get; set; }
 
         public void SetTextureOffset(string propertyName, Vector2 offset) { mainTextureOffset = offset; }
     }
@@ -233,19 +225,6 @@ namespace UnityEngine
     public class Mesh : Object
     {
         public Vector3[] vertices { get; set; } = new Vector3[0];
-        public Vector2[] uv { get; set; } = new Vector2[0];
-        public int[] triangles { get; set; } = new int[0];
-        public Color[] colors { get; set; } = new Color[0];
         public Bounds bounds { get; set; }
-
-        public void RecalculateBounds()
-        {
-            if (vertices.Length == 0) return;
-            var b = new Bounds(vertices[0], Vector3.zero);
-            foreach (Vector3 v in vertices) b.Encapsulate(v);
-            bounds = b;
-        }
-
-        public void RecalculateNormals() { }
     }
 }

@@ -50,7 +50,6 @@ namespace UnityEngine
         internal bool additive;
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public static class Time
@@ -61,7 +60,6 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; } = 1f;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
@@ -82,10 +80,6 @@ namespace UnityEngine
 
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 
-        public static bool isEditor { get { return false; } }
-
-        public static bool isMobilePlatform { get { return false; } }
-
         /// <summary>Where PlayerPrefs and the game's files live: DDAY_DATA, else a folder in the user's profile.</summary>
         public static string persistentDataPath
         {
@@ -99,17 +93,9 @@ namespace UnityEngine
             }
         }
 
-        public static string dataPath { get { return Resources.Root; } }
-
-        public static int targetFrameRate { get; set; }
-
-        public static bool runInBackground { get; set; }
-
         public static void LoadLevel(string name) { Engine.QueueLevel(name, false); }
 
         public static AsyncOperation LoadLevelAsync(string name) { return Engine.QueueLevel(name, false); }
-
-        public static void LoadLevelAdditive(string name) { Engine.QueueLevel(name, true); }
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Engine.QueueLevel(name, true); }
 
@@ -196,20 +182,12 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { Set(key, value); }
 
-        public static void SetFloat(string key, float value) { Set(key, value); }
-
         public static void SetString(string key, string value) { Set(key, value); }
 
         public static int GetInt(string key, int defaultValue = 0)
         {
             lock (typeof(PlayerPrefs))
                 return Values.TryGetValue(key, out object v) && !(v is string) ? Convert.ToInt32(v) : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            lock (typeof(PlayerPrefs))
-                return Values.TryGetValue(key, out object v) && !(v is string) ? Convert.ToSingle(v) : defaultValue;
         }
 
         public static string GetString(string key, string defaultValue = "")
@@ -228,15 +206,6 @@ namespace UnityEngine
             lock (typeof(PlayerPrefs))
             {
                 Values.Remove(key);
-                Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            lock (typeof(PlayerPrefs))
-            {
-                Values.Clear();
                 Save();
             }
         }
@@ -264,29 +233,15 @@ namespace UnityEngine
 
         public static string operatingSystem { get { return Environment.OSVersion.ToString(); } }
 
-        public static string deviceModel { get { return "PC"; } }
     }
 
     public static class Screen
     {
         public static int width { get; set; } = 1280;
         public static int height { get; set; } = 720;
-        public static float dpi { get { return 96f; } }
-        public static int sleepTimeout { get; set; }
     }
 
     public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
-
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
-    public struct Touch
-    {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public TouchPhase phase { get; set; }
-    }
 
     /// <summary>Input state; the host (or a test) presses keys and buttons for one frame.</summary>
     public static class Input
@@ -298,8 +253,6 @@ namespace UnityEngine
         private static int inputFrame = -1;
 
         public static Vector3 mousePosition { get; set; }
-        public static int touchCount { get { return 0; } }
-        public static bool multiTouchEnabled { get; set; }
 
         private static void Expire()
         {
@@ -351,8 +304,5 @@ namespace UnityEngine
 
         public static bool GetMouseButton(int button) { return heldButtons.Contains(button); }
 
-        public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException(nameof(index)); }
-
-        public static float GetAxis(string axisName) { return 0f; }
     }
 }

@@ -59,17 +59,6 @@ namespace UnityEngine
 
         public Transform FindChild(string name) { return Find(name); }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t._parent) if (t == p) return true;
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in children.ToArray()) c.SetParent(null, true);
-        }
-
         public int GetSiblingIndex() { return _parent == null ? 0 : _parent.children.IndexOf(this); }
 
         public void SetSiblingIndex(int index)
@@ -78,10 +67,6 @@ namespace UnityEngine
             _parent.children.Remove(this);
             _parent.children.Insert(Mathf.Clamp(index, 0, _parent.children.Count), this);
         }
-
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
@@ -114,7 +99,7 @@ namespace UnityEngine
 
         public Matrix4x4 localToWorldMatrix
         {
-            get { return new Matrix4x4 { rotation = rotation, scale = lossyScale, translation = position }; }
+            get { return new Matrix4x4 { rotation = rotation, scale = lossyScale }; }
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -170,13 +155,6 @@ namespace UnityEngine
             else rotation = q * rotation;
         }
 
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
-        }
-
         public void LookAt(Transform target) { LookAt(target.position); }
 
         public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
@@ -199,11 +177,6 @@ namespace UnityEngine
 
         public Rect rect { get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); } }
 
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
-        }
-
         internal void Adopt(Transform old)
         {
             Transform p = old.parent;
@@ -223,7 +196,5 @@ namespace UnityEngine
             anchorMax = other.anchorMax;
             pivot = other.pivot;
         }
-
-        public enum Axis { Horizontal, Vertical }
     }
 }

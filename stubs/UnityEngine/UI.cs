@@ -16,8 +16,6 @@ namespace UnityEngine.Events
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
 
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-
         public void RemoveAllListeners() { listeners.Clear(); }
 
         public void Invoke()
@@ -31,8 +29,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
 
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { listeners.Remove(call); }
 
         public void RemoveAllListeners() { listeners.Clear(); }
 
@@ -62,7 +58,6 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public Vector2 position { get; set; }
-        public GameObject pointerPress { get; set; }
     }
 
     public struct RaycastResult
@@ -103,7 +98,6 @@ namespace UnityEngine.UI
     {
         public Color color { get; set; } = Color.white;
         public Material material { get; set; }
-        public bool raycastTarget { get; set; } = true;
         public RectTransform rectTransform { get { return (RectTransform)gameObject.AddComponent(typeof(RectTransform)); } }
 
         public virtual void SetNativeSize() { }
@@ -150,8 +144,6 @@ namespace UnityEngine.UI
         public class SubmitEvent : UnityEvent<string> { }
 
         public string text { get; set; } = string.Empty;
-        public int characterLimit { get; set; }
-        public Text textComponent { get; set; }
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
     }
 
@@ -159,7 +151,6 @@ namespace UnityEngine.UI
     {
         public float preferredWidth { get; set; } = -1f;
         public float preferredHeight { get; set; } = -1f;
-        public bool ignoreLayout { get; set; }
     }
 
     public class GraphicRaycaster : Behaviour
