@@ -16,7 +16,11 @@ namespace DDay.Player
                 case "Loading":
                     GameObject loadingRoot = UIRoot();
                     loadingRoot.AddComponent<DynamicPanelController>();
-                    Child(loadingRoot, "Loading").AddComponent<Loading>();
+                    var loading = Child(loadingRoot, "Loading").AddComponent<Loading>();
+                    loading.GuestBtn = Button(loadingRoot, "GuestBtn", loading.OnGuestBtnClick);
+                    loading.FBBtn = Button(loadingRoot, "FBBtn", loading.OnFBBtnClick);
+                    loading.AEBtn = Button(loadingRoot, "AEBtn", loading.OnAEBtnClick);
+                    loading.ProgressBar = Child(Child(loadingRoot, "Progress"), "ProgressBar").AddComponent<UISprite>();
                     new GameObject("AndroidManager").AddComponent<AndroidManager>();
                     break;
                 case "LoadingCloud":
@@ -65,6 +69,16 @@ namespace DDay.Player
             camera.AddComponent<Camera>().orthographic = true;
             camera.AddComponent<UICamera>();
             return root;
+        }
+
+        /// <summary>A button of the scene, hidden until the script shows it, wired to its handler.</summary>
+        private static UIButton Button(GameObject parent, string name, EventDelegate.Callback onClick)
+        {
+            GameObject go = Child(parent, name);
+            go.SetActive(false);
+            var button = go.AddComponent<UIButton>();
+            EventDelegate.Add(button.onClick, onClick);
+            return button;
         }
 
         private static GameObject Child(GameObject parent, string name)
