@@ -454,12 +454,12 @@ namespace UnityEngine
             if (type == typeof(string)) return string.Empty;
             if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
-            if (depth < 7 && type.IsClass && !type.IsAbstract && type.IsSerializable && type.Namespace?.StartsWith("System") != true && !typeof(Delegate).IsAssignableFrom(type)
+            if (depth < 7 && type.IsClass && !type.IsAbstract && type.IsDefined(typeof(SerializableAttribute), false) && type.Namespace?.StartsWith("System") != true && !typeof(Delegate).IsAssignableFrom(type)
                 && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 object value = Activator.CreateInstance(type);
                 foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
-                    if (!f.IsNotSerialized && !f.IsInitOnly && !typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(value) == null)
+                    if (!f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly && !typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(value) == null)
                         f.SetValue(value, Deserialized(f.FieldType, depth + 1));
                 return value;
             }
@@ -503,7 +503,7 @@ namespace UnityEngine
         {
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized && !f.IsInitOnly) yield return f;
+                    if ((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)) && !f.IsInitOnly) yield return f;
         }
 
         // ---- Instantiate ----
@@ -570,7 +570,7 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsNotSerialized)) continue;
+                    if (!all && !((f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)))) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }
             }
