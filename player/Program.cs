@@ -7,6 +7,7 @@ namespace DDay.Player
     /// <summary>
     /// Starts the game at its first scene and runs the player loop until it quits or the given seconds pass.
     /// Usage: DDay.Player [seconds] [--guest]; with --guest the user takes the guest login when the game offers it.
+    /// As Unity does when its player stops, the process ends with the loop, whatever threads the game left running.
     /// </summary>
     public static class Program
     {
@@ -22,6 +23,7 @@ namespace DDay.Player
                 if (guestButton != null) guestButton.GetComponent<UIButton>().OnClick();
                 return false;
             }, TimeSpan.FromSeconds(seconds));
+            Environment.Exit(0);
             return 0;
         }
     }
