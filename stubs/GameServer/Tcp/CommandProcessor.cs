@@ -183,7 +183,7 @@ namespace DDay.Server
                 case DDayCommand.None:
                     return Ok();
                 case DDayCommand.GetBindStatus:
-                    return GetBindStatus(request);
+                    return GetBindStatus(connection, request);
                 case DDayCommand.Binding:
                     return Binding(request);
                 case DDayCommand.Login:

@@ -12,13 +12,17 @@ namespace DDay.Server
     public partial class CommandProcessor
     {
         /// <summary>
-        /// {"Account","DeviceId"}: BindDeviceId is the DataId the account is bound to (with no account: the device's own,
-        /// once it has played); BindAccount the account the device's data is bound to, when the account sent is not bound.
+        /// {"Account","DeviceId"}: BindDeviceId is the DataId the account is bound to; BindAccount the account the device's
+        /// data is bound to, when the account sent is not bound. A device bound to no account gets neither: the client
+        /// then logs in with the device id once the user chose the guest login (LoginJustify), else offers the choice.
+        /// The connection keeps the device id.
         /// </summary>
-        Reply GetBindStatus(JObject request)
+        Reply GetBindStatus(SwallowConnection connection, JObject request)
         {
             var account = (Str(request, "Account") ?? string.Empty).Trim();
             var deviceId = (Str(request, "DeviceId") ?? string.Empty).Trim();
+            if (deviceId.Length > 0)
+                connection.DeviceId = deviceId;
             string bindAccount = string.Empty, bindDataId = string.Empty;
             string dataId;
             if (account.Length > 0 && _world.Binds.TryGetValue(account, out dataId))
@@ -31,8 +35,6 @@ namespace DDay.Server
                 var owner = _world.Binds.FirstOrDefault(b => b.Value == deviceId).Key;
                 if (owner != null)
                     bindAccount = owner;
-                else if (account.Length == 0 && _world.Player(deviceId) != null)
-                    bindDataId = deviceId;
             }
             return Ok(new JObject { ["BindAccount"] = bindAccount, ["BindDeviceId"] = bindDataId },
                 string.Format("account '{0}' device '{1}' -> account '{2}' data '{3}'", account, deviceId, bindAccount, bindDataId));
@@ -63,7 +65,8 @@ namespace DDay.Server
         /// <summary>
         /// {"DataId","Version","Country","Ip","Platform"}: logs the player in (a new DataId gets a new player). Refused
         /// with -100007 and the seconds left while their base is attacked, 32 when the version is too old. The same
-        /// DataId on another connection is kicked (KickUser).
+        /// DataId on another connection is kicked (KickUser), unless that connection is of the same device: the game
+        /// reloading its Loading scene connects again and leaves its earlier connection open, which then only ends.
         /// </summary>
         Reply Login(SwallowConnection connection, JObject request)
         {
@@ -94,7 +97,8 @@ namespace DDay.Server
             if (other != null && other != connection)
             {
                 EndSession(other, now);
-                NotifyLater(other, DDayError.KickUser);
+                if (connection.DeviceId == null || connection.DeviceId != other.DeviceId)
+                    NotifyLater(other, DDayError.KickUser);
             }
 
             var info = _world.PlayerOrNew(dataId);

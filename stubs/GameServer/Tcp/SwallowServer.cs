@@ -153,6 +153,9 @@ namespace DDay.Server
         /// <summary>Unix time of the login of DataId.</summary>
         public double LoginTime;
 
+        /// <summary>Device id the client named in GetBindStatus on this connection, or null.</summary>
+        public string DeviceId;
+
         public SwallowConnection(int number, Socket socket, int frameGap, Action<string> log)
         {
             Number = number;
