@@ -47,7 +47,7 @@ public class AEChangePwdPanel : MonoBehaviour {
             return;
         }
         _netConnection = true;
-		AELoginHelper.ChangePwd(GlobalContext.Current.UserBindState.BindAccount, OldPwdText.value, PwdText.value, ChangePwdCallBack);
+		AELoginHelper.ChangePwd(GlobalContext.Current.UserBindState.BindAccount, OldPwdText.value, PwdText.value, ls => Loom.QueueOnMainThread(() => ChangePwdCallBack(ls)));
 	}
 	
 	private void ChangePwdCallBack(LoginState ls){

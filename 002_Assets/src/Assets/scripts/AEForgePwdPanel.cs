@@ -25,7 +25,7 @@ public class AEForgetPwdPanel : MonoBehaviour {
             return;
         }
         _netConnection = true;
-        AELoginHelper.ForgetPwd(EmailField.value, ForgetPwdCallBack);
+        AELoginHelper.ForgetPwd(EmailField.value, ls => Loom.QueueOnMainThread(() => ForgetPwdCallBack(ls)));
 	}
 	
 	private void ForgetPwdCallBack(LoginState ls){

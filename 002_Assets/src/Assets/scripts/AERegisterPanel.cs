@@ -69,7 +69,7 @@ public class AERegisterPanel : MonoBehaviour {
         }
 		
 		_netConnection = true;
-		AELoginHelper.Register(EmailText.value, PwdText.value, RegisterCallBack);
+		AELoginHelper.Register(EmailText.value, PwdText.value, ls => Loom.QueueOnMainThread(() => RegisterCallBack(ls)));
 	}
 	
 	protected void RegisterCallBack(LoginState ls){

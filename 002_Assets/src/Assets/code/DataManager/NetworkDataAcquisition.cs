@@ -178,7 +178,7 @@ public class NetworkDataAcquisition
                                 compare = string.CompareOrdinal(_localVersionManager.Game, _serverVersionManager.Game);
                             }
 
-                            if (compare == -1)
+                            if (compare < 0)
                             {
                                 GlobalContext.Current.UpdateGame();
                             }
