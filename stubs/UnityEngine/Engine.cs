@@ -47,8 +47,8 @@ namespace UnityEngine
         /// <summary>The frame being run.</summary>
         public static int Frame { get; private set; }
 
-        /// <summary>Set when the game calls Application.Quit.</summary>
-        public static bool QuitRequested { get; internal set; }
+        /// <summary>Set when the game calls Application.Quit; the host may clear it to go on.</summary>
+        public static bool QuitRequested { get; set; }
 
         /// <summary>Forgets every object, as a fresh start of the player.</summary>
         public static void Reset()

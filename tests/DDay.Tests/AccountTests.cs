@@ -398,7 +398,7 @@ namespace DDay.Tests
                 }
                 finally
                 {
-                    Game.ForgetQuit();
+                    Engine.QuitRequested = false;
                 }
             }
         }

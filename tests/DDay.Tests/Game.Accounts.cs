@@ -165,11 +165,6 @@ namespace DDay.Tests
             return device;
         }
 
-        /// <summary>Takes back the game's Application.Quit (the engine stand-in's flag), so that the game runs on.</summary>
-        public static void ForgetQuit()
-        {
-            typeof(Engine).GetProperty(nameof(Engine.QuitRequested)).SetValue(null, false);
-        }
 
         /// <summary>Records the game's log (Debug output) from now until disposed; it still goes to the output too.</summary>
         public static LogRecord RecordLog()
