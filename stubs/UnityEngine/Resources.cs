@@ -79,7 +79,8 @@ namespace UnityEngine
         /// <summary>
         /// A prefab file names, one a line, what the prefab holds: `Script` (a script on its root),
         /// `Child/Path: Script` (a child object, with a script or none) and `Script.field = Prefabs/Path`
-        /// (a reference to another prefab). Lines starting with # are comments.
+        /// (a reference to another prefab, to a child of this one or to an asset; a list field takes several,
+        /// separated by commas). Lines starting with # are comments.
         /// </summary>
         private static GameObject LoadPrefab(string name, string[] lines)
         {
@@ -108,8 +109,7 @@ namespace UnityEngine
                     Component owner = go.GetComponentsInChildren(typeof(Component), true).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot) || c.GetType().FullName == target.Substring(0, dot));
                     var field = owner?.GetType().GetField(target.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                     if (field == null) throw new InvalidOperationException("prefab " + name + " links an unknown field " + target);
-                    var linked = (GameObject)Load(parts[1].Trim(), typeof(GameObject));
-                    field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)linked : linked.GetComponent(field.FieldType));
+                    field.SetValue(owner, LinkValue(go, field.FieldType, parts[1].Trim()));
                 }
                 foreach (Component c in go.GetComponentsInChildren(typeof(Component), true)) Engine.FillSerializedFields(c);
                 return go;
@@ -118,6 +118,36 @@ namespace UnityEngine
             {
                 Engine.BuildingAsset = outer;
             }
+        }
+
+        /// <summary>
+        /// What a link gives a field: a list or array field takes several targets separated by commas. A target is a
+        /// child of the prefab at that path, else another prefab (the GameObject or its component of the field's type),
+        /// else an asset (a Sprite, Material... named after the path's last part).
+        /// </summary>
+        private static object LinkValue(GameObject prefab, Type type, string targets)
+        {
+            Type element = type.IsArray ? type.GetElementType()
+                : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            if (element == null) return Linked(prefab, type, targets);
+            object[] items = targets.Split(',').Select(t => Linked(prefab, element, t.Trim())).ToArray();
+            if (type.IsArray)
+            {
+                Array array = Array.CreateInstance(element, items.Length);
+                for (int i = 0; i < items.Length; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            var list = (System.Collections.IList)Activator.CreateInstance(type);
+            foreach (object item in items) list.Add(item);
+            return list;
+        }
+
+        private static object Linked(GameObject prefab, Type type, string path)
+        {
+            GameObject target = prefab.transform.Find(path)?.gameObject;
+            if (target == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) target = (GameObject)Load(path, typeof(GameObject));
+            if (target == null) return Load(path, type);
+            return type == typeof(GameObject) ? (object)target : target.GetComponent(type);
         }
 
         private static Type Script(string prefab, string name)

@@ -250,7 +250,7 @@ public class ResearchUpgradePanel : PanelCommon
 						AudioManager.Current.PlaySound("Audio/HomeScene/building_finished_01", false, false);
 						isResearchingData.IsResearching = false;
 						isResearchingData.Level++;
-						ResourceExpress resourceExpress = default(ResourceExpress);
+						ResourceExpress resourceExpress = new ResourceExpress();
 						resourceExpress.Diamond = diamondCost;
 						ResourceExpress cost = resourceExpress;
 						CompleteImmediatelyAction(TypeManager.ResearchName[isResearchingData.Type], cost);
@@ -294,7 +294,7 @@ public class ResearchUpgradePanel : PanelCommon
 						AudioManager.Current.PlaySound("Audio/HomeScene/building_finished_01", false, false);
 						isResearchingData.IsResearching = false;
 						isResearchingData.Level++;
-						ResourceExpress resourceExpress2 = default(ResourceExpress);
+						ResourceExpress resourceExpress2 = new ResourceExpress();
 						resourceExpress2.Diamond = oldresearchcost;
 						ResourceExpress cost2 = resourceExpress2;
 						CompleteImmediatelyAction(TypeManager.ResearchName[isResearchingData.Type], cost2);

@@ -1,0 +1,149 @@
+using System.Linq;
+using VelveNo.DDay.DataModels;
+using Xunit;
+
+namespace DDay.Tests
+{
+    [Collection("Game")]
+    public class UpgradeTests
+    {
+        private readonly Game game;
+
+        public UpgradeTests(Game game)
+        {
+            this.game = game;
+        }
+
+        private static UserAllInfo User
+        {
+            get { return NetworkDataAcquisition.LogonUserJson; }
+        }
+
+        /// <summary>The game starts from a stored state with no research done or running and these resources.</summary>
+        private void StartWithoutResearches(int gold, int diamonds)
+        {
+            game.ChangeStoredPlayer(info =>
+            {
+                info.InfantryForce = null;
+                info.MissileSkill = null;
+                info.Resource = ResourceExpress.From(gold, 1000, 0, 0, diamonds);
+            });
+            Assert.True(game.ReloadHome());
+        }
+
+        private static ResearchCard ResearchCardOf(int type)
+        {
+            return ResearchPanel.Instance.Grid.GetComponentsInChildren<ResearchCard>(true).First(c => c.Data.Type == type);
+        }
+
+        [Fact]
+        public void ArmoryResearchRunsOnTheServerAndFinishesNowForDiamonds()
+        {
+            StartWithoutResearches(2500, 200);
+            int line = game.ServerLog.Length;
+            int at = game.GameLog.Length;
+
+            game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
+            ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
+            ResearchUpgradePanel.Instance.OnBtnUpgrade();
+
+            Assert.True(game.ServerSawAfter(line, "Upgrade flag"));
+            Assert.True(game.ServerSawAfter(line, "InfantryForce level 1 -> 2 in 3600 s, cost gold 2000"));
+            Assert.NotNull(game.StoredPlayer.InfantryForce.UpgradeCompleteTime);
+            Assert.True(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
+            Assert.Equal(500, User.UserBase.Gold);
+
+            game.SelectHomeBuilding(TypeManager.Armory).OnButtonFinishNowClick();
+            ConfirmCanvasController._controller.OnButtonDiamondsClick();
+
+            Assert.True(game.ServerSawAfter(line, "CompleteIt flag"));
+            Assert.Equal(2, game.StoredPlayer.InfantryForce.Level);
+            Assert.Null(game.StoredPlayer.InfantryForce.UpgradeCompleteTime);
+            Assert.Equal(2, User.ArmoryTechnologies[TypeManager.Infantry].Level);
+            Assert.False(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
+            Assert.Equal(User.UserBase.Diamonds, (int)game.StoredPlayer.Resource.Diamond);
+            Assert.Empty(game.GameErrorsSince(at));
+        }
+    
+
+        [Fact]
+        public void ResearchShortOfGoldIsPaidWithDiamondsOnlyWhenTheConfirmationIsAccepted()
+        {
+            StartWithoutResearches(1600, 200);
+            int line = game.ServerLog.Length;
+
+            game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
+            ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
+            ResearchUpgradePanel.Instance.OnBtnUpgrade();
+            ConfirmCanvasController._controller.OnButtonCloseClick();
+            game.Run(() => false, 0.3);
+            Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("Upgrade flag"));
+            Assert.False(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
+            Assert.Equal(1600, User.UserBase.Gold);
+
+            game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
+            ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
+            ResearchUpgradePanel.Instance.OnBtnUpgrade();
+            int diamonds = Expression.GoldExchangeDiamonds(400);
+            ConfirmCanvasController._controller.OnButtonDiamondsClick();
+
+            Assert.True(game.ServerSawAfter(line, "InfantryForce level 1 -> 2 in 3600 s, cost gold 1600 wood 0 stone 0 steel 0 diamonds " + diamonds));
+            Assert.Equal(0, User.UserBase.Gold);
+            Assert.Equal(200 - diamonds, User.UserBase.Diamonds);
+            Assert.Equal(200 - diamonds, (int)game.StoredPlayer.Resource.Diamond);
+        }
+
+        [Fact]
+        public void ResearchWhileAnotherRunsFinishesTheRunningOneFirst()
+        {
+            StartWithoutResearches(5000, 200);
+            int line = game.ServerLog.Length;
+            game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
+            ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
+            ResearchUpgradePanel.Instance.OnBtnUpgrade();
+            Assert.True(game.ServerSawAfter(line, "InfantryForce level 1 -> 2"));
+
+            game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
+            ResearchCardOf(TypeManager.Artillery).OnBtnResearch();
+            ResearchUpgradePanel.Instance.OnBtnUpgrade();
+            Assert.Equal(DDayLocalization.GetString("Armory is busy!"), ConfirmCanvasController._controller.Caption.text);
+            ConfirmCanvasController._controller.OnButtonDiamondsClick();
+
+            Assert.True(game.ServerSawAfter(line, "MissileSkill level 1 -> 2 in 7200 s"));
+            string[] log = game.ServerLog.Skip(line).ToArray();
+            Assert.True(System.Array.FindIndex(log, l => l.Contains("CompleteIt") && l.Contains("InfantryForce level 2"))
+                < System.Array.FindIndex(log, l => l.Contains("MissileSkill level 1 -> 2")));
+            Assert.Equal(2, game.StoredPlayer.InfantryForce.Level);
+            Assert.NotNull(game.StoredPlayer.MissileSkill.UpgradeCompleteTime);
+            Assert.Equal(2, User.ArmoryTechnologies[TypeManager.Infantry].Level);
+            Assert.True(User.ArmoryTechnologies[TypeManager.Artillery].IsResearching);
+        }
+
+        [Fact]
+        public void ResearchCardsRefuseWhatIsAtMaxLevelAndInstantUpgradeReachesTheLevelAtOnce()
+        {
+            StartWithoutResearches(2500, 200);
+            int line = game.ServerLog.Length;
+            game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
+
+            ResearchCard heavy = ResearchCardOf(TypeManager.Shield);
+            Assert.Equal(DDayLocalization.GetString("Max Level"), heavy.Required.text);
+            heavy.OnBtnResearch();
+            Assert.True(ResearchUpgradePanel.Instance == null || !ResearchUpgradePanel.Instance.gameObject.activeSelf);
+
+            ResearchCardOf(TypeManager.Infantry).OnBtnInfo();
+            Assert.True(ResearchInfoPanel.Instance.gameObject.activeSelf);
+            Assert.Equal(string.Format(DDayLocalization.GetString("Level {0}"), 1), ResearchInfoPanel.Instance.Level.text);
+            ResearchInfoPanel.Instance.OnBtnComeBack();
+
+            ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
+            ResearchUpgradePanel.Instance.OnBtnQuickFinish();
+            ConfirmCanvasController._controller.OnButtonDiamondsClick();
+
+            Assert.True(game.ServerSawAfter(line, "InfantryForce level 1 -> 2 at once"));
+            Assert.Equal(2, game.StoredPlayer.InfantryForce.Level);
+            Assert.Equal(2, User.ArmoryTechnologies[TypeManager.Infantry].Level);
+            Assert.False(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
+        }
+    }
+}
