@@ -80,7 +80,8 @@ namespace UnityEngine
         /// A prefab file names, one a line, what the prefab holds: `Script` (a script on its root),
         /// `Child/Path: Script` (a child object, with a script or none) and `Script.field = Prefabs/Path`
         /// (a reference to another prefab, to a child of this one or to an asset; a list field takes several,
-        /// separated by commas). Lines starting with # are comments.
+        /// separated by commas; a plain field takes a value). `Child/Path/Script.field = ...` sets the field of the
+        /// script on that child. Lines starting with # are comments.
         /// </summary>
         private static GameObject LoadPrefab(string name, string[] lines)
         {
@@ -106,7 +107,10 @@ namespace UnityEngine
                     string[] parts = link.Split(new[] { '=' }, 2);
                     string target = parts[0].Trim();
                     int dot = target.LastIndexOf('.');
-                    Component owner = go.GetComponentsInChildren(typeof(Component), true).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot) || c.GetType().FullName == target.Substring(0, dot));
+                    int slash = target.LastIndexOf('/', dot);
+                    string script = target.Substring(slash + 1, dot - slash - 1);
+                    Transform scope = slash < 0 ? go.transform : go.transform.Find(target.Substring(0, slash));
+                    Component owner = scope?.GetComponentsInChildren(typeof(Component), true).FirstOrDefault(c => c.GetType().Name == script || c.GetType().FullName == script);
                     var field = owner?.GetType().GetField(target.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                     if (field == null) throw new InvalidOperationException("prefab " + name + " links an unknown field " + target);
                     field.SetValue(owner, LinkValue(go, field.FieldType, parts[1].Trim()));
@@ -121,12 +125,16 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// What a link gives a field: a list or array field takes several targets separated by commas. A target is a
-        /// child of the prefab at that path, else another prefab (the GameObject or its component of the field's type),
-        /// else an asset (a Sprite, Material... named after the path's last part).
+        /// What a link gives a field: a string, number, bool or enum field takes the value written; a list or array
+        /// field takes several targets separated by commas. A target is a child of the prefab at that path, else
+        /// another prefab (the GameObject or its component of the field's type), else an asset (a Sprite, Material...
+        /// named after the path's last part).
         /// </summary>
         private static object LinkValue(GameObject prefab, Type type, string targets)
         {
+            if (type == typeof(string)) return targets;
+            if (type.IsEnum) return Enum.Parse(type, targets);
+            if (type.IsPrimitive) return Convert.ChangeType(targets, type, System.Globalization.CultureInfo.InvariantCulture);
             Type element = type.IsArray ? type.GetElementType()
                 : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (element == null) return Linked(prefab, type, targets);

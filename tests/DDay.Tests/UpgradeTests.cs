@@ -145,5 +145,104 @@ namespace DDay.Tests
             Assert.Equal(2, User.ArmoryTechnologies[TypeManager.Infantry].Level);
             Assert.False(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
         }
+    
+
+        /// <summary>The game starts from a stored state with the gem workshop and the gem research, these gems and
+        /// diamonds, an empty gem line of three places and no idol technology.</summary>
+        private void StartWithGemBuildings(int diamonds, params (int id, int count)[] gems)
+        {
+            game.AddStoredBuilding("GemWorkShops", "GemWorkShop#1", 24, 7);
+            game.AddStoredBuilding("GemResearches", "GemResearch#1", 29, 18);
+            game.ChangeStoredPlayer(info =>
+            {
+                info.Resource = ResourceExpress.From(1000, 1000, 0, 0, diamonds);
+                info.GemstoneOpenCount = 3;
+                info.ProductGemstoneLine = new System.Collections.Generic.List<GemProductLine>();
+                info.GemstoneInfos = NetworkDataAcquisition.GemConfigs.Keys.ToDictionary(id => id, id => 0);
+                foreach (var gem in gems)
+                {
+                    info.GemstoneInfos[gem.id] = gem.count;
+                }
+                info.IdolTechnologyInfos = null;
+            });
+            Assert.True(game.ReloadHome());
+        }
+
+        [Fact]
+        public void GemWorkshopProducesAGemFinishesItForDiamondsAndCompoundsGems()
+        {
+            StartWithGemBuildings(200, (4000011, 3));
+            int line = game.ServerLog.Length;
+            int at = game.GameLog.Length;
+
+            game.SelectHomeBuilding(TypeManager.GemWorkShop).OnButtonGemProductClick();
+            Assert.True(GemstonePanel.Instance.ProductLayer.activeSelf);
+            GemstonePanel.Instance.OnFirstGemBtnClick();
+            Assert.True(game.ServerSawAfter(line, "ProductGem flag"));
+            Assert.Equal(4000001, game.StoredPlayer.ProductGemstoneLine.Single().Id);
+
+            int diamonds = Expression.TimeExchangeDiamonds(User.ProductGemstoneLine[0].EndTime - GlobalContext.ServerTime.UtcTimestamp);
+            GemstonePanel.Instance.OnCompleteBtnClick();
+            ConfirmPanel.Instance.OnBtnConfirm();
+            Assert.True(game.ServerSawAfter(line, "gem 4000001 done for " + diamonds + " diamonds"));
+            Assert.Equal(1, game.StoredPlayer.GemstoneInfos[4000001]);
+            Assert.Empty(game.StoredPlayer.ProductGemstoneLine);
+            Assert.Equal(1, User.GemstoneInfos[4000001]);
+            Assert.Empty(User.ProductGemstoneLine);
+            Assert.Equal(200 - diamonds, User.UserBase.Diamonds);
+            Assert.Equal(200 - diamonds, (int)game.StoredPlayer.Resource.Diamond);
+
+            GemstonePanel.Instance.OnCompoundBtnClick();
+            GemstoneShowCard sapphire2 = GemstonePanel.Instance.GemstoneBtns.Select(b => b.GetComponent<GemstoneShowCard>()).First(c => c.Id == 4000012);
+            Assert.True(sapphire2.UpgradeFlag.gameObject.activeSelf);
+            sapphire2.OnGemBtnClick();
+            CompoundPanel.Instance.OnProductButton();
+            Assert.True(game.ServerSawAfter(line, "CompoundGem flag"));
+            Assert.Equal(0, game.StoredPlayer.GemstoneInfos[4000011]);
+            Assert.Equal(1, game.StoredPlayer.GemstoneInfos[4000012]);
+            Assert.Equal(0, User.GemstoneInfos[4000011]);
+            Assert.Equal(1, User.GemstoneInfos[4000012]);
+            Assert.Empty(game.GameErrorsSince(at));
+        }
+    
+
+        [Fact]
+        public void GemLineTakesAsManyGemsAsItHasPlacesGivesTimeBackOnCancelAndOpensPlacesForDiamonds()
+        {
+            StartWithGemBuildings(200);
+            int line = game.ServerLog.Length;
+            game.SelectHomeBuilding(TypeManager.GemWorkShop).OnButtonGemProductClick();
+            GemstonePanel.Instance.OnFirstGemBtnClick();
+            GemstonePanel.Instance.OnSecondGemBtnClick();
+            GemstonePanel.Instance.OnThridGemBtnClick();
+            GemstonePanel.Instance.OnForthGemBtnClick();
+            Assert.True(game.ServerSawAfter(line, "gem 4000021 until"));
+            game.Run(() => false, 0.3);
+            Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("gem 4000031"));
+            Assert.Equal(new[] { 4000001, 4000011, 4000021 }, game.StoredPlayer.ProductGemstoneLine.Select(g => g.Id));
+
+            GemstoneProductCard[] cards = GemstonePanel.Instance.ProductLayer.GetComponentsInChildren<GemstoneProductCard>(true);
+            cards.First(c => c.Id == 1).OnCancelBtnClick();
+            Assert.True(game.ServerSawAfter(line, "gem 4000011 cancelled"));
+            cards.First(c => c.Id == 0).OnCancelBtnClick();
+            ConfirmPanel.Instance.OnBtnConfirm();
+            Assert.True(game.ServerSawAfter(line, "gem 4000001 cancelled"));
+            Assert.Equal(4000021, User.ProductGemstoneLine.Single().Id);
+            Assert.Equal(User.ProductGemstoneLine[0].EndTime, game.StoredPlayer.ProductGemstoneLine.Single().EndTime);
+            Assert.InRange(User.ProductGemstoneLine[0].EndTime - GlobalContext.ServerTime.UtcTimestamp, 1790, 1800);
+
+            cards.First(c => c.Id == 3).OnUnlockBtnClick();
+            ConfirmPanel.Instance.OnBtnConfirm();
+            Assert.True(game.ServerSawAfter(line, "gem line 4 places for 100 diamonds"));
+            Assert.Equal(4, User.GemstoneOpenCount);
+            Assert.Equal(100, User.UserBase.Diamonds);
+            Assert.Equal(100, (int)game.StoredPlayer.Resource.Diamond);
+
+            GemstonePanel.Instance.OnCompoundBtnClick();
+            GemstonePanel.Instance.GemstoneBtns.Select(b => b.GetComponent<GemstoneShowCard>()).First(c => c.Id == 4000002).OnGemBtnClick();
+            CompoundPanel.Instance.OnProductButton();
+            game.Run(() => false, 0.3);
+            Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("CompoundGem"));
+        }
     }
 }
