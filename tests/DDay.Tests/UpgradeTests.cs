@@ -244,5 +244,67 @@ namespace DDay.Tests
             game.Run(() => false, 0.3);
             Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("CompoundGem"));
         }
+    
+
+        private static IdolTechnologyItem IdolItemOf(int idolId)
+        {
+            return IdolTechnologyPanel.Instance.idolTechnologyItems[NetworkDataAcquisition.GemTechnologyConfigs.Keys.ToList().IndexOf(idolId)];
+        }
+
+        [Fact]
+        public void IdolTechnologyUpgradeSpendsItsGemsAndRaisesTheGain()
+        {
+            StartWithGemBuildings(200, (4000001, 2), (4000031, 3));
+            int line = game.ServerLog.Length;
+            int at = game.GameLog.Length;
+            Assert.Equal(0f, User.GetGoldGain());
+
+            game.SelectHomeBuilding(TypeManager.GemResearch).OnButtonGemResearchClick();
+            Assert.True(IdolTechnologyPanel.Instance.gameObject.activeSelf);
+            IdolItemOf(TypeManager.ProductionGold).OnResearchBtnClick();
+            Assert.True(IdolResearchPanel.Instance.gameObject.activeSelf);
+            IdolResearchPanel.Instance.OnUpgradeBtnClick();
+
+            Assert.True(game.ServerSawAfter(line, "idol 5000001 level 1, 0 diamonds"));
+            Assert.Equal(1, game.StoredPlayer.IdolTechnologyInfos[TypeManager.ProductionGold]);
+            Assert.Equal(0, game.StoredPlayer.GemstoneInfos[4000001]);
+            Assert.Equal(1, game.StoredPlayer.GemstoneInfos[4000031]);
+            Assert.Equal(1, User.IdolTechnologyInfos[TypeManager.ProductionGold]);
+            Assert.Equal(1, User.GemstoneInfos[4000031]);
+            Assert.Equal(0.03f, User.GetGoldGain());
+            Assert.Equal(200, User.UserBase.Diamonds);
+            Assert.Empty(game.GameErrorsSince(at));
+        }
+
+        [Fact]
+        public void IdolTechnologyShortOfGemsOrBoughtAtOnceIsPaidWithDiamondsWhileTheyLast()
+        {
+            StartWithGemBuildings(30, (4000021, 1));
+            int line = game.ServerLog.Length;
+            game.SelectHomeBuilding(TypeManager.GemResearch).OnButtonGemResearchClick();
+
+            IdolItemOf(TypeManager.ProductionWood).OnResearchBtnClick();
+            IdolResearchPanel.Instance.OnUpgradeBtnClick();
+            ConfirmPanel.Instance.OnBtnConfirm();
+            Assert.True(game.ServerSawAfter(line, "idol 5000002 level 1, 15 diamonds"));
+            Assert.Equal(0, game.StoredPlayer.GemstoneInfos[4000021]);
+            Assert.Equal(15, User.UserBase.Diamonds);
+            Assert.Equal(15, (int)game.StoredPlayer.Resource.Diamond);
+
+            IdolResearchPanel.Instance.OnBackBtnClick();
+            IdolItemOf(TypeManager.ProductionStone).OnResearchBtnClick();
+            IdolResearchPanel.Instance.OnImmediateBtnClick();
+            game.Run(() => false, 0.3);
+            Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("idol 5000003"));
+            Assert.Equal(0, User.IdolTechnologyInfos[TypeManager.ProductionStone]);
+            Assert.Contains(DDayLocalization.GetString("Not enough Diamonds!"), game.Warnings);
+
+            game.ChangeStoredPlayer(info => info.Resource.Diamond = 100);
+            User.UserBase.Diamonds = 100;
+            IdolResearchPanel.Instance.OnImmediateBtnClick();
+            Assert.True(game.ServerSawAfter(line, "idol 5000003 level 1, 20 diamonds"));
+            Assert.Equal(1, User.IdolTechnologyInfos[TypeManager.ProductionStone]);
+            Assert.Equal(80, (int)game.StoredPlayer.Resource.Diamond);
+        }
     }
 }
