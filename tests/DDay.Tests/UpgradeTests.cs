@@ -306,5 +306,67 @@ namespace DDay.Tests
             Assert.Equal(1, User.IdolTechnologyInfos[TypeManager.ProductionStone]);
             Assert.Equal(80, (int)game.StoredPlayer.Resource.Diamond);
         }
+    
+
+        /// <summary>The game starts from a stored state with these engineers and diamonds.</summary>
+        private void StartWithEngineers(int engineers, int diamonds)
+        {
+            game.ChangeStoredPlayer(info =>
+            {
+                info.ThreadCount = engineers;
+                info.Resource = ResourceExpress.From(1000, 1000, 0, 0, diamonds);
+            });
+            Assert.True(game.ReloadHome());
+        }
+
+        private static WorldFarmerCard EngineerCard()
+        {
+            return WorldMapShopPanel.Instance.farmerGrid.GetComponentsInChildren<WorldFarmerCard>(true).Single();
+        }
+
+        [Fact]
+        public void EngineerIsBoughtWithDiamonds()
+        {
+            StartWithEngineers(1, 1000);
+            int line = game.ServerLog.Length;
+            int at = game.GameLog.Length;
+
+            UserInfoPanel.Instance.OnBuyFarmer();
+            Assert.True(WorldMapShopPanel.Instance.Farmer.activeSelf);
+            Assert.Equal("800", EngineerCard().Diamonds.text);
+            EngineerCard().OnBtnBuy();
+            Assert.Equal(DDayLocalization.GetString("Buy Engineer!"), ConfirmCanvasController._controller.Caption.text);
+            ConfirmCanvasController._controller.OnButtonDiamondsClick();
+
+            Assert.True(game.ServerSawAfter(line, "workers 1 -> 2 for 800 diamonds"));
+            Assert.Equal(2, game.StoredPlayer.ThreadCount);
+            Assert.Equal(200, (int)game.StoredPlayer.Resource.Diamond);
+            Assert.Equal(2, User.UserBase.MaxVillagers);
+            Assert.Equal(200, User.UserBase.Diamonds);
+            Assert.Empty(game.GameErrorsSince(at));
+        }
+
+        [Fact]
+        public void EngineerIsNotBoughtWithoutEnoughDiamondsNorPastTheThird()
+        {
+            StartWithEngineers(2, 2000);
+            int line = game.ServerLog.Length;
+            UserInfoPanel.Instance.OnBuyFarmer();
+            Assert.Equal("2500", EngineerCard().Diamonds.text);
+            EngineerCard().OnBtnBuy();
+            ConfirmCanvasController._controller.OnButtonDiamondsClick();
+            Assert.Equal(DDayLocalization.GetString("Not enough Diamonds"), ConfirmCanvasController._controller.Caption.text);
+            ConfirmCanvasController._controller.OnButtonCloseClick();
+            game.Run(() => false, 0.3);
+            Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("BuyWorker"));
+            Assert.Equal(2, User.UserBase.MaxVillagers);
+            Assert.Equal(2000, User.UserBase.Diamonds);
+
+            StartWithEngineers(3, 5000);
+            UserInfoPanel.Instance.OnBuyFarmer();
+            game.Run(() => false, 0.3);
+            Assert.False(WorldMapShopPanel.Instance.gameObject.activeSelf);
+            Assert.Contains(DDayLocalization.GetString("You've purchased all the engineers"), game.Warnings);
+        }
     }
 }
