@@ -368,5 +368,62 @@ namespace DDay.Tests
             Assert.False(WorldMapShopPanel.Instance.gameObject.activeSelf);
             Assert.Contains(DDayLocalization.GetString("You've purchased all the engineers"), game.Warnings);
         }
+    
+
+        /// <summary>The game starts from a stored state with this achievement progress (type, progress, steps collected).</summary>
+        private void StartWithAchievements(int diamonds, params (AchieveType type, int progress, int collected)[] achievements)
+        {
+            game.ChangeStoredPlayer(info =>
+            {
+                info.Resource = ResourceExpress.From(1000, 1000, 0, 0, diamonds);
+                info.Achievements = achievements.ToDictionary(a => (int)a.type, a => new Achievement { Progress = a.progress, Collected = a.collected });
+            });
+            Assert.True(game.ReloadHome());
+        }
+
+        private static AchievementCard AchievementCardOf(string name)
+        {
+            return AchievementPanel.Instance.Grid.GetComponentsInChildren<AchievementCard>(true).Single(c => c.name == name);
+        }
+
+        [Fact]
+        public void AchievementRewardIsClaimedForItsDiamonds()
+        {
+            StartWithAchievements(50, (AchieveType.RemoveStuff, 5, 0));
+            int line = game.ServerLog.Length;
+            int at = game.GameLog.Length;
+
+            MainUIPanel.Instance.OnBtnAchieve();
+            AchievementCard card = AchievementCardOf("Clean Island");
+            Assert.True(card.BtnGetReward.activeSelf);
+            Assert.Equal("5", card.RewardCount.text);
+            card.OnBtnGetReward();
+
+            Assert.True(game.ServerSawAfter(line, "step 0: +5 diamonds"));
+            Assert.Equal(1, game.StoredPlayer.Achievements[(int)AchieveType.RemoveStuff].Collected);
+            Assert.Equal(55, (int)game.StoredPlayer.Resource.Diamond);
+            Assert.Equal(55, User.UserBase.Diamonds);
+            Assert.Equal(1, User.UserAchievement.AllUserAchievementInfos[(int)AchieveType.RemoveStuff].GetStep);
+            Assert.False(card.BtnGetReward.activeSelf);
+            Assert.Equal("10", card.RewardCount.text);
+            Assert.Empty(game.GameErrorsSince(at));
+        }
+
+        [Fact]
+        public void EachAchievementCardShowsTheProgressOfItsOwnTypeAndOffersOnlyFinishedSteps()
+        {
+            StartWithAchievements(50, (AchieveType.ControllResourceLand, 1, 0), (AchieveType.RemoveStuff, 2, 0), (AchieveType.DestroyBase, 60, 1));
+            MainUIPanel.Instance.OnBtnAchieve();
+            Assert.Equal(NetworkDataAcquisition.AchievementsConfigs.Count, AchievementPanel.Instance.Grid.GetComponentsInChildren<AchievementCard>(true).Length);
+
+            Assert.True(AchievementCardOf("Land Owner").BtnGetReward.activeSelf);
+            Assert.Equal("1/1", AchievementCardOf("Land Owner").ProgressValue.text);
+            Assert.False(AchievementCardOf("Clean Island").BtnGetReward.activeSelf);
+            Assert.Equal("2/5", AchievementCardOf("Clean Island").ProgressValue.text);
+            AchievementCard demolisher = AchievementCardOf("Demolisher");
+            Assert.True(demolisher.BtnGetReward.activeSelf);
+            Assert.Equal("50/50", demolisher.ProgressValue.text);
+            Assert.Equal(new[] { true, true, false }, demolisher.Stars.Select(s => s.activeSelf));
+        }
     }
 }

@@ -526,7 +526,7 @@ namespace DDay.Server
             if (step != achievement.Collected)
                 return Error((int)DDayError.Unknown, string.Format("achievement {0} step {1} not collectable (collected {2})", id, step, achievement.Collected));
             var name = Enum.IsDefined(typeof(AchieveType), id) ? ((AchieveType)id).ToString() : id.ToString();
-            var reward = Configs.AchievementReward(name, step);
+            var reward = Configs.AchievementReward(id, step);
             achievement.Collected = step + 1;
             GainDiamonds(info, reward);
             return Ok(null, string.Format("achievement {0} step {1}: +{2} diamonds", name, step, reward));

@@ -193,18 +193,12 @@ namespace DDay.Server
             return config == null ? Enumerable.Empty<int>() : config.Properties().Select(p => int.Parse(p.Name));
         }
 
-        /// <summary>Diamonds of step (0-based) of the achievement whose Level1Type has that name, or 0.</summary>
-        public int AchievementReward(string typeName, int step)
+        /// <summary>Diamonds of step (0-based) of the achievement of that number (AchievementsConfig "Achievement" + id), or 0.</summary>
+        public int AchievementReward(int id, int step)
         {
             var config = Config("AchievementsConfig") as JObject;
-            if (config == null)
-                return 0;
-            foreach (var property in config.Properties())
-            {
-                if ((string)property.Value["Level1Type"] == typeName)
-                    return IntOf(property.Value, "Reward" + (step + 1));
-            }
-            return 0;
+            var achievement = config == null ? null : config["Achievement" + id];
+            return achievement == null ? 0 : IntOf(achievement, "Reward" + (step + 1));
         }
 
         /// <summary>The Dr. Terror steps (DoctorConfig), from the config or else Resources Data/DoctorConfig_1_0_0_0.</summary>
