@@ -105,13 +105,48 @@ namespace DDay.Tests
             });
         }
 
-        /// <summary>Loads the game anew from the server, as the guest login does, and waits for the home island.</summary>
+        /// <summary>Another player stored on the server (made as a new player the first time), with these victory points.</summary>
+        public PlayerStaticInfo OtherStoredPlayer(string dataId, int medals, string country)
+        {
+            lock (Server.World.Sync)
+            {
+                PlayerStaticInfo other = Server.World.PlayerOrNew(dataId);
+                other.Medal = medals;
+                Server.World.Meta(dataId).Country = country;
+                Server.World.Save(dataId);
+                return other;
+            }
+        }
+
+        /// <summary>The country the player logged in with, as the server keeps it.</summary>
+        public string StoredCountry
+        {
+            get { return Server.World.Meta(NetworkDataAcquisition.LogonUserJson.UserId).Country; }
+        }
+
+        /// <summary>
+        /// Ends a visit to another player's island as the detect panel's way back does (the visit flags cleared) and
+        /// loads the home island anew.
+        /// </summary>
+        public bool LeaveVisit()
+        {
+            AttackScene.IsVisitOtherUser = false;
+            GlobalContext.Current.IsIsland = false;
+            GlobalContext.Current.LoadName = string.Empty;
+            return ReloadHome();
+        }
+
+        /// <summary>
+        /// Loads the game anew from the server, as the guest login does, and waits for the home island with the rank
+        /// lists it asks for.
+        /// </summary>
         public bool ReloadHome()
         {
             NetworkDataAcquisition.Progress = 0;
             Islands.CurrentLanding = LandingType.Home;
             Application.LoadLevel("Loading");
-            return Run(() => Application.loadedLevelName == "HomeIslands" && NetworkDataAcquisition.Progress >= 1f && GlobalContext.Current.LoginGame, 60);
+            return Run(() => Application.loadedLevelName == "HomeIslands" && NetworkDataAcquisition.Progress >= 1f && GlobalContext.Current.LoginGame
+                && GlobalContext.Current.GlobalRankList != null && GlobalContext.Current.LocalRankList != null, 60);
         }
 
         private sealed class GameLogWriter : TextWriter

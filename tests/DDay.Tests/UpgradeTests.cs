@@ -425,5 +425,64 @@ namespace DDay.Tests
             Assert.Equal("50/50", demolisher.ProgressValue.text);
             Assert.Equal(new[] { true, true, false }, demolisher.Stars.Select(s => s.activeSelf));
         }
+    
+
+        private static RankCard[] RankCards(UnityEngine.GameObject grid)
+        {
+            return grid.GetComponentsInChildren<RankCard>(true);
+        }
+
+        [Fact]
+        public void RankListShowsPlayersByVictoryPointsAndVisitsOneOnTheirIsland()
+        {
+            game.OtherStoredPlayer("rank-first", 500, game.StoredCountry);
+            game.ChangeStoredPlayer(info => info.Medal = 0);
+            Assert.True(game.ReloadHome());
+            int line = game.ServerLog.Length;
+            int at = game.GameLog.Length;
+
+            MainUIPanel.Instance.OnBtnRank();
+            RankCard[] cards = RankCards(RankPanel.Instance.GlobalGrid);
+            Assert.Equal(GlobalContext.Current.GlobalRankList.Length, cards.Length);
+            RankCard first = cards.First(c => c.Rank.text == "1");
+            Assert.Equal(game.Server.World.Player("rank-first").NickName, first.NameLabel.text);
+            Assert.Equal("500", first.Medal.text);
+            Assert.True(first.BtnVisit.activeSelf);
+            Assert.False(cards.Single(c => c.NameLabel.text == User.UserBase.UserName).BtnVisit.activeSelf);
+
+            first.OnVisit();
+            Assert.True(game.ServerSawAfter(line, "LoadPlayer flag"));
+            Assert.True(game.Run(() => UnityEngine.Application.loadedLevelName == "newplayerbase"));
+            Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
+            Assert.True(AttackScene.IsVisitOtherUser);
+            Assert.Equal("rank-first", NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.Equal(game.Server.World.Player("rank-first").BaseStations.Count, NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys.Count(f => f.Type == TypeManager.Headquarters));
+            Assert.Empty(game.GameErrorsSince(at));
+
+            Assert.True(game.LeaveVisit());
+            Assert.Equal(LandingType.Home, Islands.CurrentLanding);
+        }
+
+        [Fact]
+        public void LocalRankListHoldsOnlyThePlayersOfTheSameCountry()
+        {
+            game.OtherStoredPlayer("rank-neighbour", 50, game.StoredCountry);
+            game.OtherStoredPlayer("rank-abroad", 80, game.StoredCountry + "X");
+            Assert.True(game.ReloadHome());
+
+            MainUIPanel.Instance.OnBtnRank();
+            string[] global = RankCards(RankPanel.Instance.GlobalGrid).Select(c => c.NameLabel.text).ToArray();
+            Assert.Contains(game.Server.World.Player("rank-abroad").NickName, global);
+            Assert.Contains(game.Server.World.Player("rank-neighbour").NickName, global);
+
+            RankPanel.Instance.OnBtnLocal();
+            Assert.True(RankPanel.Instance.LocalScrollView.activeSelf);
+            Assert.False(RankPanel.Instance.GlobalScrollView.activeSelf);
+            string[] local = RankCards(RankPanel.Instance.LocalGrid).Select(c => c.NameLabel.text).ToArray();
+            Assert.Contains(game.Server.World.Player("rank-neighbour").NickName, local);
+            Assert.DoesNotContain(game.Server.World.Player("rank-abroad").NickName, local);
+            Assert.Contains(User.UserBase.UserName, local);
+            Assert.Equal(DDayLocalization.GetString("Local") + " - " + game.StoredCountry, RankPanel.Instance.BtnLocalLabel.text);
+        }
     }
 }
