@@ -136,6 +136,16 @@ namespace DDay.Tests
             return ReloadHome();
         }
 
+        /// <summary>Goes to the home island through the loading clouds, as the game does after a battle, and waits for its island.</summary>
+        public bool GoHomeThroughClouds()
+        {
+            Islands.CurrentLanding = LandingType.Home;
+            Islands.IsLoad = false;
+            LoadingCloud.NextScene = "HomeIslands";
+            Application.LoadLevelAsync("LoadingCloud");
+            return Run(() => Application.loadedLevelName == "HomeIslands" && Islands.IsLoad, 30);
+        }
+
         /// <summary>
         /// Loads the game anew from the server, as the guest login does, and waits for the home island with the rank
         /// lists it asks for.

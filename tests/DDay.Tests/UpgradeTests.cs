@@ -484,5 +484,77 @@ namespace DDay.Tests
             Assert.Contains(User.UserBase.UserName, local);
             Assert.Equal(DDayLocalization.GetString("Local") + " - " + game.StoredCountry, RankPanel.Instance.BtnLocalLabel.text);
         }
+    
+
+        /// <summary>
+        /// The game starts from a stored state with these victory points and no VP reward taken today, hears the
+        /// server's dynamic info as after a battle and comes home: the reward boat waits there.
+        /// </summary>
+        private void StartWithRewardBoat(int medals)
+        {
+            game.ChangeStoredPlayer(info =>
+            {
+                info.Medal = medals;
+                info.Resource = ResourceExpress.From(100, 100, 0, 0, 50);
+                info.GemstoneInfos = null;
+                game.Server.World.Meta(info.DataId).DailyRewards.Clear();
+            });
+            Assert.True(game.ReloadHome());
+            GlobalContext.Current.RefreshDrIsland();
+            Assert.True(game.Run(() => User.UserBase.DaliyRewardItemList != null));
+            Assert.True(game.GoHomeThroughClouds());
+        }
+
+        private static DailyAwardsItem DailyAward(string title)
+        {
+            return UnityEngine.Object.FindObjectOfType<DailyAwardsControl>().AwardsItemParent.GetComponentsInChildren<DailyAwardsItem>(true)
+                .Single(i => i.TitleText.text == title);
+        }
+
+        [Fact]
+        public void DailyRewardBoatGivesTheChosenVictoryPointReward()
+        {
+            StartWithRewardBoat(20);
+            int line = game.ServerLog.Length;
+            int at = game.GameLog.Length;
+            Assert.Equal(20, User.UserBase.YesterdayMedalMax);
+
+            game.SelectHomeBuilding(TypeManager.DailyRewardBoat);
+            game.Run(() => false, 0.2);
+            Assert.Equal(3, UnityEngine.Object.FindObjectOfType<DailyAwardsControl>().AwardsItemParent.transform.childCount);
+            DailyAwardsItem gold = DailyAward(DDayLocalization.GetString("Gold"));
+            Assert.Equal("300", gold.AmountText.text);
+            gold.OnSelectClick();
+
+            Assert.True(game.ServerSawAfter(line, "daily reward Gold: +300"));
+            Assert.Equal(400, (int)game.StoredPlayer.Resource.Gold);
+            Assert.Equal(400, User.UserBase.Gold);
+            Assert.True(User.UserBase.DailyRewardHasGot);
+            Assert.False(game.HomeBuilding(TypeManager.DailyRewardBoat).gameObject.activeSelf);
+            Assert.Empty(game.GameErrorsSince(at));
+            Assert.True(game.ReloadHome());
+        }
+
+        [Fact]
+        public void DailyRewardIsOfferedOnceADay()
+        {
+            StartWithRewardBoat(0);
+            int line = game.ServerLog.Length;
+            game.SelectHomeBuilding(TypeManager.DailyRewardBoat);
+            game.Run(() => false, 0.2);
+            DailyAward(string.Format(DDayLocalization.GetString("Lv{0}"), "1") + DDayLocalization.GetString("Ruby")).OnSelectClick();
+            Assert.True(game.ServerSawAfter(line, "daily reward RubyGem1: +1"));
+            Assert.Equal(1, game.StoredPlayer.GemstoneInfos[4000001]);
+            Assert.Equal(1, User.GemstoneInfos[4000001]);
+
+            Assert.True(game.ReloadHome());
+            GlobalContext.Current.RefreshDrIsland();
+            Assert.True(game.ServerSawAfter(line, "daily reward collected"));
+            game.Run(() => false, 0.3);
+            Assert.Null(User.UserBase.DaliyRewardItemList);
+            Assert.True(game.GoHomeThroughClouds());
+            Assert.DoesNotContain(Islands.buildingList, b => b != null && b.Properties.Type == TypeManager.DailyRewardBoat);
+            Assert.True(game.ReloadHome());
+        }
     }
 }

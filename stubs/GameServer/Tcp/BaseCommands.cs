@@ -505,16 +505,36 @@ namespace DDay.Server
 
         // ---- rewards ----
 
-        /// <summary>{"DailyRewardId"}: a daily reward is collected, once a day each.</summary>
+        /// <summary>
+        /// The VP reward of the day to choose one from (AwardsType number -> amount): gold and wood of 100 + 10 per
+        /// victory point each, or one level 1 ruby.
+        /// </summary>
+        static Dictionary<int, int> DailyRewardOffer(PlayerStaticInfo info)
+        {
+            return new Dictionary<int, int>
+            {
+                { (int)AwardsType.Gold, 100 + 10 * info.Medal },
+                { (int)AwardsType.Wood, 100 + 10 * info.Medal },
+                { (int)AwardsType.RubyGem1, 1 }
+            };
+        }
+
+        /// <summary>{"DailyRewardId"}: the chosen reward of the day's offer (an AwardsType number) is given, one a day.</summary>
         Reply CollectDailyReward(PlayerStaticInfo info, JObject request, double now)
         {
             var id = Int(request, "DailyRewardId");
             var meta = _world.Meta(info.DataId);
-            long day;
-            if (meta.DailyRewards.TryGetValue(id, out day) && day == Day(now))
-                return Error((int)DDayError.Unknown, "daily reward " + id + " already collected today");
+            int amount;
+            if (!DailyRewardOffer(info).TryGetValue(id, out amount))
+                return Error((int)DDayError.Unknown, "no daily reward " + id);
+            if (meta.DailyRewards.Values.Any(day => day == Day(now)))
+                return Error((int)DDayError.Unknown, "daily reward already collected today");
             meta.DailyRewards[id] = Day(now);
-            return Ok(null, "daily reward " + id + " collected");
+            if (id == (int)AwardsType.Gold || id == (int)AwardsType.Wood)
+                Gain(info, ResourceExpress.From(id == (int)AwardsType.Gold ? amount : 0, id == (int)AwardsType.Wood ? amount : 0, 0, 0, 0));
+            else
+                AddGems(info, id, amount);
+            return Ok(null, string.Format("daily reward {0}: +{1}", (AwardsType)id, amount));
         }
 
         /// <summary>{"AchievementId","StepIndex"}: the step's diamonds (AchievementsConfig RewardN) are given, once.</summary>

@@ -390,7 +390,10 @@ namespace DDay.Server
                     ["Plunder"] = JToken.FromObject(PlunderOf(info, null, null, doctor))
                 };
             }
-            return Ok(new JObject { ["Dr"] = dr }, doctor == null ? "Dr. Terror beaten" : "Dr. Terror step " + meta.DrStep);
+            var collectedToday = meta.DailyRewards.Values.Any(day => day == Day(now));
+            var daily = collectedToday ? null : new JObject { ["Medal"] = info.Medal, ["Resources"] = JObject.FromObject(DailyRewardOffer(info)) };
+            return Ok(new JObject { ["Dr"] = dr, ["DailyRewards"] = daily },
+                (doctor == null ? "Dr. Terror beaten" : "Dr. Terror step " + meta.DrStep) + (collectedToday ? ", daily reward collected" : ", daily reward offered"));
         }
 
         PlayerData RankEntry(PlayerStaticInfo player, int rank)

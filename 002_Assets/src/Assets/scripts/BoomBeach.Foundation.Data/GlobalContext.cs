@@ -569,6 +569,13 @@ public class GlobalContext : MonoBehaviour
                 return;
             }
 
+            var dailyRewards = dynamicInfoResult.Result.DailyRewards;
+            if (dailyRewards != null && dailyRewards.Resources != null)
+            {
+                NetworkDataAcquisition.LogonUserJson.UserBase.YesterdayMedalMax = dailyRewards.Medal;
+                NetworkDataAcquisition.LogonUserJson.UserBase.DaliyRewardItemList = dailyRewards.Resources.ToDictionary(r => (AwardsType)r.Key, r => (double)r.Value);
+            }
+
             if (NetworkDataAcquisition.LogonUserJson.UserBase.Level < 4)
             {
                 return;
