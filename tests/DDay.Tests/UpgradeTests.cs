@@ -556,5 +556,31 @@ namespace DDay.Tests
             Assert.DoesNotContain(Islands.buildingList, b => b != null && b.Properties.Type == TypeManager.DailyRewardBoat);
             Assert.True(game.ReloadHome());
         }
+    
+
+        [Fact]
+        public void SculptorShowsItsStatuesAndRefusesToSculptWithoutFragments()
+        {
+            // The server's player model has no list for a Sculptor: only the client's own building list can hold one.
+            Assert.True(game.ReloadHome());
+            User.Buildings.Facilitys.Add(new FacilityJson { Id = "Sculptor#1", Type = TypeManager.Sculptor, Level = 1, Position = new Point(6, 6) });
+            Assert.True(game.GoHomeThroughClouds());
+            int at = game.GameLog.Length;
+
+            game.SelectHomeBuilding(TypeManager.Sculptor).OnButtonFaneClick();
+            FaneCanvasController canvas = UnityEngine.Object.FindObjectOfType<FaneCanvasController>();
+            Assert.True(canvas.AllCardLayer.gameObject.activeSelf);
+            Assert.Equal("0", canvas.Numerator.text);
+            Assert.Equal("2", canvas.Denominator.text);
+            canvas.OnSmallCrystal_Click();
+            game.Run(() => false, 0.3);
+            Assert.Contains(DDayLocalization.GetString("Not enough Life Fragments!"), game.Warnings);
+            Assert.False(canvas.BuildingLayer.gameObject.activeSelf);
+            Assert.Null(User.UserFaneConfig.BuildingStatue);
+            Assert.Empty(game.GameErrorsSince(at));
+
+            canvas.OnButtonClose_Click();
+            Assert.True(game.ReloadHome());
+        }
     }
 }

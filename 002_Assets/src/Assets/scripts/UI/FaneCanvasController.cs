@@ -303,7 +303,7 @@ public class FaneCanvasController : MonoBehaviour
             .Where (json => json.Type == 1000011)
             .First ();
 
-        _denominator = NetworkDataAcquisition.BuildingsConfigs[1000011].Levels[facilityJson.Level].StatuesCapcity;
+        _denominator = NetworkDataAcquisition.BuildingsConfigs[1000011].Levels[facilityJson.Level - 1].StatuesCapcity;
         Numerator.text = _numerator.ToString ();
         Denominator.text = _denominator.ToString ();
 
