@@ -64,7 +64,6 @@ namespace DDay.Tests
             Assert.Equal(User.UserBase.Diamonds, (int)game.StoredPlayer.Resource.Diamond);
             Assert.Empty(game.GameErrorsSince(at));
         }
-    
 
         [Fact]
         public void ResearchShortOfGoldIsPaidWithDiamondsOnlyWhenTheConfirmationIsAccepted()
@@ -145,7 +144,6 @@ namespace DDay.Tests
             Assert.Equal(2, User.ArmoryTechnologies[TypeManager.Infantry].Level);
             Assert.False(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
         }
-    
 
         /// <summary>The game starts from a stored state with the gem workshop and the gem research, these gems and
         /// diamonds, an empty gem line of three places and no idol technology.</summary>
@@ -204,7 +202,6 @@ namespace DDay.Tests
             Assert.Equal(1, User.GemstoneInfos[4000012]);
             Assert.Empty(game.GameErrorsSince(at));
         }
-    
 
         [Fact]
         public void GemLineTakesAsManyGemsAsItHasPlacesGivesTimeBackOnCancelAndOpensPlacesForDiamonds()
@@ -244,7 +241,6 @@ namespace DDay.Tests
             game.Run(() => false, 0.3);
             Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("CompoundGem"));
         }
-    
 
         private static IdolTechnologyItem IdolItemOf(int idolId)
         {
@@ -299,14 +295,14 @@ namespace DDay.Tests
             Assert.Equal(0, User.IdolTechnologyInfos[TypeManager.ProductionStone]);
             Assert.Contains(DDayLocalization.GetString("Not enough Diamonds!"), game.Warnings);
 
-            game.ChangeStoredPlayer(info => info.Resource.Diamond = 100);
-            User.UserBase.Diamonds = 100;
+            StartWithGemBuildings(100);
+            game.SelectHomeBuilding(TypeManager.GemResearch).OnButtonGemResearchClick();
+            IdolItemOf(TypeManager.ProductionStone).OnResearchBtnClick();
             IdolResearchPanel.Instance.OnImmediateBtnClick();
             Assert.True(game.ServerSawAfter(line, "idol 5000003 level 1, 20 diamonds"));
             Assert.Equal(1, User.IdolTechnologyInfos[TypeManager.ProductionStone]);
             Assert.Equal(80, (int)game.StoredPlayer.Resource.Diamond);
         }
-    
 
         /// <summary>The game starts from a stored state with these engineers and diamonds.</summary>
         private void StartWithEngineers(int engineers, int diamonds)
@@ -368,7 +364,6 @@ namespace DDay.Tests
             Assert.False(WorldMapShopPanel.Instance.gameObject.activeSelf);
             Assert.Contains(DDayLocalization.GetString("You've purchased all the engineers"), game.Warnings);
         }
-    
 
         /// <summary>The game starts from a stored state with this achievement progress (type, progress, steps collected).</summary>
         private void StartWithAchievements(int diamonds, params (AchieveType type, int progress, int collected)[] achievements)
@@ -425,7 +420,6 @@ namespace DDay.Tests
             Assert.Equal("50/50", demolisher.ProgressValue.text);
             Assert.Equal(new[] { true, true, false }, demolisher.Stars.Select(s => s.activeSelf));
         }
-    
 
         private static RankCard[] RankCards(UnityEngine.GameObject grid)
         {
@@ -484,7 +478,6 @@ namespace DDay.Tests
             Assert.Contains(User.UserBase.UserName, local);
             Assert.Equal(DDayLocalization.GetString("Local") + " - " + game.StoredCountry, RankPanel.Instance.BtnLocalLabel.text);
         }
-    
 
         /// <summary>
         /// The game starts from a stored state with these victory points and no VP reward taken today, hears the
@@ -556,7 +549,6 @@ namespace DDay.Tests
             Assert.DoesNotContain(Islands.buildingList, b => b != null && b.Properties.Type == TypeManager.DailyRewardBoat);
             Assert.True(game.ReloadHome());
         }
-    
 
         [Fact]
         public void SculptorShowsItsStatuesAndRefusesToSculptWithoutFragments()
