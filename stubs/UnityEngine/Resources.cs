@@ -76,10 +76,13 @@ namespace UnityEngine
                 .FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == file || Path.GetFileName(f) == file);
         }
 
+        /// <summary>A child path that ends with this starts inactive, as a hidden popup in the prefab.</summary>
+        private const string Inactive = "(inactive)";
+
         /// <summary>
         /// A prefab file names, one a line, what the prefab holds: `Script` (a script on its root),
-        /// `Child/Path: Script` (a child object, with a script or none) and `Script.field = Prefabs/Path`
-        /// (a reference to another prefab). Lines starting with # are comments.
+        /// `Child/Path: Script` (a child object, with a script or none; `Child/Path (inactive): Script` starts
+        /// inactive) and `Script.field = Prefabs/Path` (a reference to another prefab). Lines starting with # are comments.
         /// </summary>
         private static GameObject LoadPrefab(string name, string[] lines)
         {
@@ -95,8 +98,11 @@ namespace UnityEngine
                     else if (line.Contains(":"))
                     {
                         string[] parts = line.Split(new[] { ':' }, 2);
-                        GameObject child = Child(go, parts[0].Trim());
+                        string path = parts[0].Trim();
+                        bool inactive = path.EndsWith(Inactive);
+                        GameObject child = Child(go, inactive ? path.Substring(0, path.Length - Inactive.Length).Trim() : path);
                         if (parts[1].Trim().Length > 0) child.AddComponent(Script(name, parts[1].Trim()));
+                        if (inactive) child.SetActive(false);
                     }
                     else go.AddComponent(Script(name, line));
                 }
