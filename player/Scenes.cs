@@ -25,7 +25,9 @@ namespace DDay.Player
                     break;
                 case "LoadingCloud":
                     var cloudRoot = new GameObject("LoadingCloudRoot");
-                    Child(cloudRoot, "LoadingCloud").AddComponent<LoadingCloud>().Root = cloudRoot;
+                    GameObject cloud = Child(cloudRoot, "LoadingCloud");
+                    cloud.AddComponent<LoadingCloud>().Root = cloudRoot;
+                    CloudTank(cloud);
                     break;
                 case "HomeIslands":
                     MainCamera().AddComponent<Islands>();
@@ -40,6 +42,9 @@ namespace DDay.Player
                 case "newnpcbase":
                     Island(name);
                     break;
+                case "WorldMap2D":
+                    WorldMap();
+                    break;
             }
         }
 
@@ -51,6 +56,66 @@ namespace DDay.Player
             for (int i = 0; i < 3; i++)
             {
                 Child(Child(startPoint, "Point" + i), "Sand").AddComponent<SpriteRenderer>();
+            }
+        }
+
+        /// <summary>The progress bar's tank, which runs from tank_start to tank_end while the next scene loads.</summary>
+        private static void CloudTank(GameObject cloud)
+        {
+            Child(cloud, "tank_start").transform.localPosition = new Vector3(-300f, 0f, 0f);
+            Child(cloud, "tank_end").transform.localPosition = new Vector3(300f, 0f, 0f);
+            Child(cloud, "tank").AddComponent<UnityEngine.UI.Image>().rectTransform.localPosition = new Vector3(-300f, 0f, 0f);
+        }
+
+        /// <summary>
+        /// The world map: the camera that shows it (WorldSceneController, CameraOperation), the islands under AllBaseID
+        /// (the player's at PlayerBase/Island_1, the others by their map ids) and the NGUI root whose IslandRoot holds
+        /// the islands' labels; InputManager takes the touches.
+        /// </summary>
+        private static void WorldMap()
+        {
+            GameObject camera = MainCamera();
+            camera.GetComponent<Camera>().orthographic = true;
+            camera.GetComponent<Camera>().orthographicSize = 2f;
+            var world = camera.AddComponent<WorldSceneController>();
+            world.ArmyIcon = new Sprite[6];
+            for (int i = 0; i < world.ArmyIcon.Length; i++) world.ArmyIcon[i] = new Sprite { name = "ArmyIcon" + i };
+            var cameraOperation = camera.AddComponent<CameraOperation>();
+            cameraOperation.bound = new Bounds(new Vector3(0f, 1.1f, 0f), new Vector3(24f, 21.2f, 0f));
+            cameraOperation.scaleMin = 0.8f;
+            cameraOperation.scaleMax = 2f;
+            var islands = new GameObject("AllBaseID");
+            MapIsland(Child(islands, "PlayerBase"), "Island_1", Vector3.zero);
+            int n = 0;
+            foreach (IslandConfig config in NetworkDataAcquisition.MapIslandsConfig.MapIslands)
+            {
+                n++;
+                MapIsland(islands, config.Id, new Vector3(2f * (n % 9) - 8f, 2f * (n / 9) + 2f * (n % 2) - 6f, 0f));
+            }
+            GameObject root = UIRoot();
+            root.AddComponent<CommonRoot>();
+            root.AddComponent<DynamicPanelController>();
+            Child(root, "IslandRoot").AddComponent<IslandRoot>();
+            new GameObject("InputManager").AddComponent<InputManager>();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+        }
+
+        /// <summary>An island of the map: a collider on layer Island for the touch ray, and the bases DrawMap shows.</summary>
+        private static void MapIsland(GameObject parent, string id, Vector3 position)
+        {
+            GameObject island = Child(parent, id);
+            island.transform.localPosition = position;
+            island.layer = LayerMask.NameToLayer("Island");
+            island.AddComponent<BoxCollider>();
+            Child(Child(island, "Body"), "Icon_Ring").SetActive(false);
+            foreach (string child in new[] { "EnemyBase", "NpcBase", "BossBase" }) Child(island, child);
+            GameObject resourceBase = Child(island, "ResourceBase");
+            GameObject user = Child(resourceBase, "User");
+            GameObject enemy = Child(resourceBase, "Enemy");
+            foreach (string type in new[] { "Gold", "Wood", "Stone", "Iron" })
+            {
+                Child(user, type + "Resource");
+                Child(enemy, type + "Resource2");
             }
         }
 
