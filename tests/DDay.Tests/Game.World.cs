@@ -1,0 +1,145 @@
+using System;
+using System.Linq;
+using DDay.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using VelveNo.DDay.DataModels;
+
+namespace DDay.Tests
+{
+    /// <summary>Going between the home island and the world map, and touching the map, as the user does.</summary>
+    public sealed partial class Game
+    {
+        /// <summary>The home island is shown with its HUD and no cloud.</summary>
+        public static bool AtHome
+        {
+            get
+            {
+                return Application.loadedLevelName == "HomeIslands" && MainUIPanel.Instance != null && Islands.IsLoad
+                    && LoadingCloud.Instance == null;
+            }
+        }
+
+        /// <summary>The world map is drawn, its panels are loaded and the cloud is gone.</summary>
+        public static bool AtWorldMap
+        {
+            get
+            {
+                return Application.loadedLevelName == "WorldMap2D" && WorldMapUIPanel.Instance != null && WorldUIPanel.Instance != null
+                    && WorldLogPanel.Instance != null && LoadingCloud.Instance == null;
+            }
+        }
+
+        /// <summary>The world map's controller, on the main camera.</summary>
+        public static WorldSceneController WorldMap
+        {
+            get { return Camera.main == null ? null : Camera.main.GetComponent<WorldSceneController>(); }
+        }
+
+        /// <summary>
+        /// Runs frames through a scene change until the condition holds. The cloud's tank takes five seconds to cross
+        /// the screen, so the game's clock runs five times as fast meanwhile.
+        /// </summary>
+        public bool Travel(Func<bool> until, double seconds = 20)
+        {
+            float scale = Time.timeScale;
+            Time.timeScale = 5f;
+            try
+            {
+                return Run(until, seconds);
+            }
+            finally
+            {
+                Time.timeScale = scale;
+            }
+        }
+
+        /// <summary>Opens the world map from the home island with the HUD's map button.</summary>
+        public bool OpenWorldMap()
+        {
+            if (AtWorldMap) return true;
+            if (!GoHome()) return false;
+            MainUIPanel.Instance.OnBtnMap();
+            return Travel(() => AtWorldMap);
+        }
+
+        /// <summary>Goes back to the home island: from the map with its home button, from an island's view back to the map first.</summary>
+        public bool GoHome()
+        {
+            if (AtHome) return true;
+            if (!AtWorldMap)
+            {
+                if (DetectUIPanel.Instance != null) DetectUIPanel.Instance.OnBtnBackToWorld();
+                else if (ResourceIslandUIPanel.Instance != null) ResourceIslandUIPanel.Instance.OnBtnBackToWorld();
+                if (!Travel(() => AtWorldMap || AtHome)) return false;
+                if (AtHome) return true;
+            }
+            WorldUIPanel.Instance.OnBtnMap();
+            return Travel(() => AtHome);
+        }
+
+        /// <summary>Touches the map where the object is on screen: pressed one frame, released the next.</summary>
+        public void Tap(GameObject target)
+        {
+            Vector3 screen = Camera.main.WorldToScreenPoint(target.transform.position);
+            screen.z = 0f;
+            Input.SetMouseButton(0, true, screen);
+            Engine.Step();
+            Input.SetMouseButton(0, false, screen);
+            Engine.Step();
+            Engine.Step();
+        }
+
+        /// <summary>The messages the game's warning canvas has shown.</summary>
+        public static string[] Warnings
+        {
+            get
+            {
+                WarningMessage warning = UnityEngine.Object.FindObjectOfType<WarningMessage>();
+                return warning == null ? new string[0] : warning.GetComponentsInChildren<Text>(true).Select(t => t.text).ToArray();
+            }
+        }
+
+        /// <summary>The player's record on the server.</summary>
+        public PlayerStaticInfo ServerPlayer
+        {
+            get
+            {
+                lock (Server.World.Sync) return Server.World.Player(NetworkDataAcquisition.LogonUserJson.UserId);
+            }
+        }
+
+        /// <summary>Another player the server knows (a new one when there is none of that data id).</summary>
+        public PlayerStaticInfo OtherPlayer(string dataId)
+        {
+            lock (Server.World.Sync) return Server.World.PlayerOrNew(dataId);
+        }
+
+        /// <summary>
+        /// Puts another player's base on one of the player's islands, as the server fills the player's map: in the server's
+        /// table and in the map the game loaded at login (as NetworkDataAcquisition.ConvertToMapIslands reads it).
+        /// </summary>
+        public void PutEnemyOn(string islandId, PlayerStaticInfo enemy, double hoursAgo)
+        {
+            int invaded = GlobalContext.ServerTime.UtcTimestamp - (int)(hoursAgo * 3600);
+            lock (Server.World.Sync)
+            {
+                Island island = ServerPlayer.Islands[islandId];
+                island.Owner = enemy.Id;
+                island.OwnerName = enemy.NickName;
+                island.InvadeLevel = enemy.Level;
+                island.InvadeTime = invaded;
+                island.Plunder = null;
+                Server.World.Save(ServerPlayer.DataId);
+            }
+            MapIslandsInfo info = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == islandId);
+            info.OwnerType = OwnerType.OtherPlayer;
+            info.InvadeId = enemy.Id;
+            info.InvadePlayerId = enemy.Id.ToString();
+            info.InvadeName = enemy.NickName;
+            info.InvadeLevel = enemy.Level;
+            info.InvadedTime = invaded;
+            info.CurrentLoot = null;
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System.Linq;
+using UnityEngine;
+using VelveNo.DDay.DataModels;
+using Xunit;
+
+namespace DDay.Tests
+{
+    [Collection("Game")]
+    public class WorldTests
+    {
+        private readonly Game game;
+
+        public WorldTests(Game game)
+        {
+            this.game = game;
+        }
+
+        [Fact]
+        public void TheMapDrawsThePlayersIslandsAndLandingOnTheHomeIslandGoesHome()
+        {
+            Assert.True(game.OpenWorldMap());
+            GameObject npc = GameObject.Find("Island_124");
+            Assert.Equal(OwnerType.NormalAI, npc.GetComponent<IslandInfoModel>().islandsInfo.OwnerType);
+            Assert.True(npc.transform.Find("NpcBase").gameObject.activeSelf);
+            Assert.NotNull(IslandRoot.Instance.transform.Find("Island_124_UI"));
+
+            game.Tap(GameObject.Find("AllBaseID/PlayerBase/Island_1"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupBase.activeSelf, 5));
+            Assert.Equal("Island_1", GlobalContext.LastSelectIsland);
+
+            WorldMapUIPanel.Instance.OnLandIsland();
+            Assert.True(game.Travel(() => Game.AtHome));
+            Assert.Equal(LandingType.Home, Islands.CurrentLanding);
+        }
+
+        private static MapIslandsInfo MapIsland(string islandId)
+        {
+            return NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == islandId);
+        }
+
+        [Fact]
+        public void ChangeFindsAnotherOpponentForTheIslandAndCostsDiamondsWhileTheBaseIsFresh()
+        {
+            Assert.True(game.GoHome());
+            PlayerStaticInfo first = game.OtherPlayer("world-enemy-a");
+            game.OtherPlayer("world-enemy-b");
+            game.PutEnemyOn("Island_3", first, 1);
+            Assert.True(game.OpenWorldMap());
+            GameObject island = GameObject.Find("Island_3");
+            Assert.True(island.transform.Find("EnemyBase").gameObject.activeSelf);
+            game.Tap(island);
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+
+            WorldMapUIPanel.Instance.OnChange();
+            Object.FindObjectOfType<ConfirmCanvasController>().OnButtonDiamondsClick();
+            Assert.True(game.Run(() => MapIsland("Island_3").InvadeId != first.Id, 10));
+            int owner = MapIsland("Island_3").InvadeId;
+            Assert.Equal(OwnerType.OtherPlayer, MapIsland("Island_3").OwnerType);
+            lock (game.Server.World.Sync) Assert.Equal(owner, game.ServerPlayer.Islands["Island_3"].Owner);
+            Assert.Equal(6, diamonds - NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.Equal(6, serverDiamonds - game.ServerPlayer.Resource.Diamond);
+            Assert.True(game.GoHome());
+        }
+    }
+}
