@@ -117,9 +117,10 @@ namespace UnityEngine
             ProcessDestroys();
             foreach (MonoBehaviour b in ActiveBehaviours())
                 if (b.started && b.isActiveAndEnabled) Call(b, "OnGUI", null);
+            // A level loaded this frame is done at its end: its scripts wake now and start next frame.
+            ProcessLevelLoads();
             ResumeCoroutines(true);
             ProcessDestroys();
-            ProcessLevelLoads();
         }
 
         internal static List<MonoBehaviour> ActiveBehaviours()
