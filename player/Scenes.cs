@@ -41,6 +41,7 @@ namespace DDay.Player
                 case "newplayerbase":
                 case "newnpcbase":
                     Island(name);
+                    if (Islands.CurrentLanding != LandingType.Home) Landing();
                     break;
                 case "WorldMap2D":
                     WorldMap();
@@ -57,6 +58,34 @@ namespace DDay.Player
             {
                 Child(Child(startPoint, "Point" + i), "Sand").AddComponent<SpriteRenderer>();
             }
+        }
+
+        /// <summary>
+        /// An island shown on its own (not the home island loaded under HomeIslands): the camera that draws it, "Main" with
+        /// the scene script of the landing (scouting and visits: DetectScene, the own resource island: ResourceIslandScene,
+        /// fights and replays: AttackScene) and the NGUI root for its panels.
+        /// </summary>
+        private static void Landing()
+        {
+            MainCamera().AddComponent<Islands>();
+            var main = new GameObject("Main");
+            switch (Islands.CurrentLanding)
+            {
+                case LandingType.Detect:
+                case LandingType.VisitPlayer:
+                    main.AddComponent("DetectScene");
+                    break;
+                case LandingType.Resource:
+                    main.AddComponent<ResourceIslandScene>();
+                    break;
+                default:
+                    main.AddComponent<AttackScene>();
+                    break;
+            }
+            GameObject root = UIRoot();
+            root.AddComponent<CommonRoot>();
+            root.AddComponent<DynamicPanelController>();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
         }
 
         /// <summary>The progress bar's tank, which runs from tank_start to tank_end while the next scene loads.</summary>
