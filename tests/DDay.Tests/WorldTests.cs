@@ -63,5 +63,21 @@ namespace DDay.Tests
             Assert.Equal(6, serverDiamonds - game.ServerPlayer.Resource.Diamond);
             Assert.True(game.GoHome());
         }
+
+        [Fact]
+        public void ScoutingAnNpcIslandShowsItsBaseWithTheScoutPanel()
+        {
+            Assert.True(game.OpenWorldMap());
+            game.Tap(GameObject.Find("Island_124"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupNPCNoScout.activeSelf, 5));
+
+            WorldMapUIPanel.Instance.OnScout();
+            Assert.True(game.ServerSaw("DetectIsland flag="));
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newnpcbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
+            Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
+            Assert.Equal("npcbase_1", NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.NotNull(MapIsland("Island_124").CurrentLoot);
+            Assert.True(game.GoHome());
+        }
     }
 }
