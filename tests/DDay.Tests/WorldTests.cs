@@ -79,5 +79,52 @@ namespace DDay.Tests
             Assert.NotNull(MapIsland("Island_124").CurrentLoot);
             Assert.True(game.GoHome());
         }
+
+        [Fact]
+        public void ScoutingAnotherPlayersBaseLoadsThatPlayerAndShowsTheLootOnTheMapAfterwards()
+        {
+            Assert.True(game.GoHome());
+            PlayerStaticInfo enemy = game.OtherPlayer("world-scouted");
+            game.PutEnemyOn("Island_3", enemy, 40);
+            Assert.True(game.OpenWorldMap());
+            game.Tap(GameObject.Find("Island_3"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
+            Assert.True(WorldMapUIPanel.Instance.OtherNoChange1.activeSelf);
+
+            WorldMapUIPanel.Instance.OnScout();
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newplayerbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
+            Assert.True(game.ServerSaw("LoadPlayer flag="));
+            Assert.Equal(enemy.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.Equal((int)enemy.Resource.Gold, MapIsland("Island_3").CurrentLoot[0]);
+            lock (game.Server.World.Sync) Assert.Equal(enemy.Resource.Gold, game.ServerPlayer.Islands["Island_3"].Plunder.Resource.Gold);
+
+            DetectUIPanel.Instance.OnBtnBackToWorld();
+            Assert.True(game.Travel(() => Game.AtWorldMap));
+            game.Tap(GameObject.Find("Island_3"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherScout.activeSelf, 5));
+            Assert.Equal(((int)enemy.Resource.Gold).ToString(), WorldMapUIPanel.Instance.OtherGold.text);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void TappingADiamondPointCollectsItsDiamonds()
+        {
+            Assert.True(game.GoHome());
+            NetworkDataAcquisition.LogonUserJson.UserBase.RefreshDiamondLastTime = GlobalContext.ServerTime.UtcTimestamp - 7 * 3600;
+            Assert.True(game.OpenWorldMap());
+            GameObject point = new[] { "Island_201", "Island_202" }.Select(GameObject.Find).Single(p => p != null);
+            int reward = point.GetComponent<IslandInfoModel>().Diamond;
+            Assert.True(reward > 0);
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+
+            game.Tap(point);
+            Assert.True(game.ServerSaw("CollectIslandDiamond flag="));
+            Assert.False(point.activeSelf);
+            Assert.Equal(0, MapIsland(point.name).DiamondReward);
+            Assert.True(game.Run(() => NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds == diamonds + reward, 5));
+            Assert.Equal(serverDiamonds + reward, game.ServerPlayer.Resource.Diamond);
+            Assert.True(game.GoHome());
+        }
     }
 }

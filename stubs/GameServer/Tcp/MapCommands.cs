@@ -135,7 +135,7 @@ namespace DDay.Server
             return report;
         }
 
-        /// <summary>{"IslandId"}: whose island it is (TargetDataId of a player) and its plunder.</summary>
+        /// <summary>{"IslandId"}: whose island it is (TargetDataId of a player) and its plunder, which the island keeps as scouted.</summary>
         Reply DetectIsland(PlayerStaticInfo info, JObject request, double now)
         {
             var islandId = Str(request, "IslandId");
@@ -144,6 +144,7 @@ namespace DDay.Server
                 return Error((int)DDayError.Unknown, "no island " + islandId);
             var target = Holder(info, island);
             var plunder = PlunderOf(info, island, target, null);
+            island.Plunder = plunder;
             Today(info.DataId, now).Scouted++;
             if (target != null)
             {

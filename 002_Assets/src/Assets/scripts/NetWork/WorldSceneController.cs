@@ -171,6 +171,7 @@ public partial class WorldSceneController : MonoBehaviour
 
         _radarLevel = NetworkDataAcquisition.LogonUserJson.Radar;
 
+        RefreshDiamondChest();
         DrawMap();
 
         _excamPos = Camera.main.transform.localPosition;
