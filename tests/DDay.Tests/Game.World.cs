@@ -141,5 +141,28 @@ namespace DDay.Tests
             info.InvadedTime = invaded;
             info.CurrentLoot = null;
         }
+
+        /// <summary>
+        /// Gives the player a resource island as winning it does: the server's table holds it as the player's, the map the
+        /// game loaded at login shows it so, and its layout (the island's map file) is uploaded as the player's copy.
+        /// </summary>
+        public void TakeResourceIsland(string islandId)
+        {
+            lock (Server.World.Sync)
+            {
+                Island island = ServerPlayer.Islands[islandId];
+                island.Owner = IslandTable.OwnOwner;
+                island.OwnerName = string.Empty;
+                island.Plunder = null;
+                Server.World.Save(ServerPlayer.DataId);
+            }
+            MapIslandsInfo info = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == islandId);
+            info.OwnerType = OwnerType.User;
+            info.CurrentLoot = null;
+            info.InvadePlayerId = "resource" + (int)info.BaseType + "_" + info.ResourceStep;
+            bool uploaded = false;
+            NetworkDataAcquisition.UploadResourceData(islandId, Resources.Load<TextAsset>("Data/Maps/" + info.InvadePlayerId).text, ok => uploaded = ok);
+            Run(() => uploaded, 10);
+        }
     }
 }

@@ -126,5 +126,26 @@ namespace DDay.Tests
             Assert.Equal(serverDiamonds + reward, game.ServerPlayer.Resource.Diamond);
             Assert.True(game.GoHome());
         }
+
+        [Fact]
+        public void LandingOnTheOwnResourceIslandShowsItsLayoutFromStorage()
+        {
+            Assert.True(game.GoHome());
+            game.TakeResourceIsland("Island_2");
+            Assert.True(game.OpenWorldMap());
+            GameObject island = GameObject.Find("Island_2");
+            Assert.True(island.transform.Find("ResourceBase/User").gameObject.activeSelf);
+            game.Tap(island);
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupResourceIsland.activeSelf, 5));
+
+            WorldMapUIPanel.Instance.OnLandResource();
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newnpcbase" && ResourceIslandUIPanel.Instance != null && LoadingCloud.Instance == null));
+            Assert.True(game.ServerSaw("UserData/" + NetworkDataAcquisition.LogonUserJson.UserId + "_Island_2"));
+            Assert.Equal(LandingType.Resource, Islands.CurrentLanding);
+            Assert.Equal(NetworkDataAcquisition.LogonUserJson.UserId + "_Island_2", NetworkDataAcquisition.ShowUserJson.UserId);
+            string layout = Resources.Load<TextAsset>("Data/Maps/resource1_1").text;
+            Assert.Equal(layout.ToObjects<UserBuildings>().Facilitys.Count, NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys.Count);
+            Assert.True(game.GoHome());
+        }
     }
 }
