@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using DDay.Server;
+using GameServer.DataObjects;
 using UnityEngine;
 using UnityEngine.UI;
 using VelveNo.DDay.DataModels;
@@ -163,6 +165,40 @@ namespace DDay.Tests
             bool uploaded = false;
             NetworkDataAcquisition.UploadResourceData(islandId, Resources.Load<TextAsset>("Data/Maps/" + info.InvadePlayerId).text, ok => uploaded = ok);
             Run(() => uploaded, 10);
+        }
+
+        /// <summary>
+        /// Records on the server an attack of another player on the player's base, as the attacker's EndIslandCombat does:
+        /// won or beaten back, with the troops that landed (all destroyed when beaten back) and the diamonds awarded.
+        /// </summary>
+        public InvadeRecordInfo AttackedBy(PlayerStaticInfo attacker, bool won, int award)
+        {
+            var record = new InvadeRecordInfo
+            {
+                CombatId = Guid.NewGuid(),
+                BeginTime = GlobalContext.ServerTime.UtcTimestamp - 600,
+                IslandId = "Island_3",
+                InvadeId = attacker.Id,
+                Result = won,
+                InvadeLevel = attacker.Level,
+                InvadeName = attacker.NickName,
+                TroopInfo = new List<TroopData> { new TroopData { Id = "InfantryForce", Deployed = 3, Destroyed = won ? 1 : 3, Level = 1 } },
+                Lost = new Plunder { Resource = ResourceExpress.Zero },
+                DiamondAward = award
+            };
+            lock (Server.World.Sync)
+            {
+                Server.World.Meta(ServerPlayer.DataId).InvadeRecords.Add(record);
+                Server.World.Save(ServerPlayer.DataId);
+            }
+            return record;
+        }
+
+        /// <summary>The card of the log entry in the open activity log.</summary>
+        public static GameObject LogCard(string logId)
+        {
+            return WorldLogPanel.Instance.Grid.GetComponentsInChildren<ActiveLogMessageControll>(true)
+                .Where(c => c.LogId == logId && c.GetComponent<WorldLogAttackCard>() != null).Select(c => c.gameObject).FirstOrDefault();
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using GameServer.DataObjects;
 using UnityEngine;
 using VelveNo.DDay.DataModels;
 using Xunit;
@@ -145,6 +146,46 @@ namespace DDay.Tests
             Assert.Equal(NetworkDataAcquisition.LogonUserJson.UserId + "_Island_2", NetworkDataAcquisition.ShowUserJson.UserId);
             string layout = Resources.Load<TextAsset>("Data/Maps/resource1_1").text;
             Assert.Equal(layout.ToObjects<UserBuildings>().Facilitys.Count, NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys.Count);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void TheActivityLogListsABeatenBackAttackAndClaimingItsRewardPaysTheRecordsDiamondsOnce()
+        {
+            PlayerStaticInfo attacker = game.OtherPlayer("world-attacker");
+            InvadeRecordInfo record = game.AttackedBy(attacker, false, 5);
+            string id = record.CombatId.ToString();
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.GoHome());
+            Assert.True(game.Run(() => NetworkDataAcquisition.LogonUserJson.UserBase.ActiveLogBox.Any(l => l.Id == id), 10));
+            Assert.True(game.ServerSaw("GetCombatList flag="));
+            Assert.True(game.Run(() => MainUIPanel.Instance.BtnMap.transform.GetChild(0).gameObject.activeSelf, 5));
+
+            Assert.True(game.OpenWorldMap());
+            WorldUIPanel.Instance.OnEventsLog();
+            GameObject card = Game.LogCard(id);
+            Assert.NotNull(card);
+            Assert.Equal(attacker.NickName, card.GetComponent<WorldLogAttackCard>().NameLabel.text);
+            card.SendMessage("OnClick");
+            Assert.True(game.Run(() => WorldLogPanel.Instance.UserDefense.activeSelf, 5));
+            Assert.Equal("5", WorldLogPanel.Instance.UserDefenseReward.text);
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+
+            WorldLogPanel.Instance.OnClaimReward();
+            Assert.True(game.ServerSaw("CollectInvadeLogAward flag="));
+            Assert.Equal(diamonds + 5, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.True(game.Run(() => game.ServerPlayer.Resource.Diamond == serverDiamonds + 5, 5));
+            WorldLogPanel.Instance.OnClaimReward();
+            WorldLogPanel.Instance.OnClose();
+            Assert.True(game.ServerSaw("RefreshInvadeLogsStatus flag="));
+            lock (game.Server.World.Sync)
+            {
+                Assert.True(record.HasAward);
+                Assert.True(record.HasRead);
+            }
+            Assert.Equal(diamonds + 5, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.Equal(serverDiamonds + 5, game.ServerPlayer.Resource.Diamond);
             Assert.True(game.GoHome());
         }
     }

@@ -454,20 +454,20 @@ namespace DDay.Server
             return Ok(null, count + " records read");
         }
 
-        /// <summary>{"CombatId","Reward"}: the diamonds of a log entry, once.</summary>
+        /// <summary>{"CombatId","Reward"}: the diamonds the invasion record awards (DiamondAward), once.</summary>
         Reply CollectInvadeLogAward(PlayerStaticInfo info, JObject request)
         {
             var logId = Str(request, "CombatId") ?? string.Empty;
-            var reward = Int(request, "Reward");
             var meta = _world.Meta(info.DataId);
-            if (meta.CollectedLogAwards.Contains(logId) || reward < 0)
+            var record = meta.InvadeRecords.FirstOrDefault(r => r.CombatId.ToString() == logId);
+            if (record == null)
+                return Error((int)DDayError.Unknown, "no invasion record " + logId);
+            if (meta.CollectedLogAwards.Contains(logId) || record.HasAward)
                 return Error((int)DDayError.Unknown, "award of " + logId + " already collected");
             meta.CollectedLogAwards.Add(logId);
-            var record = meta.InvadeRecords.FirstOrDefault(r => r.CombatId.ToString() == logId);
-            if (record != null)
-                record.HasAward = true;
-            GainDiamonds(info, reward);
-            return Ok(null, string.Format("log {0}: +{1} diamonds", logId, reward));
+            record.HasAward = true;
+            GainDiamonds(info, record.DiamondAward);
+            return Ok(null, string.Format("log {0}: +{1} diamonds (asked {2})", logId, record.DiamondAward, Int(request, "Reward")));
         }
     }
 }
