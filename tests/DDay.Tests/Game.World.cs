@@ -80,6 +80,19 @@ namespace DDay.Tests
             return Travel(() => AtHome);
         }
 
+        /// <summary>
+        /// Leaves a fight for the world map as the battle's result screen (GameOverScene.SetInfo) and its return button do.
+        /// The fight's start (LoadingCloud.callback) was due when the cloud opened over it; it is not left for the next cloud.
+        /// </summary>
+        public bool LeaveFight()
+        {
+            LoadingCloud.callback = null;
+            GlobalContext.Current.IsIsland = true;
+            LoadingCloud.NextScene = "WorldMap2D";
+            Application.LoadLevelAsync("LoadingCloud");
+            return Travel(() => AtWorldMap);
+        }
+
         /// <summary>Touches the map where the object is on screen: pressed one frame, released the next.</summary>
         public void Tap(GameObject target)
         {
@@ -199,6 +212,30 @@ namespace DDay.Tests
         {
             return WorldLogPanel.Instance.Grid.GetComponentsInChildren<ActiveLogMessageControll>(true)
                 .Where(c => c.LogId == logId && c.GetComponent<WorldLogAttackCard>() != null).Select(c => c.gameObject).FirstOrDefault();
+        }
+
+        /// <summary>Loads riflemen into the first landing craft, on the server and in the troops the game loaded at login.</summary>
+        public void LoadTroops(int count)
+        {
+            lock (Server.World.Sync)
+            {
+                LandingCraft craft = ServerPlayer.LandingCrafts[0];
+                craft.ForceId = "InfantryForce";
+                craft.ReadyCount = count;
+                Server.World.Save(ServerPlayer.DataId);
+            }
+            NetworkDataAcquisition.LogonUserJson.Troops.AvailableTroops[0] = new TroopsData { Type = 2000001, Amount = count };
+        }
+
+        /// <summary>Opens the activity log on the world map and shows the report of that log entry beside the island.</summary>
+        public bool ShowLogEntry(string logId)
+        {
+            if (!OpenWorldMap()) return false;
+            WorldUIPanel.Instance.OnEventsLog();
+            GameObject card = LogCard(logId);
+            if (card == null) return false;
+            card.SendMessage("OnClick");
+            return Run(() => WorldLogPanel.Instance.GetComponentsInChildren<UILabel>().Any(), 5);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using DDay.Server;
 using GameServer.DataObjects;
 using UnityEngine;
 using VelveNo.DDay.DataModels;
@@ -186,6 +187,59 @@ namespace DDay.Tests
             }
             Assert.Equal(diamonds + 5, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
             Assert.Equal(serverDiamonds + 5, game.ServerPlayer.Resource.Diamond);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void VisitingTheAttackerFromTheLogShowsTheirBase()
+        {
+            PlayerStaticInfo attacker = game.OtherPlayer("world-visited");
+            string id = game.AttackedBy(attacker, true, 0).CombatId.ToString();
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.GoHome());
+            Assert.True(game.ShowLogEntry(id));
+            Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
+
+            WorldLogPanel.Instance.OnVisit();
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newplayerbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
+            Assert.Equal(LandingType.VisitPlayer, Islands.CurrentLanding);
+            Assert.True(AttackScene.IsVisitOtherUser);
+            Assert.Equal(attacker.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void RevengeNeedsTroopsAndBeginsACombatAgainstTheAttackersBase()
+        {
+            PlayerStaticInfo attacker = game.OtherPlayer("world-avenged");
+            string id = game.AttackedBy(attacker, true, 0).CombatId.ToString();
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.GoHome());
+            game.LoadTroops(0);
+            Assert.True(game.ShowLogEntry(id));
+            WorldLogPanel.Instance.OnRevenge();
+            Assert.True(game.Run(() => Game.Warnings.Contains("You need to train some troops first."), 5));
+            Assert.False(game.ServerSaw("BeginIslandCombat flag=", 1));
+
+            game.LoadTroops(3);
+            int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[NetworkDataAcquisition.LogonUserJson.UserBase.Level - 1].AttackCost;
+            int gold = NetworkDataAcquisition.LogonUserJson.UserBase.Gold;
+            double serverGold = game.ServerPlayer.Resource.Gold;
+            WorldLogPanel.Instance.OnRevenge();
+            Assert.True(game.ServerSaw("BeginIslandCombat flag="));
+            CombatRecord combat;
+            lock (game.Server.World.Sync) combat = game.Server.World.Combats.Last();
+            Assert.Equal(attacker.DataId, combat.TargetDataId);
+            Assert.Equal(id, combat.IslandId);
+            Assert.Equal(3, combat.Force["LandingCraft#1"]);
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newplayerbase" && LoadingCloud.Instance == null));
+            Assert.Equal(LandingType.Revenge, Islands.CurrentLanding);
+            Assert.Equal(combat.Id, AttackScene.CombatID);
+            Assert.Equal(attacker.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.Equal(gold - cost, NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
+            Assert.Equal(serverGold - cost, game.ServerPlayer.Resource.Gold);
+            Assert.True(game.LeaveFight());
+            game.LoadTroops(0);
             Assert.True(game.GoHome());
         }
     }

@@ -166,14 +166,18 @@ namespace DDay.Server
         /// <summary>
         /// {"IslandId","Cost","Force"}: a combat begins. Refused with -100007 while another combat holds the target player,
         /// with -100006 while that player is online and has not used up the day's online time; otherwise an online
-        /// target is kicked (KickedByAttacked).
+        /// target is kicked (KickedByAttacked). A revenge names, for its IslandId, the combat id of an attack on this
+        /// player's base (an invade record): the attacker's base is the target.
         /// </summary>
         Reply BeginIslandCombat(PlayerStaticInfo info, JObject request, double now)
         {
             var islandId = Str(request, "IslandId");
             var island = IslandTable.Entry(Configs, info, islandId, now);
-            if (island == null)
+            var avenged = island == null ? _world.Meta(info.DataId).InvadeRecords.FirstOrDefault(r => r.CombatId.ToString() == islandId) : null;
+            if (island == null && avenged == null)
                 return Error((int)DDayError.Unknown, "no island " + islandId);
+            if (avenged != null)
+                island = new Island { Owner = avenged.InvadeId, OwnerName = avenged.InvadeName };
             var islandConfig = IslandTable.IslandConfig(Configs, islandId);
             var baseType = IslandTable.BaseTypeOf(islandConfig);
             var meta = _world.Meta(info.DataId);
