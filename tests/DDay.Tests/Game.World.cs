@@ -237,5 +237,16 @@ namespace DDay.Tests
             card.SendMessage("OnClick");
             return Run(() => WorldLogPanel.Instance.GetComponentsInChildren<UILabel>().Any(), 5);
         }
+
+        /// <summary>Sets the radar's level as its upgrade does: on the server and in the buildings the game loaded at login.</summary>
+        public void SetRadarLevel(int level)
+        {
+            lock (Server.World.Sync)
+            {
+                ServerPlayer.Detectors[0].Level = level;
+                Server.World.Save(ServerPlayer.DataId);
+            }
+            NetworkDataAcquisition.LogonUserJson.Buildings.Facilitys.First(f => f.Type == TypeManager.Radar).Level = level;
+        }
     }
 }

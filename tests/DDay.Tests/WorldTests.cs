@@ -242,5 +242,32 @@ namespace DDay.Tests
             game.LoadTroops(0);
             Assert.True(game.GoHome());
         }
+
+        [Fact]
+        public void IslandsUnlockWithTheRadarLevelAndALockedIslandTellsTheLevelItNeeds()
+        {
+            System.Func<int> refreshes = () => game.ServerLog.Count(l => l.Contains("RefreshEnemyPlayer flag=") && l.Contains("Island_4"));
+            System.Func<int> radarNeeded = () => Game.Warnings.Count(w => w == "Radar Lv2 needed");
+            Assert.True(game.GoHome());
+            game.SetRadarLevel(1);
+            Assert.True(game.OpenWorldMap());
+            Assert.False(MapIsland("Island_4").UnLock);
+            int warned = radarNeeded();
+            game.Tap(GameObject.Find("Island_4"));
+            Assert.True(game.Run(() => radarNeeded() == warned + 1, 5));
+            WorldMapUIPanel.Instance.OnUnLock();
+            Assert.True(game.Run(() => radarNeeded() == warned + 2, 5));
+            Assert.False(MapIsland("Island_4").UnLock);
+            Assert.Equal(0, refreshes());
+
+            Assert.True(game.GoHome());
+            game.SetRadarLevel(2);
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.Run(() => refreshes() == 1 && MapIsland("Island_4").UnLock, 10));
+            Assert.Equal(OwnerType.NormalAI, MapIsland("Island_4").OwnerType);
+            Assert.True(GameObject.Find("Island_4").transform.Find("ResourceBase/Enemy").gameObject.activeSelf);
+            game.SetRadarLevel(1);
+            Assert.True(game.GoHome());
+        }
     }
 }

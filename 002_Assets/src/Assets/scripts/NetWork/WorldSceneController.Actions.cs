@@ -4,7 +4,7 @@ using System;
 using VelveNo.DDay.DataModels;
 
 /// <summary>
-/// 世界地图场景控制器：复仇与探索（解锁地图区域）
+/// 世界地图场景控制器：复仇与探索（按雷达等级解锁岛屿）
 /// </summary>
 public partial class WorldSceneController
 {
@@ -141,66 +141,23 @@ public partial class WorldSceneController
     }
 
     /// <summary>
-    /// 探索：花金币解锁选中云层下的地图区域
+    /// 探索：解锁选中的岛屿（点中的是岛上的前哨或火神基地时取其所在岛屿）。
+    /// 岛屿按雷达等级解锁（MapIslandsConfig 的 LimitLevel）：等级不够时提示；够了就像 GlobalContext.InvadeIslands 那样解锁
     /// </summary>
     public void OnButtonUnlockClick()
     {
         ClearUI();
-        GameObject cloud = Selection;
-        MapZoneConfig zone = NetworkDataAcquisition.MapzoneConfigs.MapZoneJsons.FirstOrDefault(c => c.PrefabName == cloud.name);
-        if (zone == null)
+        GameObject island = Selection.name.Contains("Island_") ? Selection : Selection.transform.parent.gameObject;
+        MapIslandsInfo info = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.FirstOrDefault(c => c.IslandId == island.name);
+        if (info == null || info.UnLock)
         {
             return;
         }
-        if (zone.UnlockLevel > NetworkDataAcquisition.LogonUserJson.Radar)
+        if (info.LimitLevel > NetworkDataAcquisition.LogonUserJson.Radar)
         {
-            GlobalContext.WaringMessager.NewMessage(string.Format(DDayLocalization.GetString("Radar Lv{0} needed"), zone.UnlockLevel));
+            GlobalContext.WaringMessager.NewMessage(string.Format(DDayLocalization.GetString("Radar Lv{0} needed"), info.LimitLevel));
             return;
         }
-        if (NetworkDataAcquisition.LogonUserJson.UserBase.Gold < zone.Coins)
-        {
-            string title = DDayLocalization.GetString("Spend Diamonds");
-            string content = DDayLocalization.GetString("Buy the missing resources:");
-            int value = zone.Coins - NetworkDataAcquisition.LogonUserJson.UserBase.Gold;
-            int rate = Expression.GoldExchangeDiamonds(value);
-            if (WorldUIPanel.Instance != null)
-            {
-                WorldUIPanel.Instance.SetClose(true);
-            }
-            ConfirmCanvasController.Confirm(ConfirmAction.UnlockZone, title, content, value, rate, result =>
-            {
-                if (WorldUIPanel.Instance != null)
-                {
-                    WorldUIPanel.Instance.SetClose(false);
-                }
-                if (result == "1")
-                    UnlockZone(zone, cloud);
-            }
-            );
-        }
-        else
-        {
-            NetworkDataAcquisition.LogonUserJson.UserBase.Gold -= zone.Coins;
-            UnlockZone(zone, cloud);
-        }
-    }
-
-    /// <summary>
-    /// 标记区域已解锁并移去云层
-    /// </summary>
-    private void UnlockZone(MapZoneConfig zone, GameObject cloud)
-    {
-        if (NetworkDataAcquisition.LogonUserJson.UserMap == null)
-        {
-            NetworkDataAcquisition.LogonUserJson.UserMap = NetworkDataAcquisition.MapzoneConfigs.Clone();
-        }
-        MapZoneUser zoneUser = NetworkDataAcquisition.LogonUserJson.UserMap.MapZoneUserInfos.FirstOrDefault(c => c.id == zone.Id);
-        if (zoneUser != null)
-        {
-            zoneUser.isUnlocked = true;
-        }
-        cloud.SetActive(false);
-        NetworkDataAcquisition.LogonUserJson.Version++;
-        UserInfoPanel.Instance.Refresh();
+        GlobalContext.Current.InvadeIslands();
     }
 }
