@@ -248,5 +248,20 @@ namespace DDay.Tests
             }
             NetworkDataAcquisition.LogonUserJson.Buildings.Facilitys.First(f => f.Type == TypeManager.Radar).Level = level;
         }
+
+        /// <summary>Gives the resource island back to its NPC, as losing it does (the server's table and the loaded map).</summary>
+        public void LoseResourceIsland(string islandId)
+        {
+            lock (Server.World.Sync)
+            {
+                Island island = ServerPlayer.Islands[islandId];
+                island.Owner = IslandTable.NpcOwner;
+                island.OwnerName = string.Empty;
+                Server.World.Save(ServerPlayer.DataId);
+            }
+            MapIslandsInfo info = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == islandId);
+            info.OwnerType = OwnerType.NormalAI;
+            info.CurrentLoot = null;
+        }
     }
 }

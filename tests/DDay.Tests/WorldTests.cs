@@ -35,6 +35,27 @@ namespace DDay.Tests
             Assert.Equal(LandingType.Home, Islands.CurrentLanding);
         }
 
+        [Fact]
+        public void TheMapShowsEachIslandByItsOwnerAndAnIslandsLabelSelectsIt()
+        {
+            Assert.True(game.OpenWorldMap());
+            Transform islands = GameObject.Find("AllBaseID").transform;
+            Assert.False(islands.Find("Island_200").gameObject.activeSelf);
+            Assert.True(islands.Find("Island_50/BossBase").gameObject.activeSelf);
+            Assert.True(islands.Find("Island_124/NpcBase").gameObject.activeSelf);
+            Assert.True(islands.Find("Island_2/ResourceBase/Enemy").gameObject.activeSelf);
+            Assert.False(islands.Find("Island_2/NpcBase").gameObject.activeSelf);
+            IslandsUI bossLabel = IslandRoot.Instance.transform.Find("Island_50_UI").GetComponent<IslandsUI>();
+            Assert.Equal(DDayLocalization.GetString("Hellfire"), bossLabel.nameLabel.text);
+
+            bossLabel.OnButtonClick();
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupNPCNoScout.activeSelf, 5));
+            Assert.Equal("Island_50", GlobalContext.LastSelectIsland);
+            int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[NetworkDataAcquisition.LogonUserJson.UserBase.Level - 1].AttackCost;
+            Assert.Equal(cost.ToString(), WorldMapUIPanel.Instance.NpcNoAttackCoin.text);
+            Assert.True(game.GoHome());
+        }
+
         private static MapIslandsInfo MapIsland(string islandId)
         {
             return NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == islandId);
@@ -63,6 +84,28 @@ namespace DDay.Tests
             lock (game.Server.World.Sync) Assert.Equal(owner, game.ServerPlayer.Islands["Island_3"].Owner);
             Assert.Equal(6, diamonds - NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
             Assert.Equal(6, serverDiamonds - game.ServerPlayer.Resource.Diamond);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void AfterThirtyHoursAnotherOpponentIsFree()
+        {
+            Assert.True(game.GoHome());
+            PlayerStaticInfo first = game.OtherPlayer("world-enemy-c");
+            game.OtherPlayer("world-enemy-d");
+            game.PutEnemyOn("Island_3", first, 31);
+            Assert.True(game.OpenWorldMap());
+            game.Tap(GameObject.Find("Island_3"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
+            Assert.True(WorldMapUIPanel.Instance.OtherNoChange1.activeSelf);
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+
+            WorldMapUIPanel.Instance.OnChange();
+            Object.FindObjectOfType<ConfirmCanvasController>().OnButtonDiamondsClick();
+            Assert.True(game.Run(() => MapIsland("Island_3").InvadeId != first.Id, 10));
+            Assert.Equal(diamonds, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.Equal(serverDiamonds, game.ServerPlayer.Resource.Diamond);
             Assert.True(game.GoHome());
         }
 
@@ -109,8 +152,13 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void TappingADiamondPointCollectsItsDiamonds()
+        public void ADiamondChestAppearsEverySixHoursAndTappingItCollectsItsDiamonds()
         {
+            Assert.True(game.GoHome());
+            NetworkDataAcquisition.LogonUserJson.UserBase.RefreshDiamondLastTime = GlobalContext.ServerTime.UtcTimestamp - 5 * 3600;
+            Assert.True(game.OpenWorldMap());
+            Assert.Null(GameObject.Find("Island_201"));
+            Assert.Null(GameObject.Find("Island_202"));
             Assert.True(game.GoHome());
             NetworkDataAcquisition.LogonUserJson.UserBase.RefreshDiamondLastTime = GlobalContext.ServerTime.UtcTimestamp - 7 * 3600;
             Assert.True(game.OpenWorldMap());
@@ -147,6 +195,7 @@ namespace DDay.Tests
             Assert.Equal(NetworkDataAcquisition.LogonUserJson.UserId + "_Island_2", NetworkDataAcquisition.ShowUserJson.UserId);
             string layout = Resources.Load<TextAsset>("Data/Maps/resource1_1").text;
             Assert.Equal(layout.ToObjects<UserBuildings>().Facilitys.Count, NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys.Count);
+            game.LoseResourceIsland("Island_2");
             Assert.True(game.GoHome());
         }
 
