@@ -32,12 +32,6 @@ namespace DDay.Tests
             }
         }
 
-        /// <summary>The world map's controller, on the main camera.</summary>
-        public static WorldSceneController WorldMap
-        {
-            get { return Camera.main == null ? null : Camera.main.GetComponent<WorldSceneController>(); }
-        }
-
         /// <summary>
         /// Runs frames through a scene change until the condition holds. The cloud's tank takes five seconds to cross
         /// the screen, so the game's clock runs five times as fast meanwhile.
@@ -227,7 +221,7 @@ namespace DDay.Tests
             NetworkDataAcquisition.LogonUserJson.Troops.AvailableTroops[0] = new TroopsData { Type = 2000001, Amount = count };
         }
 
-        /// <summary>Opens the activity log on the world map and shows the report of that log entry beside the island.</summary>
+        /// <summary>Opens the activity log on the world map and clicks the card of that log entry; false when it has none.</summary>
         public bool ShowLogEntry(string logId)
         {
             if (!OpenWorldMap()) return false;
@@ -235,7 +229,7 @@ namespace DDay.Tests
             GameObject card = LogCard(logId);
             if (card == null) return false;
             card.SendMessage("OnClick");
-            return Run(() => WorldLogPanel.Instance.GetComponentsInChildren<UILabel>().Any(), 5);
+            return true;
         }
 
         /// <summary>Sets the radar's level as its upgrade does: on the server and in the buildings the game loaded at login.</summary>

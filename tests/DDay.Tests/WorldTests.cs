@@ -266,6 +266,7 @@ namespace DDay.Tests
             Assert.True(game.GoHome());
             game.LoadTroops(0);
             Assert.True(game.ShowLogEntry(id));
+            Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
             WorldLogPanel.Instance.OnRevenge();
             Assert.True(game.Run(() => Game.Warnings.Contains("You need to train some troops first."), 5));
             Assert.False(game.ServerSaw("BeginIslandCombat flag=", 1));
