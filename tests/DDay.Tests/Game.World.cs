@@ -100,7 +100,7 @@ namespace DDay.Tests
         }
 
         /// <summary>The messages the game's warning canvas has shown.</summary>
-        public static string[] Warnings
+        public static string[] WarningsShown
         {
             get
             {

@@ -268,7 +268,7 @@ namespace DDay.Tests
             Assert.True(game.ShowLogEntry(id));
             Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
             WorldLogPanel.Instance.OnRevenge();
-            Assert.True(game.Run(() => Game.Warnings.Contains("You need to train some troops first."), 5));
+            Assert.True(game.Run(() => Game.WarningsShown.Contains("You need to train some troops first."), 5));
             Assert.False(game.ServerSaw("BeginIslandCombat flag=", 1));
 
             game.LoadTroops(3);
@@ -297,7 +297,7 @@ namespace DDay.Tests
         public void IslandsUnlockWithTheRadarLevelAndALockedIslandTellsTheLevelItNeeds()
         {
             System.Func<int> refreshes = () => game.ServerLog.Count(l => l.Contains("RefreshEnemyPlayer flag=") && l.Contains("Island_4"));
-            System.Func<int> radarNeeded = () => Game.Warnings.Count(w => w == "Radar Lv2 needed");
+            System.Func<int> radarNeeded = () => Game.WarningsShown.Count(w => w == "Radar Lv2 needed");
             Assert.True(game.GoHome());
             game.SetRadarLevel(1);
             Assert.True(game.OpenWorldMap());
