@@ -135,7 +135,7 @@ namespace DDay.Server
             return report;
         }
 
-        /// <summary>{"IslandId"}: whose island it is (TargetDataId of a player) and its plunder.</summary>
+        /// <summary>{"IslandId"}: whose island it is (TargetDataId of a player) and its plunder, which the island keeps as scouted.</summary>
         Reply DetectIsland(PlayerStaticInfo info, JObject request, double now)
         {
             var islandId = Str(request, "IslandId");
@@ -144,6 +144,7 @@ namespace DDay.Server
                 return Error((int)DDayError.Unknown, "no island " + islandId);
             var target = Holder(info, island);
             var plunder = PlunderOf(info, island, target, null);
+            island.Plunder = plunder;
             Today(info.DataId, now).Scouted++;
             if (target != null)
             {
@@ -165,14 +166,18 @@ namespace DDay.Server
         /// <summary>
         /// {"IslandId","Cost","Force"}: a combat begins. Refused with -100007 while another combat holds the target player,
         /// with -100006 while that player is online and has not used up the day's online time; otherwise an online
-        /// target is kicked (KickedByAttacked).
+        /// target is kicked (KickedByAttacked). A revenge names, for its IslandId, the combat id of an attack on this
+        /// player's base (an invade record): the attacker's base is the target.
         /// </summary>
         Reply BeginIslandCombat(PlayerStaticInfo info, JObject request, double now)
         {
             var islandId = Str(request, "IslandId");
             var island = IslandTable.Entry(Configs, info, islandId, now);
-            if (island == null)
+            var avenged = island == null ? _world.Meta(info.DataId).InvadeRecords.FirstOrDefault(r => r.CombatId.ToString() == islandId) : null;
+            if (island == null && avenged == null)
                 return Error((int)DDayError.Unknown, "no island " + islandId);
+            if (avenged != null)
+                island = new Island { Owner = avenged.InvadeId, OwnerName = avenged.InvadeName };
             var islandConfig = IslandTable.IslandConfig(Configs, islandId);
             var baseType = IslandTable.BaseTypeOf(islandConfig);
             var meta = _world.Meta(info.DataId);
@@ -456,20 +461,20 @@ namespace DDay.Server
             return Ok(null, count + " records read");
         }
 
-        /// <summary>{"CombatId","Reward"}: the diamonds of a log entry, once.</summary>
+        /// <summary>{"CombatId","Reward"}: the diamonds the invasion record awards (DiamondAward), once.</summary>
         Reply CollectInvadeLogAward(PlayerStaticInfo info, JObject request)
         {
             var logId = Str(request, "CombatId") ?? string.Empty;
-            var reward = Int(request, "Reward");
             var meta = _world.Meta(info.DataId);
-            if (meta.CollectedLogAwards.Contains(logId) || reward < 0)
+            var record = meta.InvadeRecords.FirstOrDefault(r => r.CombatId.ToString() == logId);
+            if (record == null)
+                return Error((int)DDayError.Unknown, "no invasion record " + logId);
+            if (meta.CollectedLogAwards.Contains(logId) || record.HasAward)
                 return Error((int)DDayError.Unknown, "award of " + logId + " already collected");
             meta.CollectedLogAwards.Add(logId);
-            var record = meta.InvadeRecords.FirstOrDefault(r => r.CombatId.ToString() == logId);
-            if (record != null)
-                record.HasAward = true;
-            GainDiamonds(info, reward);
-            return Ok(null, string.Format("log {0}: +{1} diamonds", logId, reward));
+            record.HasAward = true;
+            GainDiamonds(info, record.DiamondAward);
+            return Ok(null, string.Format("log {0}: +{1} diamonds (asked {2})", logId, record.DiamondAward, Int(request, "Reward")));
         }
     }
 }

@@ -1,0 +1,323 @@
+using System.Linq;
+using DDay.Server;
+using GameServer.DataObjects;
+using UnityEngine;
+using VelveNo.DDay.DataModels;
+using Xunit;
+
+namespace DDay.Tests
+{
+    [Collection("Game")]
+    public class WorldTests
+    {
+        private readonly Game game;
+
+        public WorldTests(Game game)
+        {
+            this.game = game;
+        }
+
+        [Fact]
+        public void TheMapDrawsThePlayersIslandsAndLandingOnTheHomeIslandGoesHome()
+        {
+            Assert.True(game.OpenWorldMap());
+            GameObject npc = GameObject.Find("Island_124");
+            Assert.Equal(OwnerType.NormalAI, npc.GetComponent<IslandInfoModel>().islandsInfo.OwnerType);
+            Assert.True(npc.transform.Find("NpcBase").gameObject.activeSelf);
+            Assert.NotNull(IslandRoot.Instance.transform.Find("Island_124_UI"));
+
+            game.Tap(GameObject.Find("AllBaseID/PlayerBase/Island_1"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupBase.activeSelf, 5));
+            Assert.Equal("Island_1", GlobalContext.LastSelectIsland);
+
+            WorldMapUIPanel.Instance.OnLandIsland();
+            Assert.True(game.Travel(() => Game.AtHome));
+            Assert.Equal(LandingType.Home, Islands.CurrentLanding);
+        }
+
+        [Fact]
+        public void TheMapShowsEachIslandByItsOwnerAndAnIslandsLabelSelectsIt()
+        {
+            Assert.True(game.OpenWorldMap());
+            Transform islands = GameObject.Find("AllBaseID").transform;
+            Assert.False(islands.Find("Island_200").gameObject.activeSelf);
+            Assert.True(islands.Find("Island_50/BossBase").gameObject.activeSelf);
+            Assert.True(islands.Find("Island_124/NpcBase").gameObject.activeSelf);
+            Assert.True(islands.Find("Island_2/ResourceBase/Enemy").gameObject.activeSelf);
+            Assert.False(islands.Find("Island_2/NpcBase").gameObject.activeSelf);
+            IslandsUI bossLabel = IslandRoot.Instance.transform.Find("Island_50_UI").GetComponent<IslandsUI>();
+            Assert.Equal(DDayLocalization.GetString("Hellfire"), bossLabel.nameLabel.text);
+
+            bossLabel.OnButtonClick();
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupNPCNoScout.activeSelf, 5));
+            Assert.Equal("Island_50", GlobalContext.LastSelectIsland);
+            int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[NetworkDataAcquisition.LogonUserJson.UserBase.Level - 1].AttackCost;
+            Assert.Equal(cost.ToString(), WorldMapUIPanel.Instance.NpcNoAttackCoin.text);
+            Assert.True(game.GoHome());
+        }
+
+        private static MapIslandsInfo MapIsland(string islandId)
+        {
+            return NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == islandId);
+        }
+
+        [Fact]
+        public void ChangeFindsAnotherOpponentForTheIslandAndCostsDiamondsWhileTheBaseIsFresh()
+        {
+            Assert.True(game.GoHome());
+            PlayerStaticInfo first = game.OtherPlayer("world-enemy-a");
+            game.OtherPlayer("world-enemy-b");
+            game.PutEnemyOn("Island_3", first, 1);
+            Assert.True(game.OpenWorldMap());
+            GameObject island = GameObject.Find("Island_3");
+            Assert.True(island.transform.Find("EnemyBase").gameObject.activeSelf);
+            game.Tap(island);
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+
+            WorldMapUIPanel.Instance.OnChange();
+            Object.FindObjectOfType<ConfirmCanvasController>().OnButtonDiamondsClick();
+            Assert.True(game.Run(() => MapIsland("Island_3").InvadeId != first.Id, 10));
+            int owner = MapIsland("Island_3").InvadeId;
+            Assert.Equal(OwnerType.OtherPlayer, MapIsland("Island_3").OwnerType);
+            lock (game.Server.World.Sync) Assert.Equal(owner, game.ServerPlayer.Islands["Island_3"].Owner);
+            Assert.Equal(6, diamonds - NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.Equal(6, serverDiamonds - game.ServerPlayer.Resource.Diamond);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void AfterThirtyHoursAnotherOpponentIsFree()
+        {
+            Assert.True(game.GoHome());
+            PlayerStaticInfo first = game.OtherPlayer("world-enemy-c");
+            game.OtherPlayer("world-enemy-d");
+            game.PutEnemyOn("Island_3", first, 31);
+            Assert.True(game.OpenWorldMap());
+            game.Tap(GameObject.Find("Island_3"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
+            Assert.True(WorldMapUIPanel.Instance.OtherNoChange1.activeSelf);
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+
+            WorldMapUIPanel.Instance.OnChange();
+            Object.FindObjectOfType<ConfirmCanvasController>().OnButtonDiamondsClick();
+            Assert.True(game.Run(() => MapIsland("Island_3").InvadeId != first.Id, 10));
+            Assert.Equal(diamonds, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.Equal(serverDiamonds, game.ServerPlayer.Resource.Diamond);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void ScoutingAnNpcIslandShowsItsBaseWithTheScoutPanel()
+        {
+            Assert.True(game.OpenWorldMap());
+            game.Tap(GameObject.Find("Island_124"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupNPCNoScout.activeSelf, 5));
+
+            WorldMapUIPanel.Instance.OnScout();
+            Assert.True(game.ServerSaw("DetectIsland flag="));
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newnpcbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
+            Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
+            Assert.Equal("npcbase_1", NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.NotNull(MapIsland("Island_124").CurrentLoot);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void ScoutingAnotherPlayersBaseLoadsThatPlayerAndShowsTheLootOnTheMapAfterwards()
+        {
+            Assert.True(game.GoHome());
+            PlayerStaticInfo enemy = game.OtherPlayer("world-scouted");
+            game.PutEnemyOn("Island_3", enemy, 40);
+            Assert.True(game.OpenWorldMap());
+            game.Tap(GameObject.Find("Island_3"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
+            Assert.True(WorldMapUIPanel.Instance.OtherNoChange1.activeSelf);
+
+            WorldMapUIPanel.Instance.OnScout();
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newplayerbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
+            Assert.True(game.ServerSaw("LoadPlayer flag="));
+            Assert.Equal(enemy.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.Equal((int)enemy.Resource.Gold, MapIsland("Island_3").CurrentLoot[0]);
+            lock (game.Server.World.Sync) Assert.Equal(enemy.Resource.Gold, game.ServerPlayer.Islands["Island_3"].Plunder.Resource.Gold);
+
+            DetectUIPanel.Instance.OnBtnBackToWorld();
+            Assert.True(game.Travel(() => Game.AtWorldMap));
+            game.Tap(GameObject.Find("Island_3"));
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherScout.activeSelf, 5));
+            Assert.Equal(((int)enemy.Resource.Gold).ToString(), WorldMapUIPanel.Instance.OtherGold.text);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void ADiamondChestAppearsEverySixHoursAndTappingItCollectsItsDiamonds()
+        {
+            Assert.True(game.GoHome());
+            NetworkDataAcquisition.LogonUserJson.UserBase.RefreshDiamondLastTime = GlobalContext.ServerTime.UtcTimestamp - 5 * 3600;
+            Assert.True(game.OpenWorldMap());
+            Assert.Null(GameObject.Find("Island_201"));
+            Assert.Null(GameObject.Find("Island_202"));
+            Assert.True(game.GoHome());
+            NetworkDataAcquisition.LogonUserJson.UserBase.RefreshDiamondLastTime = GlobalContext.ServerTime.UtcTimestamp - 7 * 3600;
+            Assert.True(game.OpenWorldMap());
+            GameObject point = new[] { "Island_201", "Island_202" }.Select(GameObject.Find).Single(p => p != null);
+            int reward = point.GetComponent<IslandInfoModel>().Diamond;
+            Assert.True(reward > 0);
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+
+            game.Tap(point);
+            Assert.True(game.ServerSaw("CollectIslandDiamond flag="));
+            Assert.False(point.activeSelf);
+            Assert.Equal(0, MapIsland(point.name).DiamondReward);
+            Assert.True(game.Run(() => NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds == diamonds + reward, 5));
+            Assert.Equal(serverDiamonds + reward, game.ServerPlayer.Resource.Diamond);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void LandingOnTheOwnResourceIslandShowsItsLayoutFromStorage()
+        {
+            Assert.True(game.GoHome());
+            game.TakeResourceIsland("Island_2");
+            Assert.True(game.OpenWorldMap());
+            GameObject island = GameObject.Find("Island_2");
+            Assert.True(island.transform.Find("ResourceBase/User").gameObject.activeSelf);
+            game.Tap(island);
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupResourceIsland.activeSelf, 5));
+
+            WorldMapUIPanel.Instance.OnLandResource();
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newnpcbase" && ResourceIslandUIPanel.Instance != null && LoadingCloud.Instance == null));
+            Assert.True(game.ServerSaw("UserData/" + NetworkDataAcquisition.LogonUserJson.UserId + "_Island_2"));
+            Assert.Equal(LandingType.Resource, Islands.CurrentLanding);
+            Assert.Equal(NetworkDataAcquisition.LogonUserJson.UserId + "_Island_2", NetworkDataAcquisition.ShowUserJson.UserId);
+            string layout = Resources.Load<TextAsset>("Data/Maps/resource1_1").text;
+            Assert.Equal(layout.ToObjects<UserBuildings>().Facilitys.Count, NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys.Count);
+            game.LoseResourceIsland("Island_2");
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void TheActivityLogListsABeatenBackAttackAndClaimingItsRewardPaysTheRecordsDiamondsOnce()
+        {
+            PlayerStaticInfo attacker = game.OtherPlayer("world-attacker");
+            InvadeRecordInfo record = game.AttackedBy(attacker, false, 5);
+            string id = record.CombatId.ToString();
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.GoHome());
+            Assert.True(game.Run(() => NetworkDataAcquisition.LogonUserJson.UserBase.ActiveLogBox.Any(l => l.Id == id), 10));
+            Assert.True(game.ServerSaw("GetCombatList flag="));
+            Assert.True(game.Run(() => MainUIPanel.Instance.BtnMap.transform.GetChild(0).gameObject.activeSelf, 5));
+
+            Assert.True(game.OpenWorldMap());
+            WorldUIPanel.Instance.OnEventsLog();
+            GameObject card = Game.LogCard(id);
+            Assert.NotNull(card);
+            Assert.Equal(attacker.NickName, card.GetComponent<WorldLogAttackCard>().NameLabel.text);
+            card.SendMessage("OnClick");
+            Assert.True(game.Run(() => WorldLogPanel.Instance.UserDefense.activeSelf, 5));
+            Assert.Equal("5", WorldLogPanel.Instance.UserDefenseReward.text);
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+
+            WorldLogPanel.Instance.OnClaimReward();
+            Assert.True(game.ServerSaw("CollectInvadeLogAward flag="));
+            Assert.Equal(diamonds + 5, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.True(game.Run(() => game.ServerPlayer.Resource.Diamond == serverDiamonds + 5, 5));
+            WorldLogPanel.Instance.OnClaimReward();
+            WorldLogPanel.Instance.OnClose();
+            Assert.True(game.ServerSaw("RefreshInvadeLogsStatus flag="));
+            lock (game.Server.World.Sync)
+            {
+                Assert.True(record.HasAward);
+                Assert.True(record.HasRead);
+            }
+            Assert.Equal(diamonds + 5, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.Equal(serverDiamonds + 5, game.ServerPlayer.Resource.Diamond);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void VisitingTheAttackerFromTheLogShowsTheirBase()
+        {
+            PlayerStaticInfo attacker = game.OtherPlayer("world-visited");
+            string id = game.AttackedBy(attacker, true, 0).CombatId.ToString();
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.GoHome());
+            Assert.True(game.ShowLogEntry(id));
+            Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
+
+            WorldLogPanel.Instance.OnVisit();
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newplayerbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
+            Assert.Equal(LandingType.VisitPlayer, Islands.CurrentLanding);
+            Assert.True(AttackScene.IsVisitOtherUser);
+            Assert.Equal(attacker.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void RevengeNeedsTroopsAndBeginsACombatAgainstTheAttackersBase()
+        {
+            PlayerStaticInfo attacker = game.OtherPlayer("world-avenged");
+            string id = game.AttackedBy(attacker, true, 0).CombatId.ToString();
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.GoHome());
+            game.LoadTroops(0);
+            Assert.True(game.ShowLogEntry(id));
+            Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
+            WorldLogPanel.Instance.OnRevenge();
+            Assert.True(game.Run(() => Game.WarningsShown.Contains("You need to train some troops first."), 5));
+            Assert.False(game.ServerSaw("BeginIslandCombat flag=", 1));
+
+            game.LoadTroops(3);
+            int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[NetworkDataAcquisition.LogonUserJson.UserBase.Level - 1].AttackCost;
+            int gold = NetworkDataAcquisition.LogonUserJson.UserBase.Gold;
+            double serverGold = game.ServerPlayer.Resource.Gold;
+            WorldLogPanel.Instance.OnRevenge();
+            Assert.True(game.ServerSaw("BeginIslandCombat flag="));
+            CombatRecord combat;
+            lock (game.Server.World.Sync) combat = game.Server.World.Combats.Last();
+            Assert.Equal(attacker.DataId, combat.TargetDataId);
+            Assert.Equal(id, combat.IslandId);
+            Assert.Equal(3, combat.Force["LandingCraft#1"]);
+            Assert.True(game.Travel(() => Application.loadedLevelName == "newplayerbase" && LoadingCloud.Instance == null));
+            Assert.Equal(LandingType.Revenge, Islands.CurrentLanding);
+            Assert.Equal(combat.Id, AttackScene.CombatID);
+            Assert.Equal(attacker.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.Equal(gold - cost, NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
+            Assert.Equal(serverGold - cost, game.ServerPlayer.Resource.Gold);
+            Assert.True(game.LeaveFight());
+            game.LoadTroops(0);
+            Assert.True(game.GoHome());
+        }
+
+        [Fact]
+        public void IslandsUnlockWithTheRadarLevelAndALockedIslandTellsTheLevelItNeeds()
+        {
+            System.Func<int> refreshes = () => game.ServerLog.Count(l => l.Contains("RefreshEnemyPlayer flag=") && l.Contains("Island_4"));
+            System.Func<int> radarNeeded = () => Game.WarningsShown.Count(w => w == "Radar Lv2 needed");
+            Assert.True(game.GoHome());
+            game.SetRadarLevel(1);
+            Assert.True(game.OpenWorldMap());
+            Assert.False(MapIsland("Island_4").UnLock);
+            int warned = radarNeeded();
+            game.Tap(GameObject.Find("Island_4"));
+            Assert.True(game.Run(() => radarNeeded() == warned + 1, 5));
+            WorldMapUIPanel.Instance.OnUnLock();
+            Assert.True(game.Run(() => radarNeeded() == warned + 2, 5));
+            Assert.False(MapIsland("Island_4").UnLock);
+            Assert.Equal(0, refreshes());
+
+            Assert.True(game.GoHome());
+            game.SetRadarLevel(2);
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.Run(() => refreshes() == 1 && MapIsland("Island_4").UnLock, 10));
+            Assert.Equal(OwnerType.NormalAI, MapIsland("Island_4").OwnerType);
+            Assert.True(GameObject.Find("Island_4").transform.Find("ResourceBase/Enemy").gameObject.activeSelf);
+            game.SetRadarLevel(1);
+            Assert.True(game.GoHome());
+        }
+    }
+}
