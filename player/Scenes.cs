@@ -35,6 +35,7 @@ namespace DDay.Player
                     homeRoot.AddComponent<DynamicPanelController>();
                     new GameObject("EventSystem").AddComponent<EventSystem>();
                     new GameObject("NewerGuideManager").AddComponent<NewerGuideManager>();
+                    new GameObject("AndroidManager").AddComponent<AndroidManager>();
                     break;
                 case "newplayerbase":
                 case "newnpcbase":
