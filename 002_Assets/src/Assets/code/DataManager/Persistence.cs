@@ -11,7 +11,8 @@ public static class Persistence
         string json = PlayerPrefs.GetString(key, null);
         if (string.IsNullOrEmpty(json))
         {
-            return default(T);
+            // a string never saved reads as PlayerPrefs.GetString reads it: empty
+            return typeof(T) == typeof(string) ? (T)(object)string.Empty : default(T);
         }
         return JsonConvert.DeserializeObject<T>(json);
     }
