@@ -70,6 +70,7 @@ public class TrackingHelper
             SendData(trackDatas[0].tableName, trackDatas[0].args, trackDatas[0].tryTime);
 
             trackDatas.RemoveAt(0);
+            Persistence.Save("TrackData", trackDatas);
 
         }
     }
