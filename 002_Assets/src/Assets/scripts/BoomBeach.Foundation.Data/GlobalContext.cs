@@ -2288,7 +2288,7 @@ public class GlobalContext : MonoBehaviour
             {
                 var bd = isBuilding[i];
                 //是否有下一级
-                int curLevel = bd.IsBuilding ? bd.Level : bd.Level + 1;
+                int curLevel = bd.IsBuilding ? bd.Level - 1 : bd.Level;
                 if (curLevel >= NetworkDataAcquisition.BuildingsConfigs[bd.Type].Levels.Count())
                 {
                     continue;
