@@ -21,6 +21,8 @@ namespace DDay.Player
                     loading.FBBtn = Button(loadingRoot, "FBBtn", loading.OnFBBtnClick);
                     loading.AEBtn = Button(loadingRoot, "AEBtn", loading.OnAEBtnClick);
                     loading.ProgressBar = Child(Child(loadingRoot, "Progress"), "ProgressBar").AddComponent<UISprite>();
+                    loading.BeAttackObj = Child(loadingRoot, "BeAttackObj");
+                    loading.BeAttackObj.SetActive(false);
                     new GameObject("AndroidManager").AddComponent<AndroidManager>();
                     break;
                 case "LoadingCloud":
