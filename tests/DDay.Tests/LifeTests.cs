@@ -1,0 +1,689 @@
+using System;
+using System.Linq;
+using GameServer;
+using UnityEngine;
+using VelveNo.DDay.DataModels;
+using Xunit;
+
+namespace DDay.Tests
+{
+    /// <summary>The game's own life: guide, shop, settings, support, connection, timers, tracking and reports (J40-J52).</summary>
+    [Collection("Game")]
+    public class LifeTests
+    {
+        private readonly Game game;
+
+        public LifeTests(Game game)
+        {
+            this.game = game;
+        }
+
+        // J42
+        [Fact]
+        public void SoundAndMusicButtonsSwitchTheSavedSettings()
+        {
+            Assert.True(game.LifeBackHome());
+            MainUIPanel.Instance.OnBtnSetting();
+            SettingPanel panel = SettingPanel.Instance;
+            Assert.True(panel.gameObject.activeSelf);
+            bool sound = Persistence.Get<bool>("IsPlaySound"), music = Persistence.Get<bool>("IsPlayMusic");
+
+            panel.OnBtnSound();
+            Assert.Equal(!sound, Persistence.Get<bool>("IsPlaySound"));
+            Assert.Equal(music, Persistence.Get<bool>("IsPlayMusic"));
+            Assert.Equal(sound, panel.SoundUnSelected.activeSelf);
+            panel.OnBtnMusic();
+            Assert.Equal(!music, Persistence.Get<bool>("IsPlayMusic"));
+            Assert.Equal(music, panel.MusicUnSelected.activeSelf);
+
+            panel.OnBtnSound();
+            panel.OnBtnMusic();
+            Assert.Equal(sound, Persistence.Get<bool>("IsPlaySound"));
+            Assert.Equal(music, Persistence.Get<bool>("IsPlayMusic"));
+            panel.OnClose();
+            Assert.False(panel.gameObject.activeSelf);
+        }
+
+        // J44
+        [Fact]
+        public void ContactUsWritesTheSupportMailWithThePlayersIds()
+        {
+            Assert.True(game.LifeBackHome());
+            int mark = game.LifeLogMark();
+            MainUIPanel.Instance.OnBtnSetting();
+            SettingPanel.Instance.OnBtnMail();
+            Assert.True(ConnectToUsPanel.Instance.gameObject.activeSelf);
+            ConnectToUsPanel.Instance.OnBtnMail();
+
+            Assert.True(game.LifeLogged("Mail to support:", mark));
+            string mail = string.Join("\n", game.LifeLogSince(mark).SkipWhile(l => !l.Contains("Mail to support:")));
+            Assert.Contains("UserID:" + game.LifeDataId, mail);
+            Assert.Contains("GameId:" + AndroidManager.Instance.AppId, mail);
+            Assert.Contains("Id:" + SystemInfo.deviceUniqueIdentifier, mail);
+            ConnectToUsPanel.Instance.OnClose();
+        }
+
+        // J41
+        [Fact]
+        public void BuyingDiamondsIsAnsweredUnpaidAndGrantsNothing()
+        {
+            Assert.True(game.LifeBackHome());
+            int serverMark = game.ServerLog.Length;
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double stored = game.LifeStoredPlayer.Resource.Diamond;
+
+            UserInfoPanel.Instance.OnBtnDiamonds();
+            game.Run(() => false, 0.5);
+            UserInfoPanel.Instance.OnBtnDiamonds();
+            Assert.True(game.LifeWarned("Retrieving products information from server"));
+            Assert.Empty(GlobalContext.Current.Diamonds);
+
+            var good = new GoodsModel { ProductId = "1223", Count = 500, Price = "4.99" };
+            GlobalContext.Current.OnCheckout(good.ProductId, good);
+            Assert.True(game.LifeWarned("The purchase of 1223 was not paid."));
+            game.Run(() => false, 1);
+
+            Assert.Equal(diamonds, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.Equal(stored, game.LifeStoredPlayer.Resource.Diamond);
+            Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains("BuyGoods") || l.Contains("paycert"));
+            Assert.False(Persistence.ExistKey("BuyDiamond"));
+            Assert.True(GlobalContext.Current.isPurchase);
+            // only a paid answer lowers the purchase flag; the next tests need the pause handler back
+            GlobalContext.Current.isPurchase = false;
+        }
+
+        // J52
+        [Fact]
+        public void AnExceptionIsReportedThroughTheMailHook()
+        {
+            Assert.True(game.LifeBackHome());
+            SendEmailEventArgs report = null;
+            EventHandler<SendEmailEventArgs> hook = (sender, e) => report = e;
+            GlobalContext.Current.SendEmailEvent += hook;
+            try
+            {
+                try
+                {
+                    throw new InvalidOperationException("the test's failure");
+                }
+                catch (InvalidOperationException e)
+                {
+                    Debug.LogException(e);
+                }
+            }
+            finally
+            {
+                GlobalContext.Current.SendEmailEvent -= hook;
+            }
+            Assert.NotNull(report);
+            Assert.Equal("InvalidOperationException: the test's failure", report.Error.Message);
+            Assert.Contains(nameof(AnExceptionIsReportedThroughTheMailHook), report.stackTrace);
+            Assert.True(game.LifeAtHome());
+        }
+
+        // J43
+        [Fact]
+        public void ChoosingChineseReloadsTheScreensInChineseWithoutLoggingInAgain()
+        {
+            Assert.True(game.LifeBackHome());
+            Assert.Equal("en-US", DDayLocalization.GetLanguage());
+            int serverMark = game.ServerLog.Length;
+            MainUIPanel.Instance.OnBtnSetting();
+            SettingPanel.Instance.OnBtnLanguage();
+            Assert.False(SettingPanel.Instance.gameObject.activeSelf);
+            Assert.True(SelectLanguagePanel.Instance.gameObject.activeSelf);
+
+            SelectLanguagePanel.Instance.OnBtnEnglish();
+            Assert.True(SettingPanel.Instance.gameObject.activeSelf);
+            Assert.False(SelectLanguagePanel.Instance.gameObject.activeSelf);
+
+            SettingPanel.Instance.OnBtnLanguage();
+            SelectLanguagePanel.Instance.OnBtnChina();
+            Assert.True(ConfirmPanel.Instance.gameObject.activeSelf);
+            ConfirmPanel.Instance.OnBtnCancel();
+            Assert.Equal("en-US", DDayLocalization.GetLanguage());
+
+            SettingPanel.Instance.OnBtnLanguage();
+            SelectLanguagePanel.Instance.OnBtnChina();
+            ConfirmPanel.Instance.OnBtnConfirm();
+            Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
+            Assert.True(game.LifeBackHome());
+            Assert.Equal("zh-CN", DDayLocalization.GetLanguage());
+            Assert.Equal("zh-CN", Persistence.Get<string>("LocalLanguague"));
+            MainUIPanel.Instance.OnBtnSetting();
+            Assert.Equal("设置", SettingPanel.Instance.Title.text);
+            Assert.Equal("简体中文", SettingPanel.Instance.LanguageLabel.text);
+
+            SettingPanel.Instance.OnBtnLanguage();
+            SelectLanguagePanel.Instance.OnBtnEnglish();
+            ConfirmPanel.Instance.OnBtnConfirm();
+            Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
+            Assert.True(game.LifeBackHome());
+            Assert.Equal("en-US", DDayLocalization.GetLanguage());
+            Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains(" Login ") || l.Contains("GetBindStatus"));
+
+            // the player comes back from another app: the game connects and logs in again
+            game.LifePauseAndResume();
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login "));
+            Assert.True(game.LifeBackHome());
+            Assert.False(GlobalContext.Current.kickOutUser);
+        }
+
+        // J46
+        [Fact]
+        public void PauseDropsTheConnectionAndResumeLogsInAgain()
+        {
+            Assert.True(game.LifeBackHome());
+            int serverMark = game.ServerLog.Length;
+            GlobalContext.Current.isPurchase = true;
+            GlobalContext.Current.SendMessage("OnApplicationPause", true);
+            game.Run(() => false, 0.5);
+            Assert.True(game.LifeAtHome());
+            Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains(" closed"));
+            GlobalContext.Current.isPurchase = false;
+
+            GlobalContext.Current.SendMessage("OnApplicationPause", true);
+            Assert.True(game.LifeServerSaw(serverMark, 5, " closed"));
+            Assert.Equal(0f, NetworkDataAcquisition.Progress);
+            GlobalContext.Current.SendMessage("OnApplicationPause", false);
+            Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
+            Assert.True(game.LifeBackHome());
+        }
+
+        // J47
+        [Fact]
+        public void FiveIdleMinutesLogTheGameOutUntilThePlayerComesBack()
+        {
+            Assert.True(game.LifeBackHome());
+            Assert.False(GlobalContext.Current.kickOutUser);
+            int serverMark = game.ServerLog.Length;
+            game.LifeIdleSeconds = 5 * 60 + 1;
+            Assert.True(game.Run(() => GameObject.Find("AFKCanvas") != null, 5));
+            Assert.False(GlobalContext.Current.LoginGame);
+            Assert.True(GlobalContext.Current.kickOutUser);
+            Assert.True(DisablePanel.Instance.gameObject.activeSelf);
+            Assert.True(game.LifeServerSaw(serverMark, 5, " closed"));
+
+            serverMark = game.ServerLog.Length;
+            game.LifeClickCanvasButton(GameObject.Find("AFKCanvas"));
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
+            Assert.True(game.LifeBackHome());
+            Assert.False(GlobalContext.Current.kickOutUser);
+            Assert.Null(GameObject.Find("AFKCanvas"));
+        }
+
+        // J47
+        [Fact]
+        public void ATouchOrAFightKeepsTheIdleTimerFromKicking()
+        {
+            Assert.True(game.LifeBackHome());
+            game.LifeIdleSeconds = 4 * 60;
+            Input.SetMouseButton(0, true, new Vector3(2, 2, 0));
+            game.Run(() => false, 0.1);
+            Input.SetMouseButton(0, false, new Vector3(200, 200, 0));
+            game.Run(() => false, 0.1);
+            Assert.True(game.LifeIdleSeconds < 1);
+
+            Islands.CurrentLanding = LandingType.Attack;
+            try
+            {
+                game.LifeIdleSeconds = 5 * 60 + 1;
+                game.Run(() => false, 0.3);
+                Assert.True(game.LifeIdleSeconds < 1);
+                Assert.True(GlobalContext.Current.LoginGame);
+                Assert.Null(GameObject.Find("AFKCanvas"));
+            }
+            finally
+            {
+                Islands.CurrentLanding = LandingType.Home;
+            }
+            Assert.True(game.LifeAtHome());
+        }
+
+        // J46
+        [Fact]
+        public void LoggingInOnAnotherDeviceKicksTheGameUntilThePlayerLogsInAgain()
+        {
+            Assert.True(game.LifeBackHome());
+            using (LifeClient other = game.LifeConnect())
+            {
+                Assert.Equal(0, (int)other.Login(game.LifeDataId)["ErrorCode"]);
+                Assert.True(game.Run(() => GameObject.Find("KickUserCanvas(Clone)") != null, 5));
+                Assert.True(GlobalContext.Current.kickOutUser);
+                Assert.True(DisablePanel.Instance.gameObject.activeSelf);
+
+                int serverMark = game.ServerLog.Length;
+                game.LifeClickCanvasButton(GameObject.Find("KickUserCanvas(Clone)"));
+                Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
+                Assert.True(game.LifeServerSaw(serverMark, 5, "notified KickUser"));
+                Assert.True(game.LifeBackHome());
+                Assert.False(GlobalContext.Current.kickOutUser);
+                Assert.False(DisablePanel.Instance != null && DisablePanel.Instance.gameObject.activeSelf);
+            }
+        }
+
+        // J40
+        [Fact]
+        public void TheGuideTakesThePlayersNameAndGoesOnToTheTower()
+        {
+            Assert.True(game.LifeBackHome());
+            Assert.False(NetworkDataAcquisition.LogonUserJson.UserBase.LeaderInfo.FirtLogin);
+            LeaderCanvas leader = Game.LifeFind<LeaderCanvas>();
+            if (leader == null)
+            {
+                // a reload hid the guide; the world map clears the shown guide and the home island shows it again
+                GlobalContext.Current.ShowLeaderType = LeaderType.None;
+                Assert.True(game.Run(() => Game.LifeFind<LeaderCanvas>() != null, 5));
+                leader = Game.LifeFind<LeaderCanvas>();
+            }
+            Assert.Equal(LeaderType.FirstLogin, GlobalContext.Current.ShowLeaderType);
+            int serverMark = game.ServerLog.Length;
+            for (int step = 0; step < 3; step++)
+            {
+                game.Run(() => leader.ButtonNext.interactable, 3);
+                leader.OnButtonNextClick();
+            }
+            Assert.True(game.Run(() => leader.InputName.activeSelf, 5));
+
+            leader.InputText.text = "   ";
+            game.Run(() => false, 0.1);
+            Assert.False(leader.InputButton.interactable);
+            leader.OnButtonCompleteInput();
+            Assert.True(leader.InputName.activeSelf);
+
+            leader.InputText.text = " Commander Lee ";
+            game.Run(() => false, 0.1);
+            Assert.True(leader.InputButton.interactable);
+            leader.OnButtonCompleteInput();
+            Assert.False(leader.InputName.activeSelf);
+            Assert.Equal("Commander Lee", NetworkDataAcquisition.LogonUserJson.UserBase.UserName);
+            Assert.True(game.LifeServerSaw(serverMark, 5, "EditPlayerName", "name Commander Lee"));
+            Assert.True(game.LifeServerSaw(serverMark, 5, " Leader ", "guide step FirtLogin done"));
+            Assert.Equal("Commander Lee", game.LifeStoredPlayer.NickName);
+            Assert.True(game.LifeStoredPlayer.LeaderInfo.FirtLogin);
+
+            game.Run(() => leader.ButtonNext.interactable, 3);
+            leader.OnButtonNextClick();
+            Assert.True(game.Run(() => leader == null, 3));
+            Assert.Equal(LeaderType.BuildTower, GlobalContext.Current.ShowLeaderType);
+            LeaderCanvas tower = Game.LifeFind<LeaderCanvas>();
+            Assert.NotNull(tower);
+            Assert.True(game.Run(() => tower.Description.text.Contains("Sniper Tower"), 3));
+            Assert.True(game.LifeAtHome());
+        }
+
+        // J45
+        [Fact]
+        public void RatingTheGameGivesFifteenDiamondsAtTheNextLogin()
+        {
+            Assert.True(game.LifeBackHome());
+            Assert.False(NetworkDataAcquisition.LogonUserJson.UserBase.RateUs);
+            int mark = game.LifeLogMark();
+
+            // the world map offers the rating after a resource island is freed (WorldSceneController.Start)
+            UnityEngine.Object.Instantiate(Resources.Load("Prefabs/New/RateCanvas"));
+            RatePanel.Instance.SetDisPanel(true);
+            game.Run(() => false, 0.1);
+            Assert.True(Islands.IslandsGestureDisabled);
+            Assert.True(DisablePanel.Instance.gameObject.activeSelf);
+            RatePanel.Instance.OnCancelClick();
+            game.Run(() => false, 0.1);
+            Assert.Null(Game.LifeFind<RatePanel>());
+            Assert.False(DisablePanel.Instance.gameObject.activeSelf);
+            Assert.False(PlayerPrefs.HasKey("Rate"));
+
+            UnityEngine.Object.Instantiate(Resources.Load("Prefabs/New/RateCanvas"));
+            RatePanel.Instance.SetDisPanel(true);
+            game.Run(() => false, 0.1);
+            RatePanel.Instance.RateGame();
+            Assert.Equal(1, PlayerPrefs.GetInt("Rate"));
+            Assert.True(game.LifeLogged("Application.OpenURL https://play.google.com/store/apps/details?id=com.drasavex.Strategy.DDay", mark));
+            Assert.False(DisablePanel.Instance.gameObject.activeSelf);
+
+            int serverMark = game.ServerLog.Length;
+            double diamonds = game.LifeStoredPlayer.Resource.Diamond;
+            game.LifePauseAndResume();
+            Assert.True(game.LifeServerSaw(serverMark, 30, " RateUs ", "rated, +15 diamonds"));
+            Assert.True(game.LifeBackHome());
+            Assert.Equal(diamonds + 15, game.LifeStoredPlayer.Resource.Diamond);
+            Assert.True(game.LifeStoredPlayer.RateUs);
+            Assert.Equal((int)diamonds + 15, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.True(NetworkDataAcquisition.LogonUserJson.UserBase.RateUs);
+            Assert.Equal(2, PlayerPrefs.GetInt("Rate"));
+        }
+
+        // J49
+        [Fact]
+        public void ATrackingRecordLeftFromBeforeIsSentAndForgotten()
+        {
+            Assert.True(game.LifeBackHome());
+            var record = new TrackData
+            {
+                tableName = "login",
+                args = new System.Collections.Generic.Dictionary<string, string> { { "UserId", game.LifeDataId }, { "Version", "1.2.4.0" } },
+                tryTime = 1
+            };
+            Persistence.Save("TrackData", new System.Collections.Generic.List<TrackData> { record });
+            // as at a start of the game: the queue is read from the saved records
+            typeof(TrackingHelper).GetField("trackDatas", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).SetValue(null, null);
+            int serverMark = game.ServerLog.Length;
+
+            GlobalContext.Current.SendMessage("UploadTrackingData");
+            Assert.True(game.LifeServerSaw(serverMark, 10, "tracking.example/v1/dday/login"));
+            string stored = System.IO.File.ReadAllText(System.IO.Path.Combine(game.Server.Settings.DataFolder, "tracking", "login.txt"));
+            Assert.Contains("UserId=" + game.LifeDataId, stored);
+            Assert.Empty(Persistence.Get<System.Collections.Generic.List<TrackData>>("TrackData"));
+
+            serverMark = game.ServerLog.Length;
+            GlobalContext.Current.SendMessage("UploadTrackingData");
+            game.Run(() => false, 1);
+            Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains("tracking.example"));
+        }
+
+        // J50
+        [Fact]
+        public void TheOnlineTimeCountsDownToTheTimeTheBaseCanBeAttacked()
+        {
+            Assert.True(game.LifeBackHome());
+            GlobalContext context = GlobalContext.Current;
+            try
+            {
+                context.TodayOnLineTime = 4 * 60 * 60 - 60 * 60;
+                game.Run(() => false, 1.5);
+                Assert.Equal(string.Empty, GlobalContext.FormatOnLineTimeText);
+
+                context.TodayOnLineTime = 4 * 60 * 60 - 10 * 60;
+                Assert.True(game.Run(() => GlobalContext.FormatOnLineTimeText.Length > 0, 3));
+                Assert.Equal(Formatter.TimeToString(4 * 60 * 60 - context.TodayOnLineTime), GlobalContext.FormatOnLineTimeText);
+                Assert.StartsWith("9m", GlobalContext.FormatOnLineTimeText);
+                Assert.True(game.Run(() => UserInfoPanel.Instance.TimeLabel.text == GlobalContext.FormatOnLineTimeText, 3));
+
+                context.TodayOnLineTime = 4 * 60 * 60 + 1;
+                Assert.True(game.Run(() => GlobalContext.TipsText.StartsWith("Your game can be interrupted by enemy attack for"), 3));
+                int midnight = (GlobalContext.ServerTime.UtcTimestamp / 86400 + 1) * 86400;
+                int left = midnight - GlobalContext.ServerTime.UtcTimestamp;
+                Assert.True(Math.Abs(TimeSpanOf(GlobalContext.FormatOnLineTimeText) - left) <= 60, GlobalContext.FormatOnLineTimeText);
+            }
+            finally
+            {
+                // the next login takes the server's count again
+                int serverMark = game.ServerLog.Length;
+                game.LifePauseAndResume();
+                Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", "online today"));
+                Assert.True(game.LifeBackHome());
+            }
+            string login = game.ServerLog.Last(l => l.Contains(" Login ") && l.Contains("online today"));
+            int online = int.Parse(login.Substring(login.IndexOf("online today ") + 13).Split(' ')[0]);
+            Assert.InRange(context.TodayOnLineTime, online, online + 5);
+        }
+
+        /// <summary>Seconds of a Formatter.TimeToString text ("3h 5m", "9m 58s", "40s").</summary>
+        private static int TimeSpanOf(string text)
+        {
+            int seconds = 0;
+            foreach (string part in text.Split(' '))
+            {
+                int n = int.Parse(new string(part.TakeWhile(char.IsDigit).ToArray()));
+                string unit = part.Substring(n.ToString().Length);
+                seconds += n * (unit == "d" ? 86400 : unit == "h" ? 3600 : unit == "m" ? 60 : 1);
+            }
+            return seconds;
+        }
+
+        // J51
+        [Fact]
+        public void QuittingSchedulesTheUpgradeNoticeAndTheNextLoginClearsIt()
+        {
+            Assert.True(game.LifeBackHome());
+            // a building with a level above its own, as it is while it upgrades
+            FacilityJson building = NetworkDataAcquisition.LogonUserJson.Buildings.Facilitys
+                .First(f => !f.IsBuilding && !f.IsUpgrading && f.Level < NetworkDataAcquisition.BuildingsConfigs[f.Type].Levels.Count());
+            BuildingsConfig config = NetworkDataAcquisition.BuildingsConfigs[building.Type];
+            int now = GlobalContext.ServerTime.UtcTimestamp, begun = building.BeginUpgradeTime;
+            PlayerPrefs.SetString("PeriodicMessage", string.Empty);
+            int quits = 0;
+            EventHandler notifier = (sender, e) => quits++;
+            try
+            {
+                building.IsUpgrading = true;
+                building.BeginUpgradeTime = now - 10;
+                GlobalContext.Current.OnQuit(null, EventArgs.Empty);
+                Assert.Equal(string.Empty, PlayerPrefs.GetString("PeriodicMessage"));
+
+                // the platform's notifier listens for the quit
+                GlobalContext.Current.QuitEvent += notifier;
+                GlobalContext.Current.OnQuit(null, EventArgs.Empty);
+                Assert.Equal(1, quits);
+            }
+            finally
+            {
+                GlobalContext.Current.QuitEvent -= notifier;
+                building.IsUpgrading = false;
+                building.BeginUpgradeTime = begun;
+            }
+            string[] message = PlayerPrefs.GetString("PeriodicMessage").Split('_');
+            Assert.Equal(new[] { "Hint", "Upgrade " + config.Name + " completed" }, message.Take(2));
+            int upgradeTime = config.Levels[building.Level].UpgradeTime;
+            var due = new DateTime(long.Parse(message[2]) * 1000);
+            Assert.InRange((due - DateTime.Now).TotalSeconds, 60 + upgradeTime - 10 - 5, 60 + upgradeTime - 10 + 1);
+
+            int serverMark = game.ServerLog.Length;
+            game.LifePauseAndResume();
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login "));
+            Assert.True(game.LifeBackHome());
+            Assert.Equal(string.Empty, PlayerPrefs.GetString("PeriodicMessage"));
+        }
+
+        // J46
+        [Fact]
+        public void ALostConnectionIsMadeAgainOnceInPlaceThenByReloading()
+        {
+            Assert.True(game.LifeBackHome());
+            GlobalContext.Current.tryconnect = false;
+            int mark = game.LifeLogMark(), serverMark = game.ServerLog.Length;
+            game.LifeRestartServer();
+            Assert.True(game.LifeServerSaw(serverMark, 10, " Login ", game.LifeDataId));
+            Assert.True(game.LifeBackHome());
+            Assert.True(GlobalContext.Current.tryconnect);
+            Assert.DoesNotContain(game.LifeLogSince(mark), l => l.Contains("Loading scene Loading"));
+
+            serverMark = game.ServerLog.Length;
+            game.LifeRestartServer();
+            Assert.True(game.LifeWarned("You have lost connection with the server."));
+            Assert.True(game.LifeLogged("Loading scene Loading", mark));
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
+            Assert.True(game.LifeBackHome());
+        }
+
+        // J46
+        [Fact]
+        public void ARefusedLoginAfterAReconnectShowsTheTimeOutCanvas()
+        {
+            Assert.True(game.LifeBackHome());
+            GlobalContext.Current.tryconnect = false;
+            int serverMark = game.ServerLog.Length;
+            game.Server.Settings.MinClientVersion = "9";
+            try
+            {
+                game.LifeRestartServer();
+                Assert.True(game.LifeServerSaw(serverMark, 10, " Login ", "older than 9"));
+                Assert.True(game.Run(() => GameObject.Find("ConnectionTimeoutCanvas(Clone)") != null, 5));
+                Assert.True(DisablePanel.Instance.gameObject.activeSelf);
+            }
+            finally
+            {
+                game.Server.Settings.MinClientVersion = string.Empty;
+            }
+            serverMark = game.ServerLog.Length;
+            game.LifeClickCanvasButton(GameObject.Find("ConnectionTimeoutCanvas(Clone)"));
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
+            Assert.True(game.LifeBackHome());
+            Assert.False(DisablePanel.Instance.gameObject.activeSelf);
+        }
+
+        // J46
+        [Fact]
+        public void ARefusedCommandLogsOutAndShowsTheTimeOutCanvas()
+        {
+            Assert.True(game.LifeBackHome());
+            int serverMark = game.ServerLog.Length;
+            OnlineActionHelper.CollectIslandDiamond("Island_2", 5);
+            Assert.True(game.LifeServerSaw(serverMark, 5, "CollectIslandDiamond", "is not a diamond point"));
+            Assert.True(game.LifeServerSaw(serverMark, 5, " Logout "));
+            Assert.True(game.Run(() => GameObject.Find("ConnectionTimeoutCanvas(Clone)") != null, 6));
+            Assert.True(DisablePanel.Instance.gameObject.activeSelf);
+
+            serverMark = game.ServerLog.Length;
+            game.LifeClickCanvasButton(GameObject.Find("ConnectionTimeoutCanvas(Clone)"));
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
+            Assert.True(game.LifeBackHome());
+        }
+
+        // J46
+        [Fact]
+        public void AnAttackOnTheBaseKicksTheGameUntilTheCombatEnds()
+        {
+            Assert.True(game.LifeBackHome());
+            int playerId = NetworkDataAcquisition.LogonUserJson.Id;
+            using (LifeClient attacker = game.LifeConnect())
+            {
+                Assert.Equal(0, (int)attacker.Login("life-attacker")["ErrorCode"]);
+                for (int i = 0; i < 20 && (int)attacker.Send(DDayCommand.RefreshEnemyPlayer, new { IslandId = "Island_3" })["Result"]["Item2"]["Owner"] != playerId; i++)
+                {
+                }
+                Assert.Equal(playerId, game.Server.World.Player("life-attacker").Islands["Island_3"].Owner);
+
+                int serverMark = game.ServerLog.Length;
+                string combat;
+                game.Server.Settings.DailyOnlineAllowance = 0;
+                try
+                {
+                    var begun = attacker.Send(DDayCommand.BeginIslandCombat, new { IslandId = "Island_3" });
+                    Assert.Equal(0, (int)begun["ErrorCode"]);
+                    combat = (string)begun["Result"]["CurrentCombat"]["Id"];
+                }
+                finally
+                {
+                    game.Server.Settings.DailyOnlineAllowance = 4 * 60 * 60;
+                }
+                Assert.True(game.LifeServerSaw(serverMark, 5, "notified KickedByAttacked"));
+                Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
+                Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", "base under attack"));
+                Assert.True(game.Run(() => Game.LifeFind<Loading>() != null && Game.LifeFind<Loading>().BeAttackObj.activeSelf, 5));
+
+                serverMark = game.ServerLog.Length;
+                Assert.Equal(0, (int)attacker.Send(DDayCommand.EndIslandCombat, new { CombatId = combat, Result = false })["ErrorCode"]);
+                Assert.True(game.LifeServerSaw(serverMark, 5, "notified CombatEnd"));
+                Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId, "online today"));
+                Assert.True(game.LifeBackHome());
+                Assert.False(GlobalContext.Current.kickOutUser);
+            }
+        }
+
+        // J48
+        [Fact]
+        public void AResourceIslandComingInTheRadarsReachGetsItsEnemy()
+        {
+            Assert.True(game.LifeBackHome());
+            MapIslandsInfo gold = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == "Island_2");
+            Assert.True(gold.LimitLevel <= NetworkDataAcquisition.LogonUserJson.Radar);
+            // the island as it was while the radar was below its level
+            gold.UnLock = false;
+            int serverMark = game.ServerLog.Length;
+            GlobalContext.Current.InvadeIslands();
+            Assert.True(game.LifeServerSaw(serverMark, 5, "UserData/" + game.LifeDataId + "_Island_2"));
+            Assert.True(game.LifeServerSaw(serverMark, 5, "RefreshEnemyPlayer", "Island_2: resource NPC step"));
+            Assert.True(game.Run(() => gold.UnLock, 5));
+
+            Island stored = game.LifeStoredPlayer.Islands["Island_2"];
+            Assert.Equal(-1, stored.Owner);
+            Assert.Equal(OwnerType.NormalAI, gold.OwnerType);
+            Assert.Equal(stored.ResourceStep, gold.ResourceStep);
+            Assert.Equal("resource" + (int)BaseType.Gold + "_" + stored.ResourceStep, gold.InvadePlayerId);
+            Assert.Equal((int)stored.InvadeTime, gold.InvadedTime);
+        }
+
+        // J48
+        [Fact]
+        public void FromLevelFiveOtherPlayersTakeFreeIslandsEveryTwentyMinutes()
+        {
+            Assert.True(game.LifeBackHome());
+            UserBase user = NetworkDataAcquisition.LogonUserJson.UserBase;
+            int level = user.Level, now = GlobalContext.ServerTime.UtcTimestamp;
+            int serverMark = game.ServerLog.Length;
+            using (LifeClient enemy = game.LifeConnect())
+            {
+                Assert.Equal(0, (int)enemy.Login("life-enemy")["ErrorCode"]);
+            }
+            try
+            {
+                user.LastInvadeTime = now - 100 * 20 * 60;
+                GlobalContext.Current.Invade();
+                Assert.InRange(user.LastInvadeTime, now, now + 2);
+                game.Run(() => false, 0.5);
+                Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains("RefreshEnemyPlayer"));
+
+                var free = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos
+                    .Where(i => i.BaseType == BaseType.FreeIsland && i.OwnerType == OwnerType.User && i.LimitLevel <= 5).ToList();
+                Assert.NotEmpty(free);
+                int logs = user.ActiveLogBox.Count;
+                user.Level = 5;
+                user.LastInvadeTime = now - 100 * 20 * 60;
+                GlobalContext.Current.Invade();
+                Assert.True(game.LifeServerSaw(serverMark, 5, "RefreshEnemyPlayer", "player "));
+                Assert.True(game.Run(() => free.Any(i => i.OwnerType == OwnerType.OtherPlayer && i.InvadeId > 0), 5));
+                MapIslandsInfo taken = free.First(i => i.OwnerType == OwnerType.OtherPlayer && i.InvadeId > 0);
+                Assert.NotEqual(NetworkDataAcquisition.LogonUserJson.Id, taken.InvadeId);
+                Assert.Equal(game.Server.World.PlayerById(taken.InvadeId).DataId, taken.InvadePlayerId);
+                Assert.Contains(user.ActiveLogBox.Skip(logs), l => l.Type == ActiveLogType.LostFreeIsland && l.IslandID == taken.IslandId);
+                Assert.InRange(user.LastInvadeTime, now, now + 5);
+            }
+            finally
+            {
+                user.Level = level;
+            }
+            // nothing of it was stored: the next login shows the islands as the server keeps them
+            game.LifePauseAndResume();
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
+            Assert.True(game.LifeBackHome());
+            Assert.Contains(NetworkDataAcquisition.LogonUserJson.MapIslandsInfos, i => i.IslandId == "Island_3" && i.OwnerType == OwnerType.User);
+        }
+
+        // J48
+        [Fact]
+        public void FromLevelFourDrTerrorShowsOnHisIsland()
+        {
+            Assert.True(game.LifeBackHome());
+            UserBase user = NetworkDataAcquisition.LogonUserJson.UserBase;
+            MapIslandsInfo doctor = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.BaseType == BaseType.DoctorAI);
+            OwnerType before = doctor.OwnerType;
+            int level = user.Level, serverMark = game.ServerLog.Length;
+            GlobalContext.Current.RefreshDrIsland();
+            Assert.True(game.LifeServerSaw(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
+            game.Run(() => false, 0.3);
+            Assert.Equal(before, doctor.OwnerType);
+            try
+            {
+                user.Level = 4;
+                serverMark = game.ServerLog.Length;
+                GlobalContext.Current.RefreshDrIsland();
+                Assert.True(game.LifeServerSaw(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
+                Assert.True(game.Run(() => doctor.OwnerType == OwnerType.DrAI, 5));
+                int step = game.Server.World.Meta(game.LifeDataId).DrStep;
+                Assert.Equal(step, doctor.InvadeId);
+                Assert.Equal(step, user.BossLevel);
+                Assert.False(string.IsNullOrEmpty(doctor.InvadeName));
+                Assert.NotNull(doctor.CurrentLoot);
+            }
+            finally
+            {
+                user.Level = level;
+            }
+            serverMark = game.ServerLog.Length;
+            game.LifePauseAndResume();
+            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
+            Assert.True(game.LifeBackHome());
+        }
+    }
+}
