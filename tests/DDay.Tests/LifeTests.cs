@@ -462,8 +462,10 @@ namespace DDay.Tests
                 building.IsUpgrading = false;
                 building.BeginUpgradeTime = begun;
             }
-            string[] message = PlayerPrefs.GetString("PeriodicMessage").Split('_');
-            Assert.Equal(new[] { "Hint", "Upgrade " + config.Name + " completed" }, message.Take(2));
+            string[] message = PlayerPrefs.GetString("PeriodicMessage").Split('-').Select(m => m.Split('_'))
+                .FirstOrDefault(m => m[1] == "Upgrade " + config.Name + " completed");
+            Assert.NotNull(message);
+            Assert.Equal("Hint", message[0]);
             int upgradeTime = config.Levels[building.Level].UpgradeTime;
             var due = new DateTime(long.Parse(message[2]) * 1000);
             Assert.InRange((due - DateTime.Now).TotalSeconds, 60 + upgradeTime - 10 - 5, 60 + upgradeTime - 10 + 1);
@@ -616,17 +618,26 @@ namespace DDay.Tests
             {
                 Assert.Equal(0, (int)enemy.Login("life-enemy")["ErrorCode"]);
             }
+            // the islands around the player, all freed (none of it is stored: the next login shows them as the server keeps them)
+            var free = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos
+                .Where(i => i.BaseType == BaseType.FreeIsland && i.OwnerType != OwnerType.BossAI && i.LimitLevel <= 5).ToList();
+            Assert.NotEmpty(free);
+            foreach (MapIslandsInfo island in free)
+            {
+                island.OwnerType = OwnerType.User;
+                island.InvadeId = 0;
+            }
+            var stored = free.ToDictionary(i => i.IslandId, i => IslandTable(i.IslandId));
             try
             {
+                user.Level = 4;
                 user.LastInvadeTime = now - 100 * 20 * 60;
                 GlobalContext.Current.Invade();
                 Assert.InRange(user.LastInvadeTime, now, now + 2);
                 game.Run(() => false, 0.5);
                 Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains("RefreshEnemyPlayer"));
+                Assert.All(free, i => Assert.Equal(OwnerType.User, i.OwnerType));
 
-                var free = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos
-                    .Where(i => i.BaseType == BaseType.FreeIsland && i.OwnerType == OwnerType.User && i.LimitLevel <= 5).ToList();
-                Assert.NotEmpty(free);
                 int logs = user.ActiveLogBox.Count;
                 user.Level = 5;
                 user.LastInvadeTime = now - 100 * 20 * 60;
@@ -643,11 +654,20 @@ namespace DDay.Tests
             {
                 user.Level = level;
             }
-            // nothing of it was stored: the next login shows the islands as the server keeps them
+            Assert.All(free, i => Assert.Equal(stored[i.IslandId], IslandTable(i.IslandId)));
             game.LifePauseAndResume();
             Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
             Assert.True(game.LifeBackHome());
-            Assert.Contains(NetworkDataAcquisition.LogonUserJson.MapIslandsInfos, i => i.IslandId == "Island_3" && i.OwnerType == OwnerType.User);
+        }
+
+        /// <summary>The owner the server keeps for an island of the player's map, or null when its table lacks it.</summary>
+        private int? IslandTable(string islandId)
+        {
+            lock (game.Server.World.Sync)
+            {
+                Island island;
+                return game.LifeStoredPlayer.Islands.TryGetValue(islandId, out island) ? island.Owner : (int?)null;
+            }
         }
 
         // J48
