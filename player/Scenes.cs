@@ -48,6 +48,7 @@ namespace DDay.Player
                     break;
                 case "WorldMap2D":
                     WorldMap();
+                    new GameObject("AndroidManager").AddComponent<AndroidManager>();
                     break;
             }
         }
