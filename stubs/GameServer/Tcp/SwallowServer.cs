@@ -23,6 +23,7 @@ namespace DDay.Server
         TcpListener _listener;
         Thread _acceptThread;
         readonly List<SwallowConnection> _connections = new List<SwallowConnection>();
+        readonly List<Thread> _readers = new List<Thread>();
         int _nextConnection;
         volatile bool _stopping;
 
@@ -65,6 +66,8 @@ namespace DDay.Server
                     _connections.Add(connection);
                 _log(string.Format("tcp #{0} connected from {1}", connection.Number, socket.RemoteEndPoint));
                 var thread = new Thread(() => ReadLoop(connection)) { IsBackground = true, Name = "tcp-" + connection.Number };
+                lock (_readers)
+                    _readers.Add(thread);
                 thread.Start();
             }
         }
@@ -134,6 +137,11 @@ namespace DDay.Server
                 open = _connections.ToArray();
             foreach (var connection in open)
                 connection.Close();
+            Thread[] readers;
+            lock (_readers)
+                readers = _readers.ToArray();
+            foreach (var reader in readers)
+                reader.Join(TimeSpan.FromSeconds(5));
         }
     }
 
