@@ -440,7 +440,8 @@ namespace UnityEngine
                 object current = f.GetValue(c);
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (current as Object != null) continue;
+                    // the Inspector cannot wire a hidden field: the scene leaves it empty
+                    if (current as Object != null || f.IsDefined(typeof(HideInInspector))) continue;
                     object value = Placeholder(c, f.Name, ft);
                     if (value != null) f.SetValue(c, value);
                 }

@@ -78,8 +78,9 @@ namespace UnityEngine
 
         /// <summary>
         /// A prefab file names, one a line, what the prefab holds: `Script` (a script on its root),
-        /// `Child/Path: Script` (a child object, with a script or none) and `Script.field = Prefabs/Path`
-        /// (a reference to another prefab). Lines starting with # are comments.
+        /// `Child/Path: Script` (a child object, with a script or none), `Script.field = Prefabs/Path`
+        /// (a reference to another prefab) and `Script.field = N blank` (an array field of N blank assets, as
+        /// the frames of a sprite animation). Lines starting with # are comments.
         /// </summary>
         private static GameObject LoadPrefab(string name, string[] lines)
         {
@@ -108,6 +109,19 @@ namespace UnityEngine
                     Component owner = go.GetComponentsInChildren(typeof(Component), true).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot) || c.GetType().FullName == target.Substring(0, dot));
                     var field = owner?.GetType().GetField(target.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                     if (field == null) throw new InvalidOperationException("prefab " + name + " links an unknown field " + target);
+                    string[] blank = parts[1].Trim().Split(' ');
+                    if (blank.Length == 2 && blank[1] == "blank" && int.TryParse(blank[0], out int count) && field.FieldType.IsArray)
+                    {
+                        var assets = Array.CreateInstance(field.FieldType.GetElementType(), count);
+                        for (int i = 0; i < count; i++)
+                        {
+                            var asset = (Object)Activator.CreateInstance(field.FieldType.GetElementType());
+                            asset.name = field.Name + i;
+                            assets.SetValue(asset, i);
+                        }
+                        field.SetValue(owner, assets);
+                        continue;
+                    }
                     var linked = (GameObject)Load(parts[1].Trim(), typeof(GameObject));
                     field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)linked : linked.GetComponent(field.FieldType));
                 }
