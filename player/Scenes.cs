@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 
 namespace DDay.Player
 {
@@ -38,20 +40,167 @@ namespace DDay.Player
                     break;
                 case "newplayerbase":
                 case "newnpcbase":
-                    Island(name);
+                    GameObject island = Island(name);
+                    if (Islands.CurrentLanding != LandingType.Home) Battle(island);
                     break;
             }
         }
 
-        /// <summary>The island terrain: its root, named as the scene, with the landing points.</summary>
-        private static void Island(string name)
+        /// <summary>The island terrain: its root, named as the scene, with the landing points on its south shore.</summary>
+        private static GameObject Island(string name)
         {
             var island = new GameObject(name);
             GameObject startPoint = Child(island, "StartPoint");
             for (int i = 0; i < 3; i++)
             {
-                Child(Child(startPoint, "Point" + i), "Sand").AddComponent<SpriteRenderer>();
+                GameObject point = Child(startPoint, "StartPoint" + (i + 1));
+                point.transform.position = new Vector3(10f + 15f * i, 0f, 4f);
+                Child(point, "Sand").AddComponent<SpriteRenderer>();
             }
+            return island;
+        }
+
+        /// <summary>
+        /// Where the battle grid (GridCoordinate, 130 x 105 cells of half a unit, z going south) starts: its frame is
+        /// also the one of the island's BuildingLayer and of the troops and bullets, so that the buildings of the
+        /// island table (0..50 on x and z) fall inside it.
+        /// </summary>
+        private static readonly Vector3 GridOrigin = new Vector3(-7.5f, 0f, 51.25f);
+
+        /// <summary>
+        /// An attack, replay, scout or visit on the island (Islands.CurrentLanding): the shores and the island ground
+        /// take the taps, the island's BuildingLayer holds the buildings and the gunboat's berths, the camera above
+        /// shows it all, the battle's managers and "Main" with the scene's script (DetectScene, ResourceIslandScene
+        /// or AttackScene) and its battle UI.
+        /// </summary>
+        private static void Battle(GameObject island)
+        {
+            foreach (Transform point in island.transform.Find("StartPoint"))
+            {
+                point.gameObject.AddComponent<BoxCollider>().size = new Vector3(12f, 1f, 2f);
+            }
+            GameObject ground = Child(island, "IslandCollider");
+            ground.transform.position = new Vector3(25f, -0.5f, 27f);
+            ground.AddComponent<BoxCollider>().size = new Vector3(50f, 1f, 46f);
+            GameObject buildingLayer = Child(island, "BuildingLayer");
+            buildingLayer.transform.position = GridOrigin;
+            GameObject shipPoint = Child(buildingLayer, "ShipPoint");
+            Child(shipPoint, "WarPlayerShipPoint").transform.position = new Vector3(5f, 0f, 2f);
+            Child(shipPoint, "WarNpcShipPoint").transform.position = new Vector3(45f, 0f, 2f);
+
+            GameObject camera = MainCamera();
+            camera.transform.position = new Vector3(25f, 60f, 25f);
+            camera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+            camera.AddComponent<Islands>().BuildingLayer = buildingLayer;
+            new GameObject("TroopRoot").transform.position = GridOrigin;
+            new GameObject("BulletRoot").transform.position = GridOrigin;
+            var grid = new GameObject("GridCoordinate");
+            grid.transform.position = GridOrigin;
+            grid.AddComponent<GridCoordinate>();
+
+            new GameObject("FrameManager").AddComponent<FrameManager>();
+            new GameObject("BattleManager").AddComponent<BattleManager>();
+            new GameObject("ReplayCommondFactory").AddComponent<ReplayCommondFactory>();
+            new GameObject("SpecialGameObjects").AddComponent<SpecialGameObjects>();
+            new GameObject("BuildingManager").AddComponent<BuildingManager>();
+            new GameObject("BoundManager").AddComponent<BoundManager>();
+            new GameObject("PathMatrixGenerator").AddComponent<PathMatrixGenerator>();
+            new GameObject("NavPathFinder").AddComponent<NavPathFinder>();
+            new GameObject("MathManager").AddComponent<MathManager>();
+            new GameObject("TroopFactory").AddComponent<TroopFactory>();
+            new GameObject("BulletFactory").AddComponent<BulletFactory>();
+            new GameObject("TroopDeadEffectFactory").AddComponent<TroopDeadEffectFactory>();
+
+            GameObject uiRoot = UIRoot();
+            uiRoot.AddComponent<CommonRoot>();
+            uiRoot.AddComponent<DynamicPanelController>();
+            new GameObject("EventSystem").AddComponent<EventSystem>();
+            BattleMain();
+        }
+
+        /// <summary>"Main": the scene's script with the battle UI it is wired to.</summary>
+        private static void BattleMain()
+        {
+            var main = new GameObject("Main");
+            AttackScene scene;
+            switch (Islands.CurrentLanding)
+            {
+                case LandingType.Detect:
+                case LandingType.VisitPlayer:
+                    scene = (AttackScene)main.AddComponent("DetectScene");
+                    break;
+                case LandingType.Resource:
+                    scene = main.AddComponent<ResourceIslandScene>();
+                    break;
+                default:
+                    scene = main.AddComponent<AttackScene>();
+                    break;
+            }
+            GameObject attackLayer = Child(main, "AttackLayer");
+            scene.AttackLayer = attackLayer.AddComponent<Canvas>();
+            attackLayer.AddComponent<GraphicRaycaster>();
+            scene.BtnRetreat = UguiButton(attackLayer, "BtnRetreat", "T");
+            scene.ArmyButtons = new List<Button>();
+            for (int i = 0; i < 8; i++)
+            {
+                scene.ArmyButtons.Add(UguiButton(attackLayer, "ArmyButton" + i, "ITIT"));
+            }
+            scene.WeaponButtons = new List<Button>();
+            for (int i = 0; i < 6; i++)
+            {
+                scene.WeaponButtons.Add(UguiButton(attackLayer, "WeaponButton" + i, "IIT"));
+            }
+            scene.TotalEnergyBackground = new List<Image>();
+            for (int i = 0; i < 2; i++)
+            {
+                GameObject energy = Child(attackLayer, "TotalEnergyBackground" + i);
+                scene.TotalEnergyBackground.Add(energy.AddComponent<Image>());
+                Child(energy, "Text").AddComponent<Text>();
+            }
+            scene.ArmyIcons = new List<Sprite>();
+            for (int i = 0; i < 6; i++)
+            {
+                scene.ArmyIcons.Add(new Sprite { name = "ArmyIcon" + i });
+            }
+            GameObject ripple = Child(main, "EffectRipple");
+            ripple.AddComponent<NcSpriteAnimation>();
+            ripple.SetActive(false);
+            scene.EffectRipple = ripple;
+
+            GameObject gameOver = Child(main, "GameOverLayer");
+            gameOver.SetActive(false);
+            scene.GameOverLayer = gameOver.AddComponent<Canvas>();
+            var result = gameOver.AddComponent<GameOverScene>();
+            result.Btn_Return = UguiButton(gameOver, "Btn_Return", "T");
+            result.ResourcesList = new List<Image>();
+            result.ResourceLabeList = new List<Text>();
+            for (int i = 0; i < 15; i++)
+            {
+                GameObject resource = Child(gameOver, "Resource" + i);
+                result.ResourcesList.Add(resource.AddComponent<Image>());
+                result.ResourceLabeList.Add(Child(resource, "Text").AddComponent<Text>());
+            }
+            result.TroopsList = new List<Image>();
+            result.TroopsLabeList = new List<Text>();
+            for (int i = 0; i < 6; i++)
+            {
+                GameObject troop = Child(gameOver, "Troop" + i);
+                result.TroopsList.Add(troop.AddComponent<Image>());
+                result.TroopsLabeList.Add(Child(troop, "Text").AddComponent<Text>());
+            }
+        }
+
+        /// <summary>A UGUI button with its image and children, one for each letter: I an image, T a label.</summary>
+        private static Button UguiButton(GameObject parent, string name, string children)
+        {
+            GameObject go = Child(parent, name);
+            go.AddComponent<Image>();
+            for (int i = 0; i < children.Length; i++)
+            {
+                if (children[i] == 'I') Child(go, "Image" + i).AddComponent<Image>();
+                else Child(go, "Text" + i).AddComponent<Text>();
+            }
+            return go.AddComponent<Button>();
         }
 
         private static GameObject MainCamera()

@@ -215,13 +215,20 @@ public class InteractController : MonoBehaviour
         }
 
         Prefab = (GameObject)Instantiate(Resources.Load<GameObject>(prefabPath));
-        Prefab.name = "model";
+        // the battle finds a landing craft's body and shadow under "Model", the gunboat's body under "model"
+        Prefab.name = Properties.Type == TypeManager.LandingCraft ? "Model" : "model";
         Prefab.layer = gameObject.layer;
         Prefab.transform.parent = transform;
         Prefab.transform.localPosition = Vector3.zero;
         if (Prefab.GetComponent<BoxCollider>() == null)
         {
             Prefab.AddComponent<BoxCollider>().size = Vector3.one * Properties.Size;
+        }
+        Transform role = Prefab.transform.Find("Role");
+        if (role != null)
+        {
+            // a tower's gunner stands on the building beside the model
+            role.parent = transform;
         }
         if (Prefab.transform.childCount == 0)
         {
