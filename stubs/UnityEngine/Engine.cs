@@ -96,7 +96,17 @@ namespace UnityEngine
             Time.realtimeSinceStartup = (float)(now - startTime).TotalSeconds;
             Time.frameCount = Frame;
 
-            while (posted.TryDequeue(out Action action)) action();
+            while (posted.TryDequeue(out Action action))
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             List<MonoBehaviour> behaviours = ActiveBehaviours();
             foreach (MonoBehaviour b in behaviours)
             {

@@ -1603,10 +1603,13 @@ public class AttackScene : MonoBehaviour
 				OnlineActionHelper.Leader("LeadWar");
 			}
 
-			_rewards.Gold += (int)GlobalContext.Current.Plunder.GainResource.Gold;
-			_rewards.Wood += (int)GlobalContext.Current.Plunder.GainResource.Wood;
-			_rewards.Stone += (int)GlobalContext.Current.Plunder.GainResource.Stone;
-			_rewards.Iron += (int)GlobalContext.Current.Plunder.GainResource.Steel;
+			if (BattleManager.Instance.mode != LandingType.Replay)//回放没有奖励
+			{
+				_rewards.Gold += (int)GlobalContext.Current.Plunder.GainResource.Gold;
+				_rewards.Wood += (int)GlobalContext.Current.Plunder.GainResource.Wood;
+				_rewards.Stone += (int)GlobalContext.Current.Plunder.GainResource.Stone;
+				_rewards.Iron += (int)GlobalContext.Current.Plunder.GainResource.Steel;
+			}
 			int facilityAliveCount = 0;
 			if (isSuccess)
 			{

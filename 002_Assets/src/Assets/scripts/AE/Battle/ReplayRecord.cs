@@ -25,12 +25,12 @@ public class ReplayRecord
     private bool isRecording;
 
     /// <summary>
-    /// 开始录像并开战：重置战斗帧，开战指令记为第一条
+    /// 开始录像并开战：记下开战时的战斗数据（战斗中部队阵亡会减少进攻方的兵力），重置战斗帧，开战指令记为第一条
     /// </summary>
     public void BeginBattle(BattleData battleData, int utcTime)
     {
         replayData = new BattleReplayData();
-        replayData.battleData = battleData;
+        replayData.battleData = JsonHelper.ToObjects<BattleData>(JsonHelper.ToString(battleData));
         replayData.utcTime = utcTime;
         BattleManager.Instance.replayData = replayData;
         isRecording = true;

@@ -1,0 +1,195 @@
+using System.Linq;
+using DDay.Server;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace DDay.Tests
+{
+    [Collection("Game")]
+    public class BattleTests
+    {
+        private readonly Game game;
+
+        public BattleTests(Game game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>Taps the shore of the first landing point: the selected landing craft sails there.</summary>
+        private void DeployOnTheShore()
+        {
+            game.Tap(GameObject.Find("StartPoint1").transform.position);
+        }
+
+        private CombatRecord Combat(string id)
+        {
+            lock (game.Server.World.Sync) return game.Server.World.Combat(id);
+        }
+
+        [Fact]
+        public void AttackBeginsTheCombatAndLandsOnTheIslandWithTheAttackersShips()
+        {
+            Assert.True(game.Started);
+            int gold = NetworkDataAcquisition.LogonUserJson.UserBase.Gold;
+            int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[NetworkDataAcquisition.LogonUserJson.UserBase.Level - 1].AttackCost;
+
+            Assert.True(game.StartBattle(5));
+
+            Assert.True(game.ServerSaw("BeginIslandCombat"));
+            CombatRecord combat = Combat(AttackScene.CombatID);
+            Assert.NotNull(combat);
+            Assert.Equal(Game.BattleIsland, combat.IslandId);
+            Assert.Equal(gold - cost, NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
+            Assert.Equal("newnpcbase", Application.loadedLevelName);
+            var defences = PublicData.Facilitys.Select(f => f.CoreData.Type).OrderBy(t => t).ToArray();
+            Assert.Equal(new[] { TypeManager.Headquarters, TypeManager.Residence, TypeManager.SniperTower, TypeManager.MachineGun }.OrderBy(t => t), defences);
+            LandingBehavior.BattleShip ship = Assert.Single(AttackScene.Current.BattleShips);
+            Assert.Equal(5, ship.ArmyCount);
+            Assert.Equal(TypeManager.Infantry, ship.ArmyType);
+            Assert.False(ship.IsLanched);
+            Assert.True(AttackScene.Current.TotalEnergy > 0);
+            Assert.True(game.ReturnHomeFromBattle());
+        }
+    
+
+        [Fact]
+        public void DeployedTroopsLandFromTheCraftAndFightTheDefencesThatFireBack()
+        {
+            Assert.True(game.StartBattle(5));
+            AttackScene scene = AttackScene.Current;
+
+            DeployOnTheShore();
+
+            Assert.True(scene.BattleShips[0].IsLanched);
+            Assert.True(game.RunBattle(() => BattleManager.Instance.DeployTroops.Count == 5, 10));
+            TroopProperties troop = BattleManager.Instance.DeployTroops[0];
+            Assert.NotNull(troop.GetComponent("RifleManAttack"));
+            Assert.NotNull(troop.GetComponent("RifleManBattleAI"));
+            Vector3 landed = troop.transform.position;
+            Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
+            Assert.NotEqual(landed, troop.transform.position);
+            Assert.Contains(BattleManager.Instance.DeployTroops, t => t.IsDead);
+            Assert.Contains(PublicData.Facilitys, f => f.CoreData.Type == TypeManager.Headquarters && f.IsDead);
+            Assert.True(game.Run(() => scene.GameOverLayer.gameObject.activeSelf, 10));
+            Assert.True(game.ReturnHomeFromBattle());
+        }
+
+        [Fact]
+        public void AWonBattleEndsTheCombatWithItsLossesAndRewardsAndStoresItsReplay()
+        {
+            int medal = NetworkDataAcquisition.LogonUserJson.UserBase.Medal;
+            Assert.True(game.StartBattle(5));
+            AttackScene scene = AttackScene.Current;
+            string combatId = AttackScene.CombatID;
+            int plunderMedal = Combat(combatId).Plunder.Medal;
+            DeployOnTheShore();
+            Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
+            int dead = BattleManager.Instance.DeployTroops.Count(t => t.IsDead);
+
+            Assert.True(game.ServerSaw("EndIslandCombat flag"));
+            Assert.True(game.ServerSaw("stored Replays/" + combatId));
+            CombatRecord combat = Combat(combatId);
+            Assert.True(combat.Ended);
+            Assert.True(combat.Result);
+            Assert.Equal(dead, combat.LostForce["LandingCraft#1"]);
+            Assert.Equal(5 - dead, game.ServerPlayer.LandingCrafts[0].ReadyCount);
+            Assert.Equal(5 - dead, NetworkDataAcquisition.LogonUserJson.Troops.AvailableTroops[0].Amount);
+            Assert.True(NetworkDataAcquisition.LogonUserJson.UserBase.Medal >= medal + plunderMedal);
+            Assert.Equal(IslandTable.OwnOwner, game.ServerPlayer.Islands[Game.BattleIsland].Owner);
+            Assert.Equal(OwnerType.User, NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == Game.BattleIsland).OwnerType);
+            Assert.True(game.Run(() => scene.GameOverLayer.GetComponent<GameOverScene>().Btn_Return.gameObject.activeSelf, 5));
+            Assert.Equal(GameOverScene.ResultType.Success, scene.GameOverLayer.GetComponent<GameOverScene>().Result);
+            Assert.True(game.ReturnHomeFromBattle());
+        }
+
+        [Fact]
+        public void AReplayDownloadsTheBattleAndPlaysItAgainTheSameWay()
+        {
+            Assert.True(game.StartBattle(5));
+            AttackScene scene = AttackScene.Current;
+            string combatId = AttackScene.CombatID;
+            DeployOnTheShore();
+            Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
+            string[] dead = BattleManager.Instance.DeployTroops.Where(t => t.IsDead).Select(t => t.name).ToArray();
+            string[] destroyed = PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name).ToArray();
+            Assert.True(game.ServerSaw("stored Replays/" + combatId));
+            Assert.True(game.ReturnHomeFromBattle());
+
+            var controllerObject = new GameObject("WorldSceneController");
+            controllerObject.SetActive(false);
+            controllerObject.AddComponent<WorldSceneController>().OnReplay(combatId);
+
+            Assert.True(game.WaitBattle());
+            Assert.Contains(game.ServerLog, l => l.Contains("http GET") && l.Contains("/game/Replays/" + combatId + " -> 200"));
+            Assert.Equal(LandingType.Replay, Islands.CurrentLanding);
+            Assert.NotNull(UGUIReplayPanel.Instance);
+            AttackScene replay = AttackScene.Current;
+            Assert.NotSame(scene, replay);
+            Assert.True(game.RunBattle(() => replay.IsGameOver, 30));
+            Assert.Equal(dead, BattleManager.Instance.DeployTroops.Where(t => t.IsDead).Select(t => t.name).ToArray());
+            Assert.Subset(PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name).ToHashSet(), destroyed.ToHashSet());
+            Assert.Contains("Headquarters", PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name));
+            Assert.True(game.ReturnHomeFromBattle());
+        }
+
+        [Fact]
+        public void RetreatCallsTheTroopsBackAndLosesTheBattle()
+        {
+            Assert.True(game.StartBattle(5));
+            AttackScene scene = AttackScene.Current;
+            string combatId = AttackScene.CombatID;
+            DeployOnTheShore();
+            Assert.True(game.RunBattle(() => BattleManager.Instance.DeployTroops.Count == 5, 10));
+
+            scene.BtnRetreat.onClick.Invoke();
+
+            Assert.True(BattleManager.Instance.isRetreat);
+            Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
+            Assert.True(BattleManager.Instance.DeployTroops.All(t => t.IsDead || t.IsRetreat));
+            Assert.True(game.Run(() => Combat(combatId).Ended, 10));
+            Assert.False(Combat(combatId).Result);
+            Assert.Equal(GameOverScene.ResultType.Failure, scene.GameOverLayer.GetComponent<GameOverScene>().Result);
+            Assert.Contains(PublicData.Facilitys, f => f.CoreData.Type == TypeManager.Headquarters && !f.IsDead);
+            Assert.True(game.ReturnHomeFromBattle());
+        }
+
+        [Fact]
+        public void TheGunboatsArtilleryCostsEnergyAndMoreForTheNextShot()
+        {
+            Assert.True(game.StartBattle(5));
+            AttackScene scene = AttackScene.Current;
+            int energy = scene.TotalEnergy;
+            Button artillery = scene.WeaponButtons[0];
+            Text cost = artillery.transform.GetChild(2).GetComponent<Text>();
+            Assert.Equal("3", cost.text);
+            FacilityBehavior headquarters = PublicData.Facilitys.First(f => f.CoreData.Type == TypeManager.Headquarters);
+            float hp = headquarters._curHP;
+
+            artillery.onClick.Invoke();
+            game.Tap(headquarters.transform.position);
+
+            Assert.Equal(energy - 3, scene.TotalEnergy);
+            Assert.Equal("5", cost.text);
+            WarShipMissileBehavior missile = Object.FindObjectOfType<WarShipMissileBehavior>();
+            Assert.NotNull(missile);
+            Assert.True(game.RunBattle(() => missile == null, 10));
+            Assert.Equal(hp - NetworkDataAcquisition.AttackToolsConfigs[3000001].Levels[0].Damage, headquarters._curHP);
+            Assert.True(game.ReturnHomeFromBattle());
+        }
+
+        [Fact]
+        public void AttackWithoutTroopsIsRefusedBeforeTheServerIsAsked()
+        {
+            game.GiveTroops(0);
+            int combats;
+            lock (game.Server.World.Sync) combats = game.Server.World.Combats.Count;
+
+            game.AttackFromWorldMap(game.NpcIsland(Game.BattleIsland));
+            game.Run(() => false, 1);
+
+            Assert.Equal("HomeIslands", Application.loadedLevelName);
+            lock (game.Server.World.Sync) Assert.Equal(combats, game.Server.World.Combats.Count);
+        }
+    }
+}
