@@ -36,7 +36,8 @@ namespace DDay.Tests
 
             Assert.True(game.StartBattle(5));
 
-            Assert.True(game.ServerSaw("BeginIslandCombat"));
+            Assert.True(game.ServerSaw("BeginIslandCombat flag"));
+            Assert.Contains(game.ServerLog, l => l.Contains("combat " + AttackScene.CombatID + " on " + Game.BattleIsland));
             CombatRecord combat = Combat(AttackScene.CombatID);
             Assert.NotNull(combat);
             Assert.Equal(Game.BattleIsland, combat.IslandId);
@@ -87,10 +88,9 @@ namespace DDay.Tests
             Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
             int dead = BattleManager.Instance.DeployTroops.Count(t => t.IsDead);
 
-            Assert.True(game.ServerSaw("EndIslandCombat flag"));
+            Assert.True(game.Run(() => Combat(combatId).Ended, 10));
             Assert.True(game.ServerSaw("stored Replays/" + combatId));
             CombatRecord combat = Combat(combatId);
-            Assert.True(combat.Ended);
             Assert.True(combat.Result);
             Assert.Equal(dead, combat.LostForce["LandingCraft#1"]);
             Assert.Equal(5 - dead, game.ServerPlayer.LandingCrafts[0].ReadyCount);
@@ -181,6 +181,7 @@ namespace DDay.Tests
         [Fact]
         public void AttackWithoutTroopsIsRefusedBeforeTheServerIsAsked()
         {
+            Assert.True(Application.loadedLevelName == "HomeIslands" || game.ReturnHomeFromBattle());
             game.GiveTroops(0);
             int combats;
             lock (game.Server.World.Sync) combats = game.Server.World.Combats.Count;

@@ -79,9 +79,13 @@ namespace DDay.Tests
             return Run(() => AttackScene.Current != null && AttackScene.Current.MainBody != null && AttackScene.Current.IsReplayStart, seconds);
         }
 
-        /// <summary>Attacks the NPC island with the given riflemen and waits for the battle.</summary>
+        /// <summary>Attacks the NPC island from home with the given riflemen and waits for the battle.</summary>
         public bool StartBattle(int troops)
         {
+            if (Application.loadedLevelName != "HomeIslands" && !ReturnHomeFromBattle())
+            {
+                return false;
+            }
             GiveTroops(troops);
             AttackFromWorldMap(NpcIsland(BattleIsland));
             return WaitBattle();
