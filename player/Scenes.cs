@@ -61,9 +61,9 @@ namespace DDay.Player
         }
 
         /// <summary>
-        /// Where the battle grid (GridCoordinate, 130 x 105 cells of half a unit, z going south) starts: its frame is
-        /// also the one of the island's BuildingLayer and of the troops and bullets, so that the buildings of the
-        /// island table (0..50 on x and z) fall inside it.
+        /// Where the battle grid starts (GridCoordinate: 130 x 105 cells of half a unit, x from 0 up, z from 0 down): its
+        /// frame is also the one of the island's BuildingLayer and of the troops and bullets, so that the buildings of
+        /// the island table (0..50 on x and z) fall inside it.
         /// </summary>
         private static readonly Vector3 GridOrigin = new Vector3(-7.5f, 0f, 51.25f);
 
