@@ -96,7 +96,17 @@ namespace UnityEngine
             Time.realtimeSinceStartup = (float)(now - startTime).TotalSeconds;
             Time.frameCount = Frame;
 
-            while (posted.TryDequeue(out Action action)) action();
+            while (posted.TryDequeue(out Action action))
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+            }
             List<MonoBehaviour> behaviours = ActiveBehaviours();
             foreach (MonoBehaviour b in behaviours)
             {
@@ -441,7 +451,8 @@ namespace UnityEngine
                 object current = f.GetValue(c);
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (current as Object != null) continue;
+                    // the Inspector cannot wire a hidden field: the scene leaves it empty
+                    if (current as Object != null || f.IsDefined(typeof(HideInInspector))) continue;
                     object value = Placeholder(c, f.Name, ft);
                     if (value != null) f.SetValue(c, value);
                 }

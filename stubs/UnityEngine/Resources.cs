@@ -84,7 +84,8 @@ namespace UnityEngine
         /// `Child/Path: Script` (a child object, with a script or none) and `Script.field = Prefabs/Path`
         /// (a reference to another prefab, to a child of this one or to an asset; a list field takes several,
         /// separated by commas; a plain field takes a value). `Child/Path/Script.field = ...` sets the field of the
-        /// script on that child. Lines starting with # are comments.
+        /// script on that child; `Script.field = N blank` gives an array field N blank assets, as the frames of a
+        /// sprite animation. Lines starting with # are comments.
         /// </summary>
         private static GameObject LoadPrefab(string name, string[] lines)
         {
@@ -144,7 +145,10 @@ namespace UnityEngine
             Type element = type.IsArray ? type.GetElementType()
                 : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
             if (element == null) return Linked(prefab, type, targets);
-            object[] items = targets.Split(',').Select(t => Linked(prefab, element, t.Trim())).ToArray();
+            string[] blank = targets.Split(' ');
+            object[] items = blank.Length == 2 && blank[1] == "blank" && int.TryParse(blank[0], out int count)
+                ? Enumerable.Range(0, count).Select(i => Activator.CreateInstance(element)).ToArray()
+                : targets.Split(',').Select(t => Linked(prefab, element, t.Trim())).ToArray();
             if (type.IsArray)
             {
                 Array array = Array.CreateInstance(element, items.Length);
