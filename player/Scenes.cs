@@ -28,8 +28,12 @@ namespace DDay.Player
                     Child(cloudRoot, "LoadingCloud").AddComponent<LoadingCloud>().Root = cloudRoot;
                     break;
                 case "HomeIslands":
-                    MainCamera().AddComponent<Islands>();
-                    new GameObject("Initializer").AddComponent<HomeIslands>();
+                    // The main camera looks down on the island's grid, which lies on the ground (x, z).
+                    GameObject homeCamera = MainCamera();
+                    homeCamera.transform.position = new Vector3(Islands.TableSize / 2f, 40f, Islands.TableSize / 2f);
+                    homeCamera.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
+                    homeCamera.AddComponent<Islands>().BuildingLayer = new GameObject("BuildingLayer");
+                    HomeInitializer();
                     GameObject homeRoot = UIRoot();
                     homeRoot.AddComponent<CommonRoot>();
                     homeRoot.AddComponent<DynamicPanelController>();
@@ -41,6 +45,21 @@ namespace DDay.Player
                     Island(name);
                     break;
             }
+        }
+
+        /// <summary>
+        /// The home scene's initializer: HomeIslands with its legacy build lists (each holds the content its boards go
+        /// into) and the count of buildings left to build.
+        /// </summary>
+        private static void HomeInitializer()
+        {
+            var initializer = new GameObject("Initializer");
+            foreach (string list in new[] { "EconomyList", "DefensiveList", "SupportList" })
+            {
+                Child(Child(initializer, list), "Content").AddComponent<RectTransform>();
+            }
+            Child(Child(initializer, "BuildingsLeftCount"), "Text").AddComponent<UnityEngine.UI.Text>();
+            initializer.AddComponent<HomeIslands>();
         }
 
         /// <summary>The island terrain: its root, named as the scene, with the landing points.</summary>

@@ -79,7 +79,9 @@ namespace UnityEngine
         /// <summary>
         /// A prefab file names, one a line, what the prefab holds: `Script` (a script on its root),
         /// `Child/Path: Script` (a child object, with a script or none) and `Script.field = Prefabs/Path`
-        /// (a reference to another prefab). Lines starting with # are comments.
+        /// (a reference to another prefab, or to a child of this one at that path, or an asset of the field's type, or
+        /// the text of a string field; on a list or array field each such line adds one item). Lines starting with #
+        /// are comments.
         /// </summary>
         private static GameObject LoadPrefab(string name, string[] lines)
         {
@@ -108,8 +110,25 @@ namespace UnityEngine
                     Component owner = go.GetComponentsInChildren(typeof(Component), true).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot) || c.GetType().FullName == target.Substring(0, dot));
                     var field = owner?.GetType().GetField(target.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                     if (field == null) throw new InvalidOperationException("prefab " + name + " links an unknown field " + target);
-                    var linked = (GameObject)Load(parts[1].Trim(), typeof(GameObject));
-                    field.SetValue(owner, field.FieldType == typeof(GameObject) ? (object)linked : linked.GetComponent(field.FieldType));
+                    string text = parts[1].Trim();
+                    Type element = field.FieldType.IsArray ? field.FieldType.GetElementType()
+                        : field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? field.FieldType.GetGenericArguments()[0] : null;
+                    Type type = element ?? field.FieldType;
+                    object value;
+                    if (type == typeof(string)) value = text;
+                    else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
+                    {
+                        Transform inner = go.transform.Find(text);
+                        var linked = inner != null ? inner.gameObject : (GameObject)Load(text, typeof(GameObject));
+                        value = type == typeof(GameObject) ? (object)linked : linked.GetComponent(type);
+                    }
+                    else value = Load(text, type);
+                    if (element == null) field.SetValue(owner, value);
+                    else
+                    {
+                        var items = new System.Collections.ArrayList((System.Collections.ICollection)field.GetValue(owner) ?? new object[0]) { value };
+                        field.SetValue(owner, field.FieldType.IsArray ? items.ToArray(element) : Activator.CreateInstance(field.FieldType, items.ToArray(element)));
+                    }
                 }
                 foreach (Component c in go.GetComponentsInChildren(typeof(Component), true)) Engine.FillSerializedFields(c);
                 return go;

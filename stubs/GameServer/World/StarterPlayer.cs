@@ -62,10 +62,14 @@ namespace DDay.Server
                 if (naturalClass != null)
                 {
                     naturalIndex++;
+                    // RemoveNaturalResource names a resource by its ResourceId alone: each is the player's only one.
+                    var resourceId = NumberAfterHash(objectId, naturalIndex);
+                    while (info.NaturalResources.Exists(r => r.ResourceId == resourceId))
+                        resourceId++;
                     info.NaturalResources.Add(new NaturalResource
                     {
                         ClassName = naturalClass,
-                        ResourceId = NumberAfterHash(objectId, naturalIndex),
+                        ResourceId = resourceId,
                         Position = new Position { X = x, Y = y },
                         Removed = false
                     });

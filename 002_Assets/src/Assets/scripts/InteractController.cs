@@ -187,7 +187,7 @@ public class InteractController : MonoBehaviour
         Properties.WoodPerHour = current.WoodPerHour;
         Properties.StonePerHour = current.StonePerHour;
         Properties.IronPerHour = current.IronPerHour;
-        Properties.Moveable = Properties.Group != TypeManager.ItemGroup.NaturalProducts && !TypeManager.BoatList.Contains(Properties.Type);
+        Properties.Moveable = Properties.Group != TypeManager.ItemGroup.NaturalProducts && !TypeManager.BoatList.Contains(Properties.Type) && !Islands.IsShip(Properties.Type);
         Properties.DamagePerSecond = current.DamagePerSecond;
         Properties.DamagePerShoot = current.DamagePerShoot;
         Properties.TotalAfterBurnDamage = current.TotalAfterBurnDamage;

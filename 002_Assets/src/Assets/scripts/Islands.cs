@@ -229,45 +229,50 @@ public class Islands : MonoBehaviour
     #region 建筑生成
 
     /// <summary>
-    /// Creates the objects of a building list; in battle the defender's own ships are left out.
+    /// Creates the objects of a building list, the ships after the buildings; in battle the defender's own ships are left out.
     /// </summary>
     void CreateBuildings(List<FacilityJson> facilitys, bool withoutShips)
     {
-        int craftIndex = 0;
         foreach (FacilityJson json in facilitys)
         {
-            if (json.Type == TypeManager.LandingCraft)
-            {
-                int index = craftIndex++;
-                if (!withoutShips)
-                {
-                    CreateController(json, index, false);
-                }
-            }
-            else if (!withoutShips || json.Type != TypeManager.Gunboat)
+            if (!IsShip(json.Type))
             {
                 CreateController(json, 0, false);
             }
         }
+        if (!withoutShips)
+        {
+            CreateShips(facilitys);
+        }
     }
 
     /// <summary>
-    /// Creates the attacker's landing crafts and gunboat.
+    /// Creates the landing crafts and the gunboat of a building list.
     /// </summary>
     void CreateShips(List<FacilityJson> facilitys)
     {
         int craftIndex = 0;
         foreach (FacilityJson json in facilitys)
         {
-            if (json.Type == TypeManager.LandingCraft)
+            if (IsShip(json.Type))
             {
-                CreateController(json, craftIndex++, false);
-            }
-            else if (json.Type == TypeManager.Gunboat)
-            {
-                CreateController(json, 0, false);
+                json.Position = GetRandomPosition(json.Type, Shore);
+                CreateController(json, json.Type == TypeManager.LandingCraft ? craftIndex++ : 0, false);
             }
         }
+    }
+
+    /// <summary>
+    /// Ships are stored without a position: they anchor at the free spot nearest to the shore.
+    /// </summary>
+    internal static bool IsShip(int type)
+    {
+        return type == TypeManager.LandingCraft || type == TypeManager.Gunboat;
+    }
+
+    static Point Shore
+    {
+        get { return new Point(0, TableSize / 2); }
     }
 
     /// <summary>
@@ -372,7 +377,7 @@ public class Islands : MonoBehaviour
             Id = NewObjectId(type),
             Type = type,
             Level = 1,
-            Position = GetRandomPosition(type, new Point(TableSize / 2, TableSize / 2))
+            Position = GetRandomPosition(type, IsShip(type) ? Shore : new Point(TableSize / 2, TableSize / 2))
         };
         int landingCraftIndex = _logonUser.Buildings.Facilitys.Count(f => f.Type == TypeManager.LandingCraft);
         OnPendingBuilding = CreateController(json, type == TypeManager.LandingCraft ? landingCraftIndex : 0, true);

@@ -1,0 +1,248 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using VelveNo.DDay.DataModels;
+
+namespace DDay.Tests
+{
+    /// <summary>Helpers of the home island jobs: the island, its panels, the game's log and a fresh LoadPlayer.</summary>
+    public sealed partial class Game
+    {
+        private static LogRecorder gameLog;
+
+        /// <summary>The game's log lines from the first use of this recorder on.</summary>
+        public string[] GameLog
+        {
+            get
+            {
+                RecordLog();
+                return gameLog.Lines;
+            }
+        }
+
+        /// <summary>Starts keeping the game's log lines (they still go to the console).</summary>
+        public void RecordLog()
+        {
+            if (gameLog == null)
+            {
+                gameLog = new LogRecorder(UnityEngine.Debug.Output);
+                UnityEngine.Debug.Output = gameLog;
+            }
+        }
+
+        /// <summary>The exceptions and errors the game logged since the mark.</summary>
+        public string[] ErrorsSince(int mark)
+        {
+            return GameLog.Skip(mark).Where(l => l.StartsWith("[Exception]") || l.StartsWith("[Error]")).ToArray();
+        }
+
+        /// <summary>The island of the home scene.</summary>
+        public Islands HomeIsland
+        {
+            get { return Camera.main == null ? null : Camera.main.GetComponent<Islands>(); }
+        }
+
+        /// <summary>The player's data as the game holds it.</summary>
+        public UserAllInfo User
+        {
+            get { return NetworkDataAcquisition.LogonUserJson; }
+        }
+
+        /// <summary>What the server answers to a LoadPlayer now.</summary>
+        public PlayerStaticInfo LoadPlayer()
+        {
+            string content = null;
+            OnlineActionHelper.LoadPlayer(null, c => content = c);
+            if (!Run(() => content != null, 30)) throw new TimeoutException("no answer to LoadPlayer");
+            return JsonHelper.ToObjects<LoadPlayerData>(content).Result;
+        }
+
+        /// <summary>
+        /// Brings the game to the home island with no dialog or panel open and nothing being placed; the player's
+        /// engineers are free (three of them) and the island is drawn.
+        /// </summary>
+        public Islands AtHome()
+        {
+            RecordLog();
+            if (Application.loadedLevelName != "HomeIslands" || HomeIsland == null)
+            {
+                Islands.CurrentLanding = LandingType.Home;
+                GlobalContext.Current.IsIsland = false;
+                LoadingCloud.NextScene = "HomeIslands";
+                Application.LoadLevelAsync("LoadingCloud");
+            }
+            if (!Run(() => HomeIsland != null && Islands.IsLoad && MainUIPanel.Instance != null && BuildingShopPanel.Instance != null, 30))
+                throw new TimeoutException("the home island did not show");
+            Wait(0.2);
+            Islands islands = HomeIsland;
+            if (ConfirmCanvasController._controller != null && ConfirmCanvasController._controller.gameObject.activeSelf)
+                ConfirmCanvasController._controller.OnButtonCloseClick();
+            foreach (PanelCommon panel in CommonRoot.Instance.GetComponentsInChildren<PanelCommon>())
+            {
+                if (!(panel is UserInfoPanel) && !(panel is MainUIPanel)) panel.OnClose();
+            }
+            islands.CancelBuilding();
+            Islands.IslandsGestureDisabled = false;
+            Engineers(3);
+            Wait(0.2);
+            return islands;
+        }
+
+        /// <summary>The player's DataId (the server's key of the player).</summary>
+        public string DataId
+        {
+            get { return User.UserId; }
+        }
+
+        /// <summary>Changes the player's stored state on the server (under its lock) and stores it.</summary>
+        public void OnServer(Action<PlayerStaticInfo> change)
+        {
+            lock (Server.World.Sync)
+            {
+                change(Server.World.Player(DataId));
+                Server.World.Save(DataId);
+            }
+        }
+
+        /// <summary>The player's stored state on the server.</summary>
+        public PlayerStaticInfo Stored
+        {
+            get { return Server.World.Player(DataId); }
+        }
+
+        /// <summary>The player has that many engineers, on the server and in the game.</summary>
+        public void Engineers(int count)
+        {
+            OnServer(p => p.ThreadCount = count);
+            User.UserBase.MaxVillagers = count;
+        }
+
+        /// <summary>The player holds these resources, on the server and in the game.</summary>
+        public void Holds(int gold, int wood)
+        {
+            OnServer(p => p.Resource = ResourceExpress.From(gold, wood, p.Resource.Stone, p.Resource.Steel, p.Resource.Diamond));
+            User.UserBase.Gold = gold;
+            User.UserBase.Wood = wood;
+        }
+
+        /// <summary>The object of the island with that id.</summary>
+        public InteractController OnIsland(string id)
+        {
+            return Islands.buildingList.FirstOrDefault(b => b != null && b.Properties.Id == id);
+        }
+
+        /// <summary>Where the object is shown on the screen.</summary>
+        public Vector3 ScreenPoint(InteractController item)
+        {
+            Vector3 point = Camera.main.WorldToScreenPoint(item.transform.position);
+            point.z = 0f;
+            return point;
+        }
+
+        /// <summary>The user taps the object (press and release on it).</summary>
+        public void Tap(InteractController item)
+        {
+            Vector3 point = ScreenPoint(item);
+            Input.SetMouseButton(0, true, point);
+            Wait(0.1);
+            Input.SetMouseButton(0, false, point);
+            Wait(0.1);
+        }
+
+        /// <summary>The user builds a building of that type from the shop; it stays selected.</summary>
+        public InteractController Build(int type)
+        {
+            MainUIPanel.Instance.OnBtnBuilding();
+            BuildingShopPanel.Instance.GetComponentsInChildren<BuildingShopCard>(true).First(c => c.BuildType == type).OnBuilding();
+            InteractController building = HomeIsland.OnPendingBuilding;
+            ActionPanel.Instance.OnButtonBuildOkClick();
+            return building;
+        }
+
+        /// <summary>The producer was last collected that many seconds ago, on the server and in the game.</summary>
+        public void ProducedFor(InteractController producer, int seconds)
+        {
+            int time = GlobalContext.ServerTime.UtcTimestamp - seconds;
+            producer.Properties.CoreJson.LastCollectTime = time;
+            OnServer(p => DDay.Server.PlayerObjects.SetGatherTime(DDay.Server.PlayerObjects.FindBuilding(p, producer.Properties.Id, out int type), time));
+        }
+
+        /// <summary>The landing craft holds no troops and trains none, on the server and in the game.</summary>
+        public void EmptyCraft(InteractController craft)
+        {
+            User.Troops.AvailableTroops.Remove(craft.Properties.LandingCraftIndex);
+            User.Troops.TrainingTroops.Remove(craft.Properties.LandingCraftIndex);
+            OnServer(p =>
+            {
+                var stored = (LandingCraft)DDay.Server.PlayerObjects.FindBuilding(p, craft.Properties.Id, out int type);
+                stored.ForceId = null;
+                stored.ReadyCount = 0;
+                stored.CreatingQueue.Clear();
+            });
+            craft.StateChanged(false);
+        }
+
+        /// <summary>Runs frames for the seconds.</summary>
+        public void Wait(double seconds)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
+            Run(() => DateTime.UtcNow >= end, seconds + 1);
+        }
+
+        private sealed class LogRecorder : TextWriter
+        {
+            private readonly TextWriter inner;
+            private readonly List<string> lines = new List<string>();
+            private readonly StringBuilder current = new StringBuilder();
+
+            public LogRecorder(TextWriter inner)
+            {
+                this.inner = inner;
+            }
+
+            public override Encoding Encoding
+            {
+                get { return Encoding.UTF8; }
+            }
+
+            public string[] Lines
+            {
+                get { lock (lines) return lines.ToArray(); }
+            }
+
+            public override void Write(char value)
+            {
+                inner.Write(value);
+                lock (lines)
+                {
+                    if (value == '\n')
+                    {
+                        lines.Add(current.ToString().TrimEnd('\r'));
+                        current.Clear();
+                    }
+                    else current.Append(value);
+                }
+            }
+
+            public override void Write(string value)
+            {
+                if (value == null) return;
+                foreach (char c in value) Write(c);
+            }
+
+            public override void WriteLine(string value)
+            {
+                Write(value);
+                Write('\n');
+            }
+
+            public override void Flush()
+            {
+                inner.Flush();
+            }
+        }
+    }
+}

@@ -1,0 +1,263 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using VelveNo.DDay.DataModels;
+using Xunit;
+
+namespace DDay.Tests
+{
+    /// <summary>The jobs of the home island (J10-J19): the island and its HUD, and what the player does with buildings and troops.</summary>
+    [Collection("Game")]
+    public class HomeTests
+    {
+        private readonly Game game;
+
+        public HomeTests(Game game)
+        {
+            this.game = game;
+        }
+
+        [Fact]
+        public void HomeIslandDrawsThePlayersBuildingsAndTheHudShowsTheirResources()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            foreach (FacilityJson json in game.User.Buildings.Facilitys)
+            {
+                InteractController item = game.OnIsland(json.Id);
+                Assert.True(item != null, json.Id + " is not on the island");
+                Assert.Equal(json.Position, item.GridPoint);
+                Assert.Equal(json.Type, item.Properties.Type);
+            }
+            Assert.Equal(game.User.UserBase.Gold.ToString(), UserInfoPanel.Instance.GoldCount.text);
+            Assert.Equal(game.User.UserBase.Wood.ToString(), UserInfoPanel.Instance.WoodCount.text);
+            Assert.Equal(game.User.UserBase.Diamonds.ToString(), UserInfoPanel.Instance.DiamondsCount.text);
+            UserInfoPanel.Instance.OnGoldButton();
+            Assert.True(UserInfoPanel.Instance.GoldInfo.activeSelf);
+            Assert.Equal(game.User.UserBase.GoldCapacity.ToString(), UserInfoPanel.Instance.GoldInfo.transform.Find("Label9").GetComponent<UILabel>().text);
+            UserInfoPanel.Instance.OnLevel();
+            Assert.False(UserInfoPanel.Instance.GoldInfo.activeSelf);
+            Assert.True(UserInfoPanel.Instance.LevelInfo.activeSelf);
+            UserInfoPanel.Instance.ClearUI();
+            Assert.True(game.ServerSaw("DownloadRank"));
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void BuildingFromTheShopPlacesItAndSendsCreate()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            int wood = game.User.UserBase.Wood;
+            MainUIPanel.Instance.OnBtnBuilding();
+            BuildingShopCard card = BuildingShopPanel.Instance.GetComponentsInChildren<BuildingShopCard>(true).First(c => c.BuildType == TypeManager.Residence);
+            Assert.True(card.BoardType > BuildBoardType.Lock);
+            card.OnBuilding();
+            InteractController pending = islands.OnPendingBuilding;
+            Assert.NotNull(pending);
+            Assert.True(pending.ValidPostion);
+            ActionPanel.Instance.OnButtonBuildOkClick();
+            string id = pending.Properties.Id;
+            Assert.Null(islands.OnPendingBuilding);
+            Assert.Contains(pending, Islands.buildingList);
+            FacilityJson json = game.User.Buildings.Facilitys.Single(f => f.Id == id);
+            Assert.True(json.IsBuilding);
+            Assert.Equal(wood - 100, game.User.UserBase.Wood);
+            Assert.True(game.ServerSaw("Create flag"));
+            Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == id);
+            Assert.NotNull(stored.CreateCompleteTime);
+            Assert.Equal(json.Position.X, (int)stored.Position.X);
+            Assert.Equal(json.Position.Y, (int)stored.Position.Y);
+            Assert.Equal(wood - 100, (int)game.Stored.Resource.Wood);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void DraggingASelectedBuildingMovesItAndSendsMove()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            InteractController radar = game.OnIsland("Detector#1");
+            game.Tap(radar);
+            Assert.Equal(radar, islands.OnSelectedBuilding);
+            Point from = radar.GridPoint;
+            Point to = islands.GetRandomPosition(radar.Properties.Type, new Point(40, 40));
+            Vector3 start = game.ScreenPoint(radar);
+            Vector3 end = Camera.main.WorldToScreenPoint(Helper.ConvertPointToPosition(to) + new Vector3(0.5f, 0f, 0.5f));
+            end.z = 0f;
+            Input.SetMouseButton(0, true, start);
+            game.Wait(0.1);
+            Input.mousePosition = end;
+            game.Wait(0.1);
+            Input.SetMouseButton(0, false, end);
+            game.Wait(0.2);
+            Assert.Equal(to, radar.Properties.CoreJson.Position);
+            Assert.True(islands.CanPlace(from, radar.Properties.Size));
+            Assert.False(islands.CanPlace(to, radar.Properties.Size));
+            Assert.True(game.ServerSaw("Move flag"));
+            Detector stored = game.LoadPlayer().Detectors.Single(d => d.Id == "Detector#1");
+            Assert.Equal(to.X, (int)stored.Position.X);
+            Assert.Equal(to.Y, (int)stored.Position.Y);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+    
+
+        [Fact]
+        public void UpgradingABuildingFromItsPanelStartsTheUpgradeAndSendsUpgrade()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 2000);
+            InteractController residence = game.OnIsland("Billet#1");
+            game.Tap(residence);
+            ActionPanel.Instance.OnButtonUpgradeClick();
+            Assert.True(BuildingUpgradePanel.Instance.gameObject.activeSelf);
+            Assert.Equal("450", BuildingUpgradePanel.Instance.WoodCost.text);
+            BuildingUpgradePanel.Instance.OnBtnUpgrade();
+            Assert.True(residence.Properties.CoreJson.IsUpgrading);
+            Assert.Equal(1, residence.Properties.CoreJson.Level);
+            Assert.Equal(2000 - 450, game.User.UserBase.Wood);
+            Assert.Contains(residence, Islands.BuildOrUpgradeList);
+            Assert.True(game.ServerSaw("Upgrade flag"));
+            Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == "Billet#1");
+            Assert.Equal(1, stored.Level);
+            Assert.NotNull(stored.UpgradeCompleteTime);
+            Assert.Equal(2000 - 450, (int)game.Stored.Resource.Wood);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void CancellingAConstructionRemovesTheBuildingAndRefundsHalfItsWood()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 2000);
+            InteractController building = game.Build(TypeManager.Residence);
+            string id = building.Properties.Id;
+            Assert.Equal(2000 - 100, game.User.UserBase.Wood);
+            ActionPanel.Instance.OnButtonBuildCancelClick();
+            Assert.True(ConfirmCanvasController._controller.gameObject.activeSelf);
+            ConfirmCanvasController._controller.OnButtonStopClick();
+            game.Wait(0.2);
+            Assert.Null(game.OnIsland(id));
+            Assert.DoesNotContain(game.User.Buildings.Facilitys, f => f.Id == id);
+            Assert.Equal(2000 - 100 + 50, game.User.UserBase.Wood);
+            Assert.True(game.ServerSaw("Cancel flag"));
+            Assert.DoesNotContain(game.LoadPlayer().Billets, b => b.Id == id);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void FinishingAConstructionNowSpendsDiamondsAndSendsCompleteIt()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 2000);
+            int diamonds = game.User.UserBase.Diamonds;
+            InteractController building = game.Build(TypeManager.Residence);
+            string id = building.Properties.Id;
+            ActionPanel.Instance.OnButtonFinishNowClick();
+            Assert.True(ConfirmCanvasController._controller.gameObject.activeSelf);
+            int cost = ConfirmCanvasController._controller.CompleteCostDiamond;
+            Assert.Equal(1, cost);
+            ConfirmCanvasController._controller.OnButtonDiamondsClick();
+            Assert.False(building.Properties.CoreJson.IsBuilding);
+            Assert.DoesNotContain(building, Islands.BuildOrUpgradeList);
+            Assert.Equal(diamonds - cost, game.User.UserBase.Diamonds);
+            Assert.True(game.ServerSaw("CompleteIt flag"));
+            Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == id);
+            Assert.Null(stored.CreateCompleteTime);
+            Assert.Equal(diamonds - cost, (int)game.Stored.Resource.Diamond);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void CollectingAProducerAddsWhatItMadeAndSendsGather()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 1000);
+            InteractController sawmill = game.OnIsland("Woodyard#1");
+            game.ProducedFor(sawmill, 3600);
+            game.Tap(sawmill);
+            ActionPanel.Instance.OnButtonCollectClick();
+            Assert.Equal(1000 + 100, game.User.UserBase.Wood);
+            Assert.True(game.ServerSaw("Gather flag"));
+            Woodyard stored = game.LoadPlayer().Woodyards.Single(b => b.Id == "Woodyard#1");
+            Assert.Equal(sawmill.Properties.CoreJson.LastCollectTime, (int)stored.GatherTime.Value);
+            Assert.Equal(1000 + 100, (int)game.Stored.Resource.Wood);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void RemovingATreeCostsGoldGivesWoodAndSendsRemoveNaturalResource()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 1000);
+            InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
+            string id = tree.Properties.Id;
+            game.Tap(tree);
+            ActionPanel.Instance.OnButtonCollectClick();
+            Assert.True(ConfirmCanvasController._controller.gameObject.activeSelf);
+            ConfirmCanvasController._controller.OnButtonRemoveClick();
+            game.Wait(0.2);
+            Assert.Null(game.OnIsland(id));
+            Assert.Equal(1500 - 100, game.User.UserBase.Gold);
+            Assert.Equal(1000 + 200, game.User.UserBase.Wood);
+            Assert.True(game.ServerSaw("RemoveNaturalResource flag"));
+            int resourceId = int.Parse(id.Substring(id.IndexOf('#') + 1));
+            Assert.True(game.LoadPlayer().NaturalResources.Single(r => r.ResourceId == resourceId).Removed);
+            Assert.Equal(1500 - 100, (int)game.Stored.Resource.Gold);
+            Assert.Equal(1000 + 200, (int)game.Stored.Resource.Wood);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void BuildingInfoShowsTheBuildingsNameLevelAndValues()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            InteractController tower = game.OnIsland("ArrowTower#1");
+            game.Tap(tower);
+            ActionPanel.Instance.OnButtonInfoClick();
+            BuildingInfoPanel panel = BuildingInfoPanel.Instance;
+            Assert.True(panel.gameObject.activeSelf);
+            Assert.Equal(DDayLocalization.GetString(tower.Properties.Name), panel.NameLabel.text);
+            Assert.Equal(string.Format(DDayLocalization.GetString("Level {0}"), 1), panel.Level.text);
+            BuildingInfoCard[] cards = panel.Function.GetComponentsInChildren<BuildingInfoCard>();
+            Assert.Equal(new[] { "Button_HP", "Button_Damage" }, cards.Select(c => c.name));
+            panel.OnClose();
+            game.Wait(0.1);
+            Assert.False(panel.gameObject.activeSelf);
+            Assert.Empty(panel.Function.GetComponentsInChildren<BuildingInfoCard>(true));
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void LoadingTroopsOnALandingCraftTrainsThemAndSendsCreateForce()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 1000);
+            InteractController craft = islands.LandingCraftList[0];
+            int index = craft.Properties.LandingCraftIndex;
+            game.EmptyCraft(craft);
+            game.Tap(craft);
+            ActionPanel.Instance.OnButtonReinforceClick();
+            Assert.True(TrainningTroopPanel.Instance.gameObject.activeSelf);
+            TrainningCard infantry = TrainningTroopPanel.Instance.troopCards.Select(c => c.GetComponent<TrainningCard>()).Single(c => c.type == 2000001);
+            Assert.True(infantry.canTrainning);
+            infantry.OnBtnTrainning();
+            Assert.True(game.User.Troops.IsReinforcing(index));
+            Assert.Equal(10, game.User.Troops.TrainingTroops[index].Amount);
+            Assert.Equal(1500 - 10 * 30, game.User.UserBase.Gold);
+            Assert.True(game.ServerSaw("CreateForce flag"));
+            LandingCraft stored = game.LoadPlayer().LandingCrafts.Single(c => c.Id == craft.Properties.Id);
+            Assert.Equal("InfantryForce", stored.ForceId);
+            Assert.Equal(10, stored.CreatingQueue.Count);
+            Assert.Equal(1500 - 10 * 30, (int)game.Stored.Resource.Gold);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+    }
+}
