@@ -87,8 +87,30 @@ namespace DDay.Tests
             islands.CancelBuilding();
             Islands.IslandsGestureDisabled = false;
             Engineers(3);
-            Wait(0.2);
+            WorkDone();
             return islands;
+        }
+
+        /// <summary>Time passes until the constructions and upgrades under way are over, on the server and in the game.</summary>
+        public void WorkDone()
+        {
+            int now = GlobalContext.ServerTime.UtcTimestamp;
+            foreach (InteractController item in Islands.BuildOrUpgradeList.ToArray())
+            {
+                FacilityJson json = item.Properties.CoreJson;
+                json.BeginUpgradeTime = now - (json.IsBuilding ? item.Properties.BuildTime : item.Properties.UpgradeTime);
+            }
+            OnServer(p =>
+            {
+                foreach (var pair in DDay.Server.PlayerObjects.Buildings(p))
+                {
+                    if (pair.Key.CreateCompleteTime != null) pair.Key.CreateCompleteTime = now;
+                    if (DDay.Server.PlayerObjects.GetUpgrade(pair.Key, out int level, out double? end) && end != null)
+                        DDay.Server.PlayerObjects.SetUpgrade(pair.Key, level, now);
+                }
+            });
+            if (!Run(() => Islands.BuildOrUpgradeList.Count == 0, 5)) throw new TimeoutException("the work under way did not end");
+            Wait(0.2);
         }
 
         /// <summary>The player's DataId (the server's key of the player).</summary>
@@ -126,6 +148,63 @@ namespace DDay.Tests
             OnServer(p => p.Resource = ResourceExpress.From(gold, wood, p.Resource.Stone, p.Resource.Steel, p.Resource.Diamond));
             User.UserBase.Gold = gold;
             User.UserBase.Wood = wood;
+        }
+
+        /// <summary>The player holds these resources and diamonds, on the server and in the game.</summary>
+        public void Holds(int gold, int wood, int diamonds)
+        {
+            Holds(gold, wood);
+            OnServer(p => p.Resource = ResourceExpress.From(p.Resource.Gold, p.Resource.Wood, p.Resource.Stone, p.Resource.Steel, diamonds));
+            User.UserBase.Diamonds = diamonds;
+        }
+
+        /// <summary>The confirmation dialog, when it is shown.</summary>
+        public ConfirmCanvasController Confirmation
+        {
+            get
+            {
+                ConfirmCanvasController confirm = ConfirmCanvasController._controller;
+                return confirm != null && confirm.gameObject.activeSelf ? confirm : null;
+            }
+        }
+
+        /// <summary>Whether the game showed that warning (the messages the warning canvas holds).</summary>
+        public bool Warned(string text)
+        {
+            return Run(() => GlobalContext.WaringMessager.GetComponentsInChildren<UnityEngine.UI.Text>(true).Any(t => t.text == text), 2);
+        }
+
+        /// <summary>The landing craft holds that many ready troops of the type and trains none, on the server and in the game.</summary>
+        public void LoadCraft(InteractController craft, int troopType, int ready)
+        {
+            EmptyCraft(craft);
+            User.Troops.AvailableTroops[craft.Properties.LandingCraftIndex] = new TroopsData { Type = troopType, Amount = ready };
+            OnServer(p =>
+            {
+                var stored = (LandingCraft)DDay.Server.PlayerObjects.FindBuilding(p, craft.Properties.Id, out int type);
+                stored.ForceId = TypeManager.TroopName[troopType];
+                stored.ReadyCount = ready;
+            });
+            craft.StateChanged(false);
+        }
+
+        /// <summary>The user drags from one screen point to another.</summary>
+        public void Drag(Vector3 from, Vector3 to)
+        {
+            Input.SetMouseButton(0, true, from);
+            Wait(0.1);
+            Input.mousePosition = to;
+            Wait(0.1);
+            Input.SetMouseButton(0, false, to);
+            Wait(0.2);
+        }
+
+        /// <summary>Where a grid cell is shown on the screen.</summary>
+        public Vector3 ScreenPoint(Point cell)
+        {
+            Vector3 point = Camera.main.WorldToScreenPoint(Helper.ConvertPointToPosition(cell) + new Vector3(0.5f, 0f, 0.5f));
+            point.z = 0f;
+            return point;
         }
 
         /// <summary>The object of the island with that id.</summary>

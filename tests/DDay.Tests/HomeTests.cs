@@ -82,15 +82,7 @@ namespace DDay.Tests
             Assert.Equal(radar, islands.OnSelectedBuilding);
             Point from = radar.GridPoint;
             Point to = islands.GetRandomPosition(radar.Properties.Type, new Point(40, 40));
-            Vector3 start = game.ScreenPoint(radar);
-            Vector3 end = Camera.main.WorldToScreenPoint(Helper.ConvertPointToPosition(to) + new Vector3(0.5f, 0f, 0.5f));
-            end.z = 0f;
-            Input.SetMouseButton(0, true, start);
-            game.Wait(0.1);
-            Input.mousePosition = end;
-            game.Wait(0.1);
-            Input.SetMouseButton(0, false, end);
-            game.Wait(0.2);
+            game.Drag(game.ScreenPoint(radar), game.ScreenPoint(to));
             Assert.Equal(to, radar.Properties.CoreJson.Position);
             Assert.True(islands.CanPlace(from, radar.Properties.Size));
             Assert.False(islands.CanPlace(to, radar.Properties.Size));
@@ -144,6 +136,7 @@ namespace DDay.Tests
             Assert.Equal(2000 - 100 + 50, game.User.UserBase.Wood);
             Assert.True(game.ServerSaw("Cancel flag"));
             Assert.DoesNotContain(game.LoadPlayer().Billets, b => b.Id == id);
+            Assert.Equal(2000 - 100 + 50, (int)game.Stored.Resource.Wood);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
@@ -257,6 +250,159 @@ namespace DDay.Tests
             Assert.Equal("InfantryForce", stored.ForceId);
             Assert.Equal(10, stored.CreatingQueue.Count);
             Assert.Equal(1500 - 10 * 30, (int)game.Stored.Resource.Gold);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void ShopCardsAtTheirLimitAndOccupiedSpotsBuildNothing()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            int sent = game.ServerLog.Length;
+            game.Holds(1500, 2000);
+            MainUIPanel.Instance.OnBtnBuilding();
+            BuildingShopCard[] cards = BuildingShopPanel.Instance.GetComponentsInChildren<BuildingShopCard>(true);
+            BuildingShopCard storage = cards.Single(c => c.BuildType == 1000005);
+            Assert.Equal(BuildBoardType.Max, storage.BoardType);
+            storage.OnBuilding();
+            Assert.Null(islands.OnPendingBuilding);
+            Assert.True(game.Warned(DDayLocalization.GetString("You've already built the maximum number of these buildings.")));
+            cards.Single(c => c.BuildType == TypeManager.Residence).OnBuilding();
+            InteractController pending = islands.OnPendingBuilding;
+            Point headquarters = game.OnIsland("BaseStation#1").GridPoint;
+            game.Drag(game.ScreenPoint(pending), game.ScreenPoint(headquarters));
+            Assert.Equal(headquarters, pending.GridPoint);
+            Assert.False(pending.ValidPostion);
+            Assert.False(ActionPanel.Instance.Btn0_Layer2.isEnabled);
+            ActionPanel.Instance.OnButtonBuildOkClick();
+            Assert.Equal(pending, islands.OnPendingBuilding);
+            ActionPanel.Instance.OnButtonBuildCancelClick();
+            game.Wait(0.1);
+            Assert.Null(islands.OnPendingBuilding);
+            Assert.Null(game.OnIsland(pending.Properties.Id));
+            Assert.Equal(2000, game.User.UserBase.Wood);
+            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Create flag"));
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void MissingWoodAndBusyEngineersArePaidWithDiamonds()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 50, 40);
+            InteractController first = game.Build(TypeManager.Residence);
+            ConfirmCanvasController confirm = game.Confirmation;
+            Assert.NotNull(confirm);
+            Assert.Equal(DDayLocalization.GetString("Buy the missing resources:"), confirm.Description.text);
+            confirm.OnButtonDiamondsClick();
+            Assert.True(first.Properties.CoreJson.IsBuilding);
+            Assert.Equal(0, game.User.UserBase.Wood);
+            int afterFirst = game.User.UserBase.Diamonds;
+            Assert.True(afterFirst < 40);
+            Assert.True(game.ServerSaw("Create flag"));
+            game.Engineers(1);
+            game.Holds(1500, 2000, afterFirst);
+            InteractController second = game.Build(1000022);
+            confirm = game.Confirmation;
+            Assert.NotNull(confirm);
+            Assert.StartsWith(DDayLocalization.GetString("All engineers are busy! Complete the current building to start a new construction?"), confirm.Description.text);
+            int finishFirst = confirm.CompleteCostDiamond;
+            Assert.True(finishFirst > 0);
+            confirm.OnButtonDiamondsClick();
+            Assert.False(first.Properties.CoreJson.IsBuilding);
+            Assert.True(second.Properties.CoreJson.IsBuilding);
+            Assert.Equal(afterFirst - finishFirst, game.User.UserBase.Diamonds);
+            Assert.Equal(2000 - 600, game.User.UserBase.Wood);
+            Assert.True(game.ServerSaw("CompleteIt flag"));
+            Assert.True(game.ServerSaw(second.Properties.Id + " (type 1000022)"));
+            PlayerStaticInfo stored = game.LoadPlayer();
+            Assert.Null(stored.Billets.Single(b => b.Id == first.Properties.Id).CreateCompleteTime);
+            Assert.NotNull(stored.MachineGuns.Single(b => b.Id == second.Properties.Id).CreateCompleteTime);
+            Assert.Equal(afterFirst - finishFirst, (int)stored.Resource.Diamond);
+            Assert.Equal(2000 - 600, (int)stored.Resource.Wood);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void DraggingOntoAnotherBuildingOrDraggingATreeMovesNothing()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            int sent = game.ServerLog.Length;
+            InteractController armory = game.OnIsland("Lab#1");
+            Point home = armory.GridPoint;
+            game.Tap(armory);
+            game.Drag(game.ScreenPoint(armory), game.ScreenPoint(game.OnIsland("BaseStation#1").GridPoint));
+            Assert.Equal(home, armory.GridPoint);
+            Assert.Equal(home, armory.Properties.CoreJson.Position);
+            Assert.False(islands.CanPlace(home, armory.Properties.Size));
+            InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
+            Point treeCell = tree.GridPoint;
+            game.Tap(tree);
+            game.Drag(game.ScreenPoint(tree), game.ScreenPoint(new Point(treeCell.X + 4, treeCell.Y + 4)));
+            Assert.Equal(treeCell, tree.GridPoint);
+            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Move flag"));
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void AnUpgradeThatNeedsAHigherHeadquartersIsRefused()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            int sent = game.ServerLog.Length;
+            game.Holds(1500, 2000);
+            InteractController tower = game.OnIsland("ArrowTower#1");
+            game.Tap(tower);
+            ActionPanel.Instance.OnButtonUpgradeClick();
+            BuildingUpgradePanel panel = BuildingUpgradePanel.Instance;
+            Assert.True(panel.UpgradeRequired.activeSelf);
+            Assert.False(panel.UpgradeCost.activeSelf);
+            panel.OnBtnUpgrade();
+            Assert.True(game.Warned(string.Format(DDayLocalization.GetString("To upgrade this building, you first need Headquarters level {0}!"), 2)));
+            Assert.False(tower.Properties.CoreJson.IsUpgrading);
+            Assert.Equal(2000, game.User.UserBase.Wood);
+            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Upgrade flag"));
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void CancellingAnUpgradeOrTroopTrainingGivesBackWhatTheClientRefunds()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 2000);
+            InteractController headquarters = game.OnIsland("BaseStation#1");
+            game.Tap(headquarters);
+            ActionPanel.Instance.OnButtonUpgradeClick();
+            BuildingUpgradePanel.Instance.OnBtnUpgrade();
+            Assert.True(headquarters.Properties.CoreJson.IsUpgrading);
+            Assert.Equal(2000 - 1200, game.User.UserBase.Wood);
+            ActionPanel.Instance.OnButtonBuildCancelClick();
+            game.Confirmation.OnButtonStopClick();
+            Assert.False(headquarters.Properties.CoreJson.IsUpgrading);
+            Assert.Equal(1, headquarters.Properties.CoreJson.Level);
+            Assert.Equal(2000 - 1200 + 600, game.User.UserBase.Wood);
+            Assert.True(game.ServerSaw("BaseStation#1 upgrade cancelled"));
+            BaseStation station = game.LoadPlayer().BaseStations.Single();
+            Assert.Null(station.UpgradeCompleteTime);
+            Assert.Equal(2000 - 1200 + 600, (int)game.Stored.Resource.Wood);
+
+            InteractController craft = islands.LandingCraftList[0];
+            game.EmptyCraft(craft);
+            game.Tap(craft);
+            ActionPanel.Instance.OnButtonReinforceClick();
+            TrainningTroopPanel.Instance.troopCards.Select(c => c.GetComponent<TrainningCard>()).Single(c => c.type == 2000001).OnBtnTrainning();
+            Assert.Equal(1500 - 300, game.User.UserBase.Gold);
+            Assert.True(game.ServerSaw("CreateForce flag"));
+            ActionPanel.Instance.OnButtonBuildCancelClick();
+            game.Confirmation.OnButtonStopClick();
+            Assert.False(game.User.Troops.IsReinforcing(craft.Properties.LandingCraftIndex));
+            Assert.Equal(1500, game.User.UserBase.Gold);
+            Assert.True(game.ServerSaw("in training dismissed"));
+            Assert.Empty(game.LoadPlayer().LandingCrafts.Single().CreatingQueue);
+            Assert.Equal(1500, (int)game.Stored.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
         }
     }

@@ -113,33 +113,63 @@ namespace DDay.Server
             return Ok(null, string.Format("{0}#{1} removed, cost {2}", resource.ClassName, resourceId, Describe(cost)));
         }
 
-        /// <summary>{"ObjectId","ClientTime"}: a construction is undone (the building goes), an upgrade or research stops.</summary>
+        /// <summary>
+        /// {"ObjectId","ClientTime"}: a construction is undone (the building goes), an upgrade or research stops, a landing
+        /// craft's troops in training are dismissed. As the client does, half the wood, stone and iron of a construction or
+        /// upgrade comes back, half the gold of a research, all the gold of the troops.
+        /// </summary>
         Reply Cancel(PlayerStaticInfo info, JObject request)
         {
             var objectId = Str(request, "ObjectId");
             var research = objectId == null ? null : PlayerObjects.Researches.ContainsKey(objectId) ? PlayerObjects.Research(info, objectId) : null;
+            ResourceExpress refund;
             if (research != null)
             {
                 if (research.UpgradeCompleteTime == null)
                     return Error((int)DDayError.Unknown, objectId + " is not being researched");
                 research.UpgradeCompleteTime = null;
-                return Ok(null, objectId + " research cancelled");
+                refund = ResourceExpress.From(Math.Floor(Configs.ResearchCost(PlayerObjects.Researches[objectId], Math.Max(1, research.Level)) * 0.5), 0, 0, 0, 0);
+                Gain(info, refund);
+                return Ok(null, objectId + " research cancelled, refund " + Describe(refund));
             }
             int type;
             var building = PlayerObjects.FindBuilding(info, objectId, out type);
             if (building == null)
                 return Error((int)DDayError.Unknown, "no building " + objectId);
+            int level;
+            double? upgradeEnd;
+            PlayerObjects.GetUpgrade(building, out level, out upgradeEnd);
+            level = Math.Max(1, level);
             if (building.CreateCompleteTime != null)
             {
                 PlayerObjects.RemoveBuilding(info, building);
-                return Ok(null, objectId + " construction cancelled");
+                refund = Half(Configs.UpgradeCost(type, 0));
+                Gain(info, refund);
+                return Ok(null, objectId + " construction cancelled, refund " + Describe(refund));
             }
-            int level;
-            double? upgradeEnd;
-            if (!PlayerObjects.GetUpgrade(building, out level, out upgradeEnd) || upgradeEnd == null)
-                return Error((int)DDayError.Unknown, objectId + " is not being built or upgraded");
-            PlayerObjects.SetUpgrade(building, level, null);
-            return Ok(null, objectId + " upgrade cancelled");
+            if (upgradeEnd != null)
+            {
+                PlayerObjects.SetUpgrade(building, level, null);
+                refund = Half(Configs.UpgradeCost(type, level));
+                Gain(info, refund);
+                return Ok(null, objectId + " upgrade cancelled, refund " + Describe(refund));
+            }
+            var craft = building as LandingCraft;
+            int troopType;
+            if (craft == null || craft.CreatingQueue == null || craft.CreatingQueue.Count == 0 || craft.ForceId == null || !PlayerObjects.Researches.TryGetValue(craft.ForceId, out troopType))
+                return Error((int)DDayError.Unknown, objectId + " is not being built, upgraded or loaded");
+            var troopLevel = Math.Max(1, PlayerObjects.Research(info, craft.ForceId).Level);
+            refund = ResourceExpress.From(Configs.TrainingCost(troopType, troopLevel - 1) * craft.CreatingQueue.Count, 0, 0, 0, 0);
+            var dismissed = craft.CreatingQueue.Count;
+            craft.CreatingQueue.Clear();
+            Gain(info, refund);
+            return Ok(null, string.Format("{0} {1} {2} in training dismissed, refund {3}", objectId, dismissed, craft.ForceId, Describe(refund)));
+        }
+
+        /// <summary>Half of each resource, rounded down.</summary>
+        static ResourceExpress Half(ResourceExpress r)
+        {
+            return ResourceExpress.From(Math.Floor(r.Gold * 0.5), Math.Floor(r.Wood * 0.5), Math.Floor(r.Stone * 0.5), Math.Floor(r.Steel * 0.5), 0);
         }
 
         /// <summary>

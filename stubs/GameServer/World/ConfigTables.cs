@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
+using VelveNo.DDay.DataModels;
 
 namespace DDay.Server
 {
@@ -151,6 +152,26 @@ namespace DDay.Server
         {
             var entry = LevelEntry(ResearchKinds, type, index) ?? LevelEntry(BuildingKinds, type, index);
             return IntOf(entry, "XpGain");
+        }
+
+        /// <summary>Wood, stone and iron to build a type (index 0) or to upgrade it from level index to index+1.</summary>
+        public ResourceExpress UpgradeCost(int type, int index)
+        {
+            var entry = LevelEntry(BuildingKinds, type, index);
+            return ResourceExpress.From(0, IntOf(entry, "UpgradeCostWood"), IntOf(entry, "UpgradeCostStone"), IntOf(entry, "UpgradeCostIron"), 0);
+        }
+
+        /// <summary>Gold to research a troop or warship weapon from level index to index+1.</summary>
+        public int ResearchCost(int type, int index)
+        {
+            var entry = LevelEntry(ResearchKinds, type, index) ?? LevelEntry(BuildingKinds, type, index);
+            return IntOf(entry, "ResearchCost");
+        }
+
+        /// <summary>Gold to train one unit of a troop type at research level index+1.</summary>
+        public int TrainingCost(int troopType, int index)
+        {
+            return IntOf(LevelEntry(new[] { "TroopsConfig" }, troopType, index), "TrainingCost");
         }
 
         /// <summary>Seconds to train one unit of a troop type.</summary>
