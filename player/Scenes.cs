@@ -25,7 +25,12 @@ namespace DDay.Player
                     break;
                 case "LoadingCloud":
                     var cloudRoot = new GameObject("LoadingCloudRoot");
-                    Child(cloudRoot, "LoadingCloud").AddComponent<LoadingCloud>().Root = cloudRoot;
+                    GameObject cloud = Child(cloudRoot, "LoadingCloud");
+                    cloud.AddComponent<LoadingCloud>().Root = cloudRoot;
+                    // The progress bar's tank runs from tank_start to tank_end while the next scene loads.
+                    Child(cloud, "tank_start").transform.localPosition = new Vector3(-300f, 0f, 0f);
+                    Child(cloud, "tank_end").transform.localPosition = new Vector3(300f, 0f, 0f);
+                    Child(cloud, "tank").AddComponent<UnityEngine.UI.Image>().rectTransform.localPosition = new Vector3(-300f, 0f, 0f);
                     break;
                 case "HomeIslands":
                     // The main camera looks down on the island's grid, which lies on the ground (x, z).

@@ -47,8 +47,8 @@ namespace UnityEngine
         /// <summary>The frame being run.</summary>
         public static int Frame { get; private set; }
 
-        /// <summary>Set when the game calls Application.Quit.</summary>
-        public static bool QuitRequested { get; internal set; }
+        /// <summary>Set when the game calls Application.Quit; the host may clear it to go on.</summary>
+        public static bool QuitRequested { get; set; }
 
         /// <summary>Forgets every object, as a fresh start of the player.</summary>
         public static void Reset()
@@ -117,9 +117,10 @@ namespace UnityEngine
             ProcessDestroys();
             foreach (MonoBehaviour b in ActiveBehaviours())
                 if (b.started && b.isActiveAndEnabled) Call(b, "OnGUI", null);
+            // A level loaded this frame is done at its end: its scripts wake now and start next frame.
+            ProcessLevelLoads();
             ResumeCoroutines(true);
             ProcessDestroys();
-            ProcessLevelLoads();
         }
 
         internal static List<MonoBehaviour> ActiveBehaviours()
@@ -471,7 +472,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || type == typeof(Transform) || type == typeof(RectTransform)
                 || (typeof(Component).IsAssignableFrom(type) && IsStub(type) && !type.IsAbstract))
             {
-                GameObject go = owner.transform.Find(name)?.gameObject;
+                GameObject go = (owner.transform.Find(name) ?? Descendant(owner.transform, name))?.gameObject;
                 if (go == null)
                 {
                     bool outer = BuildingAsset;
@@ -485,11 +486,26 @@ namespace UnityEngine
                 if (type == typeof(RectTransform)) return go.AddComponentInternal(typeof(RectTransform), false);
                 return go.GetComponent(type) ?? go.AddComponentInternal(type, true);
             }
-            if (!typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
+            if (typeof(Component).IsAssignableFrom(type))
+                return (owner.transform.Find(name) ?? Descendant(owner.transform, name))?.GetComponent(type);
+            if (!type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
             {
                 var asset = (Object)Activator.CreateInstance(type);
                 asset.name = name;
                 return asset;
+            }
+            return null;
+        }
+
+        /// <summary>The nearest object of that name below the transform (breadth first), or null.</summary>
+        private static Transform Descendant(Transform root, string name)
+        {
+            var queue = new Queue<Transform>(root.children);
+            while (queue.Count > 0)
+            {
+                Transform t = queue.Dequeue();
+                if (t.name == name) return t;
+                foreach (Transform child in t.children) queue.Enqueue(child);
             }
             return null;
         }

@@ -76,12 +76,15 @@ namespace UnityEngine
                 .FirstOrDefault(f => Path.GetFileNameWithoutExtension(f) == file || Path.GetFileName(f) == file);
         }
 
+        /// <summary>A child line whose path ends with this (`Child/Path (inactive): Script`) makes a child that starts inactive.</summary>
+        private const string Inactive = "(inactive)";
+
         /// <summary>
         /// A prefab file names, one a line, what the prefab holds: `Script` (a script on its root),
         /// `Child/Path: Script` (a child object, with a script or none) and `Script.field = Prefabs/Path`
-        /// (a reference to another prefab, or to a child of this one at that path, or an asset of the field's type, or
-        /// the text of a string field; on a list or array field each such line adds one item). Lines starting with #
-        /// are comments.
+        /// (a reference to another prefab, to a child of this one or to an asset; a list field takes several,
+        /// separated by commas; a plain field takes a value). `Child/Path/Script.field = ...` sets the field of the
+        /// script on that child. Lines starting with # are comments.
         /// </summary>
         private static GameObject LoadPrefab(string name, string[] lines)
         {
@@ -97,8 +100,11 @@ namespace UnityEngine
                     else if (line.Contains(":"))
                     {
                         string[] parts = line.Split(new[] { ':' }, 2);
-                        GameObject child = Child(go, parts[0].Trim());
+                        string path = parts[0].Trim();
+                        bool inactive = path.EndsWith(Inactive);
+                        GameObject child = Child(go, inactive ? path.Substring(0, path.Length - Inactive.Length).Trim() : path);
                         if (parts[1].Trim().Length > 0) child.AddComponent(Script(name, parts[1].Trim()));
+                        if (inactive) child.SetActive(false);
                     }
                     else go.AddComponent(Script(name, line));
                 }
@@ -107,28 +113,13 @@ namespace UnityEngine
                     string[] parts = link.Split(new[] { '=' }, 2);
                     string target = parts[0].Trim();
                     int dot = target.LastIndexOf('.');
-                    Component owner = go.GetComponentsInChildren(typeof(Component), true).FirstOrDefault(c => c.GetType().Name == target.Substring(0, dot) || c.GetType().FullName == target.Substring(0, dot));
+                    int slash = target.LastIndexOf('/', dot);
+                    string script = target.Substring(slash + 1, dot - slash - 1);
+                    Transform scope = slash < 0 ? go.transform : go.transform.Find(target.Substring(0, slash));
+                    Component owner = scope?.GetComponentsInChildren(typeof(Component), true).FirstOrDefault(c => c.GetType().Name == script || c.GetType().FullName == script);
                     var field = owner?.GetType().GetField(target.Substring(dot + 1), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
                     if (field == null) throw new InvalidOperationException("prefab " + name + " links an unknown field " + target);
-                    string text = parts[1].Trim();
-                    Type element = field.FieldType.IsArray ? field.FieldType.GetElementType()
-                        : field.FieldType.IsGenericType && field.FieldType.GetGenericTypeDefinition() == typeof(List<>) ? field.FieldType.GetGenericArguments()[0] : null;
-                    Type type = element ?? field.FieldType;
-                    object value;
-                    if (type == typeof(string)) value = text;
-                    else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
-                    {
-                        Transform inner = go.transform.Find(text);
-                        var linked = inner != null ? inner.gameObject : (GameObject)Load(text, typeof(GameObject));
-                        value = type == typeof(GameObject) ? (object)linked : linked.GetComponent(type);
-                    }
-                    else value = Load(text, type);
-                    if (element == null) field.SetValue(owner, value);
-                    else
-                    {
-                        var items = new System.Collections.ArrayList((System.Collections.ICollection)field.GetValue(owner) ?? new object[0]) { value };
-                        field.SetValue(owner, field.FieldType.IsArray ? items.ToArray(element) : Activator.CreateInstance(field.FieldType, items.ToArray(element)));
-                    }
+                    field.SetValue(owner, LinkValue(go, field.FieldType, parts[1].Trim()));
                 }
                 foreach (Component c in go.GetComponentsInChildren(typeof(Component), true)) Engine.FillSerializedFields(c);
                 return go;
@@ -137,6 +128,40 @@ namespace UnityEngine
             {
                 Engine.BuildingAsset = outer;
             }
+        }
+
+        /// <summary>
+        /// What a link gives a field: a string, number, bool or enum field takes the value written; a list or array
+        /// field takes several targets (or texts) separated by commas. A target is a child of the prefab at that path, else
+        /// another prefab (the GameObject or its component of the field's type), else an asset (a Sprite, Material...
+        /// named after the path's last part).
+        /// </summary>
+        private static object LinkValue(GameObject prefab, Type type, string targets)
+        {
+            if (type == typeof(string)) return targets;
+            if (type.IsEnum) return Enum.Parse(type, targets);
+            if (type.IsPrimitive) return Convert.ChangeType(targets, type, System.Globalization.CultureInfo.InvariantCulture);
+            Type element = type.IsArray ? type.GetElementType()
+                : type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) ? type.GetGenericArguments()[0] : null;
+            if (element == null) return Linked(prefab, type, targets);
+            object[] items = targets.Split(',').Select(t => element == typeof(string) ? t.Trim() : Linked(prefab, element, t.Trim())).ToArray();
+            if (type.IsArray)
+            {
+                Array array = Array.CreateInstance(element, items.Length);
+                for (int i = 0; i < items.Length; i++) array.SetValue(items[i], i);
+                return array;
+            }
+            var list = (System.Collections.IList)Activator.CreateInstance(type);
+            foreach (object item in items) list.Add(item);
+            return list;
+        }
+
+        private static object Linked(GameObject prefab, Type type, string path)
+        {
+            GameObject target = prefab.transform.Find(path)?.gameObject;
+            if (target == null && (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))) target = (GameObject)Load(path, typeof(GameObject));
+            if (target == null) return Load(path, type);
+            return type == typeof(GameObject) ? (object)target : target.GetComponent(type);
         }
 
         private static Type Script(string prefab, string name)

@@ -100,13 +100,14 @@ namespace DDay.Tests
                 FacilityJson json = item.Properties.CoreJson;
                 json.BeginUpgradeTime = now - (json.IsBuilding ? item.Properties.BuildTime : item.Properties.UpgradeTime);
             }
+            double serverNow = DDay.Server.GameWorld.Now();
             OnServer(p =>
             {
                 foreach (var pair in DDay.Server.PlayerObjects.Buildings(p))
                 {
-                    if (pair.Key.CreateCompleteTime != null) pair.Key.CreateCompleteTime = now;
+                    if (pair.Key.CreateCompleteTime != null) pair.Key.CreateCompleteTime = serverNow;
                     if (DDay.Server.PlayerObjects.GetUpgrade(pair.Key, out int level, out double? end) && end != null)
-                        DDay.Server.PlayerObjects.SetUpgrade(pair.Key, level, now);
+                        DDay.Server.PlayerObjects.SetUpgrade(pair.Key, level, serverNow);
                 }
             });
             if (!Run(() => Islands.BuildOrUpgradeList.Count == 0, 5)) throw new TimeoutException("the work under way did not end");
@@ -119,9 +120,13 @@ namespace DDay.Tests
             get { return User.UserId; }
         }
 
-        /// <summary>Changes the player's stored state on the server (under its lock) and stores it.</summary>
+        /// <summary>
+        /// Changes the player's stored state on the server (under its lock) and stores it, once the server has answered what
+        /// the game sent before (a LoadPlayer goes after it on the same connection).
+        /// </summary>
         public void OnServer(Action<PlayerStaticInfo> change)
         {
+            LoadPlayer();
             lock (Server.World.Sync)
             {
                 change(Server.World.Player(DataId));
@@ -205,6 +210,26 @@ namespace DDay.Tests
             Vector3 point = Camera.main.WorldToScreenPoint(Helper.ConvertPointToPosition(cell) + new Vector3(0.5f, 0f, 0.5f));
             point.z = 0f;
             return point;
+        }
+
+        /// <summary>The home island is loaded again (as when the player comes back to it) and drawn.</summary>
+        public Islands ReloadHome()
+        {
+            Islands old = HomeIsland;
+            Islands.CurrentLanding = LandingType.Home;
+            LoadingCloud.NextScene = "HomeIslands";
+            Application.LoadLevelAsync("LoadingCloud");
+            if (!Run(() => HomeIsland != null && HomeIsland != old && Islands.IsLoad && MainUIPanel.Instance != null, 30))
+                throw new TimeoutException("the home island did not show again " + (HomeIsland != null) + " " + (HomeIsland != old) + " " + Islands.IsLoad + " " + (MainUIPanel.Instance != null) + " " + Application.loadedLevelName + " " + (Camera.main == null ? "-" : Camera.main.name));
+            return AtHome();
+        }
+
+        /// <summary>Whether the island is the player's, on the server and in the game.</summary>
+        public void Owns(string islandId, bool owned)
+        {
+            MapIslandsInfo info = User.MapIslandsInfos.Single(i => i.IslandId == islandId);
+            info.OwnerType = owned ? OwnerType.User : OwnerType.NormalAI;
+            OnServer(p => p.Islands[islandId].Owner = owned ? DDay.Server.IslandTable.OwnOwner : DDay.Server.IslandTable.NpcOwner);
         }
 
         /// <summary>The object of the island with that id.</summary>

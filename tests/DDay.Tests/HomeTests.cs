@@ -405,5 +405,174 @@ namespace DDay.Tests
             Assert.Equal(1500, (int)game.Stored.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
         }
+
+        [Fact]
+        public void InstantUpgradesAndOneKeyLoadingSpendDiamondsTheyHaveOnly()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            int sent = game.ServerLog.Length;
+            game.Holds(1500, 2000, 3);
+            InteractController residence = game.Build(TypeManager.Residence);
+            game.WorkDone();
+            game.Tap(residence);
+            ActionPanel.Instance.OnButtonUpgradeClick();
+            BuildingUpgradePanel.Instance.OnBtnQuickFinish();
+            ConfirmCanvasController confirm = game.Confirmation;
+            int cost = int.Parse(BuildingUpgradePanel.Instance.QuickDiamonCost.text);
+            Assert.True(cost > 3);
+            confirm.OnButtonDiamondsClick();
+            Assert.Equal(DDayLocalization.GetString("Not enough Diamonds"), confirm.Caption.text);
+            Assert.Equal(1, residence.Properties.CoreJson.Level);
+            Assert.Equal(3, game.User.UserBase.Diamonds);
+            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Upgrade flag"));
+            confirm.OnButtonCloseClick();
+
+            game.Holds(1500, 2000, 40);
+            game.Tap(residence);
+            ActionPanel.Instance.OnButtonUpgradeClick();
+            BuildingUpgradePanel.Instance.OnBtnQuickFinish();
+            game.Confirmation.OnButtonDiamondsClick();
+            Assert.Equal(2, residence.Properties.CoreJson.Level);
+            Assert.False(residence.Properties.CoreJson.IsUpgrading);
+            Assert.Equal(40 - cost, game.User.UserBase.Diamonds);
+            Assert.True(game.ServerSaw(residence.Properties.Id + " level 1 -> 2 at once"));
+            Assert.Equal(2, game.LoadPlayer().Billets.Single(b => b.Id == residence.Properties.Id).Level);
+            Assert.Equal(40 - cost, (int)game.Stored.Resource.Diamond);
+
+            InteractController craft = islands.LandingCraftList[0];
+            game.LoadCraft(craft, 2000001, 4);
+            game.Tap(craft);
+            ActionPanel.Instance.OnButtonReinforceClick();
+            Assert.True(ChangeTroopPanel.Instance.gameObject.activeSelf);
+            ChangeTroopPanel.Instance.OnBtnAdd();
+            Assert.Equal(6, game.User.Troops.TrainingTroops[craft.Properties.LandingCraftIndex].Amount);
+            Assert.True(game.ServerSaw(craft.Properties.Id + " +6 InfantryForce"));
+            int diamonds = game.User.UserBase.Diamonds;
+            MainUIPanel.Instance.OnBtnReinSpeed();
+            int finish = game.Confirmation.CompleteCostDiamond;
+            Assert.True(finish > 0);
+            game.Confirmation.OnButtonDiamondsClick();
+            Assert.False(game.User.Troops.IsReinforcing(craft.Properties.LandingCraftIndex));
+            Assert.Equal(10, game.User.Troops.AvailableTroops[craft.Properties.LandingCraftIndex].Amount);
+            Assert.Equal(diamonds - finish, game.User.UserBase.Diamonds);
+            Assert.True(game.ServerSaw(craft.Properties.Id + " +6 troops"));
+            LandingCraft stored = game.LoadPlayer().LandingCrafts.Single();
+            Assert.Equal(10, stored.ReadyCount);
+            Assert.Empty(stored.CreatingQueue);
+            Assert.Equal(diamonds - finish, (int)game.Stored.Resource.Diamond);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void CollectingIntoAFullStorageTakesOnlyWhatFitsAndWarns()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            InteractController residence = game.OnIsland("Billet#1");
+            int capacity = game.User.UserBase.GoldCapacity;
+            game.Holds(capacity - 10, 1000);
+            game.ProducedFor(residence, 3600);
+            int before = residence.Properties.CoreJson.LastCollectTime;
+            game.Tap(residence);
+            ActionPanel.Instance.OnButtonCollectClick();
+            Assert.Equal(capacity, game.User.UserBase.Gold);
+            Assert.True(residence.capacityoverflow);
+            Assert.True(game.Warned(DDayLocalization.GetString("Upgrade your Gold Storages!")));
+            Assert.Equal(before + 10 * 3600 / residence.Properties.GoldPerHour, residence.Properties.CoreJson.LastCollectTime);
+            Assert.True(game.ServerSaw("Billet#1 gathered"));
+            Assert.Equal(residence.Properties.CoreJson.LastCollectTime, (int)game.LoadPlayer().Billets.Single(b => b.Id == "Billet#1").GatherTime.Value);
+            Assert.Equal(capacity, (int)game.Stored.Resource.Gold);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void AResourceBoatBringsWhatTheResourceIslandsMadeAndSendsCollectResource()
+        {
+            game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Owns("Island_2", true);
+            try
+            {
+                Islands islands = game.ReloadHome();
+                InteractController boat = Islands.buildingList.Single(b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
+                game.Holds(500, 1000);
+                game.Tap(boat);
+                int capacity = game.User.UserBase.GoldCapacity;
+                Assert.Equal(capacity, game.User.UserBase.Gold);
+                Assert.InRange(boat.lastcollectTime, GlobalContext.ServerTime.UtcTimestamp - 2, GlobalContext.ServerTime.UtcTimestamp);
+                Assert.True(game.ServerSaw("CollectResource flag"));
+                Assert.Equal(capacity, (int)game.LoadPlayer().Resource.Gold);
+            }
+            finally
+            {
+                game.Owns("Island_2", false);
+                game.ReloadHome();
+            }
+            Assert.DoesNotContain(Islands.buildingList, b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void TheStoneNeedsAHigherHeadquartersAndMissingGoldIsPaidWithDiamonds()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            int sent = game.ServerLog.Length;
+            game.Holds(50, 1000, 40);
+            InteractController stone = Islands.buildingList.Single(b => b != null && b.Properties.Type == 8000004);
+            game.Tap(stone);
+            Assert.Equal(new Color(0, 0, 0, 1), ActionPanel.Instance.Btn0_Layer1.defaultColor);
+            ActionPanel.Instance.OnButtonCollectClick();
+            Assert.True(game.Warned(string.Format(DDayLocalization.GetString("Level {0} Headquarters Required"), 2)));
+            Assert.Null(game.Confirmation);
+            Assert.NotNull(game.OnIsland(stone.Properties.Id));
+            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("RemoveNaturalResource"));
+
+            InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
+            game.Tap(tree);
+            ActionPanel.Instance.OnButtonCollectClick();
+            game.Confirmation.OnButtonRemoveClick();
+            ConfirmCanvasController confirm = game.Confirmation;
+            Assert.NotNull(confirm);
+            int diamonds = Expression.GoldExchangeDiamonds(100 - 50);
+            Assert.Equal(diamonds.ToString(), confirm.ButtonLayer1.GetChild(0).GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
+            confirm.OnButtonDiamondsClick();
+            game.Wait(0.2);
+            Assert.Null(game.OnIsland(tree.Properties.Id));
+            Assert.Equal(0, game.User.UserBase.Gold);
+            Assert.Equal(1000 + 200, game.User.UserBase.Wood);
+            Assert.Equal(40 - diamonds, game.User.UserBase.Diamonds);
+            Assert.True(game.ServerSaw(tree.Properties.Id + " removed"));
+            PlayerStaticInfo stored = game.LoadPlayer();
+            Assert.Equal(0, (int)stored.Resource.Gold);
+            Assert.Equal(1000 + 200, (int)stored.Resource.Wood);
+            Assert.Equal(40 - diamonds, (int)stored.Resource.Diamond);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        [Fact]
+        public void OneKeyReinforceFillsEveryCraftWithItsTroops()
+        {
+            Islands islands = game.AtHome();
+            int mark = game.GameLog.Length;
+            game.Holds(1500, 1000);
+            InteractController craft = islands.LandingCraftList[0];
+            game.LoadCraft(craft, 2000001, 3);
+            MainUIPanel.Instance.ShowOneKey(true);
+            Assert.True(MainUIPanel.Instance.BtnReinForce.activeSelf);
+            MainUIPanel.Instance.OnBtnReinForce();
+            ConfirmCanvasController confirm = game.Confirmation;
+            Assert.Equal("210", confirm.ButtonLayer3.GetChild(1).GetComponentInChildren<UnityEngine.UI.Text>().text);
+            confirm.OnButtonAllReinforce();
+            Assert.Equal(7, game.User.Troops.TrainingTroops[craft.Properties.LandingCraftIndex].Amount);
+            Assert.Equal(1500 - 7 * 30, game.User.UserBase.Gold);
+            Assert.True(game.ServerSaw(craft.Properties.Id + " +7 InfantryForce"));
+            LandingCraft stored = game.LoadPlayer().LandingCrafts.Single();
+            Assert.Equal(3, stored.ReadyCount);
+            Assert.Equal(7, stored.CreatingQueue.Count);
+            Assert.Equal(1500 - 7 * 30, (int)game.Stored.Resource.Gold);
+            Assert.Empty(game.ErrorsSince(mark));
+        }
     }
 }
