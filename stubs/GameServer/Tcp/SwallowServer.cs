@@ -23,6 +23,7 @@ namespace DDay.Server
         TcpListener _listener;
         Thread _acceptThread;
         readonly List<SwallowConnection> _connections = new List<SwallowConnection>();
+        readonly List<Thread> _readers = new List<Thread>();
         int _nextConnection;
         volatile bool _stopping;
 
@@ -65,6 +66,8 @@ namespace DDay.Server
                     _connections.Add(connection);
                 _log(string.Format("tcp #{0} connected from {1}", connection.Number, socket.RemoteEndPoint));
                 var thread = new Thread(() => ReadLoop(connection)) { IsBackground = true, Name = "tcp-" + connection.Number };
+                lock (_readers)
+                    _readers.Add(thread);
                 thread.Start();
             }
         }
@@ -117,6 +120,8 @@ namespace DDay.Server
                 _connections.Remove(connection);
             _processor.Disconnected(connection);
             _log(string.Format("tcp #{0} closed", connection.Number));
+            lock (_readers)
+                _readers.Remove(Thread.CurrentThread);
         }
 
         public void Stop()
@@ -134,6 +139,12 @@ namespace DDay.Server
                 open = _connections.ToArray();
             foreach (var connection in open)
                 connection.Close();
+            // The readers end their sessions (saving the players) before the data folder may go.
+            Thread[] readers;
+            lock (_readers)
+                readers = _readers.ToArray();
+            foreach (var reader in readers)
+                reader.Join(5000);
         }
     }
 
@@ -152,6 +163,9 @@ namespace DDay.Server
 
         /// <summary>Unix time of the login of DataId.</summary>
         public double LoginTime;
+
+        /// <summary>Device id the client named in GetBindStatus on this connection, or null.</summary>
+        public string DeviceId;
 
         public SwallowConnection(int number, Socket socket, int frameGap, Action<string> log)
         {

@@ -163,7 +163,7 @@ namespace BoomBeach
 
         private void SessionClosed(SwallowNet.IConnectionSession session)
         {
-            if (_Session == null)
+            if (_Session == null || _Session != session)
                 return;
             _Session.Read -= DataReceived;
             _Session.Close -= SessionClosed;
