@@ -160,6 +160,7 @@ namespace DDay.Tests
             Assert.True(game.ServerSaw("CompleteIt flag"));
             Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == id);
             Assert.Null(stored.CreateCompleteTime);
+            Assert.InRange(stored.GatherTime.Value, building.Properties.CoreJson.LastCollectTime - 1, building.Properties.CoreJson.LastCollectTime + 1);
             Assert.Equal(diamonds - cost, (int)game.Stored.Resource.Diamond);
             Assert.Empty(game.ErrorsSince(mark));
         }

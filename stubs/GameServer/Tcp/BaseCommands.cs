@@ -24,13 +24,17 @@ namespace DDay.Server
                 var building = pair.Key;
                 if (building.CreateCompleteTime != null && building.CreateCompleteTime.Value <= now)
                 {
+                    PlayerObjects.SetGatherTime(building, building.CreateCompleteTime.Value);
                     building.CreateCompleteTime = null;
                     info.Exp += Configs.BuildingXp(pair.Value, 0);
                 }
                 int level;
                 double? upgradeEnd;
                 if (PlayerObjects.GetUpgrade(building, out level, out upgradeEnd) && upgradeEnd != null && upgradeEnd.Value <= now)
+                {
+                    PlayerObjects.SetGatherTime(building, upgradeEnd.Value);
                     FinishUpgrade(info, building, pair.Value, false);
+                }
                 var craft = building as LandingCraft;
                 if (craft != null && craft.CreatingQueue != null)
                 {
@@ -56,7 +60,7 @@ namespace DDay.Server
             }
         }
 
-        /// <summary>Level +1 of a building or research, with the experience of the level reached.</summary>
+        /// <summary>Level +1 of a building or research, with the experience of the level reached; a producer starts anew.</summary>
         void FinishUpgrade(PlayerStaticInfo info, DDayObject item, int type, bool research)
         {
             int level;
@@ -215,6 +219,7 @@ namespace DDay.Server
             var seconds = research ? Configs.ResearchTime(type, level) : Configs.UpgradeTime(type, level);
             if (immediately || seconds <= 0)
             {
+                PlayerObjects.SetGatherTime(item, clientTime);
                 FinishUpgrade(info, item, type, research);
                 return Ok(null, string.Format("{0} level {1} -> {2} at once, cost {3}", objectId, level, level + 1, Describe(cost)));
             }
@@ -222,9 +227,13 @@ namespace DDay.Server
             return Ok(null, string.Format("{0} level {1} -> {2} in {3} s, cost {4}", objectId, level, level + 1, seconds, Describe(cost)));
         }
 
-        /// <summary>{"ObjectIds","Cost","ClientTime"}: constructions, upgrades, researches and troop trainings finish now.</summary>
-        Reply CompleteIt(PlayerStaticInfo info, JObject request)
+        /// <summary>
+        /// {"ObjectIds","Cost","ClientTime"}: constructions, upgrades, researches and troop trainings finish now; the
+        /// producers among the buildings start producing anew, as the client has it.
+        /// </summary>
+        Reply CompleteIt(PlayerStaticInfo info, JObject request, double now)
         {
+            var clientTime = Double(request, "ClientTime", now);
             var ids = request["ObjectIds"] as JArray;
             if (ids == null || ids.Count == 0)
                 return Error((int)DDayError.Unknown, "no ObjectIds");
@@ -241,6 +250,7 @@ namespace DDay.Server
                     return Error((int)DDayError.Unknown, "no object " + objectId);
                 if (item.CreateCompleteTime != null)
                 {
+                    PlayerObjects.SetGatherTime(item, clientTime);
                     item.CreateCompleteTime = null;
                     info.Exp += Configs.BuildingXp(type, 0);
                     done.Add(objectId + " built");
@@ -250,6 +260,7 @@ namespace DDay.Server
                 double? upgradeEnd;
                 if (PlayerObjects.GetUpgrade(item, out level, out upgradeEnd) && upgradeEnd != null)
                 {
+                    PlayerObjects.SetGatherTime(item, clientTime);
                     FinishUpgrade(info, item, type, research);
                     done.Add(objectId + " level " + (Math.Max(1, level) + 1));
                 }

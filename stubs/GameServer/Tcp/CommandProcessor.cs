@@ -209,7 +209,7 @@ namespace DDay.Server
                 case DDayCommand.RemoveNaturalResource: reply = RemoveNaturalResource(info, request); break;
                 case DDayCommand.Cancel: reply = Cancel(info, request); break;
                 case DDayCommand.Upgrade: reply = Upgrade(info, request, now); break;
-                case DDayCommand.CompleteIt: reply = CompleteIt(info, request); break;
+                case DDayCommand.CompleteIt: reply = CompleteIt(info, request, now); break;
                 case DDayCommand.Gather: reply = Gather(info, request); break;
                 case DDayCommand.Move: reply = Move(info, request); break;
                 case DDayCommand.CreateForce: reply = CreateForce(info, request, now); break;
