@@ -11,32 +11,38 @@ namespace DDay.Tests
     /// <summary>Helpers of the home island jobs: the island, its panels, the game's log and a fresh LoadPlayer.</summary>
     public sealed partial class Game
     {
-        private static LogRecorder gameLog;
+        private static HomeLogRecorder homeLog;
 
         /// <summary>The game's log lines from the first use of this recorder on.</summary>
-        public string[] GameLog
+        public string[] HomeLog
         {
             get
             {
-                RecordLog();
-                return gameLog.Lines;
+                KeepHomeLog();
+                return homeLog.Lines;
             }
         }
 
         /// <summary>Starts keeping the game's log lines (they still go to the console).</summary>
-        public void RecordLog()
+        public void KeepHomeLog()
         {
-            if (gameLog == null)
+            if (homeLog == null)
             {
-                gameLog = new LogRecorder(UnityEngine.Debug.Output);
-                UnityEngine.Debug.Output = gameLog;
+                homeLog = new HomeLogRecorder(UnityEngine.Debug.Output);
+                UnityEngine.Debug.Output = homeLog;
             }
         }
 
         /// <summary>The exceptions and errors the game logged since the mark.</summary>
         public string[] ErrorsSince(int mark)
         {
-            return GameLog.Skip(mark).Where(l => l.StartsWith("[Exception]") || l.StartsWith("[Error]")).ToArray();
+            return HomeLog.Skip(mark).Where(l => l.StartsWith("[Exception]") || l.StartsWith("[Error]")).ToArray();
+        }
+
+        /// <summary>Runs frames until the server has logged, after its first lines, a line that contains the text.</summary>
+        public bool ServerSawSince(int lines, string text, double seconds = 30)
+        {
+            return Run(() => ServerLog.Skip(lines).Any(l => l.Contains(text)), seconds);
         }
 
         /// <summary>The island of the home scene.</summary>
@@ -64,9 +70,9 @@ namespace DDay.Tests
         /// Brings the game to the home island with no dialog or panel open and nothing being placed; the player's
         /// engineers are free (three of them) and the island is drawn.
         /// </summary>
-        public Islands AtHome()
+        public Islands AtHomeIsland()
         {
-            RecordLog();
+            KeepHomeLog();
             if (Application.loadedLevelName != "HomeIslands" || HomeIsland == null)
             {
                 Islands.CurrentLanding = LandingType.Home;
@@ -213,7 +219,7 @@ namespace DDay.Tests
         }
 
         /// <summary>The home island is loaded again (as when the player comes back to it) and drawn.</summary>
-        public Islands ReloadHome()
+        public Islands HomeAgain()
         {
             Islands old = HomeIsland;
             Islands.CurrentLanding = LandingType.Home;
@@ -221,7 +227,7 @@ namespace DDay.Tests
             Application.LoadLevelAsync("LoadingCloud");
             if (!Run(() => HomeIsland != null && HomeIsland != old && Islands.IsLoad && MainUIPanel.Instance != null, 30))
                 throw new TimeoutException("the home island did not show again " + (HomeIsland != null) + " " + (HomeIsland != old) + " " + Islands.IsLoad + " " + (MainUIPanel.Instance != null) + " " + Application.loadedLevelName + " " + (Camera.main == null ? "-" : Camera.main.name));
-            return AtHome();
+            return AtHomeIsland();
         }
 
         /// <summary>Whether the island is the player's, on the server and in the game.</summary>
@@ -247,7 +253,7 @@ namespace DDay.Tests
         }
 
         /// <summary>The user taps the object (press and release on it).</summary>
-        public void Tap(InteractController item)
+        public void TapOn(InteractController item)
         {
             Vector3 point = ScreenPoint(item);
             Input.SetMouseButton(0, true, point);
@@ -296,13 +302,13 @@ namespace DDay.Tests
             Run(() => DateTime.UtcNow >= end, seconds + 1);
         }
 
-        private sealed class LogRecorder : TextWriter
+        private sealed class HomeLogRecorder : TextWriter
         {
             private readonly TextWriter inner;
             private readonly List<string> lines = new List<string>();
             private readonly StringBuilder current = new StringBuilder();
 
-            public LogRecorder(TextWriter inner)
+            public HomeLogRecorder(TextWriter inner)
             {
                 this.inner = inner;
             }

@@ -20,8 +20,8 @@ namespace DDay.Tests
         [Fact]
         public void HomeIslandDrawsThePlayersBuildingsAndTheHudShowsTheirResources()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
             foreach (FacilityJson json in game.User.Buildings.Facilitys)
             {
                 InteractController item = game.OnIsland(json.Id);
@@ -46,8 +46,10 @@ namespace DDay.Tests
         [Fact]
         public void BuildingFromTheShopPlacesItAndSendsCreate()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
+            game.Holds(1500, 2000);
             int wood = game.User.UserBase.Wood;
             MainUIPanel.Instance.OnBtnBuilding();
             BuildingShopCard card = BuildingShopPanel.Instance.GetComponentsInChildren<BuildingShopCard>(true).First(c => c.BuildType == TypeManager.Residence);
@@ -63,7 +65,7 @@ namespace DDay.Tests
             FacilityJson json = game.User.Buildings.Facilitys.Single(f => f.Id == id);
             Assert.True(json.IsBuilding);
             Assert.Equal(wood - 100, game.User.UserBase.Wood);
-            Assert.True(game.ServerSaw("Create flag"));
+            Assert.True(game.ServerSawSince(sent, id + " (type 1000001)"));
             Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == id);
             Assert.NotNull(stored.CreateCompleteTime);
             Assert.Equal(json.Position.X, (int)stored.Position.X);
@@ -75,10 +77,11 @@ namespace DDay.Tests
         [Fact]
         public void DraggingASelectedBuildingMovesItAndSendsMove()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             InteractController radar = game.OnIsland("Detector#1");
-            game.Tap(radar);
+            game.TapOn(radar);
             Assert.Equal(radar, islands.OnSelectedBuilding);
             Point from = radar.GridPoint;
             Point to = islands.GetRandomPosition(radar.Properties.Type, new Point(40, 40));
@@ -86,22 +89,22 @@ namespace DDay.Tests
             Assert.Equal(to, radar.Properties.CoreJson.Position);
             Assert.True(islands.CanPlace(from, radar.Properties.Size));
             Assert.False(islands.CanPlace(to, radar.Properties.Size));
-            Assert.True(game.ServerSaw("Move flag"));
+            Assert.True(game.ServerSawSince(sent, string.Format("Detector#1 to {0},{1}", to.X, to.Y)));
             Detector stored = game.LoadPlayer().Detectors.Single(d => d.Id == "Detector#1");
             Assert.Equal(to.X, (int)stored.Position.X);
             Assert.Equal(to.Y, (int)stored.Position.Y);
             Assert.Empty(game.ErrorsSince(mark));
         }
-    
 
         [Fact]
         public void UpgradingABuildingFromItsPanelStartsTheUpgradeAndSendsUpgrade()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             InteractController residence = game.OnIsland("Billet#1");
-            game.Tap(residence);
+            game.TapOn(residence);
             ActionPanel.Instance.OnButtonUpgradeClick();
             Assert.True(BuildingUpgradePanel.Instance.gameObject.activeSelf);
             Assert.Equal("450", BuildingUpgradePanel.Instance.WoodCost.text);
@@ -110,7 +113,7 @@ namespace DDay.Tests
             Assert.Equal(1, residence.Properties.CoreJson.Level);
             Assert.Equal(2000 - 450, game.User.UserBase.Wood);
             Assert.Contains(residence, Islands.BuildOrUpgradeList);
-            Assert.True(game.ServerSaw("Upgrade flag"));
+            Assert.True(game.ServerSawSince(sent, "Billet#1 level 1 -> 2 in"));
             Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == "Billet#1");
             Assert.Equal(1, stored.Level);
             Assert.NotNull(stored.UpgradeCompleteTime);
@@ -121,8 +124,9 @@ namespace DDay.Tests
         [Fact]
         public void CancellingAConstructionRemovesTheBuildingAndRefundsHalfItsWood()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             InteractController building = game.Build(TypeManager.Residence);
             string id = building.Properties.Id;
@@ -134,7 +138,7 @@ namespace DDay.Tests
             Assert.Null(game.OnIsland(id));
             Assert.DoesNotContain(game.User.Buildings.Facilitys, f => f.Id == id);
             Assert.Equal(2000 - 100 + 50, game.User.UserBase.Wood);
-            Assert.True(game.ServerSaw("Cancel flag"));
+            Assert.True(game.ServerSawSince(sent, id + " construction cancelled"));
             Assert.DoesNotContain(game.LoadPlayer().Billets, b => b.Id == id);
             Assert.Equal(2000 - 100 + 50, (int)game.Stored.Resource.Wood);
             Assert.Empty(game.ErrorsSince(mark));
@@ -143,9 +147,10 @@ namespace DDay.Tests
         [Fact]
         public void FinishingAConstructionNowSpendsDiamondsAndSendsCompleteIt()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
-            game.Holds(1500, 2000);
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
+            game.Holds(1500, 2000, 40);
             int diamonds = game.User.UserBase.Diamonds;
             InteractController building = game.Build(TypeManager.Residence);
             string id = building.Properties.Id;
@@ -157,7 +162,7 @@ namespace DDay.Tests
             Assert.False(building.Properties.CoreJson.IsBuilding);
             Assert.DoesNotContain(building, Islands.BuildOrUpgradeList);
             Assert.Equal(diamonds - cost, game.User.UserBase.Diamonds);
-            Assert.True(game.ServerSaw("CompleteIt flag"));
+            Assert.True(game.ServerSawSince(sent, id + " built"));
             Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == id);
             Assert.Null(stored.CreateCompleteTime);
             Assert.InRange(stored.GatherTime.Value, building.Properties.CoreJson.LastCollectTime - 1, building.Properties.CoreJson.LastCollectTime + 1);
@@ -168,15 +173,16 @@ namespace DDay.Tests
         [Fact]
         public void CollectingAProducerAddsWhatItMadeAndSendsGather()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Holds(1500, 1000);
             InteractController sawmill = game.OnIsland("Woodyard#1");
             game.ProducedFor(sawmill, 3600);
-            game.Tap(sawmill);
+            game.TapOn(sawmill);
             ActionPanel.Instance.OnButtonCollectClick();
             Assert.Equal(1000 + 100, game.User.UserBase.Wood);
-            Assert.True(game.ServerSaw("Gather flag"));
+            Assert.True(game.ServerSawSince(sent, "Woodyard#1 gathered"));
             Woodyard stored = game.LoadPlayer().Woodyards.Single(b => b.Id == "Woodyard#1");
             Assert.Equal(sawmill.Properties.CoreJson.LastCollectTime, (int)stored.GatherTime.Value);
             Assert.Equal(1000 + 100, (int)game.Stored.Resource.Wood);
@@ -186,12 +192,13 @@ namespace DDay.Tests
         [Fact]
         public void RemovingATreeCostsGoldGivesWoodAndSendsRemoveNaturalResource()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Holds(1500, 1000);
             InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
             string id = tree.Properties.Id;
-            game.Tap(tree);
+            game.TapOn(tree);
             ActionPanel.Instance.OnButtonCollectClick();
             Assert.True(ConfirmCanvasController._controller.gameObject.activeSelf);
             ConfirmCanvasController._controller.OnButtonRemoveClick();
@@ -199,7 +206,7 @@ namespace DDay.Tests
             Assert.Null(game.OnIsland(id));
             Assert.Equal(1500 - 100, game.User.UserBase.Gold);
             Assert.Equal(1000 + 200, game.User.UserBase.Wood);
-            Assert.True(game.ServerSaw("RemoveNaturalResource flag"));
+            Assert.True(game.ServerSawSince(sent, id + " removed"));
             int resourceId = int.Parse(id.Substring(id.IndexOf('#') + 1));
             Assert.True(game.LoadPlayer().NaturalResources.Single(r => r.ResourceId == resourceId).Removed);
             Assert.Equal(1500 - 100, (int)game.Stored.Resource.Gold);
@@ -210,10 +217,10 @@ namespace DDay.Tests
         [Fact]
         public void BuildingInfoShowsTheBuildingsNameLevelAndValues()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
             InteractController tower = game.OnIsland("ArrowTower#1");
-            game.Tap(tower);
+            game.TapOn(tower);
             ActionPanel.Instance.OnButtonInfoClick();
             BuildingInfoPanel panel = BuildingInfoPanel.Instance;
             Assert.True(panel.gameObject.activeSelf);
@@ -231,13 +238,14 @@ namespace DDay.Tests
         [Fact]
         public void LoadingTroopsOnALandingCraftTrainsThemAndSendsCreateForce()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Holds(1500, 1000);
             InteractController craft = islands.LandingCraftList[0];
             int index = craft.Properties.LandingCraftIndex;
             game.EmptyCraft(craft);
-            game.Tap(craft);
+            game.TapOn(craft);
             ActionPanel.Instance.OnButtonReinforceClick();
             Assert.True(TrainningTroopPanel.Instance.gameObject.activeSelf);
             TrainningCard infantry = TrainningTroopPanel.Instance.troopCards.Select(c => c.GetComponent<TrainningCard>()).Single(c => c.type == 2000001);
@@ -246,7 +254,7 @@ namespace DDay.Tests
             Assert.True(game.User.Troops.IsReinforcing(index));
             Assert.Equal(10, game.User.Troops.TrainingTroops[index].Amount);
             Assert.Equal(1500 - 10 * 30, game.User.UserBase.Gold);
-            Assert.True(game.ServerSaw("CreateForce flag"));
+            Assert.True(game.ServerSawSince(sent, craft.Properties.Id + " +10 InfantryForce"));
             LandingCraft stored = game.LoadPlayer().LandingCrafts.Single(c => c.Id == craft.Properties.Id);
             Assert.Equal("InfantryForce", stored.ForceId);
             Assert.Equal(10, stored.CreatingQueue.Count);
@@ -257,8 +265,8 @@ namespace DDay.Tests
         [Fact]
         public void ShopCardsAtTheirLimitAndOccupiedSpotsBuildNothing()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             MainUIPanel.Instance.OnBtnBuilding();
@@ -289,8 +297,9 @@ namespace DDay.Tests
         [Fact]
         public void MissingWoodAndBusyEngineersArePaidWithDiamonds()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Holds(1500, 50, 40);
             InteractController first = game.Build(TypeManager.Residence);
             ConfirmCanvasController confirm = game.Confirmation;
@@ -301,7 +310,7 @@ namespace DDay.Tests
             Assert.Equal(0, game.User.UserBase.Wood);
             int afterFirst = game.User.UserBase.Diamonds;
             Assert.True(afterFirst < 40);
-            Assert.True(game.ServerSaw("Create flag"));
+            Assert.True(game.ServerSawSince(sent, first.Properties.Id + " (type 1000001)"));
             game.Engineers(1);
             game.Holds(1500, 2000, afterFirst);
             InteractController second = game.Build(1000022);
@@ -315,8 +324,8 @@ namespace DDay.Tests
             Assert.True(second.Properties.CoreJson.IsBuilding);
             Assert.Equal(afterFirst - finishFirst, game.User.UserBase.Diamonds);
             Assert.Equal(2000 - 600, game.User.UserBase.Wood);
-            Assert.True(game.ServerSaw("CompleteIt flag"));
-            Assert.True(game.ServerSaw(second.Properties.Id + " (type 1000022)"));
+            Assert.True(game.ServerSawSince(sent, first.Properties.Id + " built"));
+            Assert.True(game.ServerSawSince(sent, second.Properties.Id + " (type 1000022)"));
             PlayerStaticInfo stored = game.LoadPlayer();
             Assert.Null(stored.Billets.Single(b => b.Id == first.Properties.Id).CreateCompleteTime);
             Assert.NotNull(stored.MachineGuns.Single(b => b.Id == second.Properties.Id).CreateCompleteTime);
@@ -328,19 +337,19 @@ namespace DDay.Tests
         [Fact]
         public void DraggingOntoAnotherBuildingOrDraggingATreeMovesNothing()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
             int sent = game.ServerLog.Length;
             InteractController armory = game.OnIsland("Lab#1");
             Point home = armory.GridPoint;
-            game.Tap(armory);
+            game.TapOn(armory);
             game.Drag(game.ScreenPoint(armory), game.ScreenPoint(game.OnIsland("BaseStation#1").GridPoint));
             Assert.Equal(home, armory.GridPoint);
             Assert.Equal(home, armory.Properties.CoreJson.Position);
             Assert.False(islands.CanPlace(home, armory.Properties.Size));
             InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
             Point treeCell = tree.GridPoint;
-            game.Tap(tree);
+            game.TapOn(tree);
             game.Drag(game.ScreenPoint(tree), game.ScreenPoint(new Point(treeCell.X + 4, treeCell.Y + 4)));
             Assert.Equal(treeCell, tree.GridPoint);
             Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Move flag"));
@@ -350,12 +359,12 @@ namespace DDay.Tests
         [Fact]
         public void AnUpgradeThatNeedsAHigherHeadquartersIsRefused()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             InteractController tower = game.OnIsland("ArrowTower#1");
-            game.Tap(tower);
+            game.TapOn(tower);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel panel = BuildingUpgradePanel.Instance;
             Assert.True(panel.UpgradeRequired.activeSelf);
@@ -371,11 +380,12 @@ namespace DDay.Tests
         [Fact]
         public void CancellingAnUpgradeOrTroopTrainingGivesBackWhatTheClientRefunds()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             InteractController headquarters = game.OnIsland("BaseStation#1");
-            game.Tap(headquarters);
+            game.TapOn(headquarters);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel.Instance.OnBtnUpgrade();
             Assert.True(headquarters.Properties.CoreJson.IsUpgrading);
@@ -385,23 +395,23 @@ namespace DDay.Tests
             Assert.False(headquarters.Properties.CoreJson.IsUpgrading);
             Assert.Equal(1, headquarters.Properties.CoreJson.Level);
             Assert.Equal(2000 - 1200 + 600, game.User.UserBase.Wood);
-            Assert.True(game.ServerSaw("BaseStation#1 upgrade cancelled"));
+            Assert.True(game.ServerSawSince(sent, "BaseStation#1 upgrade cancelled"));
             BaseStation station = game.LoadPlayer().BaseStations.Single();
             Assert.Null(station.UpgradeCompleteTime);
             Assert.Equal(2000 - 1200 + 600, (int)game.Stored.Resource.Wood);
 
             InteractController craft = islands.LandingCraftList[0];
             game.EmptyCraft(craft);
-            game.Tap(craft);
+            game.TapOn(craft);
             ActionPanel.Instance.OnButtonReinforceClick();
             TrainningTroopPanel.Instance.troopCards.Select(c => c.GetComponent<TrainningCard>()).Single(c => c.type == 2000001).OnBtnTrainning();
             Assert.Equal(1500 - 300, game.User.UserBase.Gold);
-            Assert.True(game.ServerSaw("CreateForce flag"));
+            Assert.True(game.ServerSawSince(sent, craft.Properties.Id + " +10 InfantryForce"));
             ActionPanel.Instance.OnButtonBuildCancelClick();
             game.Confirmation.OnButtonStopClick();
             Assert.False(game.User.Troops.IsReinforcing(craft.Properties.LandingCraftIndex));
             Assert.Equal(1500, game.User.UserBase.Gold);
-            Assert.True(game.ServerSaw("in training dismissed"));
+            Assert.True(game.ServerSawSince(sent, "in training dismissed"));
             Assert.Empty(game.LoadPlayer().LandingCrafts.Single().CreatingQueue);
             Assert.Equal(1500, (int)game.Stored.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
@@ -410,13 +420,13 @@ namespace DDay.Tests
         [Fact]
         public void InstantUpgradesAndOneKeyLoadingSpendDiamondsTheyHaveOnly()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000, 3);
             InteractController residence = game.Build(TypeManager.Residence);
             game.WorkDone();
-            game.Tap(residence);
+            game.TapOn(residence);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel.Instance.OnBtnQuickFinish();
             ConfirmCanvasController confirm = game.Confirmation;
@@ -430,25 +440,25 @@ namespace DDay.Tests
             confirm.OnButtonCloseClick();
 
             game.Holds(1500, 2000, 40);
-            game.Tap(residence);
+            game.TapOn(residence);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel.Instance.OnBtnQuickFinish();
             game.Confirmation.OnButtonDiamondsClick();
             Assert.Equal(2, residence.Properties.CoreJson.Level);
             Assert.False(residence.Properties.CoreJson.IsUpgrading);
             Assert.Equal(40 - cost, game.User.UserBase.Diamonds);
-            Assert.True(game.ServerSaw(residence.Properties.Id + " level 1 -> 2 at once"));
+            Assert.True(game.ServerSawSince(sent, residence.Properties.Id + " level 1 -> 2 at once"));
             Assert.Equal(2, game.LoadPlayer().Billets.Single(b => b.Id == residence.Properties.Id).Level);
             Assert.Equal(40 - cost, (int)game.Stored.Resource.Diamond);
 
             InteractController craft = islands.LandingCraftList[0];
             game.LoadCraft(craft, 2000001, 4);
-            game.Tap(craft);
+            game.TapOn(craft);
             ActionPanel.Instance.OnButtonReinforceClick();
             Assert.True(ChangeTroopPanel.Instance.gameObject.activeSelf);
             ChangeTroopPanel.Instance.OnBtnAdd();
             Assert.Equal(6, game.User.Troops.TrainingTroops[craft.Properties.LandingCraftIndex].Amount);
-            Assert.True(game.ServerSaw(craft.Properties.Id + " +6 InfantryForce"));
+            Assert.True(game.ServerSawSince(sent, craft.Properties.Id + " +6 InfantryForce"));
             int diamonds = game.User.UserBase.Diamonds;
             MainUIPanel.Instance.OnBtnReinSpeed();
             int finish = game.Confirmation.CompleteCostDiamond;
@@ -457,7 +467,7 @@ namespace DDay.Tests
             Assert.False(game.User.Troops.IsReinforcing(craft.Properties.LandingCraftIndex));
             Assert.Equal(10, game.User.Troops.AvailableTroops[craft.Properties.LandingCraftIndex].Amount);
             Assert.Equal(diamonds - finish, game.User.UserBase.Diamonds);
-            Assert.True(game.ServerSaw(craft.Properties.Id + " +6 troops"));
+            Assert.True(game.ServerSawSince(sent, craft.Properties.Id + " +6 troops"));
             LandingCraft stored = game.LoadPlayer().LandingCrafts.Single();
             Assert.Equal(10, stored.ReadyCount);
             Assert.Empty(stored.CreatingQueue);
@@ -468,20 +478,21 @@ namespace DDay.Tests
         [Fact]
         public void CollectingIntoAFullStorageTakesOnlyWhatFitsAndWarns()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             InteractController residence = game.OnIsland("Billet#1");
             int capacity = game.User.UserBase.GoldCapacity;
             game.Holds(capacity - 10, 1000);
             game.ProducedFor(residence, 3600);
             int before = residence.Properties.CoreJson.LastCollectTime;
-            game.Tap(residence);
+            game.TapOn(residence);
             ActionPanel.Instance.OnButtonCollectClick();
             Assert.Equal(capacity, game.User.UserBase.Gold);
             Assert.True(residence.capacityoverflow);
             Assert.True(game.Warned(DDayLocalization.GetString("Upgrade your Gold Storages!")));
             Assert.Equal(before + 10 * 3600 / residence.Properties.GoldPerHour, residence.Properties.CoreJson.LastCollectTime);
-            Assert.True(game.ServerSaw("Billet#1 gathered"));
+            Assert.True(game.ServerSawSince(sent, "Billet#1 gathered"));
             Assert.Equal(residence.Properties.CoreJson.LastCollectTime, (int)game.LoadPlayer().Billets.Single(b => b.Id == "Billet#1").GatherTime.Value);
             Assert.Equal(capacity, (int)game.Stored.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
@@ -490,25 +501,26 @@ namespace DDay.Tests
         [Fact]
         public void AResourceBoatBringsWhatTheResourceIslandsMadeAndSendsCollectResource()
         {
-            game.AtHome();
-            int mark = game.GameLog.Length;
+            game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Owns("Island_2", true);
             try
             {
-                Islands islands = game.ReloadHome();
+                Islands islands = game.HomeAgain();
                 InteractController boat = Islands.buildingList.Single(b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
                 game.Holds(500, 1000);
-                game.Tap(boat);
+                game.TapOn(boat);
                 int capacity = game.User.UserBase.GoldCapacity;
                 Assert.Equal(capacity, game.User.UserBase.Gold);
                 Assert.InRange(boat.lastcollectTime, GlobalContext.ServerTime.UtcTimestamp - 2, GlobalContext.ServerTime.UtcTimestamp);
-                Assert.True(game.ServerSaw("CollectResource flag"));
+                Assert.True(game.ServerSawSince(sent, "CollectResource flag"));
                 Assert.Equal(capacity, (int)game.LoadPlayer().Resource.Gold);
             }
             finally
             {
                 game.Owns("Island_2", false);
-                game.ReloadHome();
+                game.HomeAgain();
             }
             Assert.DoesNotContain(Islands.buildingList, b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
             Assert.Empty(game.ErrorsSince(mark));
@@ -517,12 +529,12 @@ namespace DDay.Tests
         [Fact]
         public void TheStoneNeedsAHigherHeadquartersAndMissingGoldIsPaidWithDiamonds()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(50, 1000, 40);
             InteractController stone = Islands.buildingList.Single(b => b != null && b.Properties.Type == 8000004);
-            game.Tap(stone);
+            game.TapOn(stone);
             Assert.Equal(new Color(0, 0, 0, 1), ActionPanel.Instance.Btn0_Layer1.defaultColor);
             ActionPanel.Instance.OnButtonCollectClick();
             Assert.True(game.Warned(string.Format(DDayLocalization.GetString("Level {0} Headquarters Required"), 2)));
@@ -531,7 +543,7 @@ namespace DDay.Tests
             Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("RemoveNaturalResource"));
 
             InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
-            game.Tap(tree);
+            game.TapOn(tree);
             ActionPanel.Instance.OnButtonCollectClick();
             game.Confirmation.OnButtonRemoveClick();
             ConfirmCanvasController confirm = game.Confirmation;
@@ -544,7 +556,7 @@ namespace DDay.Tests
             Assert.Equal(0, game.User.UserBase.Gold);
             Assert.Equal(1000 + 200, game.User.UserBase.Wood);
             Assert.Equal(40 - diamonds, game.User.UserBase.Diamonds);
-            Assert.True(game.ServerSaw(tree.Properties.Id + " removed"));
+            Assert.True(game.ServerSawSince(sent, tree.Properties.Id + " removed"));
             PlayerStaticInfo stored = game.LoadPlayer();
             Assert.Equal(0, (int)stored.Resource.Gold);
             Assert.Equal(1000 + 200, (int)stored.Resource.Wood);
@@ -555,8 +567,9 @@ namespace DDay.Tests
         [Fact]
         public void OneKeyReinforceFillsEveryCraftWithItsTroops()
         {
-            Islands islands = game.AtHome();
-            int mark = game.GameLog.Length;
+            Islands islands = game.AtHomeIsland();
+            int mark = game.HomeLog.Length;
+            int sent = game.ServerLog.Length;
             game.Holds(1500, 1000);
             InteractController craft = islands.LandingCraftList[0];
             game.LoadCraft(craft, 2000001, 3);
@@ -568,7 +581,7 @@ namespace DDay.Tests
             confirm.OnButtonAllReinforce();
             Assert.Equal(7, game.User.Troops.TrainingTroops[craft.Properties.LandingCraftIndex].Amount);
             Assert.Equal(1500 - 7 * 30, game.User.UserBase.Gold);
-            Assert.True(game.ServerSaw(craft.Properties.Id + " +7 InfantryForce"));
+            Assert.True(game.ServerSawSince(sent, craft.Properties.Id + " +7 InfantryForce"));
             LandingCraft stored = game.LoadPlayer().LandingCrafts.Single();
             Assert.Equal(3, stored.ReadyCount);
             Assert.Equal(7, stored.CreatingQueue.Count);
