@@ -45,6 +45,13 @@ namespace DDay.Tests
             return Run(() => ServerLog.Skip(lines).Any(l => l.Contains(text)), seconds);
         }
 
+        /// <summary>Whether the server logged no line that contains the text after its first lines, once it has answered what the game sent.</summary>
+        public bool ServerSawNoneSince(int lines, string text)
+        {
+            LoadPlayer();
+            return !ServerLog.Skip(lines).Any(l => l.Contains(text));
+        }
+
         /// <summary>The island of the home scene.</summary>
         public Islands HomeIsland
         {
@@ -226,7 +233,7 @@ namespace DDay.Tests
             LoadingCloud.NextScene = "HomeIslands";
             Application.LoadLevelAsync("LoadingCloud");
             if (!Run(() => HomeIsland != null && HomeIsland != old && Islands.IsLoad && MainUIPanel.Instance != null, 30))
-                throw new TimeoutException("the home island did not show again " + (HomeIsland != null) + " " + (HomeIsland != old) + " " + Islands.IsLoad + " " + (MainUIPanel.Instance != null) + " " + Application.loadedLevelName + " " + (Camera.main == null ? "-" : Camera.main.name));
+                throw new TimeoutException("the home island did not show again");
             return AtHomeIsland();
         }
 

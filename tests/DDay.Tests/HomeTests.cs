@@ -290,7 +290,7 @@ namespace DDay.Tests
             Assert.Null(islands.OnPendingBuilding);
             Assert.Null(game.OnIsland(pending.Properties.Id));
             Assert.Equal(2000, game.User.UserBase.Wood);
-            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Create flag"));
+            Assert.True(game.ServerSawNoneSince(sent, "Create flag"));
             Assert.Empty(game.ErrorsSince(mark));
         }
 
@@ -352,7 +352,7 @@ namespace DDay.Tests
             game.TapOn(tree);
             game.Drag(game.ScreenPoint(tree), game.ScreenPoint(new Point(treeCell.X + 4, treeCell.Y + 4)));
             Assert.Equal(treeCell, tree.GridPoint);
-            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Move flag"));
+            Assert.True(game.ServerSawNoneSince(sent, "Move flag"));
             Assert.Empty(game.ErrorsSince(mark));
         }
 
@@ -373,7 +373,7 @@ namespace DDay.Tests
             Assert.True(game.Warned(string.Format(DDayLocalization.GetString("To upgrade this building, you first need Headquarters level {0}!"), 2)));
             Assert.False(tower.Properties.CoreJson.IsUpgrading);
             Assert.Equal(2000, game.User.UserBase.Wood);
-            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Upgrade flag"));
+            Assert.True(game.ServerSawNoneSince(sent, "Upgrade flag"));
             Assert.Empty(game.ErrorsSince(mark));
         }
 
@@ -436,7 +436,7 @@ namespace DDay.Tests
             Assert.Equal(DDayLocalization.GetString("Not enough Diamonds"), confirm.Caption.text);
             Assert.Equal(1, residence.Properties.CoreJson.Level);
             Assert.Equal(3, game.User.UserBase.Diamonds);
-            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("Upgrade flag"));
+            Assert.True(game.ServerSawNoneSince(sent, "Upgrade flag"));
             confirm.OnButtonCloseClick();
 
             game.Holds(1500, 2000, 40);
@@ -540,7 +540,7 @@ namespace DDay.Tests
             Assert.True(game.Warned(string.Format(DDayLocalization.GetString("Level {0} Headquarters Required"), 2)));
             Assert.Null(game.Confirmation);
             Assert.NotNull(game.OnIsland(stone.Properties.Id));
-            Assert.DoesNotContain(game.ServerLog.Skip(sent), l => l.Contains("RemoveNaturalResource"));
+            Assert.True(game.ServerSawNoneSince(sent, "RemoveNaturalResource"));
 
             InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
             game.TapOn(tree);
