@@ -163,11 +163,11 @@ public class Islands : MonoBehaviour
             case LandingType.Attack:
             case LandingType.Revenge:
                 CreateBuildings(NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys, true);
-                CreateShips(_logonUser.Buildings.Facilitys);
+                CreateShips(_logonUser.Buildings.Facilitys, false);
                 break;
             case LandingType.Replay:
                 CreateBuildings(NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys, true);
-                CreateShips(ReplayBuildings);
+                CreateShips(ReplayBuildings, false);
                 break;
             default:
                 CreateBuildings(NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys, false);
@@ -229,7 +229,8 @@ public class Islands : MonoBehaviour
     #region 建筑生成
 
     /// <summary>
-    /// Creates the objects of a building list, the ships after the buildings; in battle the defender's own ships are left out.
+    /// Creates the objects of a building list; the ships, stored without a position, anchor at the free spots nearest to
+    /// the shore once the buildings stand. In battle the defender's own ships are left out.
     /// </summary>
     void CreateBuildings(List<FacilityJson> facilitys, bool withoutShips)
     {
@@ -242,34 +243,44 @@ public class Islands : MonoBehaviour
         }
         if (!withoutShips)
         {
-            CreateShips(facilitys);
+            CreateShips(facilitys, true);
         }
     }
 
     /// <summary>
-    /// Creates the landing crafts and the gunboat of a building list.
+    /// Creates the landing crafts and the gunboat of a building list (in battle, the attacker's, which the battle places).
     /// </summary>
-    void CreateShips(List<FacilityJson> facilitys)
+    void CreateShips(List<FacilityJson> facilitys, bool anchor)
     {
         int craftIndex = 0;
         foreach (FacilityJson json in facilitys)
         {
-            if (IsShip(json.Type))
+            if (anchor && IsShip(json.Type))
             {
                 json.Position = GetRandomPosition(json.Type, Shore);
-                CreateController(json, json.Type == TypeManager.LandingCraft ? craftIndex++ : 0, false);
+            }
+            if (json.Type == TypeManager.LandingCraft)
+            {
+                CreateController(json, craftIndex++, false);
+            }
+            else if (json.Type == TypeManager.Gunboat)
+            {
+                CreateController(json, 0, false);
             }
         }
     }
 
     /// <summary>
-    /// Ships are stored without a position: they anchor at the free spot nearest to the shore.
+    /// The landing crafts and the gunboat.
     /// </summary>
     internal static bool IsShip(int type)
     {
         return type == TypeManager.LandingCraft || type == TypeManager.Gunboat;
     }
 
+    /// <summary>
+    /// The middle of the west shore, where the ships anchor.
+    /// </summary>
     static Point Shore
     {
         get { return new Point(0, TableSize / 2); }
