@@ -97,11 +97,29 @@ namespace DDay.Tests
             {
                 if (!(panel is UserInfoPanel) && !(panel is MainUIPanel)) panel.OnClose();
             }
+            GuideDone();
             islands.CancelBuilding();
             Islands.IslandsGestureDisabled = false;
             Engineers(3);
             WorkDone();
             return islands;
+        }
+
+        /// <summary>The player has gone through the guide, on the server and in the game: no guide step shows any more.</summary>
+        public void GuideDone()
+        {
+            if (User.UserBase.LeaderInfo.FinishNewer)
+            {
+                return;
+            }
+            OnServer(p => p.LeaderInfo.FinishNewer = true);
+            User.UserBase.LeaderInfo.FinishNewer = true;
+            GlobalContext.Current.ShowLeaderType = LeaderType.None;
+            GlobalContext.Current.currentLeader = LeaderType.None;
+            LeaderCanvas leader = UnityEngine.Object.FindObjectOfType<LeaderCanvas>();
+            if (leader != null) UnityEngine.Object.Destroy(leader.gameObject);
+            if (NewerGuidePanel.Instance != null) NewerGuidePanel.Instance.gameObject.SetActive(false);
+            Wait(0.1);
         }
 
         /// <summary>Time passes until the constructions and upgrades under way are over, on the server and in the game.</summary>
@@ -285,6 +303,12 @@ namespace DDay.Tests
             int time = GlobalContext.ServerTime.UtcTimestamp - seconds;
             producer.Properties.CoreJson.LastCollectTime = time;
             OnServer(p => DDay.Server.PlayerObjects.SetGatherTime(DDay.Server.PlayerObjects.FindBuilding(p, producer.Properties.Id, out int type), time));
+        }
+
+        /// <summary>The gold to train one troop of the type at the player's research level.</summary>
+        public int TrainingCost(int troopType)
+        {
+            return NetworkDataAcquisition.TroopsConfigs[troopType].Levels[User.ArmoryTechnologies[troopType].Level - 1].TrainingCost;
         }
 
         /// <summary>The landing craft holds no troops and trains none, on the server and in the game.</summary>

@@ -253,12 +253,12 @@ namespace DDay.Tests
             infantry.OnBtnTrainning();
             Assert.True(game.User.Troops.IsReinforcing(index));
             Assert.Equal(10, game.User.Troops.TrainingTroops[index].Amount);
-            Assert.Equal(1500 - 10 * 30, game.User.UserBase.Gold);
+            Assert.Equal(1500 - 10 * game.TrainingCost(2000001), game.User.UserBase.Gold);
             Assert.True(game.ServerSawSince(sent, craft.Properties.Id + " +10 InfantryForce"));
             LandingCraft stored = game.LoadPlayer().LandingCrafts.Single(c => c.Id == craft.Properties.Id);
             Assert.Equal("InfantryForce", stored.ForceId);
             Assert.Equal(10, stored.CreatingQueue.Count);
-            Assert.Equal(1500 - 10 * 30, (int)game.Stored.Resource.Gold);
+            Assert.Equal(1500 - 10 * game.TrainingCost(2000001), (int)game.Stored.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
@@ -405,7 +405,7 @@ namespace DDay.Tests
             game.TapOn(craft);
             ActionPanel.Instance.OnButtonReinforceClick();
             TrainningTroopPanel.Instance.troopCards.Select(c => c.GetComponent<TrainningCard>()).Single(c => c.type == 2000001).OnBtnTrainning();
-            Assert.Equal(1500 - 300, game.User.UserBase.Gold);
+            Assert.Equal(1500 - 10 * game.TrainingCost(2000001), game.User.UserBase.Gold);
             Assert.True(game.ServerSawSince(sent, craft.Properties.Id + " +10 InfantryForce"));
             ActionPanel.Instance.OnButtonBuildCancelClick();
             game.Confirmation.OnButtonStopClick();
@@ -577,15 +577,15 @@ namespace DDay.Tests
             Assert.True(MainUIPanel.Instance.BtnReinForce.activeSelf);
             MainUIPanel.Instance.OnBtnReinForce();
             ConfirmCanvasController confirm = game.Confirmation;
-            Assert.Equal("210", confirm.ButtonLayer3.GetChild(1).GetComponentInChildren<UnityEngine.UI.Text>().text);
+            Assert.Equal((7 * game.TrainingCost(2000001)).ToString(), confirm.ButtonLayer3.GetChild(1).GetComponentInChildren<UnityEngine.UI.Text>().text);
             confirm.OnButtonAllReinforce();
             Assert.Equal(7, game.User.Troops.TrainingTroops[craft.Properties.LandingCraftIndex].Amount);
-            Assert.Equal(1500 - 7 * 30, game.User.UserBase.Gold);
+            Assert.Equal(1500 - 7 * game.TrainingCost(2000001), game.User.UserBase.Gold);
             Assert.True(game.ServerSawSince(sent, craft.Properties.Id + " +7 InfantryForce"));
             LandingCraft stored = game.LoadPlayer().LandingCrafts.Single();
             Assert.Equal(3, stored.ReadyCount);
             Assert.Equal(7, stored.CreatingQueue.Count);
-            Assert.Equal(1500 - 7 * 30, (int)game.Stored.Resource.Gold);
+            Assert.Equal(1500 - 7 * game.TrainingCost(2000001), (int)game.Stored.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
         }
     }
