@@ -181,11 +181,12 @@ namespace DDay.Tests
             game.ProducedFor(sawmill, 3600);
             game.TapOn(sawmill);
             ActionPanel.Instance.OnButtonCollectClick();
-            Assert.Equal(1000 + 100, game.User.UserBase.Wood);
+            int made = (int)(sawmill.Properties.WoodPerHour * (1 + game.User.GetWoodGain()));
+            Assert.Equal(1000 + made, game.User.UserBase.Wood);
             Assert.True(game.ServerSawSince(sent, "Woodyard#1 gathered"));
             Woodyard stored = game.LoadPlayer().Woodyards.Single(b => b.Id == "Woodyard#1");
             Assert.Equal(sawmill.Properties.CoreJson.LastCollectTime, (int)stored.GatherTime.Value);
-            Assert.Equal(1000 + 100, (int)game.Stored.Resource.Wood);
+            Assert.Equal(1000 + made, (int)game.Stored.Resource.Wood);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
@@ -491,7 +492,7 @@ namespace DDay.Tests
             Assert.Equal(capacity, game.User.UserBase.Gold);
             Assert.True(residence.capacityoverflow);
             Assert.True(game.Warned(DDayLocalization.GetString("Upgrade your Gold Storages!")));
-            Assert.Equal(before + 10 * 3600 / residence.Properties.GoldPerHour, residence.Properties.CoreJson.LastCollectTime);
+            Assert.Equal(before + (int)(10 * 3600f / (residence.Properties.GoldPerHour * (1 + game.User.GetGoldGain()))), residence.Properties.CoreJson.LastCollectTime);
             Assert.True(game.ServerSawSince(sent, "Billet#1 gathered"));
             Assert.Equal(residence.Properties.CoreJson.LastCollectTime, (int)game.LoadPlayer().Billets.Single(b => b.Id == "Billet#1").GatherTime.Value);
             Assert.Equal(capacity, (int)game.Stored.Resource.Gold);
