@@ -133,7 +133,7 @@ namespace UnityEngine
 
         /// <summary>
         /// What a link gives a field: a string, number, bool or enum field takes the value written; a list or array
-        /// field takes several targets separated by commas. A target is a child of the prefab at that path, else
+        /// field takes several targets (or texts) separated by commas. A target is a child of the prefab at that path, else
         /// another prefab (the GameObject or its component of the field's type), else an asset (a Sprite, Material...
         /// named after the path's last part).
         /// </summary>
@@ -148,7 +148,7 @@ namespace UnityEngine
             string[] blank = targets.Split(' ');
             object[] items = blank.Length == 2 && blank[1] == "blank" && int.TryParse(blank[0], out int count)
                 ? Enumerable.Range(0, count).Select(i => Activator.CreateInstance(element)).ToArray()
-                : targets.Split(',').Select(t => Linked(prefab, element, t.Trim())).ToArray();
+                : targets.Split(',').Select(t => element == typeof(string) ? t.Trim() : Linked(prefab, element, t.Trim())).ToArray();
             if (type.IsArray)
             {
                 Array array = Array.CreateInstance(element, items.Length);

@@ -24,13 +24,17 @@ namespace DDay.Server
                 var building = pair.Key;
                 if (building.CreateCompleteTime != null && building.CreateCompleteTime.Value <= now)
                 {
+                    PlayerObjects.SetGatherTime(building, building.CreateCompleteTime.Value);
                     building.CreateCompleteTime = null;
                     info.Exp += Configs.BuildingXp(pair.Value, 0);
                 }
                 int level;
                 double? upgradeEnd;
                 if (PlayerObjects.GetUpgrade(building, out level, out upgradeEnd) && upgradeEnd != null && upgradeEnd.Value <= now)
+                {
+                    PlayerObjects.SetGatherTime(building, upgradeEnd.Value);
                     FinishUpgrade(info, building, pair.Value, false);
+                }
                 var craft = building as LandingCraft;
                 if (craft != null && craft.CreatingQueue != null)
                 {
@@ -56,7 +60,7 @@ namespace DDay.Server
             }
         }
 
-        /// <summary>Level +1 of a building or research, with the experience of the level reached.</summary>
+        /// <summary>Level +1 of a building or research, with the experience of the level reached; a producer starts anew.</summary>
         void FinishUpgrade(PlayerStaticInfo info, DDayObject item, int type, bool research)
         {
             int level;
@@ -113,33 +117,63 @@ namespace DDay.Server
             return Ok(null, string.Format("{0}#{1} removed, cost {2}", resource.ClassName, resourceId, Describe(cost)));
         }
 
-        /// <summary>{"ObjectId","ClientTime"}: a construction is undone (the building goes), an upgrade or research stops.</summary>
+        /// <summary>
+        /// {"ObjectId","ClientTime"}: a construction is undone (the building goes), an upgrade or research stops, a landing
+        /// craft's troops in training are dismissed. As the client does, half the wood, stone and iron of a construction or
+        /// upgrade comes back, half the gold of a research, all the gold of the troops.
+        /// </summary>
         Reply Cancel(PlayerStaticInfo info, JObject request)
         {
             var objectId = Str(request, "ObjectId");
             var research = objectId == null ? null : PlayerObjects.Researches.ContainsKey(objectId) ? PlayerObjects.Research(info, objectId) : null;
+            ResourceExpress refund;
             if (research != null)
             {
                 if (research.UpgradeCompleteTime == null)
                     return Error((int)DDayError.Unknown, objectId + " is not being researched");
                 research.UpgradeCompleteTime = null;
-                return Ok(null, objectId + " research cancelled");
+                refund = ResourceExpress.From(Math.Floor(Configs.ResearchCost(PlayerObjects.Researches[objectId], Math.Max(1, research.Level)) * 0.5), 0, 0, 0, 0);
+                Gain(info, refund);
+                return Ok(null, objectId + " research cancelled, refund " + Describe(refund));
             }
             int type;
             var building = PlayerObjects.FindBuilding(info, objectId, out type);
             if (building == null)
                 return Error((int)DDayError.Unknown, "no building " + objectId);
+            int level;
+            double? upgradeEnd;
+            PlayerObjects.GetUpgrade(building, out level, out upgradeEnd);
+            level = Math.Max(1, level);
             if (building.CreateCompleteTime != null)
             {
                 PlayerObjects.RemoveBuilding(info, building);
-                return Ok(null, objectId + " construction cancelled");
+                refund = Half(Configs.UpgradeCost(type, 0));
+                Gain(info, refund);
+                return Ok(null, objectId + " construction cancelled, refund " + Describe(refund));
             }
-            int level;
-            double? upgradeEnd;
-            if (!PlayerObjects.GetUpgrade(building, out level, out upgradeEnd) || upgradeEnd == null)
-                return Error((int)DDayError.Unknown, objectId + " is not being built or upgraded");
-            PlayerObjects.SetUpgrade(building, level, null);
-            return Ok(null, objectId + " upgrade cancelled");
+            if (upgradeEnd != null)
+            {
+                PlayerObjects.SetUpgrade(building, level, null);
+                refund = Half(Configs.UpgradeCost(type, level));
+                Gain(info, refund);
+                return Ok(null, objectId + " upgrade cancelled, refund " + Describe(refund));
+            }
+            var craft = building as LandingCraft;
+            int troopType;
+            if (craft == null || craft.CreatingQueue == null || craft.CreatingQueue.Count == 0 || craft.ForceId == null || !PlayerObjects.Researches.TryGetValue(craft.ForceId, out troopType))
+                return Error((int)DDayError.Unknown, objectId + " is not being built, upgraded or loaded");
+            var troopLevel = Math.Max(1, PlayerObjects.Research(info, craft.ForceId).Level);
+            refund = ResourceExpress.From(Configs.TrainingCost(troopType, troopLevel - 1) * craft.CreatingQueue.Count, 0, 0, 0, 0);
+            var dismissed = craft.CreatingQueue.Count;
+            craft.CreatingQueue.Clear();
+            Gain(info, refund);
+            return Ok(null, string.Format("{0} {1} {2} in training dismissed, refund {3}", objectId, dismissed, craft.ForceId, Describe(refund)));
+        }
+
+        /// <summary>Half of each resource, rounded down.</summary>
+        static ResourceExpress Half(ResourceExpress r)
+        {
+            return ResourceExpress.From(Math.Floor(r.Gold * 0.5), Math.Floor(r.Wood * 0.5), Math.Floor(r.Stone * 0.5), Math.Floor(r.Steel * 0.5), 0);
         }
 
         /// <summary>
@@ -185,6 +219,7 @@ namespace DDay.Server
             var seconds = research ? Configs.ResearchTime(type, level) : Configs.UpgradeTime(type, level);
             if (immediately || seconds <= 0)
             {
+                PlayerObjects.SetGatherTime(item, clientTime);
                 FinishUpgrade(info, item, type, research);
                 return Ok(null, string.Format("{0} level {1} -> {2} at once, cost {3}", objectId, level, level + 1, Describe(cost)));
             }
@@ -192,9 +227,13 @@ namespace DDay.Server
             return Ok(null, string.Format("{0} level {1} -> {2} in {3} s, cost {4}", objectId, level, level + 1, seconds, Describe(cost)));
         }
 
-        /// <summary>{"ObjectIds","Cost","ClientTime"}: constructions, upgrades, researches and troop trainings finish now.</summary>
-        Reply CompleteIt(PlayerStaticInfo info, JObject request)
+        /// <summary>
+        /// {"ObjectIds","Cost","ClientTime"}: constructions, upgrades, researches and troop trainings finish now; the
+        /// producers among the buildings start producing anew, as the client has it.
+        /// </summary>
+        Reply CompleteIt(PlayerStaticInfo info, JObject request, double now)
         {
+            var clientTime = Double(request, "ClientTime", now);
             var ids = request["ObjectIds"] as JArray;
             if (ids == null || ids.Count == 0)
                 return Error((int)DDayError.Unknown, "no ObjectIds");
@@ -211,6 +250,7 @@ namespace DDay.Server
                     return Error((int)DDayError.Unknown, "no object " + objectId);
                 if (item.CreateCompleteTime != null)
                 {
+                    PlayerObjects.SetGatherTime(item, clientTime);
                     item.CreateCompleteTime = null;
                     info.Exp += Configs.BuildingXp(type, 0);
                     done.Add(objectId + " built");
@@ -220,6 +260,7 @@ namespace DDay.Server
                 double? upgradeEnd;
                 if (PlayerObjects.GetUpgrade(item, out level, out upgradeEnd) && upgradeEnd != null)
                 {
+                    PlayerObjects.SetGatherTime(item, clientTime);
                     FinishUpgrade(info, item, type, research);
                     done.Add(objectId + " level " + (Math.Max(1, level) + 1));
                 }

@@ -163,11 +163,11 @@ public class Islands : MonoBehaviour
             case LandingType.Attack:
             case LandingType.Revenge:
                 CreateBuildings(NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys, true);
-                CreateShips(_logonUser.Buildings.Facilitys);
+                CreateShips(_logonUser.Buildings.Facilitys, false);
                 break;
             case LandingType.Replay:
                 CreateBuildings(NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys, true);
-                CreateShips(ReplayBuildings);
+                CreateShips(ReplayBuildings, false);
                 break;
             default:
                 CreateBuildings(NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys, false);
@@ -229,36 +229,36 @@ public class Islands : MonoBehaviour
     #region 建筑生成
 
     /// <summary>
-    /// Creates the objects of a building list; in battle the defender's own ships are left out.
+    /// Creates the objects of a building list; the ships, stored without a position, anchor at the free spots nearest to
+    /// the shore once the buildings stand. In battle the defender's own ships are left out.
     /// </summary>
     void CreateBuildings(List<FacilityJson> facilitys, bool withoutShips)
     {
-        int craftIndex = 0;
         foreach (FacilityJson json in facilitys)
         {
-            if (json.Type == TypeManager.LandingCraft)
-            {
-                int index = craftIndex++;
-                if (!withoutShips)
-                {
-                    CreateController(json, index, false);
-                }
-            }
-            else if (!withoutShips || json.Type != TypeManager.Gunboat)
+            if (!IsShip(json.Type))
             {
                 CreateController(json, 0, false);
             }
         }
+        if (!withoutShips)
+        {
+            CreateShips(facilitys, true);
+        }
     }
 
     /// <summary>
-    /// Creates the attacker's landing crafts and gunboat.
+    /// Creates the landing crafts and the gunboat of a building list (in battle, the attacker's, which the battle places).
     /// </summary>
-    void CreateShips(List<FacilityJson> facilitys)
+    void CreateShips(List<FacilityJson> facilitys, bool anchor)
     {
         int craftIndex = 0;
         foreach (FacilityJson json in facilitys)
         {
+            if (anchor && IsShip(json.Type))
+            {
+                json.Position = GetRandomPosition(json.Type, Shore);
+            }
             if (json.Type == TypeManager.LandingCraft)
             {
                 CreateController(json, craftIndex++, false);
@@ -268,6 +268,22 @@ public class Islands : MonoBehaviour
                 CreateController(json, 0, false);
             }
         }
+    }
+
+    /// <summary>
+    /// The landing crafts and the gunboat.
+    /// </summary>
+    internal static bool IsShip(int type)
+    {
+        return type == TypeManager.LandingCraft || type == TypeManager.Gunboat;
+    }
+
+    /// <summary>
+    /// The middle of the west shore, where the ships anchor.
+    /// </summary>
+    static Point Shore
+    {
+        get { return new Point(0, TableSize / 2); }
     }
 
     /// <summary>
@@ -372,7 +388,7 @@ public class Islands : MonoBehaviour
             Id = NewObjectId(type),
             Type = type,
             Level = 1,
-            Position = GetRandomPosition(type, new Point(TableSize / 2, TableSize / 2))
+            Position = GetRandomPosition(type, IsShip(type) ? Shore : new Point(TableSize / 2, TableSize / 2))
         };
         int landingCraftIndex = _logonUser.Buildings.Facilitys.Count(f => f.Type == TypeManager.LandingCraft);
         OnPendingBuilding = CreateController(json, type == TypeManager.LandingCraft ? landingCraftIndex : 0, true);
