@@ -16,12 +16,6 @@ namespace DDay.Tests
             this.game = game;
         }
 
-        /// <summary>Whether the WarningCanvas shows a message with that text.</summary>
-        private static bool WarningShown(string text)
-        {
-            return GlobalContext.WaringMessager.GetComponentsInChildren<Text>().Any(t => t.text == text);
-        }
-
         [Fact]
         public void FirstLaunchOffersTheLoginChoiceAndTheGuestPlaysANewPlayer()
         {
@@ -55,7 +49,7 @@ namespace DDay.Tests
                     at = found;
                 }
             }
-            Assert.True(Game.ShowsHomeIsland);
+            Assert.True(Game.AtHome);
         }
 
         [Fact]
@@ -67,7 +61,7 @@ namespace DDay.Tests
             {
                 Game.LoadingChoice("FBBtn").OnClick();
 
-                Assert.True(game.Run(() => WarningShown("Facebook sign-in is not available."), 5));
+                Assert.True(game.Warned("Facebook sign-in is not available.", 5));
                 Assert.False(Persistence.ExistKey("Account"));
                 Assert.Equal("Loading", Application.loadedLevelName);
                 Assert.NotNull(Game.LoadingChoice("AEBtn"));
@@ -91,7 +85,7 @@ namespace DDay.Tests
 
                 panel.OnLoginClick();
 
-                Assert.True(game.Run(() => Game.ShowsHomeIsland));
+                Assert.True(game.RunUntilHome());
                 Assert.Equal(email, Persistence.Get<string>("Account"));
                 Assert.Equal(email, GlobalContext.Current.UserBindState.BindAccount);
                 Assert.Equal(device, NetworkDataAcquisition.LogonUserJson.UserId);
@@ -125,7 +119,7 @@ namespace DDay.Tests
             Assert.Contains(game.ServerLog.Skip(seen), l => l.Contains("log in " + email + ": wrong password"));
             Assert.NotEqual(email, Persistence.Get<string>("Account"));
             Assert.DoesNotContain(game.ServerLog.Skip(seen), l => l.Contains("Binding"));
-            Assert.True(Game.ShowsHomeIsland);
+            Assert.True(Game.AtHome);
 
             panel.OnBgButtonClick();
             Assert.True(game.Run(() => AELoginPanel.Instance == null && panel == null, 2));
@@ -185,24 +179,10 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void ForgottenPasswordIsAskedForAKnownAccount()
+        public void ForgottenPasswordIsRefusedForAnUnknownAccountAndAskedForAKnownOne()
         {
             string email = Game.NewEmail();
             game.RegisterAccount(email, "lost1");
-            Game.OpenAccountLogin(false).OnForgetPwClick();
-            AEForgetPwdPanel forget = AEForgetPwdPanel.Instance;
-            forget.EmailField.value = email;
-
-            forget.OnForgetpwdBtnClick();
-
-            Assert.True(game.Run(() => AEForgetPwdPanel.Instance == null, 10));
-            Assert.Contains(game.ServerLog, l => l.Contains("forgotten password of " + email + ": the reset would be mailed"));
-            Assert.True(game.Run(() => WarningShown("Password reset successfully. Please check your email.If you don't receive an email, please contact us"), 5));
-        }
-
-        [Fact]
-        public void ForgottenPasswordOfAnUnknownAccountIsRefused()
-        {
             Game.OpenAccountLogin(false).OnForgetPwClick();
             AEForgetPwdPanel forget = AEForgetPwdPanel.Instance;
             forget.EmailField.value = Game.NewEmail();
@@ -211,11 +191,17 @@ namespace DDay.Tests
 
             Assert.True(game.Run(() => forget.ErrorText.text == "Account doesn't exist, please enter the correct account!", 10));
             Assert.Same(forget, AEForgetPwdPanel.Instance);
-            forget.OnBgBtnClick();
+
+            forget.EmailField.value = email;
+            forget.OnForgetpwdBtnClick();
+
+            Assert.True(game.Run(() => AEForgetPwdPanel.Instance == null, 10));
+            Assert.Contains(game.ServerLog, l => l.Contains("forgotten password of " + email + ": the reset would be mailed"));
+            Assert.True(game.Warned("Password reset successfully. Please check your email.If you don't receive an email, please contact us", 5));
         }
 
         [Fact]
-        public void ChangingThePasswordOfTheBoundAccount()
+        public void ChangingThePasswordOfTheBoundAccountNeedsTheRightOldPassword()
         {
             string email = Game.NewEmail();
             using (game.AsNewDeviceLoggedIn(email, "old12"))
@@ -223,27 +209,6 @@ namespace DDay.Tests
                 SettingPanel settings = Game.OpenSettings();
                 Assert.True(settings.BtnChangePwd.activeSelf);
                 settings.OnBtnChangePwd();
-                AEChangePwdPanel panel = AEChangePwdPanel.Instance;
-                panel.OldPwdText.value = "old12";
-                panel.PwdText.value = "new34";
-                panel.PwdVerifyText.value = "new34";
-
-                panel.OnChangepwdBtnClick();
-
-                Assert.True(game.Run(() => AEChangePwdPanel.Instance == null, 10));
-                Assert.True(game.AccountAccepts(email, "new34"));
-                Assert.False(game.AccountAccepts(email, "old12"));
-                Assert.True(game.Run(() => WarningShown("Password has been changed successfully."), 5));
-            }
-        }
-
-        [Fact]
-        public void ChangingThePasswordNeedsTheRightOldPassword()
-        {
-            string email = Game.NewEmail();
-            using (game.AsNewDeviceLoggedIn(email, "old12"))
-            {
-                Game.OpenSettings().OnBtnChangePwd();
                 AEChangePwdPanel panel = AEChangePwdPanel.Instance;
                 panel.OldPwdText.value = "wrong";
                 panel.PwdText.value = "new34";
@@ -257,7 +222,14 @@ namespace DDay.Tests
                 Assert.True(game.Run(() => panel.ErrorText.text == "The original password is incorrect!", 10));
                 Assert.True(game.AccountAccepts(email, "old12"));
                 Assert.Same(panel, AEChangePwdPanel.Instance);
-                panel.OnBgBtnClick();
+
+                panel.OldPwdText.value = "old12";
+                panel.OnChangepwdBtnClick();
+
+                Assert.True(game.Run(() => AEChangePwdPanel.Instance == null, 10));
+                Assert.True(game.AccountAccepts(email, "new34"));
+                Assert.False(game.AccountAccepts(email, "old12"));
+                Assert.True(game.Warned("Password has been changed successfully.", 5));
             }
         }
 
@@ -279,10 +251,13 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void BindingTheGuestToAnEmailAccountKeepsItsPlayer()
+        public void BindingTheGuestToAnEmailAccountKeepsItsPlayerAndOneThatHoldsAnotherPlayerIsRefused()
         {
             string email = Game.NewEmail();
+            string taken = Game.NewEmail();
             game.RegisterAccount(email, "pw123");
+            game.RegisterAccount(taken, "pw123");
+            lock (game.Server.World.Sync) game.Server.World.Binds[taken] = "another-player";
             using (game.AsNewDevice())
             {
                 string device = SystemInfo.deviceUniqueIdentifier;
@@ -291,9 +266,18 @@ namespace DDay.Tests
                 int seen = game.ServerLog.Length;
                 AELoginPanel panel = Game.OpenAccountLogin(false);
                 Assert.Equal(1, panel.ChangeAccount);
-                panel.EmailText.value = email;
+                panel.EmailText.value = taken;
                 panel.PwdText.value = "pw123";
 
+                panel.OnLoginClick();
+
+                Assert.True(game.Run(() => panel.ErrorText.text == "The account has been bound, please use the other account", 10));
+                Assert.DoesNotContain(game.ServerLog.Skip(seen), l => l.Contains("Binding"));
+                Assert.False(Persistence.ExistKey("Account"));
+                Assert.Equal(string.Empty, GlobalContext.Current.UserBindState.BindAccount);
+                Assert.True(Game.AtHome);
+
+                panel.EmailText.value = email;
                 panel.OnLoginClick();
 
                 Assert.True(game.RunThroughLoadingToHome());
@@ -307,27 +291,6 @@ namespace DDay.Tests
                 Assert.True(settings.BtnChangeAccount.activeSelf);
                 settings.OnClose();
             }
-        }
-
-        [Fact]
-        public void BindingAnAccountThatHoldsAnotherPlayerIsRefused()
-        {
-            string email = Game.NewEmail();
-            game.RegisterAccount(email, "pw123");
-            lock (game.Server.World.Sync) game.Server.World.Binds[email] = "another-player";
-            AELoginPanel panel = Game.OpenAccountLogin(false);
-            int seen = game.ServerLog.Length;
-            panel.EmailText.value = email;
-            panel.PwdText.value = "pw123";
-
-            panel.OnLoginClick();
-
-            Assert.True(game.Run(() => panel.ErrorText.text == "The account has been bound, please use the other account", 10));
-            Assert.DoesNotContain(game.ServerLog.Skip(seen), l => l.Contains("Binding"));
-            Assert.False(Persistence.ExistKey("Account"));
-            Assert.Equal(string.Empty, GlobalContext.Current.UserBindState.BindAccount);
-            Assert.True(Game.ShowsHomeIsland);
-            panel.OnBgButtonClick();
         }
 
         [Fact]
@@ -412,30 +375,27 @@ namespace DDay.Tests
         /// <summary>Leaves the update screen through its button (the game waits on it until then) and loads the game again.</summary>
         private void LeaveUpdateScreen()
         {
-            GameObject button = GameObject.Find("UpdateGame(Clone)/Frame/Button");
-            if (button != null) button.GetComponent<Button>().onClick.Invoke();
-            Assert.True(game.ReloadLoadingToHome());
+            GameObject canvas = GameObject.Find("UpdateGame(Clone)");
+            if (canvas != null) game.ClickCanvasButton(canvas);
+            Assert.True(game.ReloadHome());
         }
 
         [Fact]
         public void LoginRefusedForAnOldVersionAsksToUpdateAndOpensTheStore()
         {
             int seen = game.ServerLog.Length;
+            int mark = game.GameLog.Length;
             game.Server.Settings.MinClientVersion = "1.2.5.0";
             try
             {
-                using (Game.LogRecord log = Game.RecordLog())
-                {
-                    NetworkDataAcquisition.Progress = 0;
-                    Application.LoadLevel("Loading");
-                    Assert.True(UpdateButtonShown());
-                    Assert.Contains(game.ServerLog.Skip(seen), l => l.Contains("Login") && l.Contains("-> 32"));
-                    Assert.DoesNotContain(game.ServerLog.Skip(seen), l => l.Contains("LoadPlayer"));
+                Game.StartReload();
+                Assert.True(UpdateButtonShown());
+                Assert.Contains(game.ServerLog.Skip(seen), l => l.Contains("Login") && l.Contains("-> 32"));
+                Assert.DoesNotContain(game.ServerLog.Skip(seen), l => l.Contains("LoadPlayer"));
 
-                    GameObject.Find("UpdateGame(Clone)/Frame/Button").GetComponent<Button>().onClick.Invoke();
+                game.ClickCanvasButton(GameObject.Find("UpdateGame(Clone)"));
 
-                    Assert.True(log.Contains("Application.OpenURL https://play.google.com/store/apps/details?id=com.drasavex.Strategy.DDay"));
-                }
+                Assert.True(game.GameLoggedSince(mark, "Application.OpenURL https://play.google.com/store/apps/details?id=com.drasavex.Strategy.DDay"));
             }
             finally
             {
@@ -454,12 +414,11 @@ namespace DDay.Tests
             int seen = game.ServerLog.Length;
             try
             {
-                NetworkDataAcquisition.Progress = 0;
-                Application.LoadLevel("Loading");
+                Game.StartReload();
 
                 Assert.True(UpdateButtonShown());
                 Assert.Contains(game.ServerLog.Skip(seen), l => l.Contains("Config/VersionManager_1_2_3_0"));
-                game.Run(() => false, 0.5);
+                game.Wait(0.5);
                 Assert.DoesNotContain(game.ServerLog.Skip(seen), l => l.Contains("LoadPlayer"));
             }
             finally

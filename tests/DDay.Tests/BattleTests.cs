@@ -28,9 +28,20 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void AttackBeginsTheCombatAndLandsOnTheIslandWithTheAttackersShips()
+        public void AnAttackWithoutTroopsIsRefusedBeforeTheServerIsAskedAndWithTroopsBeginsTheCombatAndLandsWithTheAttackersShips()
         {
             Assert.True(game.Started);
+            Assert.True(game.GoHome());
+            game.LoadTroops(0);
+            int combats;
+            lock (game.Server.World.Sync) combats = game.Server.World.Combats.Count;
+
+            game.AttackFromWorldMap(game.NpcIsland(Game.BattleIsland));
+            game.Wait(1);
+
+            Assert.Equal("HomeIslands", Application.loadedLevelName);
+            lock (game.Server.World.Sync) Assert.Equal(combats, game.Server.World.Combats.Count);
+
             int gold = NetworkDataAcquisition.LogonUserJson.UserBase.Gold;
             int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[NetworkDataAcquisition.LogonUserJson.UserBase.Level - 1].AttackCost;
 
@@ -50,9 +61,9 @@ namespace DDay.Tests
             Assert.Equal(TypeManager.Infantry, ship.ArmyType);
             Assert.False(ship.IsLanched);
             Assert.True(AttackScene.Current.TotalEnergy > 0);
-            Assert.True(game.ReturnHomeFromBattle());
+            Assert.True(game.HomeThroughCloud());
         }
-    
+
 
         [Fact]
         public void DeployedTroopsLandFromTheCraftAndFightTheDefencesThatFireBack()
@@ -73,7 +84,7 @@ namespace DDay.Tests
             Assert.Contains(BattleManager.Instance.DeployTroops, t => t.IsDead);
             Assert.Contains(PublicData.Facilitys, f => f.CoreData.Type == TypeManager.Headquarters && f.IsDead);
             Assert.True(game.Run(() => scene.GameOverLayer.gameObject.activeSelf, 10));
-            Assert.True(game.ReturnHomeFromBattle());
+            Assert.True(game.HomeThroughCloud());
         }
 
         [Fact]
@@ -93,14 +104,14 @@ namespace DDay.Tests
             CombatRecord combat = Combat(combatId);
             Assert.True(combat.Result);
             Assert.Equal(dead, combat.LostForce["LandingCraft#1"]);
-            Assert.Equal(5 - dead, game.ServerPlayer.LandingCrafts[0].ReadyCount);
+            Assert.Equal(5 - dead, game.StoredPlayer.LandingCrafts[0].ReadyCount);
             Assert.Equal(5 - dead, NetworkDataAcquisition.LogonUserJson.Troops.AvailableTroops[0].Amount);
             Assert.True(NetworkDataAcquisition.LogonUserJson.UserBase.Medal >= medal + plunderMedal);
-            Assert.Equal(IslandTable.OwnOwner, game.ServerPlayer.Islands[Game.BattleIsland].Owner);
+            Assert.Equal(IslandTable.OwnOwner, game.StoredPlayer.Islands[Game.BattleIsland].Owner);
             Assert.Equal(OwnerType.User, NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == Game.BattleIsland).OwnerType);
             Assert.True(game.Run(() => scene.GameOverLayer.GetComponent<GameOverScene>().Btn_Return.gameObject.activeSelf, 5));
             Assert.Equal(GameOverScene.ResultType.Success, scene.GameOverLayer.GetComponent<GameOverScene>().Result);
-            Assert.True(game.ReturnHomeFromBattle());
+            Assert.True(game.HomeThroughCloud());
         }
 
         [Fact]
@@ -114,7 +125,7 @@ namespace DDay.Tests
             string[] dead = BattleManager.Instance.DeployTroops.Where(t => t.IsDead).Select(t => t.name).ToArray();
             string[] destroyed = PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name).ToArray();
             Assert.True(game.ServerSaw("stored Replays/" + combatId));
-            Assert.True(game.ReturnHomeFromBattle());
+            Assert.True(game.HomeThroughCloud());
 
             var controllerObject = new GameObject("WorldSceneController");
             controllerObject.SetActive(false);
@@ -130,7 +141,7 @@ namespace DDay.Tests
             Assert.Equal(dead, BattleManager.Instance.DeployTroops.Where(t => t.IsDead).Select(t => t.name).ToArray());
             Assert.Subset(PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name).ToHashSet(), destroyed.ToHashSet());
             Assert.Contains("Headquarters", PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name));
-            Assert.True(game.ReturnHomeFromBattle());
+            Assert.True(game.HomeThroughCloud());
         }
 
         [Fact]
@@ -151,7 +162,7 @@ namespace DDay.Tests
             Assert.False(Combat(combatId).Result);
             Assert.Equal(GameOverScene.ResultType.Failure, scene.GameOverLayer.GetComponent<GameOverScene>().Result);
             Assert.Contains(PublicData.Facilitys, f => f.CoreData.Type == TypeManager.Headquarters && !f.IsDead);
-            Assert.True(game.ReturnHomeFromBattle());
+            Assert.True(game.HomeThroughCloud());
         }
 
         [Fact]
@@ -175,22 +186,7 @@ namespace DDay.Tests
             Assert.NotNull(missile);
             Assert.True(game.RunBattle(() => missile == null, 10));
             Assert.Equal(hp - NetworkDataAcquisition.AttackToolsConfigs[3000001].Levels[0].Damage, headquarters._curHP);
-            Assert.True(game.ReturnHomeFromBattle());
-        }
-
-        [Fact]
-        public void AttackWithoutTroopsIsRefusedBeforeTheServerIsAsked()
-        {
-            Assert.True(Application.loadedLevelName == "HomeIslands" || game.ReturnHomeFromBattle());
-            game.GiveTroops(0);
-            int combats;
-            lock (game.Server.World.Sync) combats = game.Server.World.Combats.Count;
-
-            game.AttackFromWorldMap(game.NpcIsland(Game.BattleIsland));
-            game.Run(() => false, 1);
-
-            Assert.Equal("HomeIslands", Application.loadedLevelName);
-            lock (game.Server.World.Sync) Assert.Equal(combats, game.Server.World.Combats.Count);
+            Assert.True(game.HomeThroughCloud());
         }
     }
 }

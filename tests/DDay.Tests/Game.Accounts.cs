@@ -1,40 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Text;
 using UnityEngine;
 
 namespace DDay.Tests
 {
-    /// <summary>The account steps: the game reloaded through its Loading scene, another device, the game's log.</summary>
+    /// <summary>Devices and accounts: the first-launch login choice, another device, ALTEVEL accounts and their panels.</summary>
     public sealed partial class Game
     {
-        /// <summary>Whether the game shows the home island with the loading screen gone.</summary>
-        public static bool ShowsHomeIsland
-        {
-            get
-            {
-                return Application.loadedLevelName == "HomeIslands" && NetworkDataAcquisition.Progress >= 1f
-                    && UnityEngine.Object.FindObjectOfType<Loading>() == null && GlobalContext.Current.LoginGame;
-            }
-        }
-
-        /// <summary>Runs frames until the game has loaded its Loading scene again and then shows the home island.</summary>
-        public bool RunThroughLoadingToHome(double seconds = 30)
-        {
-            return Run(() => Application.loadedLevelName == "Loading", seconds) && Run(() => ShowsHomeIsland, seconds);
-        }
-
-        /// <summary>Reloads the Loading scene as the game's own recovery paths do (progress 0) and waits for the home island.</summary>
-        public bool ReloadLoadingToHome(double seconds = 30)
-        {
-            NetworkDataAcquisition.Progress = 0;
-            Islands.CurrentLanding = LandingType.Home;
-            Application.LoadLevel("Loading");
-            return RunThroughLoadingToHome(seconds);
-        }
-
         /// <summary>The Loading scene's button of that name when it is shown, else null.</summary>
         public static UIButton LoadingChoice(string name)
         {
@@ -57,9 +30,7 @@ namespace DDay.Tests
             var device = new DeviceScope(this, DeviceKeys.Where(PlayerPrefs.HasKey).ToDictionary(k => k, k => PlayerPrefs.GetString(k)));
             foreach (string key in DeviceKeys) PlayerPrefs.DeleteKey(key);
             Restarted();
-            NetworkDataAcquisition.Progress = 0;
-            Islands.CurrentLanding = LandingType.Home;
-            Application.LoadLevel("Loading");
+            StartReload();
             if (!Run(() => Application.loadedLevelName == "Loading") || !Run(() => LoadingChoice("GuestBtn") != null))
             {
                 device.Dispose();
@@ -98,7 +69,7 @@ namespace DDay.Tests
                     else PlayerPrefs.DeleteKey(key);
                 }
                 Restarted();
-                if (!game.ReloadLoadingToHome()) throw new InvalidOperationException("the game did not come back to its own player");
+                if (!game.ReloadHome()) throw new InvalidOperationException("the game did not come back to its own player");
             }
         }
 
@@ -139,12 +110,6 @@ namespace DDay.Tests
             return AELoginPanel.Instance;
         }
 
-        /// <summary>Runs frames until the server has logged a line after those it had, that contains the text.</summary>
-        public bool ServerSawNew(int after, string text, double seconds = 10)
-        {
-            return Run(() => ServerLog.Skip(after).Any(l => l.Contains(text)), seconds);
-        }
-
         /// <summary>
         /// Starts a new device (see AsNewDevice) and logs it in with that e-mail account from the first-launch choice,
         /// registering the account first. Disposing goes back to this device.
@@ -157,62 +122,12 @@ namespace DDay.Tests
             AELoginPanel.Instance.EmailText.value = email;
             AELoginPanel.Instance.PwdText.value = password;
             AELoginPanel.Instance.OnLoginClick();
-            if (!Run(() => ShowsHomeIsland))
+            if (!RunUntilHome())
             {
                 device.Dispose();
                 throw new InvalidOperationException("the new device did not log in with " + email);
             }
             return device;
-        }
-
-
-        /// <summary>Records the game's log (Debug output) from now until disposed; it still goes to the output too.</summary>
-        public static LogRecord RecordLog()
-        {
-            return new LogRecord();
-        }
-
-        public sealed class LogRecord : TextWriter
-        {
-            private readonly TextWriter previous;
-            private readonly StringBuilder text = new StringBuilder();
-
-            public LogRecord()
-            {
-                previous = Debug.Output;
-                Debug.Output = this;
-            }
-
-            public override Encoding Encoding => Encoding.UTF8;
-
-            public override void Write(char value)
-            {
-                lock (text) text.Append(value);
-                previous.Write(value);
-            }
-
-            public override void Write(string value)
-            {
-                lock (text) text.Append(value);
-                previous.Write(value);
-            }
-
-            public override void WriteLine(string value)
-            {
-                lock (text) text.Append(value).Append('\n');
-                previous.WriteLine(value);
-            }
-
-            public bool Contains(string part)
-            {
-                lock (text) return text.ToString().Contains(part);
-            }
-
-            protected override void Dispose(bool disposing)
-            {
-                if (Debug.Output == this) Debug.Output = previous;
-                base.Dispose(disposing);
-            }
         }
     }
 }

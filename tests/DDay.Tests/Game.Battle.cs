@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Reflection;
 using DDay.Server;
 using UnityEngine;
@@ -7,10 +6,7 @@ using VelveNo.DDay.DataModels;
 
 namespace DDay.Tests
 {
-    /// <summary>
-    /// Through a battle: troops in the landing craft, an NPC island to attack, the attack from the world map's
-    /// controller, taps on the battle island, battle frames, and the way home.
-    /// </summary>
+    /// <summary>Battles: an NPC island to attack, the attack from the world map's controller and the battle's frames.</summary>
     public sealed partial class Game
     {
         /// <summary>The NPC island of Data/Maps/npcbase_1 the battles are fought on.</summary>
@@ -18,31 +14,17 @@ namespace DDay.Tests
 
         private static readonly MethodInfo frameUpdate = typeof(FrameManager).GetMethod("FrameUpdate", BindingFlags.Instance | BindingFlags.NonPublic);
 
-        /// <summary>Fills the first landing craft with riflemen, on the server and in the game.</summary>
-        public void GiveTroops(int count)
-        {
-            lock (Server.World.Sync)
-            {
-                LandingCraft craft = ServerPlayer.LandingCrafts[0];
-                craft.ForceId = "InfantryForce";
-                craft.ReadyCount = count;
-                Server.World.Save(ServerPlayer.DataId);
-            }
-            NetworkDataAcquisition.LogonUserJson.Troops.AvailableTroops[0] = new TroopsData { Type = TypeManager.Infantry, Amount = count };
-        }
-
         /// <summary>Gives the island back to its NPC (npcbase_1), on the server and in the game, as before a first attack.</summary>
         public MapIslandsInfo NpcIsland(string islandId)
         {
-            lock (Server.World.Sync)
+            ChangeStoredPlayer(p =>
             {
-                Island island = ServerPlayer.Islands[islandId];
+                Island island = p.Islands[islandId];
                 island.Owner = IslandTable.NpcOwner;
                 island.ConfigId = "npcbase_1";
                 island.Plunder = null;
-                Server.World.Save(ServerPlayer.DataId);
-            }
-            MapIslandsInfo info = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == islandId);
+            });
+            MapIslandsInfo info = MapIsland(islandId);
             info.OwnerType = OwnerType.NormalAI;
             info.InvadePlayerId = "npcbase_1";
             info.CurrentLoot = null;
@@ -76,11 +58,11 @@ namespace DDay.Tests
         /// <summary>Attacks the NPC island from home with the given riflemen and waits for the battle.</summary>
         public bool StartBattle(int troops)
         {
-            if (Application.loadedLevelName != "HomeIslands" && !ReturnHomeFromBattle())
+            if (!GoHome())
             {
                 return false;
             }
-            GiveTroops(troops);
+            LoadTroops(troops);
             AttackFromWorldMap(NpcIsland(BattleIsland));
             return WaitBattle();
         }
@@ -103,25 +85,6 @@ namespace DDay.Tests
                 }
                 return until();
             }, seconds);
-        }
-
-        /// <summary>Taps the screen where the main camera shows the world position.</summary>
-        public void Tap(Vector3 world)
-        {
-            Vector3 screen = Camera.main.WorldToScreenPoint(world);
-            Input.SetMouseButton(0, true, screen);
-            Engine.Step();
-            Input.SetMouseButton(0, false, screen);
-            Engine.Step();
-        }
-
-        /// <summary>Leaves the battle scene for the home island through the loading cloud, as the game goes home.</summary>
-        public bool ReturnHomeFromBattle()
-        {
-            Islands.CurrentLanding = LandingType.Home;
-            LoadingCloud.NextScene = "HomeIslands";
-            Application.LoadLevelAsync("LoadingCloud");
-            return Run(() => Application.loadedLevelName == "HomeIslands" && Islands.IsLoad && LoadingCloud.Instance == null, 20);
         }
     }
 }

@@ -20,8 +20,8 @@ namespace DDay.Tests
         [Fact]
         public void HomeIslandDrawsThePlayersBuildingsAndTheHudShowsTheirResources()
         {
-            game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             foreach (FacilityJson json in game.User.Buildings.Facilitys)
             {
                 InteractController item = game.OnIsland(json.Id);
@@ -46,8 +46,8 @@ namespace DDay.Tests
         [Fact]
         public void BuildingFromTheShopPlacesItAndSendsCreate()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             int wood = game.User.UserBase.Wood;
@@ -70,18 +70,32 @@ namespace DDay.Tests
             Assert.NotNull(stored.CreateCompleteTime);
             Assert.Equal(json.Position.X, (int)stored.Position.X);
             Assert.Equal(json.Position.Y, (int)stored.Position.Y);
-            Assert.Equal(wood - 100, (int)game.Stored.Resource.Wood);
+            Assert.Equal(wood - 100, (int)game.StoredPlayer.Resource.Wood);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
-        public void DraggingASelectedBuildingMovesItAndSendsMove()
+        public void DraggingASelectedBuildingMovesItAndSendsMoveButNotOntoAnotherBuildingNorATree()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
+            InteractController armory = game.OnIsland("Lab#1");
+            Point home = armory.GridPoint;
+            game.Tap(armory.transform.position);
+            game.Drag(game.ScreenPoint(armory), game.ScreenPoint(game.OnIsland("BaseStation#1").GridPoint));
+            Assert.Equal(home, armory.GridPoint);
+            Assert.Equal(home, armory.Properties.CoreJson.Position);
+            Assert.False(islands.CanPlace(home, armory.Properties.Size));
+            InteractController tree = game.OnIsland(8000000);
+            Point treeCell = tree.GridPoint;
+            game.Tap(tree.transform.position);
+            game.Drag(game.ScreenPoint(tree), game.ScreenPoint(new Point(treeCell.X + 4, treeCell.Y + 4)));
+            Assert.Equal(treeCell, tree.GridPoint);
+            Assert.True(game.ServerSawNoneSince(sent, "Move flag"));
+
             InteractController radar = game.OnIsland("Detector#1");
-            game.TapOn(radar);
+            game.Tap(radar.transform.position);
             Assert.Equal(radar, islands.OnSelectedBuilding);
             Point from = radar.GridPoint;
             Point to = islands.GetRandomPosition(radar.Properties.Type, new Point(40, 40));
@@ -97,14 +111,27 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void UpgradingABuildingFromItsPanelStartsTheUpgradeAndSendsUpgrade()
+        public void UpgradingABuildingFromItsPanelStartsTheUpgradeAndSendsUpgradeUnlessItNeedsAHigherHeadquarters()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
+            InteractController tower = game.OnIsland("ArrowTower#1");
+            game.Tap(tower.transform.position);
+            ActionPanel.Instance.OnButtonUpgradeClick();
+            BuildingUpgradePanel panel = BuildingUpgradePanel.Instance;
+            Assert.True(panel.UpgradeRequired.activeSelf);
+            Assert.False(panel.UpgradeCost.activeSelf);
+            panel.OnBtnUpgrade();
+            Assert.True(game.Warned(string.Format(DDayLocalization.GetString("To upgrade this building, you first need Headquarters level {0}!"), 2)));
+            Assert.False(tower.Properties.CoreJson.IsUpgrading);
+            Assert.Equal(2000, game.User.UserBase.Wood);
+            Assert.True(game.ServerSawNoneSince(sent, "Upgrade flag"));
+
+            game.ClosePanels();
             InteractController residence = game.OnIsland("Billet#1");
-            game.TapOn(residence);
+            game.Tap(residence.transform.position);
             ActionPanel.Instance.OnButtonUpgradeClick();
             Assert.True(BuildingUpgradePanel.Instance.gameObject.activeSelf);
             Assert.Equal("450", BuildingUpgradePanel.Instance.WoodCost.text);
@@ -117,15 +144,15 @@ namespace DDay.Tests
             Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == "Billet#1");
             Assert.Equal(1, stored.Level);
             Assert.NotNull(stored.UpgradeCompleteTime);
-            Assert.Equal(2000 - 450, (int)game.Stored.Resource.Wood);
+            Assert.Equal(2000 - 450, (int)game.StoredPlayer.Resource.Wood);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
         public void CancellingAConstructionRemovesTheBuildingAndRefundsHalfItsWood()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             InteractController building = game.Build(TypeManager.Residence);
@@ -140,15 +167,15 @@ namespace DDay.Tests
             Assert.Equal(2000 - 100 + 50, game.User.UserBase.Wood);
             Assert.True(game.ServerSawSince(sent, id + " construction cancelled"));
             Assert.DoesNotContain(game.LoadPlayer().Billets, b => b.Id == id);
-            Assert.Equal(2000 - 100 + 50, (int)game.Stored.Resource.Wood);
+            Assert.Equal(2000 - 100 + 50, (int)game.StoredPlayer.Resource.Wood);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
         public void FinishingAConstructionNowSpendsDiamondsAndSendsCompleteIt()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000, 40);
             int diamonds = game.User.UserBase.Diamonds;
@@ -166,40 +193,54 @@ namespace DDay.Tests
             Billet stored = game.LoadPlayer().Billets.Single(b => b.Id == id);
             Assert.Null(stored.CreateCompleteTime);
             Assert.InRange(stored.GatherTime.Value, building.Properties.CoreJson.LastCollectTime - 1, building.Properties.CoreJson.LastCollectTime + 1);
-            Assert.Equal(diamonds - cost, (int)game.Stored.Resource.Diamond);
+            Assert.Equal(diamonds - cost, (int)game.StoredPlayer.Resource.Diamond);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
-        public void CollectingAProducerAddsWhatItMadeAndSendsGather()
+        public void CollectingAProducerAddsWhatItMadeAsFarAsTheStorageHoldsAndSendsGather()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
-            game.Holds(1500, 1000);
+            int capacity = game.User.UserBase.GoldCapacity;
+            game.Holds(capacity - 10, 1000);
             InteractController sawmill = game.OnIsland("Woodyard#1");
             game.ProducedFor(sawmill, 3600);
-            game.TapOn(sawmill);
+            game.Tap(sawmill.transform.position);
             ActionPanel.Instance.OnButtonCollectClick();
             int made = (int)(sawmill.Properties.WoodPerHour * (1 + game.User.GetWoodGain()));
             Assert.Equal(1000 + made, game.User.UserBase.Wood);
             Assert.True(game.ServerSawSince(sent, "Woodyard#1 gathered"));
             Woodyard stored = game.LoadPlayer().Woodyards.Single(b => b.Id == "Woodyard#1");
             Assert.Equal(sawmill.Properties.CoreJson.LastCollectTime, (int)stored.GatherTime.Value);
-            Assert.Equal(1000 + made, (int)game.Stored.Resource.Wood);
+            Assert.Equal(1000 + made, (int)game.StoredPlayer.Resource.Wood);
+
+            InteractController residence = game.OnIsland("Billet#1");
+            game.ProducedFor(residence, 3600);
+            int before = residence.Properties.CoreJson.LastCollectTime;
+            game.Tap(residence.transform.position);
+            ActionPanel.Instance.OnButtonCollectClick();
+            Assert.Equal(capacity, game.User.UserBase.Gold);
+            Assert.True(residence.capacityoverflow);
+            Assert.True(game.Warned(DDayLocalization.GetString("Upgrade your Gold Storages!")));
+            Assert.Equal(before + (int)(10 * 3600f / (residence.Properties.GoldPerHour * (1 + game.User.GetGoldGain()))), residence.Properties.CoreJson.LastCollectTime);
+            Assert.True(game.ServerSawSince(sent, "Billet#1 gathered"));
+            Assert.Equal(residence.Properties.CoreJson.LastCollectTime, (int)game.LoadPlayer().Billets.Single(b => b.Id == "Billet#1").GatherTime.Value);
+            Assert.Equal(capacity, (int)game.StoredPlayer.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
-        public void RemovingATreeCostsGoldGivesWoodAndSendsRemoveNaturalResource()
+        public void RemovingATreeCostsGoldOrDiamondsForMissingGoldGivesWoodAndTheStoneNeedsAHigherHeadquarters()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 1000);
-            InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
+            InteractController tree = game.OnIsland(8000000);
             string id = tree.Properties.Id;
-            game.TapOn(tree);
+            game.Tap(tree.transform.position);
             ActionPanel.Instance.OnButtonCollectClick();
             Assert.True(ConfirmCanvasController._controller.gameObject.activeSelf);
             ConfirmCanvasController._controller.OnButtonRemoveClick();
@@ -210,18 +251,49 @@ namespace DDay.Tests
             Assert.True(game.ServerSawSince(sent, id + " removed"));
             int resourceId = int.Parse(id.Substring(id.IndexOf('#') + 1));
             Assert.True(game.LoadPlayer().NaturalResources.Single(r => r.ResourceId == resourceId).Removed);
-            Assert.Equal(1500 - 100, (int)game.Stored.Resource.Gold);
-            Assert.Equal(1000 + 200, (int)game.Stored.Resource.Wood);
+            Assert.Equal(1500 - 100, (int)game.StoredPlayer.Resource.Gold);
+            Assert.Equal(1000 + 200, (int)game.StoredPlayer.Resource.Wood);
+
+            sent = game.ServerLog.Length;
+            game.Holds(50, 1000, 40);
+            InteractController stone = Islands.buildingList.Single(b => b != null && b.Properties.Type == 8000004);
+            game.Tap(stone.transform.position);
+            Assert.Equal(new Color(0, 0, 0, 1), ActionPanel.Instance.Btn0_Layer1.defaultColor);
+            ActionPanel.Instance.OnButtonCollectClick();
+            Assert.True(game.Warned(string.Format(DDayLocalization.GetString("Level {0} Headquarters Required"), 2)));
+            Assert.Null(game.Confirmation);
+            Assert.NotNull(game.OnIsland(stone.Properties.Id));
+            Assert.True(game.ServerSawNoneSince(sent, "RemoveNaturalResource"));
+
+            tree = game.OnIsland(8000000);
+            game.Tap(tree.transform.position);
+            ActionPanel.Instance.OnButtonCollectClick();
+            game.Confirmation.OnButtonRemoveClick();
+            ConfirmCanvasController confirm = game.Confirmation;
+            Assert.NotNull(confirm);
+            int diamonds = Expression.GoldExchangeDiamonds(100 - 50);
+            Assert.Equal(diamonds.ToString(), confirm.ButtonLayer1.GetChild(0).GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
+            confirm.OnButtonDiamondsClick();
+            game.Wait(0.2);
+            Assert.Null(game.OnIsland(tree.Properties.Id));
+            Assert.Equal(0, game.User.UserBase.Gold);
+            Assert.Equal(1000 + 200, game.User.UserBase.Wood);
+            Assert.Equal(40 - diamonds, game.User.UserBase.Diamonds);
+            Assert.True(game.ServerSawSince(sent, tree.Properties.Id + " removed"));
+            PlayerStaticInfo stored = game.LoadPlayer();
+            Assert.Equal(0, (int)stored.Resource.Gold);
+            Assert.Equal(1000 + 200, (int)stored.Resource.Wood);
+            Assert.Equal(40 - diamonds, (int)stored.Resource.Diamond);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
         public void BuildingInfoShowsTheBuildingsNameLevelAndValues()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             InteractController tower = game.OnIsland("ArrowTower#1");
-            game.TapOn(tower);
+            game.Tap(tower.transform.position);
             ActionPanel.Instance.OnButtonInfoClick();
             BuildingInfoPanel panel = BuildingInfoPanel.Instance;
             Assert.True(panel.gameObject.activeSelf);
@@ -239,14 +311,14 @@ namespace DDay.Tests
         [Fact]
         public void LoadingTroopsOnALandingCraftTrainsThemAndSendsCreateForce()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 1000);
             InteractController craft = islands.LandingCraftList[0];
             int index = craft.Properties.LandingCraftIndex;
-            game.EmptyCraft(craft);
-            game.TapOn(craft);
+            game.LoadTroops(0);
+            game.Tap(craft.transform.position);
             ActionPanel.Instance.OnButtonReinforceClick();
             Assert.True(TrainningTroopPanel.Instance.gameObject.activeSelf);
             TrainningCard infantry = TrainningTroopPanel.Instance.troopCards.Select(c => c.GetComponent<TrainningCard>()).Single(c => c.type == 2000001);
@@ -259,15 +331,15 @@ namespace DDay.Tests
             LandingCraft stored = game.LoadPlayer().LandingCrafts.Single(c => c.Id == craft.Properties.Id);
             Assert.Equal("InfantryForce", stored.ForceId);
             Assert.Equal(10, stored.CreatingQueue.Count);
-            Assert.Equal(1500 - 10 * game.TrainingCost(2000001), (int)game.Stored.Resource.Gold);
+            Assert.Equal(1500 - 10 * game.TrainingCost(2000001), (int)game.StoredPlayer.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
         public void ShopCardsAtTheirLimitAndOccupiedSpotsBuildNothing()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             MainUIPanel.Instance.OnBtnBuilding();
@@ -298,8 +370,8 @@ namespace DDay.Tests
         [Fact]
         public void MissingWoodAndBusyEngineersArePaidWithDiamonds()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 50, 40);
             InteractController first = game.Build(TypeManager.Residence);
@@ -336,57 +408,14 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void DraggingOntoAnotherBuildingOrDraggingATreeMovesNothing()
-        {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
-            int sent = game.ServerLog.Length;
-            InteractController armory = game.OnIsland("Lab#1");
-            Point home = armory.GridPoint;
-            game.TapOn(armory);
-            game.Drag(game.ScreenPoint(armory), game.ScreenPoint(game.OnIsland("BaseStation#1").GridPoint));
-            Assert.Equal(home, armory.GridPoint);
-            Assert.Equal(home, armory.Properties.CoreJson.Position);
-            Assert.False(islands.CanPlace(home, armory.Properties.Size));
-            InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
-            Point treeCell = tree.GridPoint;
-            game.TapOn(tree);
-            game.Drag(game.ScreenPoint(tree), game.ScreenPoint(new Point(treeCell.X + 4, treeCell.Y + 4)));
-            Assert.Equal(treeCell, tree.GridPoint);
-            Assert.True(game.ServerSawNoneSince(sent, "Move flag"));
-            Assert.Empty(game.ErrorsSince(mark));
-        }
-
-        [Fact]
-        public void AnUpgradeThatNeedsAHigherHeadquartersIsRefused()
-        {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
-            int sent = game.ServerLog.Length;
-            game.Holds(1500, 2000);
-            InteractController tower = game.OnIsland("ArrowTower#1");
-            game.TapOn(tower);
-            ActionPanel.Instance.OnButtonUpgradeClick();
-            BuildingUpgradePanel panel = BuildingUpgradePanel.Instance;
-            Assert.True(panel.UpgradeRequired.activeSelf);
-            Assert.False(panel.UpgradeCost.activeSelf);
-            panel.OnBtnUpgrade();
-            Assert.True(game.Warned(string.Format(DDayLocalization.GetString("To upgrade this building, you first need Headquarters level {0}!"), 2)));
-            Assert.False(tower.Properties.CoreJson.IsUpgrading);
-            Assert.Equal(2000, game.User.UserBase.Wood);
-            Assert.True(game.ServerSawNoneSince(sent, "Upgrade flag"));
-            Assert.Empty(game.ErrorsSince(mark));
-        }
-
-        [Fact]
         public void CancellingAnUpgradeOrTroopTrainingGivesBackWhatTheClientRefunds()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000);
             InteractController headquarters = game.OnIsland("BaseStation#1");
-            game.TapOn(headquarters);
+            game.Tap(headquarters.transform.position);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel.Instance.OnBtnUpgrade();
             Assert.True(headquarters.Properties.CoreJson.IsUpgrading);
@@ -399,11 +428,11 @@ namespace DDay.Tests
             Assert.True(game.ServerSawSince(sent, "BaseStation#1 upgrade cancelled"));
             BaseStation station = game.LoadPlayer().BaseStations.Single();
             Assert.Null(station.UpgradeCompleteTime);
-            Assert.Equal(2000 - 1200 + 600, (int)game.Stored.Resource.Wood);
+            Assert.Equal(2000 - 1200 + 600, (int)game.StoredPlayer.Resource.Wood);
 
             InteractController craft = islands.LandingCraftList[0];
-            game.EmptyCraft(craft);
-            game.TapOn(craft);
+            game.LoadTroops(0);
+            game.Tap(craft.transform.position);
             ActionPanel.Instance.OnButtonReinforceClick();
             TrainningTroopPanel.Instance.troopCards.Select(c => c.GetComponent<TrainningCard>()).Single(c => c.type == 2000001).OnBtnTrainning();
             Assert.Equal(1500 - 10 * game.TrainingCost(2000001), game.User.UserBase.Gold);
@@ -414,20 +443,20 @@ namespace DDay.Tests
             Assert.Equal(1500, game.User.UserBase.Gold);
             Assert.True(game.ServerSawSince(sent, "in training dismissed"));
             Assert.Empty(game.LoadPlayer().LandingCrafts.Single().CreatingQueue);
-            Assert.Equal(1500, (int)game.Stored.Resource.Gold);
+            Assert.Equal(1500, (int)game.StoredPlayer.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
         public void InstantUpgradesAndOneKeyLoadingSpendDiamondsTheyHaveOnly()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 2000, 3);
             InteractController residence = game.Build(TypeManager.Residence);
             game.WorkDone();
-            game.TapOn(residence);
+            game.Tap(residence.transform.position);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel.Instance.OnBtnQuickFinish();
             ConfirmCanvasController confirm = game.Confirmation;
@@ -441,7 +470,7 @@ namespace DDay.Tests
             confirm.OnButtonCloseClick();
 
             game.Holds(1500, 2000, 40);
-            game.TapOn(residence);
+            game.Tap(residence.transform.position);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel.Instance.OnBtnQuickFinish();
             game.Confirmation.OnButtonDiamondsClick();
@@ -450,11 +479,11 @@ namespace DDay.Tests
             Assert.Equal(40 - cost, game.User.UserBase.Diamonds);
             Assert.True(game.ServerSawSince(sent, residence.Properties.Id + " level 1 -> 2 at once"));
             Assert.Equal(2, game.LoadPlayer().Billets.Single(b => b.Id == residence.Properties.Id).Level);
-            Assert.Equal(40 - cost, (int)game.Stored.Resource.Diamond);
+            Assert.Equal(40 - cost, (int)game.StoredPlayer.Resource.Diamond);
 
             InteractController craft = islands.LandingCraftList[0];
-            game.LoadCraft(craft, 2000001, 4);
-            game.TapOn(craft);
+            game.LoadTroops(4);
+            game.Tap(craft.transform.position);
             ActionPanel.Instance.OnButtonReinforceClick();
             Assert.True(ChangeTroopPanel.Instance.gameObject.activeSelf);
             ChangeTroopPanel.Instance.OnBtnAdd();
@@ -472,46 +501,24 @@ namespace DDay.Tests
             LandingCraft stored = game.LoadPlayer().LandingCrafts.Single();
             Assert.Equal(10, stored.ReadyCount);
             Assert.Empty(stored.CreatingQueue);
-            Assert.Equal(diamonds - finish, (int)game.Stored.Resource.Diamond);
-            Assert.Empty(game.ErrorsSince(mark));
-        }
-
-        [Fact]
-        public void CollectingIntoAFullStorageTakesOnlyWhatFitsAndWarns()
-        {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
-            int sent = game.ServerLog.Length;
-            InteractController residence = game.OnIsland("Billet#1");
-            int capacity = game.User.UserBase.GoldCapacity;
-            game.Holds(capacity - 10, 1000);
-            game.ProducedFor(residence, 3600);
-            int before = residence.Properties.CoreJson.LastCollectTime;
-            game.TapOn(residence);
-            ActionPanel.Instance.OnButtonCollectClick();
-            Assert.Equal(capacity, game.User.UserBase.Gold);
-            Assert.True(residence.capacityoverflow);
-            Assert.True(game.Warned(DDayLocalization.GetString("Upgrade your Gold Storages!")));
-            Assert.Equal(before + (int)(10 * 3600f / (residence.Properties.GoldPerHour * (1 + game.User.GetGoldGain()))), residence.Properties.CoreJson.LastCollectTime);
-            Assert.True(game.ServerSawSince(sent, "Billet#1 gathered"));
-            Assert.Equal(residence.Properties.CoreJson.LastCollectTime, (int)game.LoadPlayer().Billets.Single(b => b.Id == "Billet#1").GatherTime.Value);
-            Assert.Equal(capacity, (int)game.Stored.Resource.Gold);
+            Assert.Equal(diamonds - finish, (int)game.StoredPlayer.Resource.Diamond);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
         public void AResourceBoatBringsWhatTheResourceIslandsMadeAndSendsCollectResource()
         {
-            game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
-            game.Owns("Island_2", true);
+            game.TakeResourceIsland("Island_2");
             try
             {
-                Islands islands = game.HomeAgain();
+                Assert.True(game.HomeThroughCloud());
+                game.ReadyHomeIsland();
                 InteractController boat = Islands.buildingList.Single(b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
                 game.Holds(500, 1000);
-                game.TapOn(boat);
+                game.Tap(boat.transform.position);
                 int capacity = game.User.UserBase.GoldCapacity;
                 Assert.Equal(capacity, game.User.UserBase.Gold);
                 Assert.InRange(boat.lastcollectTime, GlobalContext.ServerTime.UtcTimestamp - 2, GlobalContext.ServerTime.UtcTimestamp);
@@ -520,60 +527,22 @@ namespace DDay.Tests
             }
             finally
             {
-                game.Owns("Island_2", false);
-                game.HomeAgain();
+                game.LoseResourceIsland("Island_2");
+                Assert.True(game.HomeThroughCloud());
             }
             Assert.DoesNotContain(Islands.buildingList, b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
             Assert.Empty(game.ErrorsSince(mark));
         }
 
         [Fact]
-        public void TheStoneNeedsAHigherHeadquartersAndMissingGoldIsPaidWithDiamonds()
-        {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
-            int sent = game.ServerLog.Length;
-            game.Holds(50, 1000, 40);
-            InteractController stone = Islands.buildingList.Single(b => b != null && b.Properties.Type == 8000004);
-            game.TapOn(stone);
-            Assert.Equal(new Color(0, 0, 0, 1), ActionPanel.Instance.Btn0_Layer1.defaultColor);
-            ActionPanel.Instance.OnButtonCollectClick();
-            Assert.True(game.Warned(string.Format(DDayLocalization.GetString("Level {0} Headquarters Required"), 2)));
-            Assert.Null(game.Confirmation);
-            Assert.NotNull(game.OnIsland(stone.Properties.Id));
-            Assert.True(game.ServerSawNoneSince(sent, "RemoveNaturalResource"));
-
-            InteractController tree = Islands.buildingList.First(b => b != null && b.Properties.Type == 8000000);
-            game.TapOn(tree);
-            ActionPanel.Instance.OnButtonCollectClick();
-            game.Confirmation.OnButtonRemoveClick();
-            ConfirmCanvasController confirm = game.Confirmation;
-            Assert.NotNull(confirm);
-            int diamonds = Expression.GoldExchangeDiamonds(100 - 50);
-            Assert.Equal(diamonds.ToString(), confirm.ButtonLayer1.GetChild(0).GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
-            confirm.OnButtonDiamondsClick();
-            game.Wait(0.2);
-            Assert.Null(game.OnIsland(tree.Properties.Id));
-            Assert.Equal(0, game.User.UserBase.Gold);
-            Assert.Equal(1000 + 200, game.User.UserBase.Wood);
-            Assert.Equal(40 - diamonds, game.User.UserBase.Diamonds);
-            Assert.True(game.ServerSawSince(sent, tree.Properties.Id + " removed"));
-            PlayerStaticInfo stored = game.LoadPlayer();
-            Assert.Equal(0, (int)stored.Resource.Gold);
-            Assert.Equal(1000 + 200, (int)stored.Resource.Wood);
-            Assert.Equal(40 - diamonds, (int)stored.Resource.Diamond);
-            Assert.Empty(game.ErrorsSince(mark));
-        }
-
-        [Fact]
         public void OneKeyReinforceFillsEveryCraftWithItsTroops()
         {
-            Islands islands = game.AtHomeIsland();
-            int mark = game.HomeLog.Length;
+            Islands islands = game.ReadyHomeIsland();
+            int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
             game.Holds(1500, 1000);
             InteractController craft = islands.LandingCraftList[0];
-            game.LoadCraft(craft, 2000001, 3);
+            game.LoadTroops(3);
             MainUIPanel.Instance.ShowOneKey(true);
             Assert.True(MainUIPanel.Instance.BtnReinForce.activeSelf);
             MainUIPanel.Instance.OnBtnReinForce();
@@ -586,7 +555,7 @@ namespace DDay.Tests
             LandingCraft stored = game.LoadPlayer().LandingCrafts.Single();
             Assert.Equal(3, stored.ReadyCount);
             Assert.Equal(7, stored.CreatingQueue.Count);
-            Assert.Equal(1500 - 7 * game.TrainingCost(2000001), (int)game.Stored.Resource.Gold);
+            Assert.Equal(1500 - 7 * game.TrainingCost(2000001), (int)game.StoredPlayer.Resource.Gold);
             Assert.Empty(game.ErrorsSince(mark));
         }
     }

@@ -22,7 +22,7 @@ namespace DDay.Tests
         [Fact]
         public void SoundAndMusicButtonsSwitchTheSavedSettings()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             MainUIPanel.Instance.OnBtnSetting();
             SettingPanel panel = SettingPanel.Instance;
             Assert.True(panel.gameObject.activeSelf);
@@ -48,16 +48,16 @@ namespace DDay.Tests
         [Fact]
         public void ContactUsWritesTheSupportMailWithThePlayersIds()
         {
-            Assert.True(game.LifeBackHome());
-            int mark = game.LifeLogMark();
+            Assert.True(game.RunUntilHome());
+            int mark = game.GameLog.Length;
             MainUIPanel.Instance.OnBtnSetting();
             SettingPanel.Instance.OnBtnMail();
             Assert.True(ConnectToUsPanel.Instance.gameObject.activeSelf);
             ConnectToUsPanel.Instance.OnBtnMail();
 
-            Assert.True(game.LifeLogged("Mail to support:", mark));
-            string mail = string.Join("\n", game.LifeLogSince(mark).SkipWhile(l => !l.Contains("Mail to support:")));
-            Assert.Contains("UserID:" + game.LifeDataId, mail);
+            Assert.True(game.GameLoggedSince(mark, "Mail to support:"));
+            string mail = string.Join("\n", game.GameLog.Skip(mark).SkipWhile(l => !l.Contains("Mail to support:")));
+            Assert.Contains("UserID:" + game.DataId, mail);
             Assert.Contains("GameId:" + AndroidManager.Instance.AppId, mail);
             Assert.Contains("Id:" + SystemInfo.deviceUniqueIdentifier, mail);
             ConnectToUsPanel.Instance.OnClose();
@@ -67,25 +67,25 @@ namespace DDay.Tests
         [Fact]
         public void BuyingDiamondsIsAnsweredUnpaidAndGrantsNothing()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             int serverMark = game.ServerLog.Length;
             int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
-            double stored = game.LifeStoredPlayer.Resource.Diamond;
+            double stored = game.StoredPlayer.Resource.Diamond;
 
             UserInfoPanel.Instance.OnBtnDiamonds();
-            game.Run(() => false, 0.5);
+            game.Wait(0.5);
             UserInfoPanel.Instance.OnBtnDiamonds();
-            Assert.True(game.LifeWarned("Retrieving products information from server"));
+            Assert.True(game.Warned(DDayLocalization.GetString("Retrieving products information from server, please try again later.")));
             Assert.Empty(GlobalContext.Current.Diamonds);
 
             var good = new GoodsModel { ProductId = "1223", Count = 500, Price = "4.99" };
             GlobalContext.Current.OnCheckout(good.ProductId, good);
-            Assert.True(game.LifeWarned("The purchase of 1223 was not paid."));
-            game.Run(() => false, 1);
+            Assert.True(game.Warned("The purchase of 1223 was not paid."));
+            game.Wait(1);
 
             Assert.Equal(diamonds, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
-            Assert.Equal(stored, game.LifeStoredPlayer.Resource.Diamond);
-            Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains("BuyGoods") || l.Contains("paycert"));
+            Assert.Equal(stored, game.StoredPlayer.Resource.Diamond);
+            Assert.DoesNotContain(game.ServerLog.Skip(serverMark), l => l.Contains("BuyGoods") || l.Contains("paycert"));
             Assert.False(Persistence.ExistKey("BuyDiamond"));
             Assert.True(GlobalContext.Current.isPurchase);
             // only a paid answer lowers the purchase flag; the next tests need the pause handler back
@@ -96,7 +96,7 @@ namespace DDay.Tests
         [Fact]
         public void AnExceptionIsReportedThroughTheMailHook()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             SendEmailEventArgs report = null;
             EventHandler<SendEmailEventArgs> hook = (sender, e) => report = e;
             GlobalContext.Current.SendEmailEvent += hook;
@@ -118,14 +118,14 @@ namespace DDay.Tests
             Assert.NotNull(report);
             Assert.Equal("InvalidOperationException: the test's failure", report.Error.Message);
             Assert.Contains(nameof(AnExceptionIsReportedThroughTheMailHook), report.stackTrace);
-            Assert.True(game.LifeAtHome());
+            Assert.True(Game.AtHome);
         }
 
         // J43
         [Fact]
         public void ChoosingChineseReloadsTheScreensInChineseWithoutLoggingInAgain()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             Assert.Equal("en-US", DDayLocalization.GetLanguage());
             int serverMark = game.ServerLog.Length;
             MainUIPanel.Instance.OnBtnSetting();
@@ -147,7 +147,7 @@ namespace DDay.Tests
             SelectLanguagePanel.Instance.OnBtnChina();
             ConfirmPanel.Instance.OnBtnConfirm();
             Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             Assert.Equal("zh-CN", DDayLocalization.GetLanguage());
             Assert.Equal("zh-CN", Persistence.Get<string>("LocalLanguague"));
             MainUIPanel.Instance.OnBtnSetting();
@@ -158,14 +158,14 @@ namespace DDay.Tests
             SelectLanguagePanel.Instance.OnBtnEnglish();
             ConfirmPanel.Instance.OnBtnConfirm();
             Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             Assert.Equal("en-US", DDayLocalization.GetLanguage());
-            Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains(" Login ") || l.Contains("GetBindStatus"));
+            Assert.DoesNotContain(game.ServerLog.Skip(serverMark), l => l.Contains(" Login ") || l.Contains("GetBindStatus"));
 
             // the player comes back from another app: the game connects and logs in again
-            game.LifePauseAndResume();
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login "));
-            Assert.True(game.LifeBackHome());
+            game.PauseAndResume();
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login "));
+            Assert.True(game.RunUntilHome());
             Assert.False(GlobalContext.Current.kickOutUser);
         }
 
@@ -173,42 +173,42 @@ namespace DDay.Tests
         [Fact]
         public void PauseDropsTheConnectionAndResumeLogsInAgain()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             int serverMark = game.ServerLog.Length;
             GlobalContext.Current.isPurchase = true;
             GlobalContext.Current.SendMessage("OnApplicationPause", true);
-            game.Run(() => false, 0.5);
-            Assert.True(game.LifeAtHome());
-            Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains(" closed"));
+            game.Wait(0.5);
+            Assert.True(Game.AtHome);
+            Assert.DoesNotContain(game.ServerLog.Skip(serverMark), l => l.Contains(" closed"));
             GlobalContext.Current.isPurchase = false;
 
             GlobalContext.Current.SendMessage("OnApplicationPause", true);
-            Assert.True(game.LifeServerSaw(serverMark, 5, " closed"));
+            Assert.True(game.ServerSawSince(serverMark, 5, " closed"));
             Assert.Equal(0f, NetworkDataAcquisition.Progress);
             GlobalContext.Current.SendMessage("OnApplicationPause", false);
             Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId));
+            Assert.True(game.RunUntilHome());
         }
 
         // J47
         [Fact]
         public void FiveIdleMinutesLogTheGameOutUntilThePlayerComesBack()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             Assert.False(GlobalContext.Current.kickOutUser);
             int serverMark = game.ServerLog.Length;
-            game.LifeIdleSeconds = 5 * 60 + 1;
+            game.IdleSeconds = 5 * 60 + 1;
             Assert.True(game.Run(() => GameObject.Find("AFKCanvas") != null, 5));
             Assert.False(GlobalContext.Current.LoginGame);
             Assert.True(GlobalContext.Current.kickOutUser);
             Assert.True(DisablePanel.Instance.gameObject.activeSelf);
-            Assert.True(game.LifeServerSaw(serverMark, 5, " closed"));
+            Assert.True(game.ServerSawSince(serverMark, 5, " closed"));
 
             serverMark = game.ServerLog.Length;
-            game.LifeClickCanvasButton(GameObject.Find("AFKCanvas"));
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
-            Assert.True(game.LifeBackHome());
+            game.ClickCanvasButton(GameObject.Find("AFKCanvas"));
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId));
+            Assert.True(game.RunUntilHome());
             Assert.False(GlobalContext.Current.kickOutUser);
             Assert.Null(GameObject.Find("AFKCanvas"));
         }
@@ -217,20 +217,20 @@ namespace DDay.Tests
         [Fact]
         public void ATouchOrAFightKeepsTheIdleTimerFromKicking()
         {
-            Assert.True(game.LifeBackHome());
-            game.LifeIdleSeconds = 4 * 60;
+            Assert.True(game.RunUntilHome());
+            game.IdleSeconds = 4 * 60;
             Input.SetMouseButton(0, true, new Vector3(2, 2, 0));
-            game.Run(() => false, 0.1);
+            game.Wait(0.1);
             Input.SetMouseButton(0, false, new Vector3(200, 200, 0));
-            game.Run(() => false, 0.1);
-            Assert.True(game.LifeIdleSeconds < 1);
+            game.Wait(0.1);
+            Assert.True(game.IdleSeconds < 1);
 
             Islands.CurrentLanding = LandingType.Attack;
             try
             {
-                game.LifeIdleSeconds = 5 * 60 + 1;
-                game.Run(() => false, 0.3);
-                Assert.True(game.LifeIdleSeconds < 1);
+                game.IdleSeconds = 5 * 60 + 1;
+                game.Wait(0.3);
+                Assert.True(game.IdleSeconds < 1);
                 Assert.True(GlobalContext.Current.LoginGame);
                 Assert.Null(GameObject.Find("AFKCanvas"));
             }
@@ -238,26 +238,26 @@ namespace DDay.Tests
             {
                 Islands.CurrentLanding = LandingType.Home;
             }
-            Assert.True(game.LifeAtHome());
+            Assert.True(Game.AtHome);
         }
 
         // J46
         [Fact]
         public void LoggingInOnAnotherDeviceKicksTheGameUntilThePlayerLogsInAgain()
         {
-            Assert.True(game.LifeBackHome());
-            using (LifeClient other = game.LifeConnect())
+            Assert.True(game.RunUntilHome());
+            using (OtherDeviceClient other = game.ConnectOtherDevice())
             {
-                Assert.Equal(0, (int)other.Login(game.LifeDataId)["ErrorCode"]);
+                Assert.Equal(0, (int)other.Login(game.DataId)["ErrorCode"]);
                 Assert.True(game.Run(() => GameObject.Find("KickUserCanvas(Clone)") != null, 5));
                 Assert.True(GlobalContext.Current.kickOutUser);
                 Assert.True(DisablePanel.Instance.gameObject.activeSelf);
 
                 int serverMark = game.ServerLog.Length;
-                game.LifeClickCanvasButton(GameObject.Find("KickUserCanvas(Clone)"));
-                Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
-                Assert.True(game.LifeServerSaw(serverMark, 5, "notified KickUser"));
-                Assert.True(game.LifeBackHome());
+                game.ClickCanvasButton(GameObject.Find("KickUserCanvas(Clone)"));
+                Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId));
+                Assert.True(game.ServerSawSince(serverMark, 5, "notified KickUser"));
+                Assert.True(game.RunUntilHome());
                 Assert.False(GlobalContext.Current.kickOutUser);
                 Assert.False(DisablePanel.Instance != null && DisablePanel.Instance.gameObject.activeSelf);
             }
@@ -267,15 +267,15 @@ namespace DDay.Tests
         [Fact]
         public void TheGuideTakesThePlayersNameAndGoesOnToTheTower()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             Assert.False(NetworkDataAcquisition.LogonUserJson.UserBase.LeaderInfo.FirtLogin);
-            LeaderCanvas leader = Game.LifeFind<LeaderCanvas>();
+            LeaderCanvas leader = UnityEngine.Object.FindObjectOfType<LeaderCanvas>();
             if (leader == null)
             {
                 // a reload hid the guide; the world map clears the shown guide and the home island shows it again
                 GlobalContext.Current.ShowLeaderType = LeaderType.None;
-                Assert.True(game.Run(() => Game.LifeFind<LeaderCanvas>() != null, 5));
-                leader = Game.LifeFind<LeaderCanvas>();
+                Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<LeaderCanvas>() != null, 5));
+                leader = UnityEngine.Object.FindObjectOfType<LeaderCanvas>();
             }
             Assert.Equal(LeaderType.FirstLogin, GlobalContext.Current.ShowLeaderType);
             int serverMark = game.ServerLog.Length;
@@ -287,67 +287,67 @@ namespace DDay.Tests
             Assert.True(game.Run(() => leader.InputName.activeSelf, 5));
 
             leader.InputText.text = "   ";
-            game.Run(() => false, 0.1);
+            game.Wait(0.1);
             Assert.False(leader.InputButton.interactable);
             leader.OnButtonCompleteInput();
             Assert.True(leader.InputName.activeSelf);
 
             leader.InputText.text = " Commander Lee ";
-            game.Run(() => false, 0.1);
+            game.Wait(0.1);
             Assert.True(leader.InputButton.interactable);
             leader.OnButtonCompleteInput();
             Assert.False(leader.InputName.activeSelf);
             Assert.Equal("Commander Lee", NetworkDataAcquisition.LogonUserJson.UserBase.UserName);
-            Assert.True(game.LifeServerSaw(serverMark, 5, "EditPlayerName", "name Commander Lee"));
-            Assert.True(game.LifeServerSaw(serverMark, 5, " Leader ", "guide step FirtLogin done"));
-            Assert.Equal("Commander Lee", game.LifeStoredPlayer.NickName);
-            Assert.True(game.LifeStoredPlayer.LeaderInfo.FirtLogin);
+            Assert.True(game.ServerSawSince(serverMark, 5, "EditPlayerName", "name Commander Lee"));
+            Assert.True(game.ServerSawSince(serverMark, 5, " Leader ", "guide step FirtLogin done"));
+            Assert.Equal("Commander Lee", game.StoredPlayer.NickName);
+            Assert.True(game.StoredPlayer.LeaderInfo.FirtLogin);
 
             game.Run(() => leader.ButtonNext.interactable, 3);
             leader.OnButtonNextClick();
             Assert.True(game.Run(() => leader == null, 3));
             Assert.Equal(LeaderType.BuildTower, GlobalContext.Current.ShowLeaderType);
-            LeaderCanvas tower = Game.LifeFind<LeaderCanvas>();
+            LeaderCanvas tower = UnityEngine.Object.FindObjectOfType<LeaderCanvas>();
             Assert.NotNull(tower);
             Assert.True(game.Run(() => tower.Description.text.Contains("Sniper Tower"), 3));
-            Assert.True(game.LifeAtHome());
+            Assert.True(Game.AtHome);
         }
 
         // J45
         [Fact]
         public void RatingTheGameGivesFifteenDiamondsAtTheNextLogin()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             Assert.False(NetworkDataAcquisition.LogonUserJson.UserBase.RateUs);
-            int mark = game.LifeLogMark();
+            int mark = game.GameLog.Length;
 
             // the world map offers the rating after a resource island is freed (WorldSceneController.Start)
             UnityEngine.Object.Instantiate(Resources.Load("Prefabs/New/RateCanvas"));
             RatePanel.Instance.SetDisPanel(true);
-            game.Run(() => false, 0.1);
+            game.Wait(0.1);
             Assert.True(Islands.IslandsGestureDisabled);
             Assert.True(DisablePanel.Instance.gameObject.activeSelf);
             RatePanel.Instance.OnCancelClick();
-            game.Run(() => false, 0.1);
-            Assert.Null(Game.LifeFind<RatePanel>());
+            game.Wait(0.1);
+            Assert.Null(UnityEngine.Object.FindObjectOfType<RatePanel>());
             Assert.False(DisablePanel.Instance.gameObject.activeSelf);
             Assert.False(PlayerPrefs.HasKey("Rate"));
 
             UnityEngine.Object.Instantiate(Resources.Load("Prefabs/New/RateCanvas"));
             RatePanel.Instance.SetDisPanel(true);
-            game.Run(() => false, 0.1);
+            game.Wait(0.1);
             RatePanel.Instance.RateGame();
             Assert.Equal(1, PlayerPrefs.GetInt("Rate"));
-            Assert.True(game.LifeLogged("Application.OpenURL https://play.google.com/store/apps/details?id=com.drasavex.Strategy.DDay", mark));
+            Assert.True(game.GameLoggedSince(mark, "Application.OpenURL https://play.google.com/store/apps/details?id=com.drasavex.Strategy.DDay"));
             Assert.False(DisablePanel.Instance.gameObject.activeSelf);
 
             int serverMark = game.ServerLog.Length;
-            double diamonds = game.LifeStoredPlayer.Resource.Diamond;
-            game.LifePauseAndResume();
-            Assert.True(game.LifeServerSaw(serverMark, 30, " RateUs ", "rated, +15 diamonds"));
-            Assert.True(game.LifeBackHome());
-            Assert.Equal(diamonds + 15, game.LifeStoredPlayer.Resource.Diamond);
-            Assert.True(game.LifeStoredPlayer.RateUs);
+            double diamonds = game.StoredPlayer.Resource.Diamond;
+            game.PauseAndResume();
+            Assert.True(game.ServerSawSince(serverMark, 30, " RateUs ", "rated, +15 diamonds"));
+            Assert.True(game.RunUntilHome());
+            Assert.Equal(diamonds + 15, game.StoredPlayer.Resource.Diamond);
+            Assert.True(game.StoredPlayer.RateUs);
             Assert.Equal((int)diamonds + 15, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
             Assert.True(NetworkDataAcquisition.LogonUserJson.UserBase.RateUs);
             Assert.Equal(2, PlayerPrefs.GetInt("Rate"));
@@ -357,11 +357,11 @@ namespace DDay.Tests
         [Fact]
         public void ATrackingRecordLeftFromBeforeIsSentAndForgotten()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             var record = new TrackData
             {
                 tableName = "login",
-                args = new System.Collections.Generic.Dictionary<string, string> { { "UserId", game.LifeDataId }, { "Version", "1.2.4.0" } },
+                args = new System.Collections.Generic.Dictionary<string, string> { { "UserId", game.DataId }, { "Version", "1.2.4.0" } },
                 tryTime = 1
             };
             Persistence.Save("TrackData", new System.Collections.Generic.List<TrackData> { record });
@@ -370,27 +370,27 @@ namespace DDay.Tests
             int serverMark = game.ServerLog.Length;
 
             GlobalContext.Current.SendMessage("UploadTrackingData");
-            Assert.True(game.LifeServerSaw(serverMark, 10, "tracking.example/v1/dday/login"));
+            Assert.True(game.ServerSawSince(serverMark, 10, "tracking.example/v1/dday/login"));
             string stored = System.IO.File.ReadAllText(System.IO.Path.Combine(game.Server.Settings.DataFolder, "tracking", "login.txt"));
-            Assert.Contains("UserId=" + game.LifeDataId, stored);
+            Assert.Contains("UserId=" + game.DataId, stored);
             Assert.Empty(Persistence.Get<System.Collections.Generic.List<TrackData>>("TrackData"));
 
             serverMark = game.ServerLog.Length;
             GlobalContext.Current.SendMessage("UploadTrackingData");
-            game.Run(() => false, 1);
-            Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains("tracking.example"));
+            game.Wait(1);
+            Assert.DoesNotContain(game.ServerLog.Skip(serverMark), l => l.Contains("tracking.example"));
         }
 
         // J50
         [Fact]
         public void TheOnlineTimeCountsDownToTheTimeTheBaseCanBeAttacked()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             GlobalContext context = GlobalContext.Current;
             try
             {
                 context.TodayOnLineTime = 4 * 60 * 60 - 60 * 60;
-                game.Run(() => false, 1.5);
+                game.Wait(1.5);
                 Assert.Equal(string.Empty, GlobalContext.FormatOnLineTimeText);
 
                 context.TodayOnLineTime = 4 * 60 * 60 - 10 * 60;
@@ -409,9 +409,9 @@ namespace DDay.Tests
             {
                 // the next login takes the server's count again
                 int serverMark = game.ServerLog.Length;
-                game.LifePauseAndResume();
-                Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", "online today"));
-                Assert.True(game.LifeBackHome());
+                game.PauseAndResume();
+                Assert.True(game.ServerSawSince(serverMark, 30, " Login ", "online today"));
+                Assert.True(game.RunUntilHome());
             }
             string login = game.ServerLog.Last(l => l.Contains(" Login ") && l.Contains("online today"));
             int online = int.Parse(login.Substring(login.IndexOf("online today ") + 13).Split(' ')[0]);
@@ -435,7 +435,7 @@ namespace DDay.Tests
         [Fact]
         public void QuittingSchedulesTheUpgradeNoticeAndTheNextLoginClearsIt()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             // a building with a level above its own, as it is while it upgrades
             FacilityJson building = NetworkDataAcquisition.LogonUserJson.Buildings.Facilitys
                 .First(f => !f.IsBuilding && !f.IsUpgrading && f.Level < NetworkDataAcquisition.BuildingsConfigs[f.Type].Levels.Count());
@@ -471,9 +471,9 @@ namespace DDay.Tests
             Assert.InRange((due - DateTime.Now).TotalSeconds, 60 + upgradeTime - 10 - 5, 60 + upgradeTime - 10 + 1);
 
             int serverMark = game.ServerLog.Length;
-            game.LifePauseAndResume();
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login "));
-            Assert.True(game.LifeBackHome());
+            game.PauseAndResume();
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login "));
+            Assert.True(game.RunUntilHome());
             Assert.Equal(string.Empty, PlayerPrefs.GetString("PeriodicMessage"));
         }
 
@@ -481,35 +481,35 @@ namespace DDay.Tests
         [Fact]
         public void ALostConnectionIsMadeAgainOnceInPlaceThenByReloading()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             GlobalContext.Current.tryconnect = false;
-            int mark = game.LifeLogMark(), serverMark = game.ServerLog.Length;
-            game.LifeRestartServer();
-            Assert.True(game.LifeServerSaw(serverMark, 10, " Login ", game.LifeDataId));
-            Assert.True(game.LifeBackHome());
+            int mark = game.GameLog.Length, serverMark = game.ServerLog.Length;
+            game.RestartServer();
+            Assert.True(game.ServerSawSince(serverMark, 10, " Login ", game.DataId));
+            Assert.True(game.RunUntilHome());
             Assert.True(GlobalContext.Current.tryconnect);
-            Assert.DoesNotContain(game.LifeLogSince(mark), l => l.Contains("Loading scene Loading"));
+            Assert.DoesNotContain(game.GameLog.Skip(mark), l => l.Contains("Loading scene Loading"));
 
             serverMark = game.ServerLog.Length;
-            game.LifeRestartServer();
-            Assert.True(game.LifeWarned("You have lost connection with the server."));
-            Assert.True(game.LifeLogged("Loading scene Loading", mark));
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
-            Assert.True(game.LifeBackHome());
+            game.RestartServer();
+            Assert.True(game.Warned(DDayLocalization.GetString("You have lost connection with the server. Check your internet and try again.")));
+            Assert.True(game.GameLoggedSince(mark, "Loading scene Loading"));
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId));
+            Assert.True(game.RunUntilHome());
         }
 
         // J46
         [Fact]
         public void ARefusedLoginAfterAReconnectShowsTheTimeOutCanvas()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             GlobalContext.Current.tryconnect = false;
             int serverMark = game.ServerLog.Length;
             game.Server.Settings.MinClientVersion = "9";
             try
             {
-                game.LifeRestartServer();
-                Assert.True(game.LifeServerSaw(serverMark, 10, " Login ", "older than 9"));
+                game.RestartServer();
+                Assert.True(game.ServerSawSince(serverMark, 10, " Login ", "older than 9"));
                 Assert.True(game.Run(() => GameObject.Find("ConnectionTimeoutCanvas(Clone)") != null, 5));
                 Assert.True(DisablePanel.Instance.gameObject.activeSelf);
             }
@@ -518,9 +518,9 @@ namespace DDay.Tests
                 game.Server.Settings.MinClientVersion = string.Empty;
             }
             serverMark = game.ServerLog.Length;
-            game.LifeClickCanvasButton(GameObject.Find("ConnectionTimeoutCanvas(Clone)"));
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
-            Assert.True(game.LifeBackHome());
+            game.ClickCanvasButton(GameObject.Find("ConnectionTimeoutCanvas(Clone)"));
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId));
+            Assert.True(game.RunUntilHome());
             Assert.False(DisablePanel.Instance.gameObject.activeSelf);
         }
 
@@ -528,30 +528,31 @@ namespace DDay.Tests
         [Fact]
         public void ARefusedCommandLogsOutAndShowsTheTimeOutCanvas()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             int serverMark = game.ServerLog.Length;
             OnlineActionHelper.CollectIslandDiamond("Island_2", 5);
-            Assert.True(game.LifeServerSaw(serverMark, 5, "CollectIslandDiamond", "is not a diamond point"));
-            Assert.True(game.LifeServerSaw(serverMark, 5, " Logout "));
+            Assert.True(game.ServerSawSince(serverMark, 5, "CollectIslandDiamond", "is not a diamond point"));
+            Assert.True(game.ServerSawSince(serverMark, 5, " Logout "));
             Assert.True(game.Run(() => GameObject.Find("ConnectionTimeoutCanvas(Clone)") != null, 6));
             Assert.True(DisablePanel.Instance.gameObject.activeSelf);
 
             serverMark = game.ServerLog.Length;
-            game.LifeClickCanvasButton(GameObject.Find("ConnectionTimeoutCanvas(Clone)"));
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
-            Assert.True(game.LifeBackHome());
+            game.ClickCanvasButton(GameObject.Find("ConnectionTimeoutCanvas(Clone)"));
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId));
+            Assert.True(game.RunUntilHome());
         }
 
         // J46
         [Fact]
         public void AnAttackOnTheBaseKicksTheGameUntilTheCombatEnds()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             int playerId = NetworkDataAcquisition.LogonUserJson.Id;
-            using (LifeClient attacker = game.LifeConnect())
+            using (OtherDeviceClient attacker = game.ConnectOtherDevice())
             {
                 Assert.Equal(0, (int)attacker.Login("life-attacker")["ErrorCode"]);
-                for (int i = 0; i < 20 && (int)attacker.Send(DDayCommand.RefreshEnemyPlayer, new { IslandId = "Island_3" })["Result"]["Item2"]["Owner"] != playerId; i++)
+                // the server draws the enemy among every player it keeps (the suite makes dozens): ask until it is this one
+                for (int i = 0; i < 500 && (int)attacker.Send(DDayCommand.RefreshEnemyPlayer, new { IslandId = "Island_3" })["Result"]["Item2"]["Owner"] != playerId; i++)
                 {
                 }
                 Assert.Equal(playerId, game.Server.World.Player("life-attacker").Islands["Island_3"].Owner);
@@ -569,16 +570,16 @@ namespace DDay.Tests
                 {
                     game.Server.Settings.DailyOnlineAllowance = 4 * 60 * 60;
                 }
-                Assert.True(game.LifeServerSaw(serverMark, 5, "notified KickedByAttacked"));
+                Assert.True(game.ServerSawSince(serverMark, 5, "notified KickedByAttacked"));
                 Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
-                Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", "base under attack"));
-                Assert.True(game.Run(() => Game.LifeFind<Loading>() != null && Game.LifeFind<Loading>().BeAttackObj.activeSelf, 5));
+                Assert.True(game.ServerSawSince(serverMark, 30, " Login ", "base under attack"));
+                Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<Loading>() != null && UnityEngine.Object.FindObjectOfType<Loading>().BeAttackObj.activeSelf, 5));
 
                 serverMark = game.ServerLog.Length;
                 Assert.Equal(0, (int)attacker.Send(DDayCommand.EndIslandCombat, new { CombatId = combat, Result = false })["ErrorCode"]);
-                Assert.True(game.LifeServerSaw(serverMark, 5, "notified CombatEnd"));
-                Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId, "online today"));
-                Assert.True(game.LifeBackHome());
+                Assert.True(game.ServerSawSince(serverMark, 5, "notified CombatEnd"));
+                Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId, "online today"));
+                Assert.True(game.RunUntilHome());
                 Assert.False(GlobalContext.Current.kickOutUser);
             }
         }
@@ -587,18 +588,18 @@ namespace DDay.Tests
         [Fact]
         public void AResourceIslandComingInTheRadarsReachGetsItsEnemy()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             MapIslandsInfo gold = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == "Island_2");
             Assert.True(gold.LimitLevel <= NetworkDataAcquisition.LogonUserJson.Radar);
             // the island as it was while the radar was below its level
             gold.UnLock = false;
             int serverMark = game.ServerLog.Length;
             GlobalContext.Current.InvadeIslands();
-            Assert.True(game.LifeServerSaw(serverMark, 5, "UserData/" + game.LifeDataId + "_Island_2"));
-            Assert.True(game.LifeServerSaw(serverMark, 5, "RefreshEnemyPlayer", "Island_2: resource NPC step"));
+            Assert.True(game.ServerSawSince(serverMark, 5, "UserData/" + game.DataId + "_Island_2"));
+            Assert.True(game.ServerSawSince(serverMark, 5, "RefreshEnemyPlayer", "Island_2: resource NPC step"));
             Assert.True(game.Run(() => gold.UnLock, 5));
 
-            Island stored = game.LifeStoredPlayer.Islands["Island_2"];
+            Island stored = game.StoredPlayer.Islands["Island_2"];
             Assert.Equal(-1, stored.Owner);
             Assert.Equal(OwnerType.NormalAI, gold.OwnerType);
             Assert.Equal(stored.ResourceStep, gold.ResourceStep);
@@ -610,11 +611,11 @@ namespace DDay.Tests
         [Fact]
         public void FromLevelFiveOtherPlayersTakeFreeIslandsEveryTwentyMinutes()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             UserBase user = NetworkDataAcquisition.LogonUserJson.UserBase;
             int level = user.Level, now = GlobalContext.ServerTime.UtcTimestamp;
             int serverMark = game.ServerLog.Length;
-            using (LifeClient enemy = game.LifeConnect())
+            using (OtherDeviceClient enemy = game.ConnectOtherDevice())
             {
                 Assert.Equal(0, (int)enemy.Login("life-enemy")["ErrorCode"]);
             }
@@ -634,15 +635,15 @@ namespace DDay.Tests
                 user.LastInvadeTime = now - 100 * 20 * 60;
                 GlobalContext.Current.Invade();
                 Assert.InRange(user.LastInvadeTime, now, now + 2);
-                game.Run(() => false, 0.5);
-                Assert.DoesNotContain(game.LifeServerLogSince(serverMark), l => l.Contains("RefreshEnemyPlayer"));
+                game.Wait(0.5);
+                Assert.DoesNotContain(game.ServerLog.Skip(serverMark), l => l.Contains("RefreshEnemyPlayer"));
                 Assert.All(free, i => Assert.Equal(OwnerType.User, i.OwnerType));
 
                 int logs = user.ActiveLogBox.Count;
                 user.Level = 5;
                 user.LastInvadeTime = now - 100 * 20 * 60;
                 GlobalContext.Current.Invade();
-                Assert.True(game.LifeServerSaw(serverMark, 5, "RefreshEnemyPlayer", "player "));
+                Assert.True(game.ServerSawSince(serverMark, 5, "RefreshEnemyPlayer", "player "));
                 Assert.True(game.Run(() => free.Any(i => i.OwnerType == OwnerType.OtherPlayer && i.InvadeId > 0), 5));
                 MapIslandsInfo taken = free.First(i => i.OwnerType == OwnerType.OtherPlayer && i.InvadeId > 0);
                 Assert.NotEqual(NetworkDataAcquisition.LogonUserJson.Id, taken.InvadeId);
@@ -655,9 +656,9 @@ namespace DDay.Tests
                 user.Level = level;
             }
             Assert.All(free, i => Assert.Equal(stored[i.IslandId], IslandTable(i.IslandId)));
-            game.LifePauseAndResume();
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
-            Assert.True(game.LifeBackHome());
+            game.PauseAndResume();
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId));
+            Assert.True(game.RunUntilHome());
         }
 
         /// <summary>The owner the server keeps for an island of the player's map, or null when its table lacks it.</summary>
@@ -666,7 +667,7 @@ namespace DDay.Tests
             lock (game.Server.World.Sync)
             {
                 Island island;
-                return game.LifeStoredPlayer.Islands.TryGetValue(islandId, out island) ? island.Owner : (int?)null;
+                return game.StoredPlayer.Islands.TryGetValue(islandId, out island) ? island.Owner : (int?)null;
             }
         }
 
@@ -674,23 +675,23 @@ namespace DDay.Tests
         [Fact]
         public void FromLevelFourDrTerrorShowsOnHisIsland()
         {
-            Assert.True(game.LifeBackHome());
+            Assert.True(game.RunUntilHome());
             UserBase user = NetworkDataAcquisition.LogonUserJson.UserBase;
             MapIslandsInfo doctor = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.BaseType == BaseType.DoctorAI);
             OwnerType before = doctor.OwnerType;
             int level = user.Level, serverMark = game.ServerLog.Length;
             GlobalContext.Current.RefreshDrIsland();
-            Assert.True(game.LifeServerSaw(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
-            game.Run(() => false, 0.3);
+            Assert.True(game.ServerSawSince(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
+            game.Wait(0.3);
             Assert.Equal(before, doctor.OwnerType);
             try
             {
                 user.Level = 4;
                 serverMark = game.ServerLog.Length;
                 GlobalContext.Current.RefreshDrIsland();
-                Assert.True(game.LifeServerSaw(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
+                Assert.True(game.ServerSawSince(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
                 Assert.True(game.Run(() => doctor.OwnerType == OwnerType.DrAI, 5));
-                int step = game.Server.World.Meta(game.LifeDataId).DrStep;
+                int step = game.Server.World.Meta(game.DataId).DrStep;
                 Assert.Equal(step, doctor.InvadeId);
                 Assert.Equal(step, user.BossLevel);
                 Assert.False(string.IsNullOrEmpty(doctor.InvadeName));
@@ -701,9 +702,9 @@ namespace DDay.Tests
                 user.Level = level;
             }
             serverMark = game.ServerLog.Length;
-            game.LifePauseAndResume();
-            Assert.True(game.LifeServerSaw(serverMark, 30, " Login ", game.LifeDataId));
-            Assert.True(game.LifeBackHome());
+            game.PauseAndResume();
+            Assert.True(game.ServerSawSince(serverMark, 30, " Login ", game.DataId));
+            Assert.True(game.RunUntilHome());
         }
     }
 }

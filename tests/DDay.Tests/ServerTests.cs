@@ -66,7 +66,7 @@ namespace DDay.Tests
             int seen = game.ServerLog.Length;
             OnlineActionHelper.Logout();
             Assert.Equal(ClientStatus.WaitConnecting, GlobalContext.DDayNetClient.ClientStatus);
-            Assert.True(game.ServerSawNew(seen, "logged out", 5));
+            Assert.True(game.ServerSawSince(seen, "logged out", 5));
 
             bool answered = false;
             OnlineActionHelper.LoadPlayer(null, c => answered = true);
@@ -78,7 +78,7 @@ namespace DDay.Tests
             string[] log = game.ServerLog.Skip(seen).ToArray();
             Assert.Contains(log, l => l.Contains("GetBindStatus"));
             Assert.DoesNotContain(log, l => l.Contains("LoadPlayer") || l.Contains(" Time "));
-            Assert.True(game.ReloadLoadingToHome());
+            Assert.True(game.ReloadHome());
             Assert.Equal(ClientStatus.Login, GlobalContext.DDayNetClient.ClientStatus);
         }
     }

@@ -14,11 +14,6 @@ namespace DDay.Tests
             this.game = game;
         }
 
-        private static UserAllInfo User
-        {
-            get { return NetworkDataAcquisition.LogonUserJson; }
-        }
-
         /// <summary>The game starts from a stored state with no research done or running and these resources.</summary>
         private void StartWithoutResearches(int gold, int diamonds)
         {
@@ -47,22 +42,22 @@ namespace DDay.Tests
             ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
             ResearchUpgradePanel.Instance.OnBtnUpgrade();
 
-            Assert.True(game.ServerSawAfter(line, "Upgrade flag"));
-            Assert.True(game.ServerSawAfter(line, "InfantryForce level 1 -> 2 in 3600 s, cost gold 2000"));
+            Assert.True(game.ServerSawSince(line, "Upgrade flag"));
+            Assert.True(game.ServerSawSince(line, "InfantryForce level 1 -> 2 in 3600 s, cost gold 2000"));
             Assert.NotNull(game.StoredPlayer.InfantryForce.UpgradeCompleteTime);
-            Assert.True(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
-            Assert.Equal(500, User.UserBase.Gold);
+            Assert.True(game.User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
+            Assert.Equal(500, game.User.UserBase.Gold);
 
             game.SelectHomeBuilding(TypeManager.Armory).OnButtonFinishNowClick();
             ConfirmCanvasController._controller.OnButtonDiamondsClick();
 
-            Assert.True(game.ServerSawAfter(line, "CompleteIt flag"));
+            Assert.True(game.ServerSawSince(line, "CompleteIt flag"));
             Assert.Equal(2, game.StoredPlayer.InfantryForce.Level);
             Assert.Null(game.StoredPlayer.InfantryForce.UpgradeCompleteTime);
-            Assert.Equal(2, User.ArmoryTechnologies[TypeManager.Infantry].Level);
-            Assert.False(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
-            Assert.Equal(User.UserBase.Diamonds, (int)game.StoredPlayer.Resource.Diamond);
-            Assert.Empty(game.GameErrorsSince(at));
+            Assert.Equal(2, game.User.ArmoryTechnologies[TypeManager.Infantry].Level);
+            Assert.False(game.User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
+            Assert.Equal(game.User.UserBase.Diamonds, (int)game.StoredPlayer.Resource.Diamond);
+            Assert.Empty(game.ErrorsSince(at));
         }
 
         [Fact]
@@ -75,10 +70,10 @@ namespace DDay.Tests
             ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
             ResearchUpgradePanel.Instance.OnBtnUpgrade();
             ConfirmCanvasController._controller.OnButtonCloseClick();
-            game.Run(() => false, 0.3);
+            game.Wait(0.3);
             Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("Upgrade flag"));
-            Assert.False(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
-            Assert.Equal(1600, User.UserBase.Gold);
+            Assert.False(game.User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
+            Assert.Equal(1600, game.User.UserBase.Gold);
 
             game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
             ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
@@ -86,9 +81,9 @@ namespace DDay.Tests
             int diamonds = Expression.GoldExchangeDiamonds(400);
             ConfirmCanvasController._controller.OnButtonDiamondsClick();
 
-            Assert.True(game.ServerSawAfter(line, "InfantryForce level 1 -> 2 in 3600 s, cost gold 1600 wood 0 stone 0 steel 0 diamonds " + diamonds));
-            Assert.Equal(0, User.UserBase.Gold);
-            Assert.Equal(200 - diamonds, User.UserBase.Diamonds);
+            Assert.True(game.ServerSawSince(line, "InfantryForce level 1 -> 2 in 3600 s, cost gold 1600 wood 0 stone 0 steel 0 diamonds " + diamonds));
+            Assert.Equal(0, game.User.UserBase.Gold);
+            Assert.Equal(200 - diamonds, game.User.UserBase.Diamonds);
             Assert.Equal(200 - diamonds, (int)game.StoredPlayer.Resource.Diamond);
         }
 
@@ -100,7 +95,7 @@ namespace DDay.Tests
             game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
             ResearchCardOf(TypeManager.Infantry).OnBtnResearch();
             ResearchUpgradePanel.Instance.OnBtnUpgrade();
-            Assert.True(game.ServerSawAfter(line, "InfantryForce level 1 -> 2"));
+            Assert.True(game.ServerSawSince(line, "InfantryForce level 1 -> 2"));
 
             game.SelectHomeBuilding(TypeManager.Armory).OnButtonMagnifierClick();
             ResearchCardOf(TypeManager.Artillery).OnBtnResearch();
@@ -108,14 +103,14 @@ namespace DDay.Tests
             Assert.Equal(DDayLocalization.GetString("Armory is busy!"), ConfirmCanvasController._controller.Caption.text);
             ConfirmCanvasController._controller.OnButtonDiamondsClick();
 
-            Assert.True(game.ServerSawAfter(line, "MissileSkill level 1 -> 2 in 7200 s"));
+            Assert.True(game.ServerSawSince(line, "MissileSkill level 1 -> 2 in 7200 s"));
             string[] log = game.ServerLog.Skip(line).ToArray();
             Assert.True(System.Array.FindIndex(log, l => l.Contains("CompleteIt") && l.Contains("InfantryForce level 2"))
                 < System.Array.FindIndex(log, l => l.Contains("MissileSkill level 1 -> 2")));
             Assert.Equal(2, game.StoredPlayer.InfantryForce.Level);
             Assert.NotNull(game.StoredPlayer.MissileSkill.UpgradeCompleteTime);
-            Assert.Equal(2, User.ArmoryTechnologies[TypeManager.Infantry].Level);
-            Assert.True(User.ArmoryTechnologies[TypeManager.Artillery].IsResearching);
+            Assert.Equal(2, game.User.ArmoryTechnologies[TypeManager.Infantry].Level);
+            Assert.True(game.User.ArmoryTechnologies[TypeManager.Artillery].IsResearching);
         }
 
         [Fact]
@@ -139,10 +134,10 @@ namespace DDay.Tests
             ResearchUpgradePanel.Instance.OnBtnQuickFinish();
             ConfirmCanvasController._controller.OnButtonDiamondsClick();
 
-            Assert.True(game.ServerSawAfter(line, "InfantryForce level 1 -> 2 at once"));
+            Assert.True(game.ServerSawSince(line, "InfantryForce level 1 -> 2 at once"));
             Assert.Equal(2, game.StoredPlayer.InfantryForce.Level);
-            Assert.Equal(2, User.ArmoryTechnologies[TypeManager.Infantry].Level);
-            Assert.False(User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
+            Assert.Equal(2, game.User.ArmoryTechnologies[TypeManager.Infantry].Level);
+            Assert.False(game.User.ArmoryTechnologies[TypeManager.Infantry].IsResearching);
         }
 
         /// <summary>The game starts from a stored state with the gem workshop and the gem research, these gems and
@@ -176,18 +171,18 @@ namespace DDay.Tests
             game.SelectHomeBuilding(TypeManager.GemWorkShop).OnButtonGemProductClick();
             Assert.True(GemstonePanel.Instance.ProductLayer.activeSelf);
             GemstonePanel.Instance.OnFirstGemBtnClick();
-            Assert.True(game.ServerSawAfter(line, "ProductGem flag"));
+            Assert.True(game.ServerSawSince(line, "ProductGem flag"));
             Assert.Equal(4000001, game.StoredPlayer.ProductGemstoneLine.Single().Id);
 
-            int diamonds = Expression.TimeExchangeDiamonds(User.ProductGemstoneLine[0].EndTime - GlobalContext.ServerTime.UtcTimestamp);
+            int diamonds = Expression.TimeExchangeDiamonds(game.User.ProductGemstoneLine[0].EndTime - GlobalContext.ServerTime.UtcTimestamp);
             GemstonePanel.Instance.OnCompleteBtnClick();
             ConfirmPanel.Instance.OnBtnConfirm();
-            Assert.True(game.ServerSawAfter(line, "gem 4000001 done for " + diamonds + " diamonds"));
+            Assert.True(game.ServerSawSince(line, "gem 4000001 done for " + diamonds + " diamonds"));
             Assert.Equal(1, game.StoredPlayer.GemstoneInfos[4000001]);
             Assert.Empty(game.StoredPlayer.ProductGemstoneLine);
-            Assert.Equal(1, User.GemstoneInfos[4000001]);
-            Assert.Empty(User.ProductGemstoneLine);
-            Assert.Equal(200 - diamonds, User.UserBase.Diamonds);
+            Assert.Equal(1, game.User.GemstoneInfos[4000001]);
+            Assert.Empty(game.User.ProductGemstoneLine);
+            Assert.Equal(200 - diamonds, game.User.UserBase.Diamonds);
             Assert.Equal(200 - diamonds, (int)game.StoredPlayer.Resource.Diamond);
 
             GemstonePanel.Instance.OnCompoundBtnClick();
@@ -195,12 +190,12 @@ namespace DDay.Tests
             Assert.True(sapphire2.UpgradeFlag.gameObject.activeSelf);
             sapphire2.OnGemBtnClick();
             CompoundPanel.Instance.OnProductButton();
-            Assert.True(game.ServerSawAfter(line, "CompoundGem flag"));
+            Assert.True(game.ServerSawSince(line, "CompoundGem flag"));
             Assert.Equal(0, game.StoredPlayer.GemstoneInfos[4000011]);
             Assert.Equal(1, game.StoredPlayer.GemstoneInfos[4000012]);
-            Assert.Equal(0, User.GemstoneInfos[4000011]);
-            Assert.Equal(1, User.GemstoneInfos[4000012]);
-            Assert.Empty(game.GameErrorsSince(at));
+            Assert.Equal(0, game.User.GemstoneInfos[4000011]);
+            Assert.Equal(1, game.User.GemstoneInfos[4000012]);
+            Assert.Empty(game.ErrorsSince(at));
         }
 
         [Fact]
@@ -213,32 +208,32 @@ namespace DDay.Tests
             GemstonePanel.Instance.OnSecondGemBtnClick();
             GemstonePanel.Instance.OnThridGemBtnClick();
             GemstonePanel.Instance.OnForthGemBtnClick();
-            Assert.True(game.ServerSawAfter(line, "gem 4000021 until"));
-            game.Run(() => false, 0.3);
+            Assert.True(game.ServerSawSince(line, "gem 4000021 until"));
+            game.Wait(0.3);
             Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("gem 4000031"));
             Assert.Equal(new[] { 4000001, 4000011, 4000021 }, game.StoredPlayer.ProductGemstoneLine.Select(g => g.Id));
 
             GemstoneProductCard[] cards = GemstonePanel.Instance.ProductLayer.GetComponentsInChildren<GemstoneProductCard>(true);
             cards.First(c => c.Id == 1).OnCancelBtnClick();
-            Assert.True(game.ServerSawAfter(line, "gem 4000011 cancelled"));
+            Assert.True(game.ServerSawSince(line, "gem 4000011 cancelled"));
             cards.First(c => c.Id == 0).OnCancelBtnClick();
             ConfirmPanel.Instance.OnBtnConfirm();
-            Assert.True(game.ServerSawAfter(line, "gem 4000001 cancelled"));
-            Assert.Equal(4000021, User.ProductGemstoneLine.Single().Id);
-            Assert.Equal(User.ProductGemstoneLine[0].EndTime, game.StoredPlayer.ProductGemstoneLine.Single().EndTime);
-            Assert.InRange(User.ProductGemstoneLine[0].EndTime - GlobalContext.ServerTime.UtcTimestamp, 1790, 1800);
+            Assert.True(game.ServerSawSince(line, "gem 4000001 cancelled"));
+            Assert.Equal(4000021, game.User.ProductGemstoneLine.Single().Id);
+            Assert.Equal(game.User.ProductGemstoneLine[0].EndTime, game.StoredPlayer.ProductGemstoneLine.Single().EndTime);
+            Assert.InRange(game.User.ProductGemstoneLine[0].EndTime - GlobalContext.ServerTime.UtcTimestamp, 1790, 1800);
 
             cards.First(c => c.Id == 3).OnUnlockBtnClick();
             ConfirmPanel.Instance.OnBtnConfirm();
-            Assert.True(game.ServerSawAfter(line, "gem line 4 places for 100 diamonds"));
-            Assert.Equal(4, User.GemstoneOpenCount);
-            Assert.Equal(100, User.UserBase.Diamonds);
+            Assert.True(game.ServerSawSince(line, "gem line 4 places for 100 diamonds"));
+            Assert.Equal(4, game.User.GemstoneOpenCount);
+            Assert.Equal(100, game.User.UserBase.Diamonds);
             Assert.Equal(100, (int)game.StoredPlayer.Resource.Diamond);
 
             GemstonePanel.Instance.OnCompoundBtnClick();
             GemstonePanel.Instance.GemstoneBtns.Select(b => b.GetComponent<GemstoneShowCard>()).First(c => c.Id == 4000002).OnGemBtnClick();
             CompoundPanel.Instance.OnProductButton();
-            game.Run(() => false, 0.3);
+            game.Wait(0.3);
             Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("CompoundGem"));
         }
 
@@ -253,7 +248,7 @@ namespace DDay.Tests
             StartWithGemBuildings(200, (4000001, 2), (4000031, 3));
             int line = game.ServerLog.Length;
             int at = game.GameLog.Length;
-            Assert.Equal(0f, User.GetGoldGain());
+            Assert.Equal(0f, game.User.GetGoldGain());
 
             game.SelectHomeBuilding(TypeManager.GemResearch).OnButtonGemResearchClick();
             Assert.True(IdolTechnologyPanel.Instance.gameObject.activeSelf);
@@ -261,15 +256,15 @@ namespace DDay.Tests
             Assert.True(IdolResearchPanel.Instance.gameObject.activeSelf);
             IdolResearchPanel.Instance.OnUpgradeBtnClick();
 
-            Assert.True(game.ServerSawAfter(line, "idol 5000001 level 1, 0 diamonds"));
+            Assert.True(game.ServerSawSince(line, "idol 5000001 level 1, 0 diamonds"));
             Assert.Equal(1, game.StoredPlayer.IdolTechnologyInfos[TypeManager.ProductionGold]);
             Assert.Equal(0, game.StoredPlayer.GemstoneInfos[4000001]);
             Assert.Equal(1, game.StoredPlayer.GemstoneInfos[4000031]);
-            Assert.Equal(1, User.IdolTechnologyInfos[TypeManager.ProductionGold]);
-            Assert.Equal(1, User.GemstoneInfos[4000031]);
-            Assert.Equal(0.03f, User.GetGoldGain());
-            Assert.Equal(200, User.UserBase.Diamonds);
-            Assert.Empty(game.GameErrorsSince(at));
+            Assert.Equal(1, game.User.IdolTechnologyInfos[TypeManager.ProductionGold]);
+            Assert.Equal(1, game.User.GemstoneInfos[4000031]);
+            Assert.Equal(0.03f, game.User.GetGoldGain());
+            Assert.Equal(200, game.User.UserBase.Diamonds);
+            Assert.Empty(game.ErrorsSince(at));
         }
 
         [Fact]
@@ -282,25 +277,25 @@ namespace DDay.Tests
             IdolItemOf(TypeManager.ProductionWood).OnResearchBtnClick();
             IdolResearchPanel.Instance.OnUpgradeBtnClick();
             ConfirmPanel.Instance.OnBtnConfirm();
-            Assert.True(game.ServerSawAfter(line, "idol 5000002 level 1, 15 diamonds"));
+            Assert.True(game.ServerSawSince(line, "idol 5000002 level 1, 15 diamonds"));
             Assert.Equal(0, game.StoredPlayer.GemstoneInfos[4000021]);
-            Assert.Equal(15, User.UserBase.Diamonds);
+            Assert.Equal(15, game.User.UserBase.Diamonds);
             Assert.Equal(15, (int)game.StoredPlayer.Resource.Diamond);
 
             IdolResearchPanel.Instance.OnBackBtnClick();
             IdolItemOf(TypeManager.ProductionStone).OnResearchBtnClick();
             IdolResearchPanel.Instance.OnImmediateBtnClick();
-            game.Run(() => false, 0.3);
+            game.Wait(0.3);
             Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("idol 5000003"));
-            Assert.Equal(0, User.IdolTechnologyInfos[TypeManager.ProductionStone]);
+            Assert.Equal(0, game.User.IdolTechnologyInfos[TypeManager.ProductionStone]);
             Assert.Contains(DDayLocalization.GetString("Not enough Diamonds!"), game.Warnings);
 
             StartWithGemBuildings(100);
             game.SelectHomeBuilding(TypeManager.GemResearch).OnButtonGemResearchClick();
             IdolItemOf(TypeManager.ProductionStone).OnResearchBtnClick();
             IdolResearchPanel.Instance.OnImmediateBtnClick();
-            Assert.True(game.ServerSawAfter(line, "idol 5000003 level 1, 20 diamonds"));
-            Assert.Equal(1, User.IdolTechnologyInfos[TypeManager.ProductionStone]);
+            Assert.True(game.ServerSawSince(line, "idol 5000003 level 1, 20 diamonds"));
+            Assert.Equal(1, game.User.IdolTechnologyInfos[TypeManager.ProductionStone]);
             Assert.Equal(80, (int)game.StoredPlayer.Resource.Diamond);
         }
 
@@ -321,9 +316,9 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void EngineerIsBoughtWithDiamonds()
+        public void EngineerIsBoughtWithDiamondsOnlyWhenThereAreEnoughAndNotPastTheThird()
         {
-            StartWithEngineers(1, 1000);
+            StartWithEngineers(1, 2800);
             int line = game.ServerLog.Length;
             int at = game.GameLog.Length;
 
@@ -334,33 +329,28 @@ namespace DDay.Tests
             Assert.Equal(DDayLocalization.GetString("Buy Engineer!"), ConfirmCanvasController._controller.Caption.text);
             ConfirmCanvasController._controller.OnButtonDiamondsClick();
 
-            Assert.True(game.ServerSawAfter(line, "workers 1 -> 2 for 800 diamonds"));
+            Assert.True(game.ServerSawSince(line, "workers 1 -> 2 for 800 diamonds"));
             Assert.Equal(2, game.StoredPlayer.ThreadCount);
-            Assert.Equal(200, (int)game.StoredPlayer.Resource.Diamond);
-            Assert.Equal(2, User.UserBase.MaxVillagers);
-            Assert.Equal(200, User.UserBase.Diamonds);
-            Assert.Empty(game.GameErrorsSince(at));
-        }
+            Assert.Equal(2000, (int)game.StoredPlayer.Resource.Diamond);
+            Assert.Equal(2, game.User.UserBase.MaxVillagers);
+            Assert.Equal(2000, game.User.UserBase.Diamonds);
+            Assert.Empty(game.ErrorsSince(at));
 
-        [Fact]
-        public void EngineerIsNotBoughtWithoutEnoughDiamondsNorPastTheThird()
-        {
-            StartWithEngineers(2, 2000);
-            int line = game.ServerLog.Length;
+            line = game.ServerLog.Length;
             UserInfoPanel.Instance.OnBuyFarmer();
             Assert.Equal("2500", EngineerCard().Diamonds.text);
             EngineerCard().OnBtnBuy();
             ConfirmCanvasController._controller.OnButtonDiamondsClick();
             Assert.Equal(DDayLocalization.GetString("Not enough Diamonds"), ConfirmCanvasController._controller.Caption.text);
             ConfirmCanvasController._controller.OnButtonCloseClick();
-            game.Run(() => false, 0.3);
+            game.Wait(0.3);
             Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("BuyWorker"));
-            Assert.Equal(2, User.UserBase.MaxVillagers);
-            Assert.Equal(2000, User.UserBase.Diamonds);
+            Assert.Equal(2, game.User.UserBase.MaxVillagers);
+            Assert.Equal(2000, game.User.UserBase.Diamonds);
 
             StartWithEngineers(3, 5000);
             UserInfoPanel.Instance.OnBuyFarmer();
-            game.Run(() => false, 0.3);
+            game.Wait(0.3);
             Assert.False(WorldMapShopPanel.Instance.gameObject.activeSelf);
             Assert.Contains(DDayLocalization.GetString("You've purchased all the engineers"), game.Warnings);
         }
@@ -394,14 +384,14 @@ namespace DDay.Tests
             Assert.Equal("5", card.RewardCount.text);
             card.OnBtnGetReward();
 
-            Assert.True(game.ServerSawAfter(line, "step 0: +5 diamonds"));
+            Assert.True(game.ServerSawSince(line, "step 0: +5 diamonds"));
             Assert.Equal(1, game.StoredPlayer.Achievements[(int)AchieveType.RemoveStuff].Collected);
             Assert.Equal(55, (int)game.StoredPlayer.Resource.Diamond);
-            Assert.Equal(55, User.UserBase.Diamonds);
-            Assert.Equal(1, User.UserAchievement.AllUserAchievementInfos[(int)AchieveType.RemoveStuff].GetStep);
+            Assert.Equal(55, game.User.UserBase.Diamonds);
+            Assert.Equal(1, game.User.UserAchievement.AllUserAchievementInfos[(int)AchieveType.RemoveStuff].GetStep);
             Assert.False(card.BtnGetReward.activeSelf);
             Assert.Equal("10", card.RewardCount.text);
-            Assert.Empty(game.GameErrorsSince(at));
+            Assert.Empty(game.ErrorsSince(at));
         }
 
         [Fact]
@@ -427,9 +417,11 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void RankListShowsPlayersByVictoryPointsAndVisitsOneOnTheirIsland()
+        public void RankListsShowPlayersByVictoryPointsTheLocalOneOnlyThoseOfTheSameCountryAndVisitOneOnTheirIsland()
         {
-            game.OtherStoredPlayer("rank-first", 500, game.StoredCountry);
+            game.OtherPlayer("rank-first", 500, game.StoredCountry);
+            game.OtherPlayer("rank-neighbour", 50, game.StoredCountry);
+            game.OtherPlayer("rank-abroad", 80, game.StoredCountry + "X");
             game.ChangeStoredPlayer(info => info.Medal = 0);
             Assert.True(game.ReloadHome());
             int line = game.ServerLog.Length;
@@ -442,30 +434,8 @@ namespace DDay.Tests
             Assert.Equal(game.Server.World.Player("rank-first").NickName, first.NameLabel.text);
             Assert.Equal("500", first.Medal.text);
             Assert.True(first.BtnVisit.activeSelf);
-            Assert.False(cards.Single(c => c.NameLabel.text == User.UserBase.UserName).BtnVisit.activeSelf);
-
-            first.OnVisit();
-            Assert.True(game.ServerSawAfter(line, "LoadPlayer flag"));
-            Assert.True(game.Run(() => UnityEngine.Application.loadedLevelName == "newplayerbase"));
-            Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
-            Assert.True(AttackScene.IsVisitOtherUser);
-            Assert.Equal("rank-first", NetworkDataAcquisition.ShowUserJson.UserId);
-            Assert.Equal(game.Server.World.Player("rank-first").BaseStations.Count, NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys.Count(f => f.Type == TypeManager.Headquarters));
-            Assert.Empty(game.GameErrorsSince(at));
-
-            Assert.True(game.LeaveVisit());
-            Assert.Equal(LandingType.Home, Islands.CurrentLanding);
-        }
-
-        [Fact]
-        public void LocalRankListHoldsOnlyThePlayersOfTheSameCountry()
-        {
-            game.OtherStoredPlayer("rank-neighbour", 50, game.StoredCountry);
-            game.OtherStoredPlayer("rank-abroad", 80, game.StoredCountry + "X");
-            Assert.True(game.ReloadHome());
-
-            MainUIPanel.Instance.OnBtnRank();
-            string[] global = RankCards(RankPanel.Instance.GlobalGrid).Select(c => c.NameLabel.text).ToArray();
+            Assert.False(cards.Single(c => c.NameLabel.text == game.User.UserBase.UserName).BtnVisit.activeSelf);
+            string[] global = cards.Select(c => c.NameLabel.text).ToArray();
             Assert.Contains(game.Server.World.Player("rank-abroad").NickName, global);
             Assert.Contains(game.Server.World.Player("rank-neighbour").NickName, global);
 
@@ -475,8 +445,20 @@ namespace DDay.Tests
             string[] local = RankCards(RankPanel.Instance.LocalGrid).Select(c => c.NameLabel.text).ToArray();
             Assert.Contains(game.Server.World.Player("rank-neighbour").NickName, local);
             Assert.DoesNotContain(game.Server.World.Player("rank-abroad").NickName, local);
-            Assert.Contains(User.UserBase.UserName, local);
+            Assert.Contains(game.User.UserBase.UserName, local);
             Assert.Equal(DDayLocalization.GetString("Local") + " - " + game.StoredCountry, RankPanel.Instance.BtnLocalLabel.text);
+
+            first.OnVisit();
+            Assert.True(game.ServerSawSince(line, "LoadPlayer flag"));
+            Assert.True(game.Run(() => UnityEngine.Application.loadedLevelName == "newplayerbase"));
+            Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
+            Assert.True(AttackScene.IsVisitOtherUser);
+            Assert.Equal("rank-first", NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.Equal(game.Server.World.Player("rank-first").BaseStations.Count, NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys.Count(f => f.Type == TypeManager.Headquarters));
+            Assert.Empty(game.ErrorsSince(at));
+
+            Assert.True(game.GoHome());
+            Assert.Equal(LandingType.Home, Islands.CurrentLanding);
         }
 
         /// <summary>
@@ -494,8 +476,8 @@ namespace DDay.Tests
             });
             Assert.True(game.ReloadHome());
             GlobalContext.Current.RefreshDrIsland();
-            Assert.True(game.Run(() => User.UserBase.DaliyRewardItemList != null));
-            Assert.True(game.GoHomeThroughClouds());
+            Assert.True(game.Run(() => game.User.UserBase.DaliyRewardItemList != null));
+            Assert.True(game.HomeThroughCloud());
         }
 
         private static DailyAwardsItem DailyAward(string title)
@@ -510,21 +492,21 @@ namespace DDay.Tests
             StartWithRewardBoat(20);
             int line = game.ServerLog.Length;
             int at = game.GameLog.Length;
-            Assert.Equal(20, User.UserBase.YesterdayMedalMax);
+            Assert.Equal(20, game.User.UserBase.YesterdayMedalMax);
 
             game.SelectHomeBuilding(TypeManager.DailyRewardBoat);
-            game.Run(() => false, 0.2);
+            game.Wait(0.2);
             Assert.Equal(3, UnityEngine.Object.FindObjectOfType<DailyAwardsControl>().AwardsItemParent.transform.childCount);
             DailyAwardsItem gold = DailyAward(DDayLocalization.GetString("Gold"));
             Assert.Equal("300", gold.AmountText.text);
             gold.OnSelectClick();
 
-            Assert.True(game.ServerSawAfter(line, "daily reward Gold: +300"));
+            Assert.True(game.ServerSawSince(line, "daily reward Gold: +300"));
             Assert.Equal(400, (int)game.StoredPlayer.Resource.Gold);
-            Assert.Equal(400, User.UserBase.Gold);
-            Assert.True(User.UserBase.DailyRewardHasGot);
-            Assert.False(game.HomeBuilding(TypeManager.DailyRewardBoat).gameObject.activeSelf);
-            Assert.Empty(game.GameErrorsSince(at));
+            Assert.Equal(400, game.User.UserBase.Gold);
+            Assert.True(game.User.UserBase.DailyRewardHasGot);
+            Assert.False(game.OnIsland(TypeManager.DailyRewardBoat).gameObject.activeSelf);
+            Assert.Empty(game.ErrorsSince(at));
             Assert.True(game.ReloadHome());
         }
 
@@ -534,18 +516,18 @@ namespace DDay.Tests
             StartWithRewardBoat(0);
             int line = game.ServerLog.Length;
             game.SelectHomeBuilding(TypeManager.DailyRewardBoat);
-            game.Run(() => false, 0.2);
+            game.Wait(0.2);
             DailyAward(string.Format(DDayLocalization.GetString("Lv{0}"), "1") + DDayLocalization.GetString("Ruby")).OnSelectClick();
-            Assert.True(game.ServerSawAfter(line, "daily reward RubyGem1: +1"));
+            Assert.True(game.ServerSawSince(line, "daily reward RubyGem1: +1"));
             Assert.Equal(1, game.StoredPlayer.GemstoneInfos[4000001]);
-            Assert.Equal(1, User.GemstoneInfos[4000001]);
+            Assert.Equal(1, game.User.GemstoneInfos[4000001]);
 
             Assert.True(game.ReloadHome());
             GlobalContext.Current.RefreshDrIsland();
-            Assert.True(game.ServerSawAfter(line, "daily reward collected"));
-            game.Run(() => false, 0.3);
-            Assert.Null(User.UserBase.DaliyRewardItemList);
-            Assert.True(game.GoHomeThroughClouds());
+            Assert.True(game.ServerSawSince(line, "daily reward collected"));
+            game.Wait(0.3);
+            Assert.Null(game.User.UserBase.DaliyRewardItemList);
+            Assert.True(game.HomeThroughCloud());
             Assert.DoesNotContain(Islands.buildingList, b => b != null && b.Properties.Type == TypeManager.DailyRewardBoat);
             Assert.True(game.ReloadHome());
         }
@@ -555,8 +537,8 @@ namespace DDay.Tests
         {
             // The server's player model has no list for a Sculptor: only the client's own building list can hold one.
             Assert.True(game.ReloadHome());
-            User.Buildings.Facilitys.Add(new FacilityJson { Id = "Sculptor#1", Type = TypeManager.Sculptor, Level = 1, Position = new Point(6, 6) });
-            Assert.True(game.GoHomeThroughClouds());
+            game.User.Buildings.Facilitys.Add(new FacilityJson { Id = "Sculptor#1", Type = TypeManager.Sculptor, Level = 1, Position = new Point(6, 6) });
+            Assert.True(game.HomeThroughCloud());
             int at = game.GameLog.Length;
 
             game.SelectHomeBuilding(TypeManager.Sculptor).OnButtonFaneClick();
@@ -565,11 +547,11 @@ namespace DDay.Tests
             Assert.Equal("0", canvas.Numerator.text);
             Assert.Equal("2", canvas.Denominator.text);
             canvas.OnSmallCrystal_Click();
-            game.Run(() => false, 0.3);
+            game.Wait(0.3);
             Assert.Contains(DDayLocalization.GetString("Not enough Life Fragments!"), game.Warnings);
             Assert.False(canvas.BuildingLayer.gameObject.activeSelf);
-            Assert.Null(User.UserFaneConfig.BuildingStatue);
-            Assert.Empty(game.GameErrorsSince(at));
+            Assert.Null(game.User.UserFaneConfig.BuildingStatue);
+            Assert.Empty(game.ErrorsSince(at));
 
             canvas.OnButtonClose_Click();
             Assert.True(game.ReloadHome());

@@ -18,31 +18,16 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void TheMapDrawsThePlayersIslandsAndLandingOnTheHomeIslandGoesHome()
+        public void TheMapShowsEachIslandByItsOwnerSelectsItAndLandingOnTheHomeIslandGoesHome()
         {
             Assert.True(game.OpenWorldMap());
+            Transform islands = GameObject.Find("AllBaseID").transform;
             GameObject npc = GameObject.Find("Island_124");
             Assert.Equal(OwnerType.NormalAI, npc.GetComponent<IslandInfoModel>().islandsInfo.OwnerType);
             Assert.True(npc.transform.Find("NpcBase").gameObject.activeSelf);
             Assert.NotNull(IslandRoot.Instance.transform.Find("Island_124_UI"));
-
-            game.Tap(GameObject.Find("AllBaseID/PlayerBase/Island_1"));
-            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupBase.activeSelf, 5));
-            Assert.Equal("Island_1", GlobalContext.LastSelectIsland);
-
-            WorldMapUIPanel.Instance.OnLandIsland();
-            Assert.True(game.Travel(() => Game.AtHome));
-            Assert.Equal(LandingType.Home, Islands.CurrentLanding);
-        }
-
-        [Fact]
-        public void TheMapShowsEachIslandByItsOwnerAndAnIslandsLabelSelectsIt()
-        {
-            Assert.True(game.OpenWorldMap());
-            Transform islands = GameObject.Find("AllBaseID").transform;
             Assert.False(islands.Find("Island_200").gameObject.activeSelf);
             Assert.True(islands.Find("Island_50/BossBase").gameObject.activeSelf);
-            Assert.True(islands.Find("Island_124/NpcBase").gameObject.activeSelf);
             Assert.True(islands.Find("Island_2/ResourceBase/Enemy").gameObject.activeSelf);
             Assert.False(islands.Find("Island_2/NpcBase").gameObject.activeSelf);
             IslandsUI bossLabel = IslandRoot.Instance.transform.Find("Island_50_UI").GetComponent<IslandsUI>();
@@ -53,67 +38,63 @@ namespace DDay.Tests
             Assert.Equal("Island_50", GlobalContext.LastSelectIsland);
             int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[NetworkDataAcquisition.LogonUserJson.UserBase.Level - 1].AttackCost;
             Assert.Equal(cost.ToString(), WorldMapUIPanel.Instance.NpcNoAttackCoin.text);
-            Assert.True(game.GoHome());
-        }
 
-        private static MapIslandsInfo MapIsland(string islandId)
-        {
-            return NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == islandId);
+            game.Tap(GameObject.Find("AllBaseID/PlayerBase/Island_1").transform.position);
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupBase.activeSelf, 5));
+            Assert.Equal("Island_1", GlobalContext.LastSelectIsland);
+
+            WorldMapUIPanel.Instance.OnLandIsland();
+            Assert.True(game.Travel(() => Game.AtHome));
+            Assert.Equal(LandingType.Home, Islands.CurrentLanding);
         }
 
         [Fact]
-        public void ChangeFindsAnotherOpponentForTheIslandAndCostsDiamondsWhileTheBaseIsFresh()
+        public void ChangeFindsAnotherOpponentForTheIslandAndCostsDiamondsOnlyWhileTheBaseIsFresh()
         {
             Assert.True(game.GoHome());
             PlayerStaticInfo first = game.OtherPlayer("world-enemy-a");
             game.OtherPlayer("world-enemy-b");
+            game.PutEnemyOn("Island_3", first, 31);
+            Assert.True(game.OpenWorldMap());
+            game.Tap(GameObject.Find("Island_3").transform.position);
+            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
+            Assert.True(WorldMapUIPanel.Instance.OtherNoChange1.activeSelf);
+            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
+            double serverDiamonds = game.StoredPlayer.Resource.Diamond;
+
+            WorldMapUIPanel.Instance.OnChange();
+            Object.FindObjectOfType<ConfirmCanvasController>().OnButtonDiamondsClick();
+            Assert.True(game.Run(() => Game.MapIsland("Island_3").InvadeId != first.Id, 10));
+            Assert.Equal(diamonds, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
+            Assert.Equal(serverDiamonds, game.StoredPlayer.Resource.Diamond);
+
+            Assert.True(game.GoHome());
             game.PutEnemyOn("Island_3", first, 1);
             Assert.True(game.OpenWorldMap());
             GameObject island = GameObject.Find("Island_3");
             Assert.True(island.transform.Find("EnemyBase").gameObject.activeSelf);
-            game.Tap(island);
+            game.Tap(island.transform.position);
             Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
-            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
-            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
 
             WorldMapUIPanel.Instance.OnChange();
             Object.FindObjectOfType<ConfirmCanvasController>().OnButtonDiamondsClick();
-            Assert.True(game.Run(() => MapIsland("Island_3").InvadeId != first.Id, 10));
-            int owner = MapIsland("Island_3").InvadeId;
-            Assert.Equal(OwnerType.OtherPlayer, MapIsland("Island_3").OwnerType);
-            lock (game.Server.World.Sync) Assert.Equal(owner, game.ServerPlayer.Islands["Island_3"].Owner);
+            Assert.True(game.Run(() => Game.MapIsland("Island_3").InvadeId != first.Id, 10));
+            int owner = Game.MapIsland("Island_3").InvadeId;
+            Assert.Equal(OwnerType.OtherPlayer, Game.MapIsland("Island_3").OwnerType);
+            lock (game.Server.World.Sync) Assert.Equal(owner, game.StoredPlayer.Islands["Island_3"].Owner);
             Assert.Equal(6, diamonds - NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
-            Assert.Equal(6, serverDiamonds - game.ServerPlayer.Resource.Diamond);
+            Assert.Equal(6, serverDiamonds - game.StoredPlayer.Resource.Diamond);
             Assert.True(game.GoHome());
         }
 
         [Fact]
-        public void AfterThirtyHoursAnotherOpponentIsFree()
+        public void ScoutingAnNpcIslandOrAnotherPlayersBaseShowsItWithTheScoutPanelAndItsLootOnTheMapAfterwards()
         {
             Assert.True(game.GoHome());
-            PlayerStaticInfo first = game.OtherPlayer("world-enemy-c");
-            game.OtherPlayer("world-enemy-d");
-            game.PutEnemyOn("Island_3", first, 31);
+            PlayerStaticInfo enemy = game.OtherPlayer("world-scouted");
+            game.PutEnemyOn("Island_3", enemy, 40);
             Assert.True(game.OpenWorldMap());
-            game.Tap(GameObject.Find("Island_3"));
-            Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
-            Assert.True(WorldMapUIPanel.Instance.OtherNoChange1.activeSelf);
-            int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
-            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
-
-            WorldMapUIPanel.Instance.OnChange();
-            Object.FindObjectOfType<ConfirmCanvasController>().OnButtonDiamondsClick();
-            Assert.True(game.Run(() => MapIsland("Island_3").InvadeId != first.Id, 10));
-            Assert.Equal(diamonds, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
-            Assert.Equal(serverDiamonds, game.ServerPlayer.Resource.Diamond);
-            Assert.True(game.GoHome());
-        }
-
-        [Fact]
-        public void ScoutingAnNpcIslandShowsItsBaseWithTheScoutPanel()
-        {
-            Assert.True(game.OpenWorldMap());
-            game.Tap(GameObject.Find("Island_124"));
+            game.Tap(GameObject.Find("Island_124").transform.position);
             Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupNPCNoScout.activeSelf, 5));
 
             WorldMapUIPanel.Instance.OnScout();
@@ -121,18 +102,11 @@ namespace DDay.Tests
             Assert.True(game.Travel(() => Application.loadedLevelName == "newnpcbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
             Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
             Assert.Equal("npcbase_1", NetworkDataAcquisition.ShowUserJson.UserId);
-            Assert.NotNull(MapIsland("Island_124").CurrentLoot);
-            Assert.True(game.GoHome());
-        }
+            Assert.NotNull(Game.MapIsland("Island_124").CurrentLoot);
 
-        [Fact]
-        public void ScoutingAnotherPlayersBaseLoadsThatPlayerAndShowsTheLootOnTheMapAfterwards()
-        {
-            Assert.True(game.GoHome());
-            PlayerStaticInfo enemy = game.OtherPlayer("world-scouted");
-            game.PutEnemyOn("Island_3", enemy, 40);
-            Assert.True(game.OpenWorldMap());
-            game.Tap(GameObject.Find("Island_3"));
+            DetectUIPanel.Instance.OnBtnBackToWorld();
+            Assert.True(game.Travel(() => Game.AtWorldMap));
+            game.Tap(GameObject.Find("Island_3").transform.position);
             Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherNoScout.activeSelf, 5));
             Assert.True(WorldMapUIPanel.Instance.OtherNoChange1.activeSelf);
 
@@ -140,12 +114,12 @@ namespace DDay.Tests
             Assert.True(game.Travel(() => Application.loadedLevelName == "newplayerbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
             Assert.True(game.ServerSaw("LoadPlayer flag="));
             Assert.Equal(enemy.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
-            Assert.Equal((int)enemy.Resource.Gold, MapIsland("Island_3").CurrentLoot[0]);
-            lock (game.Server.World.Sync) Assert.Equal(enemy.Resource.Gold, game.ServerPlayer.Islands["Island_3"].Plunder.Resource.Gold);
+            Assert.Equal((int)enemy.Resource.Gold, Game.MapIsland("Island_3").CurrentLoot[0]);
+            lock (game.Server.World.Sync) Assert.Equal(enemy.Resource.Gold, game.StoredPlayer.Islands["Island_3"].Plunder.Resource.Gold);
 
             DetectUIPanel.Instance.OnBtnBackToWorld();
             Assert.True(game.Travel(() => Game.AtWorldMap));
-            game.Tap(GameObject.Find("Island_3"));
+            game.Tap(GameObject.Find("Island_3").transform.position);
             Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherScout.activeSelf, 5));
             Assert.Equal(((int)enemy.Resource.Gold).ToString(), WorldMapUIPanel.Instance.OtherGold.text);
             Assert.True(game.GoHome());
@@ -166,14 +140,14 @@ namespace DDay.Tests
             int reward = point.GetComponent<IslandInfoModel>().Diamond;
             Assert.True(reward > 0);
             int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
-            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+            double serverDiamonds = game.StoredPlayer.Resource.Diamond;
 
-            game.Tap(point);
+            game.Tap(point.transform.position);
             Assert.True(game.ServerSaw("CollectIslandDiamond flag="));
             Assert.False(point.activeSelf);
-            Assert.Equal(0, MapIsland(point.name).DiamondReward);
+            Assert.Equal(0, Game.MapIsland(point.name).DiamondReward);
             Assert.True(game.Run(() => NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds == diamonds + reward, 5));
-            Assert.Equal(serverDiamonds + reward, game.ServerPlayer.Resource.Diamond);
+            Assert.Equal(serverDiamonds + reward, game.StoredPlayer.Resource.Diamond);
             Assert.True(game.GoHome());
         }
 
@@ -185,7 +159,7 @@ namespace DDay.Tests
             Assert.True(game.OpenWorldMap());
             GameObject island = GameObject.Find("Island_2");
             Assert.True(island.transform.Find("ResourceBase/User").gameObject.activeSelf);
-            game.Tap(island);
+            game.Tap(island.transform.position);
             Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupResourceIsland.activeSelf, 5));
 
             WorldMapUIPanel.Instance.OnLandResource();
@@ -220,12 +194,12 @@ namespace DDay.Tests
             Assert.True(game.Run(() => WorldLogPanel.Instance.UserDefense.activeSelf, 5));
             Assert.Equal("5", WorldLogPanel.Instance.UserDefenseReward.text);
             int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
-            double serverDiamonds = game.ServerPlayer.Resource.Diamond;
+            double serverDiamonds = game.StoredPlayer.Resource.Diamond;
 
             WorldLogPanel.Instance.OnClaimReward();
             Assert.True(game.ServerSaw("CollectInvadeLogAward flag="));
             Assert.Equal(diamonds + 5, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
-            Assert.True(game.Run(() => game.ServerPlayer.Resource.Diamond == serverDiamonds + 5, 5));
+            Assert.True(game.Run(() => game.StoredPlayer.Resource.Diamond == serverDiamonds + 5, 5));
             WorldLogPanel.Instance.OnClaimReward();
             WorldLogPanel.Instance.OnClose();
             Assert.True(game.ServerSaw("RefreshInvadeLogsStatus flag="));
@@ -235,7 +209,7 @@ namespace DDay.Tests
                 Assert.True(record.HasRead);
             }
             Assert.Equal(diamonds + 5, NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds);
-            Assert.Equal(serverDiamonds + 5, game.ServerPlayer.Resource.Diamond);
+            Assert.Equal(serverDiamonds + 5, game.StoredPlayer.Resource.Diamond);
             Assert.True(game.GoHome());
         }
 
@@ -267,14 +241,15 @@ namespace DDay.Tests
             game.LoadTroops(0);
             Assert.True(game.ShowLogEntry(id));
             Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
+            int sent = game.ServerLog.Length;
             WorldLogPanel.Instance.OnRevenge();
-            Assert.True(game.Run(() => Game.WarningsShown.Contains("You need to train some troops first."), 5));
-            Assert.False(game.ServerSaw("BeginIslandCombat flag=", 1));
+            Assert.True(game.Warned("You need to train some troops first.", 5));
+            Assert.False(game.ServerSawSince(sent, "BeginIslandCombat flag=", 1));
 
             game.LoadTroops(3);
             int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[NetworkDataAcquisition.LogonUserJson.UserBase.Level - 1].AttackCost;
             int gold = NetworkDataAcquisition.LogonUserJson.UserBase.Gold;
-            double serverGold = game.ServerPlayer.Resource.Gold;
+            double serverGold = game.StoredPlayer.Resource.Gold;
             WorldLogPanel.Instance.OnRevenge();
             Assert.True(game.ServerSaw("BeginIslandCombat flag="));
             CombatRecord combat;
@@ -287,34 +262,33 @@ namespace DDay.Tests
             Assert.Equal(combat.Id, AttackScene.CombatID);
             Assert.Equal(attacker.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
             Assert.Equal(gold - cost, NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
-            Assert.Equal(serverGold - cost, game.ServerPlayer.Resource.Gold);
-            Assert.True(game.LeaveFight());
+            Assert.Equal(serverGold - cost, game.StoredPlayer.Resource.Gold);
+            Assert.True(game.HomeThroughCloud());
             game.LoadTroops(0);
-            Assert.True(game.GoHome());
         }
 
         [Fact]
         public void IslandsUnlockWithTheRadarLevelAndALockedIslandTellsTheLevelItNeeds()
         {
             System.Func<int> refreshes = () => game.ServerLog.Count(l => l.Contains("RefreshEnemyPlayer flag=") && l.Contains("Island_4"));
-            System.Func<int> radarNeeded = () => Game.WarningsShown.Count(w => w == "Radar Lv2 needed");
+            System.Func<int> radarNeeded = () => game.Warnings.Count(w => w == "Radar Lv2 needed");
             Assert.True(game.GoHome());
             game.SetRadarLevel(1);
             Assert.True(game.OpenWorldMap());
-            Assert.False(MapIsland("Island_4").UnLock);
+            Assert.False(Game.MapIsland("Island_4").UnLock);
             int warned = radarNeeded();
-            game.Tap(GameObject.Find("Island_4"));
+            game.Tap(GameObject.Find("Island_4").transform.position);
             Assert.True(game.Run(() => radarNeeded() == warned + 1, 5));
             WorldMapUIPanel.Instance.OnUnLock();
             Assert.True(game.Run(() => radarNeeded() == warned + 2, 5));
-            Assert.False(MapIsland("Island_4").UnLock);
+            Assert.False(Game.MapIsland("Island_4").UnLock);
             Assert.Equal(0, refreshes());
 
             Assert.True(game.GoHome());
             game.SetRadarLevel(2);
             Assert.True(game.OpenWorldMap());
-            Assert.True(game.Run(() => refreshes() == 1 && MapIsland("Island_4").UnLock, 10));
-            Assert.Equal(OwnerType.NormalAI, MapIsland("Island_4").OwnerType);
+            Assert.True(game.Run(() => refreshes() == 1 && Game.MapIsland("Island_4").UnLock, 10));
+            Assert.Equal(OwnerType.NormalAI, Game.MapIsland("Island_4").OwnerType);
             Assert.True(GameObject.Find("Island_4").transform.Find("ResourceBase/Enemy").gameObject.activeSelf);
             game.SetRadarLevel(1);
             Assert.True(game.GoHome());
