@@ -65,16 +65,7 @@ namespace UnityEngine
             return new Ray(transform.position, far - transform.position);
         }
 
-        public Vector3 WorldToViewportPoint(Vector3 position)
-        {
-            Vector3 s = WorldToScreenPoint(position);
-            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        }
 
-        public Vector3 ViewportToWorldPoint(Vector3 position)
-        {
-            return ScreenToWorldPoint(new Vector3(position.x * Screen.width, position.y * Screen.height, position.z));
-        }
     }
 
     public class Renderer : Component
@@ -266,13 +257,10 @@ namespace UnityEngine
         private Vector3 _destination;
         public float speed { get; set; } = 3.5f;
         public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public float stoppingDistance { get; set; }
         public float acceleration { get; set; } = 8f;
         public bool updateRotation { get; set; } = true;
-        public bool isStopped { get; set; }
         public NavMeshPathStatus pathStatus { get { return NavMeshPathStatus.PathComplete; } }
-        public bool hasPath { get; private set; }
+        private bool hasPath;
         public Vector3 velocity { get; private set; }
         public NavMeshPath path { get; } = new NavMeshPath();
 
@@ -282,26 +270,21 @@ namespace UnityEngine
             set { SetDestination(value); }
         }
 
-        public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, _destination) : 0f; } }
-
         public bool SetDestination(Vector3 target)
         {
             _destination = target;
             path.corners = new[] { transform.position, target };
             hasPath = true;
-            isStopped = false;
             return true;
         }
-
-        public void Stop() { isStopped = true; }
 
         internal void Tick()
         {
             Vector3 before = transform.position;
-            if (enabled && !isStopped && hasPath)
+            if (enabled && hasPath)
             {
                 transform.position = Vector3.MoveTowards(before, _destination, speed * Time.deltaTime);
-                if (Vector3.Distance(transform.position, _destination) <= stoppingDistance) hasPath = false;
+                if (transform.position == _destination) hasPath = false;
             }
             velocity = Time.deltaTime > 0f ? (transform.position - before) / Time.deltaTime : Vector3.zero;
         }

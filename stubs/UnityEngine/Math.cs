@@ -379,12 +379,6 @@ namespace UnityEngine
             return p.x >= lo.x && p.x <= hi.x && p.y >= lo.y && p.y <= hi.y && p.z >= lo.z && p.z <= hi.z;
         }
 
-        public void Encapsulate(Vector3 p)
-        {
-            Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p);
-            _center = (lo + hi) * 0.5f;
-            _extents = (hi - lo) * 0.5f;
-        }
 
         /// <summary>Ray entry distance (slab method); false when the ray misses.</summary>
         public bool IntersectRay(Ray ray, out float distance)

@@ -241,15 +241,13 @@ namespace UnityEngine
         public static int height { get; set; } = 720;
     }
 
-    public enum KeyCode { None = 0, Backspace = 8, Return = 13, Escape = 27, Space = 32, Mouse0 = 323, Mouse1 = 324 }
+    public enum KeyCode { None = 0, Escape = 27 }
 
     /// <summary>Input state; the host (or a test) presses keys and buttons for one frame.</summary>
     public static class Input
     {
         private static readonly HashSet<KeyCode> downKeys = new HashSet<KeyCode>();
-        private static readonly HashSet<int> downButtons = new HashSet<int>();
         private static readonly HashSet<int> heldButtons = new HashSet<int>();
-        private static readonly HashSet<int> upButtons = new HashSet<int>();
         private static int inputFrame = -1;
 
         public static Vector3 mousePosition { get; set; }
@@ -258,8 +256,6 @@ namespace UnityEngine
         {
             if (inputFrame >= Engine.Frame) return;
             downKeys.Clear();
-            downButtons.Clear();
-            upButtons.Clear();
         }
 
         /// <summary>Presses a key for the coming frame.</summary>
@@ -270,22 +266,12 @@ namespace UnityEngine
             downKeys.Add(key);
         }
 
-        /// <summary>Presses (down) or releases (up) a mouse button for the coming frame at a screen position.</summary>
+        /// <summary>Presses (down) or releases (up) a mouse button at a screen position.</summary>
         public static void SetMouseButton(int button, bool down, Vector3 position)
         {
-            Expire();
-            inputFrame = Engine.Frame + 1;
             mousePosition = position;
-            if (down)
-            {
-                downButtons.Add(button);
-                heldButtons.Add(button);
-            }
-            else
-            {
-                upButtons.Add(button);
-                heldButtons.Remove(button);
-            }
+            if (down) heldButtons.Add(button);
+            else heldButtons.Remove(button);
             InputRaised?.Invoke(button, down, position);
         }
 
@@ -296,13 +282,6 @@ namespace UnityEngine
 
         public static bool GetKeyDown(KeyCode key) { return Current && downKeys.Contains(key); }
 
-        public static bool GetKey(KeyCode key) { return Current && downKeys.Contains(key); }
-
-        public static bool GetMouseButtonDown(int button) { return Current && downButtons.Contains(button); }
-
-        public static bool GetMouseButtonUp(int button) { return Current && upButtons.Contains(button); }
-
         public static bool GetMouseButton(int button) { return heldButtons.Contains(button); }
-
     }
 }

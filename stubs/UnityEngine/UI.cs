@@ -8,8 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    public delegate void UnityAction<T0>(T0 arg0);
-
     public class UnityEvent
     {
         private readonly List<UnityAction> listeners = new List<UnityAction>();
@@ -21,20 +19,6 @@ namespace UnityEngine.Events
         public void Invoke()
         {
             foreach (UnityAction a in listeners.ToArray()) a();
-        }
-    }
-
-    public class UnityEvent<T0>
-    {
-        private readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-
-        public void RemoveAllListeners() { listeners.Clear(); }
-
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> a in listeners.ToArray()) a(arg0);
         }
     }
 }
@@ -141,10 +125,7 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
-
         public string text { get; set; } = string.Empty;
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
     }
 
     public class LayoutElement : Behaviour
