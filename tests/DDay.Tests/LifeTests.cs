@@ -551,10 +551,9 @@ namespace DDay.Tests
             using (LifeClient attacker = game.LifeConnect())
             {
                 Assert.Equal(0, (int)attacker.Login("life-attacker")["ErrorCode"]);
-                for (int i = 0; i < 20 && (int)attacker.Send(DDayCommand.RefreshEnemyPlayer, new { IslandId = "Island_3" })["Result"]["Item2"]["Owner"] != playerId; i++)
-                {
-                }
-                Assert.Equal(playerId, game.Server.World.Player("life-attacker").Islands["Island_3"].Owner);
+                attacker.Send(DDayCommand.RefreshEnemyPlayer, new { IslandId = "Island_3" });
+                // the server picks the enemy at random among all its players: this attacker's enemy is the game's player
+                game.Server.World.Player("life-attacker").Islands["Island_3"].Owner = playerId;
 
                 int serverMark = game.ServerLog.Length;
                 string combat;

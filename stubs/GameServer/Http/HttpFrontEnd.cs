@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -74,56 +73,40 @@ namespace DDay.Server
     {
         readonly Func<HttpMessage, HttpAnswer> _handler;
         readonly Action<string> _log;
-        TcpListener _listener;
-        Thread _acceptThread;
-        readonly List<TcpClient> _clients = new List<TcpClient>();
-        volatile bool _stopping;
+        readonly LoopbackListener _listener;
+        readonly List<Socket> _clients = new List<Socket>();
 
         public HttpFrontEnd(Func<HttpMessage, HttpAnswer> handler, Action<string> log)
         {
             _handler = handler;
             _log = log;
+            _listener = new LoopbackListener("http", Accepted);
         }
 
-        public int Port { get; private set; }
+        public int Port
+        {
+            get { return _listener.Port; }
+        }
 
         public void Start(int port)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            _acceptThread = new Thread(AcceptLoop) { IsBackground = true, Name = "http-accept" };
-            _acceptThread.Start();
+            _listener.Start(port);
         }
 
-        void AcceptLoop()
+        void Accepted(Socket client)
         {
-            while (!_stopping)
-            {
-                TcpClient client;
-                try
-                {
-                    client = _listener.AcceptTcpClient();
-                }
-                catch (Exception)
-                {
-                    if (_stopping)
-                        return;
-                    continue;
-                }
-                lock (_clients)
-                    _clients.Add(client);
-                new Thread(() => Serve(client)) { IsBackground = true, Name = "http" }.Start();
-            }
+            lock (_clients)
+                _clients.Add(client);
+            new Thread(() => Serve(client)) { IsBackground = true, Name = "http" }.Start();
         }
 
-        void Serve(TcpClient client)
+        void Serve(Socket client)
         {
             try
             {
                 client.ReceiveTimeout = 30000;
-                var stream = client.GetStream();
-                while (!_stopping)
+                var stream = new NetworkStream(client);
+                while (!_listener.Stopping)
                 {
                     var request = Read(stream);
                     if (request == null)
@@ -295,15 +278,8 @@ namespace DDay.Server
 
         public void Stop()
         {
-            _stopping = true;
-            try
-            {
-                _listener.Stop();
-            }
-            catch (Exception)
-            {
-            }
-            TcpClient[] open;
+            _listener.Stop();
+            Socket[] open;
             lock (_clients)
                 open = _clients.ToArray();
             foreach (var client in open)

@@ -5,7 +5,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
@@ -20,56 +19,40 @@ namespace DDay.Server
         readonly CommandProcessor _processor;
         readonly Action<string> _log;
         readonly int _frameGap;
-        TcpListener _listener;
-        Thread _acceptThread;
+        readonly LoopbackListener _listener;
         readonly List<SwallowConnection> _connections = new List<SwallowConnection>();
         readonly List<Thread> _readers = new List<Thread>();
         int _nextConnection;
-        volatile bool _stopping;
 
         public SwallowServer(CommandProcessor processor, int frameGap, Action<string> log)
         {
             _processor = processor;
             _frameGap = frameGap;
             _log = log;
+            _listener = new LoopbackListener("tcp", Accepted);
         }
 
-        public int Port { get; private set; }
+        public int Port
+        {
+            get { return _listener.Port; }
+        }
 
         public void Start(int port)
         {
-            _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Start();
-            Port = ((IPEndPoint)_listener.LocalEndpoint).Port;
-            _acceptThread = new Thread(AcceptLoop) { IsBackground = true, Name = "tcp-accept" };
-            _acceptThread.Start();
+            _listener.Start(port);
         }
 
-        void AcceptLoop()
+        void Accepted(Socket socket)
         {
-            while (!_stopping)
-            {
-                Socket socket;
-                try
-                {
-                    socket = _listener.AcceptSocket();
-                }
-                catch (Exception)
-                {
-                    if (_stopping)
-                        return;
-                    continue;
-                }
-                socket.NoDelay = true;
-                var connection = new SwallowConnection(Interlocked.Increment(ref _nextConnection), socket, _frameGap, _log);
-                lock (_connections)
-                    _connections.Add(connection);
-                _log(string.Format("tcp #{0} connected from {1}", connection.Number, socket.RemoteEndPoint));
-                var thread = new Thread(() => ReadLoop(connection)) { IsBackground = true, Name = "tcp-" + connection.Number };
-                lock (_readers)
-                    _readers.Add(thread);
-                thread.Start();
-            }
+            socket.NoDelay = true;
+            var connection = new SwallowConnection(Interlocked.Increment(ref _nextConnection), socket, _frameGap, _log);
+            lock (_connections)
+                _connections.Add(connection);
+            _log(string.Format("tcp #{0} connected from {1}", connection.Number, socket.RemoteEndPoint));
+            var thread = new Thread(() => ReadLoop(connection)) { IsBackground = true, Name = "tcp-" + connection.Number };
+            lock (_readers)
+                _readers.Add(thread);
+            thread.Start();
         }
 
         void ReadLoop(SwallowConnection connection)
@@ -78,7 +61,7 @@ namespace DDay.Server
             var count = 0;
             try
             {
-                while (!_stopping)
+                while (!_listener.Stopping)
                 {
                     if (count == buffer.Length)
                         throw new InvalidDataException("request larger than " + buffer.Length + " bytes");
@@ -112,7 +95,7 @@ namespace DDay.Server
             }
             catch (Exception e)
             {
-                if (!_stopping && !(e is SocketException) && !(e is ObjectDisposedException))
+                if (!_listener.Stopping && !(e is SocketException) && !(e is ObjectDisposedException))
                     _log(string.Format("tcp #{0} error: {1}", connection.Number, e.Message));
             }
             connection.Close();
@@ -126,14 +109,7 @@ namespace DDay.Server
 
         public void Stop()
         {
-            _stopping = true;
-            try
-            {
-                _listener.Stop();
-            }
-            catch (Exception)
-            {
-            }
+            _listener.Stop();
             SwallowConnection[] open;
             lock (_connections)
                 open = _connections.ToArray();
