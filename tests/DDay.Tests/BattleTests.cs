@@ -189,7 +189,7 @@ namespace DDay.Tests
             game.AttackFromWorldMap(game.NpcIsland(Game.BattleIsland));
             game.Run(() => false, 1);
 
-            Assert.Equal("HomeIslands", Application.loadedLevelName);
+            Assert.True(Game.AtWorldMap);
             lock (game.Server.World.Sync) Assert.Equal(combats, game.Server.World.Combats.Count);
         }
     }

@@ -8,8 +8,8 @@ using VelveNo.DDay.DataModels;
 namespace DDay.Tests
 {
     /// <summary>
-    /// Through a battle: troops in the landing craft, an NPC island to attack, the attack from the world map's
-    /// controller, taps on the battle island, battle frames, and the way home.
+    /// Through a battle: troops in the landing craft, an NPC island to attack, the attack from the world map,
+    /// taps on the battle island, battle frames, and the way home.
     /// </summary>
     public sealed partial class Game
     {
@@ -49,22 +49,12 @@ namespace DDay.Tests
             return info;
         }
 
-        /// <summary>
-        /// Presses Attack on the world map with the island selected (the map's controller as the world map scene
-        /// holds it, with the island's model as its selection).
-        /// </summary>
+        /// <summary>Opens the world map, taps the island and presses the map's Attack button.</summary>
         public void AttackFromWorldMap(MapIslandsInfo info)
         {
-            var controllerObject = new GameObject("WorldSceneController");
-            controllerObject.SetActive(false);
-            var world = controllerObject.AddComponent<WorldSceneController>();
-            var island = new GameObject(info.IslandId);
-            island.SetActive(false);
-            var model = island.AddComponent<IslandInfoModel>();
-            model.islandsInfo = info;
-            model.JsonFilename = info.InvadePlayerId;
-            world.Selection = island;
-            world.OnButtonAttackClick();
+            OpenWorldMap();
+            Tap(GameObject.Find(info.IslandId));
+            WorldMapUIPanel.Instance.OnAttack();
         }
 
         /// <summary>Runs frames until the battle island is drawn and the battle has begun.</summary>
@@ -76,7 +66,7 @@ namespace DDay.Tests
         /// <summary>Attacks the NPC island from home with the given riflemen and waits for the battle.</summary>
         public bool StartBattle(int troops)
         {
-            if (Application.loadedLevelName != "HomeIslands" && !ReturnHomeFromBattle())
+            if (!AtHome && !AtWorldMap && !ReturnHomeFromBattle())
             {
                 return false;
             }
@@ -115,13 +105,10 @@ namespace DDay.Tests
             Engine.Step();
         }
 
-        /// <summary>Leaves the battle scene for the home island through the loading cloud, as the game goes home.</summary>
+        /// <summary>Leaves the battle for the world map as its result screen does, then goes home with the map's home button.</summary>
         public bool ReturnHomeFromBattle()
         {
-            Islands.CurrentLanding = LandingType.Home;
-            LoadingCloud.NextScene = "HomeIslands";
-            Application.LoadLevelAsync("LoadingCloud");
-            return Run(() => Application.loadedLevelName == "HomeIslands" && Islands.IsLoad && LoadingCloud.Instance == null, 20);
+            return LeaveFight() && GoHome();
         }
     }
 }
