@@ -39,7 +39,7 @@ namespace DDay.Tests
             game.AttackFromWorldMap(game.NpcIsland(Game.BattleIsland));
             game.Wait(1);
 
-            Assert.Equal("HomeIslands", Application.loadedLevelName);
+            Assert.True(Game.AtWorldMap);
             lock (game.Server.World.Sync) Assert.Equal(combats, game.Server.World.Combats.Count);
 
             int gold = NetworkDataAcquisition.LogonUserJson.UserBase.Gold;
@@ -83,8 +83,7 @@ namespace DDay.Tests
             Assert.NotEqual(landed, troop.transform.position);
             Assert.Contains(BattleManager.Instance.DeployTroops, t => t.IsDead);
             Assert.Contains(PublicData.Facilitys, f => f.CoreData.Type == TypeManager.Headquarters && f.IsDead);
-            Assert.True(game.Run(() => scene.GameOverLayer.gameObject.activeSelf, 10));
-            Assert.True(game.HomeThroughCloud());
+            Assert.True(game.ReturnToWorldMap(scene));
         }
 
         [Fact]
@@ -111,7 +110,7 @@ namespace DDay.Tests
             Assert.Equal(OwnerType.User, NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.IslandId == Game.BattleIsland).OwnerType);
             Assert.True(game.Run(() => scene.GameOverLayer.GetComponent<GameOverScene>().Btn_Return.gameObject.activeSelf, 5));
             Assert.Equal(GameOverScene.ResultType.Success, scene.GameOverLayer.GetComponent<GameOverScene>().Result);
-            Assert.True(game.HomeThroughCloud());
+            Assert.True(game.ReturnToWorldMap(scene));
         }
 
         [Fact]
@@ -125,11 +124,9 @@ namespace DDay.Tests
             string[] dead = BattleManager.Instance.DeployTroops.Where(t => t.IsDead).Select(t => t.name).ToArray();
             string[] destroyed = PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name).ToArray();
             Assert.True(game.ServerSaw("stored Replays/" + combatId));
-            Assert.True(game.HomeThroughCloud());
+            Assert.True(game.ReturnToWorldMap(scene));
 
-            var controllerObject = new GameObject("WorldSceneController");
-            controllerObject.SetActive(false);
-            controllerObject.AddComponent<WorldSceneController>().OnReplay(combatId);
+            UnityEngine.Object.FindObjectOfType<WorldSceneController>().OnReplay(combatId);
 
             Assert.True(game.WaitBattle());
             Assert.Contains(game.ServerLog, l => l.Contains("http GET") && l.Contains("/game/Replays/" + combatId + " -> 200"));
@@ -162,7 +159,7 @@ namespace DDay.Tests
             Assert.False(Combat(combatId).Result);
             Assert.Equal(GameOverScene.ResultType.Failure, scene.GameOverLayer.GetComponent<GameOverScene>().Result);
             Assert.Contains(PublicData.Facilitys, f => f.CoreData.Type == TypeManager.Headquarters && !f.IsDead);
-            Assert.True(game.HomeThroughCloud());
+            Assert.True(game.ReturnToWorldMap(scene));
         }
 
         [Fact]

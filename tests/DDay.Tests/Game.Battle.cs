@@ -6,7 +6,7 @@ using VelveNo.DDay.DataModels;
 
 namespace DDay.Tests
 {
-    /// <summary>Battles: an NPC island to attack, the attack from the world map's controller and the battle's frames.</summary>
+    /// <summary>Battles: an NPC island to attack, the attack from the world map and the battle's frames.</summary>
     public sealed partial class Game
     {
         /// <summary>The NPC island of Data/Maps/npcbase_1 the battles are fought on.</summary>
@@ -31,22 +31,23 @@ namespace DDay.Tests
             return info;
         }
 
-        /// <summary>
-        /// Presses Attack on the world map with the island selected (the map's controller as the world map scene
-        /// holds it, with the island's model as its selection).
-        /// </summary>
+        /// <summary>Opens the world map, taps the island and presses the map's Attack button.</summary>
         public void AttackFromWorldMap(MapIslandsInfo info)
         {
-            var controllerObject = new GameObject("WorldSceneController");
-            controllerObject.SetActive(false);
-            var world = controllerObject.AddComponent<WorldSceneController>();
-            var island = new GameObject(info.IslandId);
-            island.SetActive(false);
-            var model = island.AddComponent<IslandInfoModel>();
-            model.islandsInfo = info;
-            model.JsonFilename = info.InvadePlayerId;
-            world.Selection = island;
-            world.OnButtonAttackClick();
+            OpenWorldMap();
+            Tap(GameObject.Find(info.IslandId).transform.position);
+            WorldMapUIPanel.Instance.OnAttack();
+        }
+
+        /// <summary>Presses the battle's Return button once its result shows it: the game goes back to the world map.</summary>
+        public bool ReturnToWorldMap(AttackScene scene)
+        {
+            GameOverScene result = scene.GameOverLayer.GetComponent<GameOverScene>();
+            if (!Run(() => result.gameObject.activeSelf, 10)) return false;
+            Engine.Step();
+            if (!Run(() => result.Btn_Return.gameObject.activeSelf, 10)) return false;
+            result.Btn_Return.onClick.Invoke();
+            return Travel(() => AtWorldMap);
         }
 
         /// <summary>Runs frames until the battle island is drawn and the battle has begun.</summary>
