@@ -702,33 +702,18 @@ public class InteractController : MonoBehaviour
 
     public void ApplyUpgrade()
     {
-        if (!CheckUpgradeRequirement())
-        {
-            return;
-        }
-
-        FacilityJson json = Properties.CoreJson;
-        ResourceExpress oldExpress = ResourceExpress.CurrentResourceExpress;
-        ToggleActionCanvas(false);
-        ConfirmCanvasController.Confirm(ConfirmAction.Upgrade, json.Type, json.Level + 1, delegate(string result)
-        {
-            if (result == "1")
-            {
-                ResourceExpress cost = oldExpress - ResourceExpress.CurrentResourceExpress;
-                cost -= FreeEngineer();
-                int collectTime;
-                int resourceTime;
-                ResourceExpress resource = GatherProduction(out collectTime, out resourceTime);
-                NetworkDataAcquisition.LogonUserJson.Buildings.Upgrade(this);
-                OnlineActionHelper.ApplyUpgrade(json.Id, cost, collectTime, resourceTime, false, resource, new Action<string>(ActionCallback));
-                Menu.Refresh();
-                StateChanged(true);
-            }
-            ToggleActionCanvas(true);
-        });
+        Upgrade(false);
     }
 
     public void InstantUpgrade()
+    {
+        Upgrade(true);
+    }
+
+    /// <summary>
+    /// Asks to confirm the upgrade and its price, then starts it (instant: completes it at once, paid in diamonds).
+    /// </summary>
+    void Upgrade(bool instant)
     {
         if (!CheckUpgradeRequirement())
         {
@@ -738,17 +723,33 @@ public class InteractController : MonoBehaviour
         FacilityJson json = Properties.CoreJson;
         ResourceExpress oldExpress = ResourceExpress.CurrentResourceExpress;
         ToggleActionCanvas(false);
-        ConfirmCanvasController.Confirm(ConfirmAction.InstantUpgrade, json.Type, json.Level + 1, delegate(string result)
+        ConfirmCanvasController.Confirm(instant ? ConfirmAction.InstantUpgrade : ConfirmAction.Upgrade, json.Type, json.Level + 1, delegate(string result)
         {
             if (result == "1")
             {
                 ResourceExpress cost = oldExpress - ResourceExpress.CurrentResourceExpress;
+                if (!instant)
+                {
+                    cost -= FreeEngineer();
+                }
                 int collectTime;
                 int resourceTime;
                 ResourceExpress resource = GatherProduction(out collectTime, out resourceTime);
-                CompleteUpgrade();
-                NetworkDataAcquisition.LogonUserJson.Version++;
-                OnlineActionHelper.ApplyUpgrade(json.Id, cost, collectTime, resourceTime, true, resource, new Action<string>(ActionCallback));
+                if (instant)
+                {
+                    CompleteUpgrade();
+                    NetworkDataAcquisition.LogonUserJson.Version++;
+                }
+                else
+                {
+                    NetworkDataAcquisition.LogonUserJson.Buildings.Upgrade(this);
+                }
+                OnlineActionHelper.ApplyUpgrade(json.Id, cost, collectTime, resourceTime, instant, resource, new Action<string>(ActionCallback));
+                if (!instant)
+                {
+                    Menu.Refresh();
+                    StateChanged(true);
+                }
             }
             ToggleActionCanvas(true);
         });
