@@ -1,5 +1,6 @@
 using System.Linq;
 using DDay.Server;
+using VelveNo.DDay.DataModels;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -184,6 +185,32 @@ namespace DDay.Tests
             Assert.True(game.RunBattle(() => missile == null, 10));
             Assert.Equal(hp - NetworkDataAcquisition.AttackToolsConfigs[3000001].Levels[0].Damage, headquarters._curHP);
             Assert.True(game.HomeThroughCloud());
+        }
+
+        [Fact]
+        public void AttackingTheBaseOfAPlayerWhoIsOnlineIsRefusedAndItsCostGivenBack()
+        {
+            Assert.True(game.GoHome());
+            PlayerStaticInfo owner = game.OtherPlayer("battle-online");
+            game.PutEnemyOn("Island_3", owner, 1);
+            game.LoadTroops(3);
+            using (OtherDeviceClient device = game.ConnectOtherDevice())
+            {
+                Assert.Equal(0, (int)device.Login(owner.DataId)["ErrorCode"]);
+                int gold = NetworkDataAcquisition.LogonUserJson.UserBase.Gold;
+                double serverGold = game.StoredPlayer.Resource.Gold;
+                Assert.True(game.OpenWorldMap());
+                game.Tap(GameObject.Find("Island_3").transform.position);
+
+                WorldMapUIPanel.Instance.OnAttack();
+
+                Assert.True(game.Warned("Can't attack! Base owner is online.", 5));
+                Assert.Equal(gold, NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
+                Assert.Equal(serverGold, game.StoredPlayer.Resource.Gold);
+                Assert.True(Game.AtWorldMap);
+            }
+            game.LoadTroops(0);
+            Assert.True(game.GoHome());
         }
     }
 }
