@@ -41,6 +41,15 @@ public class GZipHelper
     /// <returns>Decompressed string</returns>
     public static string Decompress(string input)
     {
+        byte[] data = DecompressBytes(input);
+        return System.Text.Encoding.UTF8.GetString(data, 0, data.Length);
+    }
+
+    /// <summary>
+    /// <para>Decompression of base64 BZip2 data into its bytes.</para>
+    /// </summary>
+    public static byte[] DecompressBytes(string input)
+    {
         byte[] bytes = Convert.FromBase64String(input);
         using (var memory = new MemoryStream(bytes))
         {
@@ -54,8 +63,7 @@ public class GZipHelper
                     {
                         output.Write(buffer, 0, len);
                     }
-                    byte[] data = output.ToArray();
-                    return System.Text.Encoding.UTF8.GetString(data, 0, data.Length);
+                    return output.ToArray();
                 }
             }
         }

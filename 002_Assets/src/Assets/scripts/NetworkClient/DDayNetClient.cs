@@ -219,7 +219,7 @@ namespace BoomBeach
                 {
                     //Answer to an entity request: base64(bzip2(bytes of the matching Response's WriteToStream)).
                     var response = (NetworkEntity)Activator.CreateInstance(responseType);
-                    response.ReadFromStream(new NetworkEntityStream(DecompressBytes(content)));
+                    response.ReadFromStream(new NetworkEntityStream(GZipHelper.DecompressBytes(content)));
                     if (callback != null)
                         callback.DynamicInvoke(response, null);
                     return;
@@ -321,23 +321,6 @@ namespace BoomBeach
             public Delegate Callback;
             public DDayCommand Command;
             public Type ResponseType;
-        }
-
-        static byte[] DecompressBytes(string input)
-        {
-            using (var bzip2 = new Ionic.BZip2.BZip2InputStream(new System.IO.MemoryStream(Convert.FromBase64String(input))))
-            {
-                using (var output = new System.IO.MemoryStream())
-                {
-                    int len = 0;
-                    byte[] buffer = new byte[2048];
-                    while ((len = bzip2.Read(buffer, 0, buffer.Length)) > 0)
-                    {
-                        output.Write(buffer, 0, len);
-                    }
-                    return output.ToArray();
-                }
-            }
         }
     }
 }
