@@ -117,7 +117,7 @@ public static class TypeManager
     public const int Sherman = 2000005;//坦克
     public const int Medic = 2000006;//医务兵
 
-    // Attack tools
+    //攻击道具
     public const int Artillery = 3000001;//加特林（可开火的加特林）
     public const int Flare = 3000002;//信号弹 
     public const int Medkit = 3000003;//医疗箱
