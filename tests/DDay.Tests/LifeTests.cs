@@ -150,6 +150,9 @@ namespace DDay.Tests
             Assert.True(game.RunUntilHome());
             Assert.Equal("zh-CN", DDayLocalization.GetLanguage());
             Assert.Equal("zh-CN", Persistence.Get<string>("LocalLanguague"));
+            ActionPanel hud = game.SelectHomeBuilding(TypeManager.Headquarters);
+            Assert.Equal("总部", hud.Name.text);
+            Assert.StartsWith("等级 ", hud.Level.text);
             MainUIPanel.Instance.OnBtnSetting();
             Assert.Equal("设置", SettingPanel.Instance.Title.text);
             Assert.Equal("简体中文", SettingPanel.Instance.LanguageLabel.text);
@@ -160,6 +163,7 @@ namespace DDay.Tests
             Assert.True(game.Run(() => Application.loadedLevelName == "Loading", 5));
             Assert.True(game.RunUntilHome());
             Assert.Equal("en-US", DDayLocalization.GetLanguage());
+            Assert.Equal("Headquarters", game.SelectHomeBuilding(TypeManager.Headquarters).Name.text);
             Assert.DoesNotContain(game.ServerLog.Skip(serverMark), l => l.Contains(" Login ") || l.Contains("GetBindStatus"));
 
             // the player comes back from another app: the game connects and logs in again
