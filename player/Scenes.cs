@@ -155,7 +155,8 @@ namespace DDay.Player
             {
                 case LandingType.Detect:
                 case LandingType.VisitPlayer:
-                    scene = (AttackScene)main.AddComponent("DetectScene");
+                    scene = main.AddComponent<DetectScene>();
+                    DetectUI((DetectScene)scene);
                     break;
                 case LandingType.Resource:
                     scene = main.AddComponent<ResourceIslandScene>();
@@ -218,17 +219,50 @@ namespace DDay.Player
             }
         }
 
+        /// <summary>
+        /// The scout's and visit's canvas as DetectScene reads it: the Attack button (its image, then its cost label), the
+        /// loot icons (count and bonus labels), the army cards (troop icon, count), the gem bonuses named by their ids (icon
+        /// with its count label) and the high-score button, which goes back to the rank list.
+        /// </summary>
+        private static void DetectUI(DetectScene scene)
+        {
+            GameObject layer = Child(scene.gameObject, "DetectLayer");
+            UguiButton(layer, "BtnAttack", "IT");
+            UguiButton(layer, "ButtonHighScore", "").onClick.AddListener(scene.OnButtonHighScoreBoard);
+            GameObject icons = Child(layer, "Icons");
+            foreach (string icon in new[] { "IconGold", "IconWood", "IconStone", "IconSteel", "IconMedal" }) UguiImage(icons, icon, "TT");
+            GameObject army = Child(layer, "ArmyInfo");
+            Child(army, "TextNoArmy").AddComponent<Text>();
+            scene.ArmyCards = new List<Image>();
+            for (int i = 0; i < 8; i++) scene.ArmyCards.Add(UguiImage(army, "ArmyCard" + i, "IT"));
+            GameObject bonus = Child(layer, "BonusObjects");
+            scene.GemStoneObjects = new List<GameObject>();
+            foreach (int gem in new[] { 1000000, 4000001, 4000002, 4000011, 4000021, 4000031, 4000041, 4000012, 4000022, 4000032, 4000042 })
+            {
+                GameObject gemObject = Child(bonus, gem.ToString());
+                UguiImage(gemObject, "Icon", "T");
+                gemObject.SetActive(false);
+                scene.GemStoneObjects.Add(gemObject);
+            }
+        }
+
         /// <summary>A UGUI button with its image and children, one for each letter: I an image, T a label.</summary>
         private static Button UguiButton(GameObject parent, string name, string children)
         {
+            return UguiImage(parent, name, children).gameObject.AddComponent<Button>();
+        }
+
+        /// <summary>A UGUI image with children, one for each letter: I an image, T a label.</summary>
+        private static Image UguiImage(GameObject parent, string name, string children)
+        {
             GameObject go = Child(parent, name);
-            go.AddComponent<Image>();
+            Image image = go.AddComponent<Image>();
             for (int i = 0; i < children.Length; i++)
             {
                 if (children[i] == 'I') Child(go, "Image" + i).AddComponent<Image>();
                 else Child(go, "Text" + i).AddComponent<Text>();
             }
-            return go.AddComponent<Button>();
+            return image;
         }
 
         /// <summary>The progress bar's tank, which runs from tank_start to tank_end while the next scene loads.</summary>

@@ -454,6 +454,8 @@ namespace DDay.Tests
             Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
             Assert.True(AttackScene.IsVisitOtherUser);
             Assert.Equal("rank-first", NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.True(game.Run(() => AttackScene.Current.UserName.text == first.NameLabel.text, 5));
+            Assert.Equal("500", AttackScene.Current.UserMedal.text);
             Assert.Equal(game.Server.World.Player("rank-first").BaseStations.Count, NetworkDataAcquisition.ShowUserJson.Buildings.Facilitys.Count(f => f.Type == TypeManager.Headquarters));
             Assert.Empty(game.ErrorsSince(at));
 

@@ -91,8 +91,10 @@ namespace DDay.Tests
         public void ScoutingAnNpcIslandOrAnotherPlayersBaseShowsItWithTheScoutPanelAndItsLootOnTheMapAfterwards()
         {
             Assert.True(game.GoHome());
+            int mark = game.GameLog.Length;
             PlayerStaticInfo enemy = game.OtherPlayer("world-scouted");
             game.PutEnemyOn("Island_3", enemy, 40);
+            game.LoadTroops(3);
             Assert.True(game.OpenWorldMap());
             game.Tap(GameObject.Find("Island_124").transform.position);
             Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupNPCNoScout.activeSelf, 5));
@@ -102,7 +104,9 @@ namespace DDay.Tests
             Assert.True(game.Travel(() => Application.loadedLevelName == "newnpcbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
             Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
             Assert.Equal("npcbase_1", NetworkDataAcquisition.ShowUserJson.UserId);
-            Assert.NotNull(Game.MapIsland("Island_124").CurrentLoot);
+            var scout = (DetectScene)AttackScene.Current;
+            Assert.True(game.Run(() => Label(scout.IconGold) == Game.MapIsland("Island_124").CurrentLoot[0].ToString(), 5));
+            Assert.Equal("3", scout.ArmyCards[0].transform.GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
 
             DetectUIPanel.Instance.OnBtnBackToWorld();
             Assert.True(game.Travel(() => Game.AtWorldMap));
@@ -116,13 +120,24 @@ namespace DDay.Tests
             Assert.Equal(enemy.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
             Assert.Equal((int)enemy.Resource.Gold, Game.MapIsland("Island_3").CurrentLoot[0]);
             lock (game.Server.World.Sync) Assert.Equal(enemy.Resource.Gold, game.StoredPlayer.Islands["Island_3"].Plunder.Resource.Gold);
-
-            DetectUIPanel.Instance.OnBtnBackToWorld();
-            Assert.True(game.Travel(() => Game.AtWorldMap));
+            scout = (DetectScene)AttackScene.Current;
+            Assert.True(game.Run(() => Label(scout.IconGold) == ((int)enemy.Resource.Gold).ToString(), 5));
+            scout.BtnAttack.onClick.Invoke();
+            Assert.True(game.Travel(() => Islands.CurrentLanding == LandingType.Attack) && game.WaitBattle());
+            Assert.True(game.ServerSaw("combat " + AttackScene.CombatID + " on Island_3"));
+            Assert.True(game.OpenWorldMap());
             game.Tap(GameObject.Find("Island_3").transform.position);
             Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupOtherScout.activeSelf, 5));
             Assert.Equal(((int)enemy.Resource.Gold).ToString(), WorldMapUIPanel.Instance.OtherGold.text);
+            Assert.Empty(game.ErrorsSince(mark));
+            game.LoadTroops(0);
             Assert.True(game.GoHome());
+        }
+
+        /// <summary>The count a loot icon of the scout's canvas shows (before any bonus).</summary>
+        private static string Label(UnityEngine.UI.Image icon)
+        {
+            return icon.transform.GetChild(0).GetComponent<UnityEngine.UI.Text>().text.Split(' ')[0];
         }
 
         [Fact]
@@ -222,12 +237,16 @@ namespace DDay.Tests
             Assert.True(game.GoHome());
             Assert.True(game.ShowLogEntry(id));
             Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
+            int mark = game.GameLog.Length;
 
             WorldLogPanel.Instance.OnVisit();
             Assert.True(game.Travel(() => Application.loadedLevelName == "newplayerbase" && DetectUIPanel.Instance != null && LoadingCloud.Instance == null));
             Assert.Equal(LandingType.VisitPlayer, Islands.CurrentLanding);
             Assert.True(AttackScene.IsVisitOtherUser);
             Assert.Equal(attacker.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
+            Assert.True(game.Run(() => AttackScene.Current.UserName.text == attacker.NickName, 5));
+            Assert.Equal(attacker.Level.ToString(), AttackScene.Current.LevelText.text);
+            Assert.Empty(game.ErrorsSince(mark));
             Assert.True(game.GoHome());
         }
 
@@ -242,6 +261,7 @@ namespace DDay.Tests
             Assert.True(game.ShowLogEntry(id));
             Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
             int sent = game.ServerLog.Length;
+            int mark = game.GameLog.Length;
             WorldLogPanel.Instance.OnRevenge();
             Assert.True(game.Warned("You need to train some troops first.", 5));
             Assert.False(game.ServerSawSince(sent, "BeginIslandCombat flag=", 1));
@@ -263,6 +283,12 @@ namespace DDay.Tests
             Assert.Equal(attacker.DataId, NetworkDataAcquisition.ShowUserJson.UserId);
             Assert.Equal(gold - cost, NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
             Assert.Equal(serverGold - cost, game.StoredPlayer.Resource.Gold);
+            Assert.True(game.WaitBattle());
+            game.Tap(GameObject.Find("StartPoint1").transform.position);
+            Assert.True(game.RunBattle(() => AttackScene.Current.IsGameOver, 30));
+            Assert.True(game.ServerSawSince(sent, "EndIslandCombat flag="));
+            lock (game.Server.World.Sync) Assert.True(game.Server.World.Combat(combat.Id).Ended);
+            Assert.Empty(game.ErrorsSince(mark));
             Assert.True(game.HomeThroughCloud());
             game.LoadTroops(0);
         }

@@ -328,13 +328,13 @@ public class AttackScene : MonoBehaviour
 				AddReplayUI();
 			}
 			
-			else if(Islands.CurrentLanding==LandingType.Attack)
+			else if(Islands.CurrentLanding==LandingType.Attack || Islands.CurrentLanding==LandingType.Revenge)
 			{
 				BattleManager.Instance.mode = LandingType.Attack;
 				BattleManager.Instance.InitializeBattleData();
 				BattleData = BattleManager.Instance.battleData;
 			}
-			else if(Islands.CurrentLanding==LandingType.Detect)
+			else if(Islands.CurrentLanding==LandingType.Detect || Islands.CurrentLanding==LandingType.VisitPlayer)
 			{
 				BattleManager.Instance.mode = LandingType.Detect;
 				BattleManager.Instance.InitializeBattleData();
