@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's platform parts: the Android activity behind AndroidJavaClass/AndroidJavaObject,
 // and WWW. The activity answers as a device without a store account would: the country of this machine's
-// region, no products and no purchase (unpaid), Facebook sign-in refused, and mail written to the log.
+// region, no products and no purchase (unpaid), Facebook sign-in refused, mail written to the log, and on the game's
+// quit the notifications it left for the device to schedule written to the log with their due times.
 using System;
 using System.Globalization;
 using System.Linq;
@@ -47,6 +48,20 @@ namespace UnityEngine
                     break;
                 default:
                     throw new InvalidOperationException("no method " + methodName + " on the activity");
+            }
+        }
+
+        /// <summary>
+        /// The activity stops with the game and schedules the notifications the game left in its PeriodicMessage
+        /// preference (title_text_ticks/1000, separated by '-'): here each is written to the log with its due time.
+        /// </summary>
+        internal static void Stop()
+        {
+            foreach (string message in PlayerPrefs.GetString("PeriodicMessage").Split('-', StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] parts = message.Split('_');
+                if (parts.Length == 3)
+                    Debug.Log("Notification due " + new DateTime(long.Parse(parts[2]) * 1000).ToString("yyyy-MM-dd HH:mm:ss") + ": " + parts[0] + ": " + parts[1]);
             }
         }
 

@@ -101,6 +101,7 @@ namespace UnityEngine
 
         public static void Quit()
         {
+            if (!Engine.QuitRequested) AndroidJavaObject.Stop();
             Debug.Log("Application.Quit");
             Engine.QuitRequested = true;
         }

@@ -94,30 +94,17 @@ namespace DDay.Tests
 
         // J52
         [Fact]
-        public void AnExceptionIsReportedThroughTheMailHook()
+        public void AnExceptionInAFrameSendsACrashMailAndTheGameGoesOn()
         {
             Assert.True(game.RunUntilHome());
-            SendEmailEventArgs report = null;
-            EventHandler<SendEmailEventArgs> hook = (sender, e) => report = e;
-            GlobalContext.Current.SendEmailEvent += hook;
-            try
-            {
-                try
-                {
-                    throw new InvalidOperationException("the test's failure");
-                }
-                catch (InvalidOperationException e)
-                {
-                    Debug.LogException(e);
-                }
-            }
-            finally
-            {
-                GlobalContext.Current.SendEmailEvent -= hook;
-            }
-            Assert.NotNull(report);
-            Assert.Equal("InvalidOperationException: the test's failure", report.Error.Message);
-            Assert.Contains(nameof(AnExceptionIsReportedThroughTheMailHook), report.stackTrace);
+            int mark = game.GameLog.Length;
+            Loom.QueueOnMainThread(() => throw new InvalidOperationException("the test's failure"));
+
+            Assert.True(game.GameLoggedSince(mark, "Mail to support:"));
+            string mail = string.Join("\n", game.GameLog.Skip(mark).SkipWhile(l => !l.Contains("Mail to support:")));
+            Assert.Contains("InvalidOperationException: the test's failure", mail);
+            Assert.Contains(nameof(AnExceptionInAFrameSendsACrashMailAndTheGameGoesOn), mail);
+            game.Wait(0.5);
             Assert.True(Game.AtHome);
         }
 
@@ -437,41 +424,34 @@ namespace DDay.Tests
 
         // J51
         [Fact]
-        public void QuittingSchedulesTheUpgradeNoticeAndTheNextLoginClearsIt()
+        public void QuittingSchedulesTheUpgradeNoticeOnTheDeviceAndQuits()
         {
-            Assert.True(game.RunUntilHome());
+            game.ReadyHomeIsland();
             // a building with a level above its own, as it is while it upgrades
             FacilityJson building = NetworkDataAcquisition.LogonUserJson.Buildings.Facilitys
                 .First(f => !f.IsBuilding && !f.IsUpgrading && f.Level < NetworkDataAcquisition.BuildingsConfigs[f.Type].Levels.Count());
             BuildingsConfig config = NetworkDataAcquisition.BuildingsConfigs[building.Type];
             int now = GlobalContext.ServerTime.UtcTimestamp, begun = building.BeginUpgradeTime;
             PlayerPrefs.SetString("PeriodicMessage", string.Empty);
-            int quits = 0;
-            EventHandler notifier = (sender, e) => quits++;
+            int mark = game.GameLog.Length;
             try
             {
                 building.IsUpgrading = true;
                 building.BeginUpgradeTime = now - 10;
-                GlobalContext.Current.OnQuit(null, EventArgs.Empty);
-                Assert.Equal(string.Empty, PlayerPrefs.GetString("PeriodicMessage"));
-
-                // the platform's notifier listens for the quit
-                GlobalContext.Current.QuitEvent += notifier;
-                GlobalContext.Current.OnQuit(null, EventArgs.Empty);
-                Assert.Equal(1, quits);
+                Input.PressKey(KeyCode.Escape);
+                Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<QuitConfirmCanvasController>() != null, 2));
+                UnityEngine.Object.FindObjectOfType<QuitConfirmCanvasController>().OnButtonOkClick();
+                Assert.True(Engine.QuitRequested);
             }
             finally
             {
-                GlobalContext.Current.QuitEvent -= notifier;
+                Engine.QuitRequested = false;
                 building.IsUpgrading = false;
                 building.BeginUpgradeTime = begun;
             }
-            string[] message = PlayerPrefs.GetString("PeriodicMessage").Split('-').Select(m => m.Split('_'))
-                .FirstOrDefault(m => m[1] == "Upgrade " + config.Name + " completed");
-            Assert.NotNull(message);
-            Assert.Equal("Hint", message[0]);
+            string notice = game.GameLog.Skip(mark).Single(l => l.EndsWith(": Hint: Upgrade " + config.Name + " completed"));
+            DateTime due = DateTime.ParseExact(notice.Substring(notice.IndexOf("due ") + 4, 19), "yyyy-MM-dd HH:mm:ss", null);
             int upgradeTime = config.Levels[building.Level].UpgradeTime;
-            var due = new DateTime(long.Parse(message[2]) * 1000);
             Assert.InRange((due - DateTime.Now).TotalSeconds, 60 + upgradeTime - 10 - 5, 60 + upgradeTime - 10 + 1);
 
             int serverMark = game.ServerLog.Length;

@@ -257,6 +257,7 @@ namespace DDay.Tests
             string id = game.AttackedBy(attacker, true, 0).CombatId.ToString();
             Assert.True(game.OpenWorldMap());
             Assert.True(game.GoHome());
+            game.GuideDone();
             game.LoadTroops(0);
             Assert.True(game.ShowLogEntry(id));
             Assert.True(game.Run(() => WorldLogPanel.Instance.UserBeatenGetReward.activeSelf, 5));
@@ -289,7 +290,7 @@ namespace DDay.Tests
             Assert.True(game.ServerSawSince(sent, "EndIslandCombat flag="));
             lock (game.Server.World.Sync) Assert.True(game.Server.World.Combat(combat.Id).Ended);
             Assert.Empty(game.ErrorsSince(mark));
-            Assert.True(game.HomeThroughCloud());
+            Assert.True(game.ReturnToWorldMap(AttackScene.Current));
             game.LoadTroops(0);
         }
 

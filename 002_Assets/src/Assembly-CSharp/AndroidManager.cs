@@ -172,7 +172,7 @@ public class AndroidManager : MonoBehaviour
     }
 
 
-    public void OnBtnMail()
+    public void OnBtnMail(string report = "")
     {
         using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
         {
@@ -191,7 +191,7 @@ public class AndroidManager : MonoBehaviour
                 string title = string.Format(DDayLocalization.GetString("DDay-Device:{0}-OS:{1}-Version:{2}-UserID:{3}"),
                     SystemInfo.deviceName, SystemInfo.operatingSystem, "1.2.4.0", deviceId);
 
-                string str = "\n\n\n\n";
+                string str = report + "\n\n\n\n";
                 if (GlobalContext.Current != null && GlobalContext.Current.UserBindState != null
                     && !string.IsNullOrEmpty(GlobalContext.Current.UserBindState.BindAccount))
                 {

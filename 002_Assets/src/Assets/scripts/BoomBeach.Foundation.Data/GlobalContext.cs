@@ -1895,6 +1895,8 @@ public class GlobalContext : MonoBehaviour
             DDayNetClient.Connected += BoomBeachNetClient_Connected;
             DDayNetClient.Disconnected += BoomBeachNetClient_Disconnected;
             DDayNetClient.Notified += DDayNetClient_Notified;
+            QuitEvent += (sender, e) => Application.Quit();
+            SendEmailEvent += (sender, e) => AndroidManager.Instance.OnBtnMail(e == null ? string.Empty : e.Error.Message + "\n" + e.stackTrace);
 
             DDAddressGet();
         }
