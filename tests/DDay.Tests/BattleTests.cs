@@ -91,8 +91,12 @@ namespace DDay.Tests
         public void AWonBattleEndsTheCombatWithItsLossesAndRewardsAndStoresItsReplay()
         {
             int medal = NetworkDataAcquisition.LogonUserJson.UserBase.Medal;
+            game.Holds(1000, 1000);
             Assert.True(game.StartBattle(5));
             AttackScene scene = AttackScene.Current;
+            UserBase user = NetworkDataAcquisition.LogonUserJson.UserBase;
+            int gold = user.Gold, wood = user.Wood;
+            int[] loot = GlobalContext.Current.NPCs.First(n => n.Name == "npcbase_1").Loot;
             string combatId = AttackScene.CombatID;
             int plunderMedal = Combat(combatId).Plunder.Medal;
             DeployOnTheShore();
@@ -112,6 +116,9 @@ namespace DDay.Tests
             Assert.True(game.Run(() => scene.GameOverLayer.GetComponent<GameOverScene>().Btn_Return.gameObject.activeSelf, 5));
             Assert.Equal(GameOverScene.ResultType.Success, scene.GameOverLayer.GetComponent<GameOverScene>().Result);
             Assert.True(game.ReturnToWorldMap(scene));
+            Assert.True(game.ReloadHome());
+            Assert.Equal(gold + loot[1], NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
+            Assert.Equal(wood + loot[2], NetworkDataAcquisition.LogonUserJson.UserBase.Wood);
         }
 
         [Fact]

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DDay.Server;
+using GameServer;
 using GameServer.DataObjects;
 using UnityEngine;
 using VelveNo.DDay.DataModels;
@@ -107,6 +108,30 @@ namespace DDay.Tests
             };
             ChangeStoredPlayer(p => Server.World.Meta(p.DataId).InvadeRecords.Add(record));
             return record;
+        }
+
+        /// <summary>
+        /// Another player attacks the player's base as the attacker's game does, from another device: BeginIslandCombat on
+        /// its Island_3, which holds the player's base, with five riflemen, then EndIslandCombat, won or beaten back, with
+        /// those lost. The player is offline (an online player's base is not attacked). Returns the player's log entry id.
+        /// </summary>
+        public string AttacksBase(PlayerStaticInfo attacker, bool won, int lost)
+        {
+            using (OtherDeviceClient device = ConnectOtherDevice())
+            {
+                device.Login(attacker.DataId);
+                lock (Server.World.Sync)
+                {
+                    attacker.Islands["Island_3"].Owner = User.Id;
+                    attacker.LandingCrafts[0].ForceId = "InfantryForce";
+                    attacker.LandingCrafts[0].ReadyCount = 5;
+                }
+                var force = new Dictionary<string, int> { { "LandingCraft#1", 5 } };
+                string combat = (string)device.Send(DDayCommand.BeginIslandCombat, new { IslandId = "Island_3", Force = force })["Result"]["CurrentCombat"]["Id"];
+                force["LandingCraft#1"] = lost;
+                device.Send(DDayCommand.EndIslandCombat, new { CombatId = combat, LostForce = force, Result = won });
+                return combat;
+            }
         }
 
         /// <summary>The card of the log entry in the open activity log.</summary>

@@ -174,13 +174,28 @@ namespace DDay.Tests
         }
 
         [Fact]
-        public void TheActivityLogListsABeatenBackAttackAndClaimingItsRewardPaysTheRecordsDiamondsOnce()
+        public void AttacksOnTheBaseTakeItsLootCountInTheRadarReportAndABeatenBackOneAwardsDiamondsToClaimOnce()
         {
-            PlayerStaticInfo attacker = game.OtherPlayer("world-attacker");
-            InvadeRecordInfo record = game.AttackedBy(attacker, false, 5);
-            string id = record.CombatId.ToString();
-            Assert.True(game.OpenWorldMap());
             Assert.True(game.GoHome());
+            PlayerStaticInfo attacker = game.OtherPlayer("world-attacker");
+            game.Holds(1000, 800);
+            double attackerGold = attacker.Resource.Gold;
+            System.Func<DailyReportData> report = () => game.Server.World.Meta(game.DataId).DailyReports.OrderBy(r => r.ReportTime).LastOrDefault() ?? new DailyReportData();
+            int attacked = report().Attacked, attackers = report().AttackedBy;
+            int seen = game.ServerLog.Length;
+            OnlineActionHelper.Logout();
+            Assert.True(game.ServerSawSince(seen, "logged out", 5));
+            game.AttacksBase(attacker, true, 0);
+            string id = game.AttacksBase(attacker, false, 5);
+            Assert.True(game.ReloadHome());
+            Assert.Equal(0, NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
+            lock (game.Server.World.Sync)
+            {
+                Assert.Equal(attackerGold + 1000, attacker.Resource.Gold);
+                Assert.Equal(attacked + 2, report().Attacked);
+                Assert.Equal(attackers + 1, report().AttackedBy);
+            }
+            game.Holds(1000, 800);
             Assert.True(game.Run(() => NetworkDataAcquisition.LogonUserJson.UserBase.ActiveLogBox.Any(l => l.Id == id), 10));
             Assert.True(game.ServerSaw("GetCombatList flag="));
             Assert.True(game.Run(() => MainUIPanel.Instance.BtnMap.transform.GetChild(0).gameObject.activeSelf, 5));
@@ -193,6 +208,7 @@ namespace DDay.Tests
             card.SendMessage("OnClick");
             Assert.True(game.Run(() => WorldLogPanel.Instance.UserDefense.activeSelf, 5));
             Assert.Equal("5", WorldLogPanel.Instance.UserDefenseReward.text);
+            Assert.Equal(string.Format(DDayLocalization.GetString("Level {0}"), 1), WorldLogPanel.Instance.UserDefenseTroopGrid.GetComponentInChildren<EnemyLogTroopCard>().Level.text);
             int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
             double serverDiamonds = game.StoredPlayer.Resource.Diamond;
 
@@ -205,6 +221,7 @@ namespace DDay.Tests
             Assert.True(game.ServerSaw("RefreshInvadeLogsStatus flag="));
             lock (game.Server.World.Sync)
             {
+                InvadeRecordInfo record = game.Server.World.Meta(game.DataId).InvadeRecords.Single(r => r.CombatId.ToString() == id);
                 Assert.True(record.HasAward);
                 Assert.True(record.HasRead);
             }

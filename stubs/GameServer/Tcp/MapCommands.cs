@@ -94,10 +94,17 @@ namespace DDay.Server
             return Ok(IslandResult(islandId, island), note);
         }
 
-        /// <summary>What a combat on the island may bring: another player's resources, or the island's own plunder.</summary>
-        Plunder PlunderOf(PlayerStaticInfo attacker, Island island, PlayerStaticInfo target, JToken doctor)
+        /// <summary>
+        /// What a combat on the island may bring: the resources of another player's base, Dr. Terror's reward, else the
+        /// island's plunder as scouted or, the first time, as the game's configuration gives it: 5 to 12 hours of a
+        /// resource island's production (BaseOnIsland.ResourcePerHour, as LootGen reckons it), the Loot (gold, wood,
+        /// stone, iron at 1-4) of an NPC's or the boss's entry in Data/MapZoneIndex.
+        /// </summary>
+        Plunder PlunderOf(PlayerStaticInfo attacker, string islandId, Island island, PlayerStaticInfo target, JToken doctor)
         {
-            if (target != null)
+            var islandConfig = IslandTable.IslandConfig(Configs, islandId);
+            var baseType = IslandTable.BaseTypeOf(islandConfig);
+            if (target != null && !IslandTable.IsResource(baseType))
             {
                 var medalDifference = attacker.Medal - target.Medal;
                 return new Plunder
@@ -113,7 +120,28 @@ namespace DDay.Server
                     Resource = ResourceExpress.From((int)doctor["RewardGold"], (int)doctor["RewardWood"], (int)doctor["RewardStone"], (int)doctor["RewardIron"], 0)
                 };
             }
-            return island.Plunder ?? new Plunder();
+            if (island.Plunder != null)
+                return island.Plunder;
+            if (IslandTable.IsResource(baseType))
+            {
+                var amount = ((int?)islandConfig["BaseOnIsland"]["ResourcePerHour"] ?? 0) * _random.Next(300, 720) / 60;
+                return new Plunder { Resource = ResourceExpress.From(baseType == BaseType.Gold ? amount : 0, baseType == BaseType.Wood ? amount : 0,
+                    baseType == BaseType.Stone ? amount : 0, baseType == BaseType.Iron ? amount : 0, 0) };
+            }
+            var npc = (Configs.Resource("Data/MapZoneIndex") as JArray ?? new JArray()).FirstOrDefault(n => (string)n["Name"] == island.ConfigId);
+            var loot = npc == null ? null : npc["Loot"] as JArray;
+            return new Plunder { Resource = loot == null || loot.Count < 5 ? ResourceExpress.Zero : ResourceExpress.From((int)loot[1], (int)loot[2], (int)loot[3], (int)loot[4], 0) };
+        }
+
+        /// <summary>
+        /// The resources a won combat brings, as AttackScene.GameOver adds them up and its result shows them: the plunder's
+        /// resources and gains, without stone below headquarters level 6 and without iron below level 9.
+        /// </summary>
+        static ResourceExpress Loot(PlayerStaticInfo attacker, Plunder plunder)
+        {
+            var loot = (plunder.Resource ?? ResourceExpress.Zero) + (plunder.GainResource ?? ResourceExpress.Zero);
+            var headquarters = attacker.BaseStations == null || attacker.BaseStations.Count == 0 ? 1 : attacker.BaseStations[0].Level;
+            return ResourceExpress.From(loot.Gold, loot.Wood, headquarters < 6 ? 0 : loot.Stone, headquarters < 9 ? 0 : loot.Steel, 0);
         }
 
         /// <summary>The player who holds an island of this player's map, or null for an NPC, the boss or the player.</summary>
@@ -122,7 +150,11 @@ namespace DDay.Server
             return island.Owner > 0 && island.Owner != info.Id ? _world.PlayerById(island.Owner) : null;
         }
 
-        DailyReportData Today(string dataId, double now)
+        /// <summary>
+        /// Another player scouted, attacked or raided the player (what: that field of DailyReportData): today's report
+        /// counts one time more and the players who did it, as WorldLogPanel reads it ("Attacked {0} times by {1} players").
+        /// </summary>
+        void Report(string dataId, string what, string by, double now)
         {
             var meta = _world.Meta(dataId);
             var day = (int)(Day(now) * 86400);
@@ -132,7 +164,13 @@ namespace DDay.Server
                 report = new DailyReportData { Id = Guid.NewGuid().ToString(), ReportTime = day };
                 meta.DailyReports.Add(report);
             }
-            return report;
+            var entry = report.Id + " " + what + " ";
+            if (!meta.ReportedPlayers.Contains(entry + by))
+                meta.ReportedPlayers.Add(entry + by);
+            var times = typeof(DailyReportData).GetField(what);
+            times.SetValue(report, (int)times.GetValue(report) + 1);
+            typeof(DailyReportData).GetField(what + "By").SetValue(report, meta.ReportedPlayers.Count(p => p.StartsWith(entry, StringComparison.Ordinal)));
+            _world.Save(dataId);
         }
 
         /// <summary>{"IslandId"}: whose island it is (TargetDataId of a player) and its plunder, which the island keeps as scouted.</summary>
@@ -143,14 +181,10 @@ namespace DDay.Server
             if (island == null)
                 return Error((int)DDayError.Unknown, "no island " + islandId);
             var target = Holder(info, island);
-            var plunder = PlunderOf(info, island, target, null);
+            var plunder = PlunderOf(info, islandId, island, target, null);
             island.Plunder = plunder;
-            Today(info.DataId, now).Scouted++;
             if (target != null)
-            {
-                Today(target.DataId, now).ScoutedBy++;
-                _world.Save(target.DataId);
-            }
+                Report(target.DataId, "Scouted", info.DataId, now);
             return Ok(new JObject { ["TargetDataId"] = target == null ? string.Empty : target.DataId, ["Plunder"] = JToken.FromObject(plunder) },
                 islandId + (target == null ? " (NPC)" : " of " + target.DataId));
         }
@@ -209,7 +243,7 @@ namespace DDay.Server
                 }
             }
             var cost = Resources(request, "Cost");
-            var plunder = PlunderOf(info, island, target, doctor);
+            var plunder = PlunderOf(info, islandId, island, target, doctor);
             var force = request["Force"] as JObject;
             var combat = new CombatRecord
             {
@@ -227,20 +261,8 @@ namespace DDay.Server
             _world.Combats.Add(combat);
             _world.SaveCombats();
             Spend(info, cost);
-            var report = Today(info.DataId, now);
-            if (IslandTable.IsResource(baseType))
-                report.Raided++;
-            else
-                report.Attacked++;
             if (target != null)
-            {
-                var targetReport = Today(target.DataId, now);
-                if (IslandTable.IsResource(baseType))
-                    targetReport.RaidedBy++;
-                else
-                    targetReport.AttackedBy++;
-                _world.Save(target.DataId);
-            }
+                Report(target.DataId, IslandTable.IsResource(baseType) ? "Raided" : "Attacked", info.DataId, now);
             Dictionary<int, int> technology = null;
             if (target != null)
             {
@@ -277,8 +299,9 @@ namespace DDay.Server
         /// <summary>
         /// {"CombatId","LostForce","Result","Plunder"}: the combat ends. Dead troops leave their landing crafts; a win
         /// frees the island for the player (Dr. Terror goes to the next step) and brings the plunder's medals, gems and
-        /// gained resources; an attacked player gets an invade record, and CombatEnd on its connections (logged in, or
-        /// waiting at Login since it was refused with -100007).
+        /// loot, which a player's base loses; an attacked player gets an invade record, and CombatEnd on its connections
+        /// (logged in, or waiting at Login since it was refused with -100007). The defender of a base is awarded a diamond
+        /// for each attacking troop it destroyed.
         /// </summary>
         Reply EndIslandCombat(PlayerStaticInfo info, JObject request, double now)
         {
@@ -306,12 +329,11 @@ namespace DDay.Server
             var plunder = combat.Plunder ?? new Plunder();
             var target = _world.Player(combat.TargetDataId);
             var island = IslandTable.Entry(Configs, info, combat.IslandId, now);
+            var loot = won ? Loot(info, plunder) : ResourceExpress.Zero;
             if (won)
             {
                 info.Medal += plunder.Medal;
-                var gained = plunder.GainResource ?? ResourceExpress.Zero;
-                gained.Diamond = 0;
-                Gain(info, gained);
+                Gain(info, loot);
                 if (plunder.Gems != null)
                 {
                     foreach (var gem in plunder.Gems)
@@ -342,16 +364,22 @@ namespace DDay.Server
                 SetAchievement(info, "ControllResourceLand", info.Islands.Count(i => (i.Value.Owner == IslandTable.OwnOwner || i.Value.Owner == info.Id) && IslandTable.IsResourceIsland(Configs, i.Key)));
                 if (target != null)
                     target.Medal = Math.Max(0, target.Medal - plunder.Medal);
+                if (target != null && combat.ResourceIsland < 0)
+                    Spend(target, loot);
             }
             _world.SaveCombats();
             if (target != null)
             {
-                var troops = combat.Force.Select(f =>
-                {
-                    int dead;
-                    lost.TryGetValue(f.Key, out dead);
-                    return new TroopData { Id = f.Key, Deployed = f.Value, Destroyed = dead };
-                }).ToList();
+                int type;
+                var troops = combat.Force.Where(f => f.Value > 0)
+                    .GroupBy(f => (PlayerObjects.FindBuilding(info, f.Key, out type) as LandingCraft)?.ForceId ?? f.Key)
+                    .Select(g => new TroopData
+                    {
+                        Id = g.Key,
+                        Deployed = g.Sum(f => f.Value),
+                        Destroyed = g.Sum(f => lost.TryGetValue(f.Key, out var dead) ? dead : 0),
+                        Level = PlayerObjects.Research(info, g.Key)?.Level ?? 0
+                    }).ToList();
                 _world.Meta(target.DataId).InvadeRecords.Add(new InvadeRecordInfo
                 {
                     CombatId = Guid.Parse(combat.Id),
@@ -362,8 +390,9 @@ namespace DDay.Server
                     InvadeLevel = info.Level,
                     InvadeName = NameOf(info),
                     TroopInfo = troops,
-                    Lost = won ? plunder : new Plunder(),
-                    InvadeMedal = won ? plunder.Medal : 0
+                    Lost = won ? new Plunder { Medal = plunder.Medal, Resource = loot } : new Plunder(),
+                    InvadeMedal = won ? plunder.Medal : 0,
+                    DiamondAward = combat.ResourceIsland < 0 ? troops.Sum(t => t.Destroyed) : 0
                 });
                 _world.Save(target.DataId);
                 foreach (var connection in ConnectionsOf(target.DataId))
@@ -392,7 +421,7 @@ namespace DDay.Server
                     ["EndTime"] = meta.DrStartTime + DoctorPeriod,
                     ["Detail"] = doctor["Details"],
                     ["Name"] = doctor["Name"],
-                    ["Plunder"] = JToken.FromObject(PlunderOf(info, null, null, doctor))
+                    ["Plunder"] = JToken.FromObject(PlunderOf(info, null, null, null, doctor))
                 };
             }
             var collectedToday = meta.DailyRewards.Values.Any(day => day == Day(now));

@@ -23,8 +23,11 @@ namespace DDay.Server
         /// <summary>Islands of this player's map that another player was put on (RefreshPlayerRecords of GetCombatList).</summary>
         public List<InvadeIslandInfo> RefreshPlayerRecords = new List<InvadeIslandInfo>();
 
-        /// <summary>One report a day: scouted, attacked, raided and the same done to this player.</summary>
+        /// <summary>One report a day: the times this player was scouted, attacked and raided, and by how many players.</summary>
         public List<DailyReportData> DailyReports = new List<DailyReportData>();
+
+        /// <summary>Who did what a daily report counts: "report id, field, DataId" once each.</summary>
+        public List<string> ReportedPlayers = new List<string>();
 
         /// <summary>Daily rewards collected: reward id to the Unix day it was collected.</summary>
         public Dictionary<int, long> DailyRewards = new Dictionary<int, long>();
