@@ -1,5 +1,5 @@
-// Accepts connections on 127.0.0.1 on a thread of its own and hands each socket on, until stopped:
-// the listening part of both the game server and the HTTP side.
+// Stand-in for the game's servers, the listening part of both the game server and the HTTP side: accepts connections on
+// 127.0.0.1 on a thread of its own and hands each socket on, until stopped.
 using System;
 using System.Net;
 using System.Net.Sockets;

@@ -1,5 +1,5 @@
 // Settings of the game-server stand-in: ports, folders and the few rules a real server would be configured with.
-// Each comes from the command line (--name value) or else from an environment variable, else its default.
+// The ports, the data folder and the lowest client version come from the command line (--name value), else their default.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -12,7 +12,7 @@ namespace DDay.Server
         /// <summary>TCP port of the game server (SwallowNet); 0 picks a free port.</summary>
         public int TcpPort = 8777;
 
-        /// <summary>HTTP port (config address, storage, accounts, tracking, time, purchase check); 0 picks a free port.</summary>
+        /// <summary>HTTP port (config address, storage, accounts, tracking, purchase check); 0 picks a free port.</summary>
         public int HttpPort = 8780;
 
         /// <summary>Folder of the stored state: players, binds, accounts, combats, storage files.</summary>
@@ -36,14 +36,9 @@ namespace DDay.Server
         /// <summary>Milliseconds left between two frames sent on one connection.</summary>
         public int FrameGap = 15;
 
-        public static readonly string Usage =
-            "GameServer [--tcp-port N] [--http-port N] [--data DIR] [--config DIR] [--resources DIR]\n" +
-            "           [--combat-timeout SECONDS] [--min-version VERSION]\n" +
-            "Environment: DDAY_SERVER_TCP_PORT, DDAY_SERVER_HTTP_PORT, DDAY_SERVER_DATA, DDAY_SERVER_CONFIG,\n" +
-            "             DDAY_SERVER_RESOURCES, DDAY_SERVER_COMBAT_TIMEOUT, DDAY_SERVER_MIN_VERSION.\n" +
-            "Defaults: TCP 8777, HTTP 8780, data in <temp>/dday-server, config and resources from the repository's 002_Assets.";
+        public static readonly string Usage = "GameServer [--tcp-port N] [--http-port N] [--data DIR] [--min-version VERSION]";
 
-        /// <summary>Reads the settings from the command line and the environment; unknown options throw.</summary>
+        /// <summary>Reads the settings from the command line; unknown options throw.</summary>
         public static ServerSettings FromArguments(string[] args)
         {
             var options = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
@@ -56,13 +51,10 @@ namespace DDay.Server
             }
 
             var settings = new ServerSettings();
-            settings.TcpPort = ReadInt(options, "tcp-port", "DDAY_SERVER_TCP_PORT", settings.TcpPort);
-            settings.HttpPort = ReadInt(options, "http-port", "DDAY_SERVER_HTTP_PORT", settings.HttpPort);
-            settings.DataFolder = Read(options, "data", "DDAY_SERVER_DATA", null);
-            settings.ConfigFolder = Read(options, "config", "DDAY_SERVER_CONFIG", null);
-            settings.ResourcesFolder = Read(options, "resources", "DDAY_SERVER_RESOURCES", null);
-            settings.CombatTimeout = ReadInt(options, "combat-timeout", "DDAY_SERVER_COMBAT_TIMEOUT", settings.CombatTimeout);
-            settings.MinClientVersion = Read(options, "min-version", "DDAY_SERVER_MIN_VERSION", settings.MinClientVersion);
+            settings.TcpPort = ReadInt(options, "tcp-port", settings.TcpPort);
+            settings.HttpPort = ReadInt(options, "http-port", settings.HttpPort);
+            settings.DataFolder = Read(options, "data", null);
+            settings.MinClientVersion = Read(options, "min-version", settings.MinClientVersion);
             foreach (var name in options.Keys)
             {
                 if (!Known.Contains(name))
@@ -73,7 +65,7 @@ namespace DDay.Server
 
         static readonly HashSet<string> Known = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
         {
-            "tcp-port", "http-port", "data", "config", "resources", "combat-timeout", "min-version"
+            "tcp-port", "http-port", "data", "min-version"
         };
 
         /// <summary>Fills the folders left empty: data under the temp folder, config and resources from the repository.</summary>
@@ -103,18 +95,15 @@ namespace DDay.Server
             return Path.Combine(Directory.GetCurrentDirectory(), "002_Assets", name);
         }
 
-        static string Read(Dictionary<string, string> options, string name, string variable, string fallback)
+        static string Read(Dictionary<string, string> options, string name, string fallback)
         {
             string value;
-            if (options.TryGetValue(name, out value))
-                return value;
-            value = Environment.GetEnvironmentVariable(variable);
-            return string.IsNullOrEmpty(value) ? fallback : value;
+            return options.TryGetValue(name, out value) ? value : fallback;
         }
 
-        static int ReadInt(Dictionary<string, string> options, string name, string variable, int fallback)
+        static int ReadInt(Dictionary<string, string> options, string name, int fallback)
         {
-            var text = Read(options, name, variable, null);
+            var text = Read(options, name, null);
             if (text == null)
                 return fallback;
             int value;

@@ -429,7 +429,6 @@ namespace UnityEngine
 
         public Plane(Vector3 inNormal, float d) { _normal = inNormal.normalized; _distance = d; }
 
-        public Vector3 normal { get { return _normal; } }
         public float distance { get { return _distance; } }
 
         public bool Raycast(Ray ray, out float enter)

@@ -51,16 +51,12 @@ namespace UnityEngine.EventSystems
 
     public class EventSystem : Behaviour
     {
-        private GameObject _selected;
-
         public static EventSystem current
         {
             get { return Object.FindObjectOfType<EventSystem>(); }
         }
 
-        public GameObject currentSelectedGameObject { get { return _selected; } }
-
-        public void SetSelectedGameObject(GameObject selected) { _selected = selected; }
+        public GameObject currentSelectedGameObject { get { return null; } }
 
         public bool IsPointerOverGameObject() { return false; }
 

@@ -1,5 +1,6 @@
+// Stand-in for the ALTEVEL account server.
 // The ALTEVEL accounts of AELoginHelper (register, log in, forgotten password, change password), kept in
-// accounts.json with salted PBKDF2 password hashes. The encrypted "message" parameter is read as PROTOCOL.md 3.2 says:
+// accounts.json with SHA-256 password hashes. The encrypted "message" parameter is read as PROTOCOL.md 3.2 says:
 // AES-128-CBC (PKCS7), key = IV = the 16 characters the client inserted into the base64 at index (length-16) % 16.
 using System;
 using System.Collections.Generic;
@@ -16,11 +17,7 @@ namespace DDay.Server
         public class Account
         {
             public string Email;
-            public string Salt;
             public string Hash;
-            public string Name;
-            public string Device;
-            public double Created;
         }
 
         readonly string _file;
@@ -33,11 +30,6 @@ namespace DDay.Server
             _accounts = File.Exists(_file)
                 ? JsonConvert.DeserializeObject<Dictionary<string, Account>>(File.ReadAllText(_file)) ?? new Dictionary<string, Account>()
                 : new Dictionary<string, Account>();
-        }
-
-        public int Count
-        {
-            get { lock (_sync) return _accounts.Count; }
         }
 
         static string Reply(string error, string code)
@@ -74,14 +66,9 @@ namespace DDay.Server
             }
         }
 
-        static string Hash(string password, string salt)
+        static string Hash(string password)
         {
-            return Convert.ToBase64String(Rfc2898DeriveBytes.Pbkdf2(Encoding.UTF8.GetBytes(password), Convert.FromBase64String(salt), 10000, HashAlgorithmName.SHA256, 32));
-        }
-
-        static string NewSalt()
-        {
-            return Convert.ToBase64String(RandomNumberGenerator.GetBytes(16));
+            return Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(password)));
         }
 
         static string KeyOf(string email)
@@ -96,8 +83,7 @@ namespace DDay.Server
 
         bool Matches(Account account, string password)
         {
-            return account != null && password != null && CryptographicOperations.FixedTimeEquals(
-                Convert.FromBase64String(account.Hash), Convert.FromBase64String(Hash(password, account.Salt)));
+            return account != null && password != null && account.Hash == Hash(password);
         }
 
         Account Find(string email)
@@ -106,13 +92,12 @@ namespace DDay.Server
             return _accounts.TryGetValue(KeyOf(email), out account) ? account : null;
         }
 
-        /// <summary>aeuserRegister: email, password (and name); 4002 when the address is registered.</summary>
+        /// <summary>aeuserRegister: email, password; 4002 when the address is registered.</summary>
         public string Register(Dictionary<string, string> values, out string note)
         {
-            string email, password, name;
+            string email, password;
             values.TryGetValue("email", out email);
             values.TryGetValue("password", out password);
-            values.TryGetValue("name", out name);
             if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(password))
             {
                 note = "register: email or password missing";
@@ -125,21 +110,19 @@ namespace DDay.Server
                     note = "register " + email + ": already registered";
                     return Reply("The email address is already registered", "4002");
                 }
-                var salt = NewSalt();
-                _accounts[KeyOf(email)] = new Account { Email = email.Trim(), Salt = salt, Hash = Hash(password, salt), Name = name, Created = GameWorld.Now() };
+                _accounts[KeyOf(email)] = new Account { Email = email.Trim(), Hash = Hash(password) };
                 Save();
             }
             note = "register " + email + ": ok";
             return Success;
         }
 
-        /// <summary>aeuserLogin: account, password (device); 4001 for an unknown account or a wrong password.</summary>
+        /// <summary>aeuserLogin: account, password; 4001 for an unknown account or a wrong password.</summary>
         public string Login(Dictionary<string, string> values, out string note)
         {
-            string email, password, device;
+            string email, password;
             values.TryGetValue("account", out email);
             values.TryGetValue("password", out password);
-            values.TryGetValue("device", out device);
             lock (_sync)
             {
                 var account = Find(email);
@@ -148,8 +131,6 @@ namespace DDay.Server
                     note = "log in " + email + ": " + (account == null ? "unknown account" : "wrong password");
                     return Reply("The account or password is wrong", "4001");
                 }
-                account.Device = device;
-                Save();
             }
             note = "log in " + email + ": ok";
             return Success;
@@ -195,8 +176,7 @@ namespace DDay.Server
                     note = "change password of " + email + ": no new password";
                     return Reply("A new password is needed", "4000");
                 }
-                account.Salt = NewSalt();
-                account.Hash = Hash(newPassword, account.Salt);
+                account.Hash = Hash(newPassword);
                 Save();
             }
             note = "change password of " + email + ": ok";

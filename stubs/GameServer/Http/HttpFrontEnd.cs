@@ -1,5 +1,6 @@
+// Stand-in for the game's HTTP servers (config address, storage, accounts, tracking, purchase check), their front end.
 // A small HTTP/1.1 server on 127.0.0.1: requests in absolute form (as a proxy gets them from http_proxy) and in
-// origin form with a Host header, bodies by Content-Length or chunked, keep-alive and Connection: close.
+// origin form with a Host header, bodies by Content-Length, keep-alive and Connection: close.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -228,28 +229,8 @@ namespace DDay.Server
                 var go = Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n");
                 stream.Write(go, 0, go.Length);
             }
-            string length, encoding;
-            if (request.Headers.TryGetValue("Transfer-Encoding", out encoding) && encoding.IndexOf("chunked", StringComparison.OrdinalIgnoreCase) >= 0)
-            {
-                var body = new MemoryStream();
-                while (true)
-                {
-                    var sizeLine = ReadLine(stream) ?? throw new EndOfStreamException();
-                    var size = int.Parse(sizeLine.Split(';')[0].Trim(), NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-                    if (size == 0)
-                    {
-                        while (!string.IsNullOrEmpty(ReadLine(stream)))
-                        {
-                        }
-                        break;
-                    }
-                    var chunk = ReadExactly(stream, size);
-                    body.Write(chunk, 0, chunk.Length);
-                    ReadLine(stream);
-                }
-                request.Body = body.ToArray();
-            }
-            else if (request.Headers.TryGetValue("Content-Length", out length))
+            string length;
+            if (request.Headers.TryGetValue("Content-Length", out length))
             {
                 request.Body = ReadExactly(stream, int.Parse(length, CultureInfo.InvariantCulture));
             }

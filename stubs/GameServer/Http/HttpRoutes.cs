@@ -1,9 +1,9 @@
-// What the HTTP side answers, by Host:
+// Stand-in for the game's HTTP servers: what they answer, by Host:
 //   configserver.example  /config/address          the NetAddress, every address 127.0.0.1 on this program's ports
 //   login.example, login-cn.example /Social/aeuser* the ALTEVEL accounts
 //   tracking.example      POST /v1/dday/<table>     accepted (appended to tracking/<table>.txt)
 //   paycert.example       POST                      the purchase check: always refused
-//   127.0.0.1, localhost  /game/<Dir>/<name> (GET), /v2/game/<Dir>/<name> (POST): storage; /time: Unix seconds
+//   127.0.0.1, localhost  /game/<Dir>/<name> (GET), /v2/game/<Dir>/<name> (POST): storage
 // Anything else: 404.
 using System;
 using System.IO;
@@ -50,8 +50,6 @@ namespace DDay.Server
                     return PurchaseCheck(request);
                 case "127.0.0.1":
                 case "localhost":
-                    if (request.Path == "/time")
-                        return HttpAnswer.Text(((long)GameWorld.Now()).ToString(), "time");
                     return Storage(request);
             }
             return HttpAnswer.NotFound("no such host here");

@@ -1,5 +1,6 @@
-// Commands on the player's own base: buildings, researches, troops, workers, gems, idols, rewards, the guide.
-// The client is authoritative for costs: what it reports as Cost is taken, what it reports as Resource is added.
+// Stand-in for the game server, the commands on the player's own base: buildings, researches, troops, workers, gems,
+// idols, rewards, the guide. The client is authoritative for costs: what it reports as Cost is taken, what it reports
+// as Resource is added.
 using System;
 using System.Collections.Generic;
 using System.Linq;

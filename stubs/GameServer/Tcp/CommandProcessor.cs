@@ -1,6 +1,6 @@
-// Answers each DDayCommand (PROTOCOL.md section 2) from the stored state. JSON requests get a JSON reply with
-// ErrorCode, as GZipHelper compresses it; NetworkEntity requests (their payload is not a JSON object) get the bytes of
-// the matching Response class, base64(bzip2(...)). One line of log per command.
+// Stand-in for the game server: answers each DDayCommand (PROTOCOL.md section 2) from the stored state. JSON requests
+// get a JSON reply with ErrorCode, as GZipHelper compresses it; NetworkEntity requests (their payload is not a JSON
+// object) get the bytes of the matching Response class, base64(bzip2(...)). One line of log per command.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -77,7 +77,7 @@ namespace DDay.Server
         public void Process(SwallowConnection connection, int flag, int commandNumber, byte[] payload)
         {
             var command = (DDayCommand)commandNumber;
-            var entityRequest = IsEntityRequest(command, payload);
+            var entityRequest = IsEntityRequest(payload);
             Reply reply;
             string who;
             List<KeyValuePair<SwallowConnection, DDayError>> notifications;
@@ -128,13 +128,10 @@ namespace DDay.Server
             return CompressBytes(stream.GetData());
         }
 
-        /// <summary>
-        /// Whether the payload is a NetworkEntity request: it is not a JSON object, or it is RateUs with a body (the
-        /// DownloadCombatListRequest that GlobalContext.GetCombatList sends under RateUs).
-        /// </summary>
-        static bool IsEntityRequest(DDayCommand command, byte[] payload)
+        /// <summary>Whether the payload is a NetworkEntity request: it is not a JSON object.</summary>
+        static bool IsEntityRequest(byte[] payload)
         {
-            return AsJson(payload) == null || (command == DDayCommand.RateUs && payload.Length > 0);
+            return AsJson(payload) == null;
         }
 
         /// <summary>
@@ -239,7 +236,7 @@ namespace DDay.Server
                 case DDayCommand.CompoundGem: reply = CompoundGem(info, request); break;
                 case DDayCommand.UpgradeIdol: reply = UpgradeIdol(info, request); break;
                 default:
-                    // RefreshResourceIsland and UpdateResourceIsland are entity requests only.
+                    // UpdateResourceIsland is an entity request only.
                     return Error((int)DDayError.Unknown, "expects an entity request");
             }
             if (reply.ErrorCode == 0)

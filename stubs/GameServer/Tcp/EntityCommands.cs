@@ -1,7 +1,5 @@
-// The NetworkEntity requests of PROTOCOL.md 2.3: the payload is the request class's WriteToStream bytes and the
-// reply is the matching Response class (Int16 ErrorCode first).
-using System;
-using System.Collections.Generic;
+// Stand-in for the game server, the NetworkEntity requests of PROTOCOL.md 2.3: the payload is the request class's
+// WriteToStream bytes and the reply is the matching Response class (Int16 ErrorCode first).
 using System.Linq;
 using GameServer;
 using GameServer.DataObjects;
@@ -39,18 +37,8 @@ namespace DDay.Server
                 case DDayCommand.RefreshEnemyPlayer:
                     reply = RefreshEnemyPlayerEntity(info, ReadEntity<RefreshEnemyPlayerRequest>(payload));
                     break;
-                case DDayCommand.RefreshResourceIsland:
-                    reply = RefreshResourceIslandEntity(info, ReadEntity<RefreshResourceIslandRequest>(payload));
-                    break;
                 case DDayCommand.UpdateResourceIsland:
                     reply = UpdateResourceIslandEntity(info, ReadEntity<UpdateResourceIslandRequest>(payload), now);
-                    break;
-                case DDayCommand.CollectResource:
-                    reply = UpdatePlayerInfoEntity(info, ReadEntity<UpdatePlayerInfoRequest>(payload));
-                    break;
-                case DDayCommand.RateUs:
-                    // GlobalContext.GetCombatList sends its DownloadCombatListRequest under this command.
-                    reply = DownloadCombatListEntity(info, ReadEntity<DownloadCombatListRequest>(payload));
                     break;
                 default:
                     return Entity(new Response { ErrorCode = DDayError.Unknown }, "no entity request for this command");
@@ -70,30 +58,6 @@ namespace DDay.Server
             {
                 Data = new PlayerData { Id = enemy.Id, PlayerId = enemy.DataId, Name = NameOf(enemy), Level = enemy.Level }
             }, "player " + enemy.DataId + " (Id " + enemy.Id + ")");
-        }
-
-        /// <summary>Another player who holds that resource island on their own map, or no data (the island stays with its NPC).</summary>
-        Reply RefreshResourceIslandEntity(PlayerStaticInfo info, RefreshResourceIslandRequest request)
-        {
-            var excluded = request.ExcludeIslandIds ?? new int[0];
-            var holders = _world.Players.Where(p => p.Id != info.Id && !excluded.Contains(p.Id) && p.Islands != null
-                && p.Islands.ContainsKey(request.IslandId ?? string.Empty)
-                && (p.Islands[request.IslandId].Owner == IslandTable.OwnOwner || p.Islands[request.IslandId].Owner == p.Id)).ToList();
-            if (holders.Count == 0)
-                return Entity(new RefreshResourceIslandResponse(), request.IslandId + ": held by no player");
-            var holder = holders[_random.Next(holders.Count)];
-            var island = holder.Islands[request.IslandId];
-            return Entity(new RefreshResourceIslandResponse
-            {
-                Data = new ResourceIslandData
-                {
-                    Id = holder.Id,
-                    Level = island.ResourceStep,
-                    Owner = holder.DataId,
-                    OwnerName = NameOf(holder),
-                    IslandId = request.IslandId
-                }
-            }, request.IslandId + ": held by " + holder.DataId);
         }
 
         /// <summary>
@@ -127,72 +91,6 @@ namespace DDay.Server
             SetAchievement(info, "ControllResourceLand", info.Islands.Count(i => (i.Value.Owner == IslandTable.OwnOwner || i.Value.Owner == info.Id) && IslandTable.IsResourceIsland(Configs, i.Key)));
             return Entity(new UpdateResourceIslandResponse(), string.Format("{0} step {1} taken{2}", request.IslandId, request.Level,
                 previous == null ? string.Empty : " from " + previous.DataId));
-        }
-
-        /// <summary>
-        /// The client's whole player summary: name, country, level, medals and resources as it counts them. Diamonds are
-        /// paid goods: a higher count than the stored one is not taken.
-        /// </summary>
-        Reply UpdatePlayerInfoEntity(PlayerStaticInfo info, UpdatePlayerInfoRequest request)
-        {
-            if (!string.IsNullOrWhiteSpace(request.Name))
-                info.NickName = request.Name.Trim();
-            if (request.Country != null)
-                _world.Meta(info.DataId).Country = request.Country;
-            if (request.Level > 0)
-                info.Level = request.Level;
-            info.Medal = Math.Max(0, request.Medal);
-            info.Resource = ResourceExpress.From(Math.Max(0, request.Gold), Math.Max(0, request.Wood), Math.Max(0, request.Stone),
-                Math.Max(0, request.Iron), Math.Max(0, Math.Min(request.Diamonds, info.Resource.Diamond)));
-            return Entity(new UpdatePlayerInfoResponse(), "player summary: " + Describe(info.Resource));
-        }
-
-        /// <summary>The combats against this player between the two times, and the daily reports of that time.</summary>
-        Reply DownloadCombatListEntity(PlayerStaticInfo info, DownloadCombatListRequest request)
-        {
-            var combats = _world.Combats
-                .Where(c => c.Ended && c.TargetDataId == info.DataId && c.BeginTime >= request.StartTimestamp && c.BeginTime <= request.EndTimestamp)
-                .Select(c =>
-                {
-                    var attacker = _world.Player(c.AttackerDataId);
-                    var troops = new Dictionary<int, TroopData>();
-                    var index = 0;
-                    foreach (var force in c.Force)
-                    {
-                        int dead;
-                        (c.LostForce ?? new Dictionary<string, int>()).TryGetValue(force.Key, out dead);
-                        troops[index++] = new TroopData { Id = force.Key, Deployed = force.Value, Destroyed = dead };
-                    }
-                    var lost = c.Result == true && c.Plunder != null ? c.Plunder.Resource : ResourceExpress.Zero;
-                    return new CombatData
-                    {
-                        Id = c.Id,
-                        Attacker = c.AttackerDataId,
-                        AttackerLevel = attacker == null ? 1 : attacker.Level,
-                        AttackerMedal = attacker == null ? 0 : attacker.Medal,
-                        AttackerName = attacker == null ? string.Empty : NameOf(attacker),
-                        Target = c.TargetDataId,
-                        ResourceIsland = c.ResourceIsland,
-                        BeginTime = (int)c.BeginTime,
-                        EndTime = (int)c.EndTime,
-                        Result = c.Result == true ? DDayCombatResult.Success : DDayCombatResult.Fail,
-                        TroopsTypeCount = troops.Count,
-                        Troops = troops,
-                        LostGold = (int)lost.Gold,
-                        LostWood = (int)lost.Wood,
-                        LostStone = (int)lost.Stone,
-                        LostIron = (int)lost.Steel
-                    };
-                }).ToArray();
-            var reports = _world.Meta(info.DataId).DailyReports
-                .Where(r => r.ReportTime + 86400 > request.StartTimestamp && r.ReportTime <= request.EndTimestamp).ToArray();
-            return Entity(new DownloadCombatListResponse
-            {
-                CombatCount = combats.Length,
-                CombatList = combats,
-                ReportCount = reports.Length,
-                DailyReportList = reports
-            }, string.Format("{0} combats, {1} reports", combats.Length, reports.Length));
         }
     }
 }

@@ -1,4 +1,5 @@
-// Commands of the world map: enemies put on islands, scouting, combats, Dr. Terror, rank lists and logs.
+// Stand-in for the game server, the commands of the world map: enemies put on islands, scouting, combats, Dr. Terror,
+// rank lists and logs.
 using System;
 using System.Collections.Generic;
 using System.Linq;

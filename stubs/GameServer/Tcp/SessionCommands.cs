@@ -1,4 +1,4 @@
-// Account and session commands: GetBindStatus, Binding, Login, Logout, LoadPlayer.
+// Stand-in for the game server, the account and session commands: GetBindStatus, Binding, Login, Logout, LoadPlayer.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,6 @@
-// The game's configuration files (002_Assets/Config, named by VersionManager_1_2_3_0) and Resources data files,
-// read for what the server computes from them: upgrade, research, training and gem times, experience, rewards.
+// Stand-in for the game server, the game's configuration files (002_Assets/Config, named by VersionManager_1_2_3_0) and
+// Resources data files as it reads them for what it computes from them: upgrade, research, training and gem times,
+// experience, rewards.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
-// The stored state of the game server: each player's PlayerStaticInfo (a JSON file per DataId) and server record,
-// the bind table (account -> DataId) and the combats. Everything is read at start and written on each change.
+// Stand-in for the game server, its stored state: each player's PlayerStaticInfo (a JSON file per DataId) and server
+// record, the bind table (account -> DataId) and the combats. Everything is read at start and written on each change.
 using System;
 using System.Collections.Generic;
 using System.IO;

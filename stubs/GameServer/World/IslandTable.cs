@@ -1,6 +1,7 @@
-// The Islands table of a player (PlayerStaticInfo.Islands, "Island_n" -> Island) built from the map configuration
-// (Resources Data/MapIslandsConfig_1_0_0_7) the way NetworkDataAcquisition.ConvertToMapIslands reads it back:
-// Owner -1 NPC or resource island (ConfigId = its NPC/resource detail), -2 boss, 0 the player's own, another player's Id.
+// Stand-in for the game server, the Islands table of a player (PlayerStaticInfo.Islands, "Island_n" -> Island) built
+// from the map configuration (Resources Data/MapIslandsConfig_1_0_0_7) the way
+// NetworkDataAcquisition.ConvertToMapIslands reads it back: Owner -1 NPC or resource island (ConfigId = its
+// NPC/resource detail), -2 boss, 0 the player's own, another player's Id.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
-// The objects of a PlayerStaticInfo (buildings, landing crafts, natural resources, researches) found by id and by
-// the game's type numbers, as NetworkDataAcquisition.ConvertPlayerData maps them.
+// Stand-in for the game server, the objects of a PlayerStaticInfo (buildings, landing crafts, natural resources,
+// researches) found by id and by the game's type numbers, as NetworkDataAcquisition.ConvertPlayerData maps them.
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
-// What the server keeps beside each PlayerStaticInfo (the things the client never loads whole: online time, logs,
-// Dr. Terror step, collected rewards) and the records of combats.
+// Stand-in for the game server, what it keeps beside each PlayerStaticInfo (the things the client never loads whole:
+// online time, logs, Dr. Terror step, collected rewards) and the records of combats.
 using System.Collections.Generic;
 using GameServer.DataObjects;
 using VelveNo.DDay.DataModels;

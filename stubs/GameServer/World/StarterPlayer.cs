@@ -1,5 +1,6 @@
-// A new player, as the client itself would start one (NetworkDataAcquisition.InitUserInfo): level 1, 1600 gold,
-// 1000 wood, 50 diamonds, the buildings of Resources Data/starting_home and the map's Islands table.
+// Stand-in for the game server, a new player as the client itself would start one
+// (NetworkDataAcquisition.InitUserInfo): level 1, 1600 gold, 1000 wood, 50 diamonds, the buildings of Resources
+// Data/starting_home and the map's Islands table.
 using System;
 using System.Collections;
 using System.Collections.Generic;
