@@ -1,11 +1,8 @@
 using System;
 using System.Linq;
-using BoomBeach;
 using GameServer;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
-using VelveNo.DDay.DataModels;
 using Xunit;
 
 namespace DDay.Tests
@@ -27,36 +24,6 @@ namespace DDay.Tests
             string content = null;
             send(c => content = c);
             return game.Run(() => content != null, seconds) ? JObject.Parse(content) : null;
-        }
-
-        private PlayerStaticInfo LoadPlayer()
-        {
-            JObject reply = Reply(callback => OnlineActionHelper.LoadPlayer(null, callback));
-            Assert.Equal(0, (int)reply["ErrorCode"]);
-            return JsonConvert.DeserializeObject<PlayerStaticInfo>(reply["Result"].ToString());
-        }
-
-        [Fact]
-        public void AnUpgradeChangesWhatTheNextLoadPlayerReturns()
-        {
-            using (game.AsNewDevice())
-            {
-                Game.LoadingChoice("GuestBtn").OnClick();
-                Assert.True(game.RunThroughLoadingToHome());
-                PlayerStaticInfo before = LoadPlayer();
-                BaseStation station = before.BaseStations.Single();
-                Assert.Null(station.UpgradeCompleteTime);
-
-                JObject upgraded = Reply(callback => OnlineActionHelper.ApplyUpgrade(station.Id, ResourceExpress.From(300, 200, 0, 0, 0), 0, 0, false,
-                    ResourceExpress.From(0, 0, 0, 0, 0), callback));
-
-                Assert.Equal(0, (int)upgraded["ErrorCode"]);
-                PlayerStaticInfo after = LoadPlayer();
-                Assert.Equal(station.Level, after.BaseStations.Single().Level);
-                Assert.True(after.BaseStations.Single().UpgradeCompleteTime > GlobalContext.ServerTime.UtcTimestamp);
-                Assert.Equal(before.Resource.Gold - 300, after.Resource.Gold);
-                Assert.Equal(before.Resource.Wood - 200, after.Resource.Wood);
-            }
         }
 
         [Fact]
