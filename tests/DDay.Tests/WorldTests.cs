@@ -95,6 +95,7 @@ namespace DDay.Tests
             PlayerStaticInfo enemy = game.OtherPlayer("world-scouted");
             game.PutEnemyOn("Island_3", enemy, 40);
             game.LoadTroops(3);
+            game.NpcIsland(Game.BattleIsland);
             Assert.True(game.OpenWorldMap());
             game.Tap(GameObject.Find("Island_124").transform.position);
             Assert.True(game.Run(() => WorldMapUIPanel.Instance.PopupNPCNoScout.activeSelf, 5));
@@ -105,7 +106,8 @@ namespace DDay.Tests
             Assert.Equal(LandingType.Detect, Islands.CurrentLanding);
             Assert.Equal("npcbase_1", NetworkDataAcquisition.ShowUserJson.UserId);
             var scout = (DetectScene)AttackScene.Current;
-            Assert.True(game.Run(() => Label(scout.IconGold) == Game.MapIsland("Island_124").CurrentLoot[0].ToString(), 5));
+            int loot = GlobalContext.Current.NPCs.First(n => n.Name == "npcbase_1").Loot[1];
+            Assert.True(game.Run(() => Label(scout.IconGold) == loot.ToString(), 5));
             Assert.Equal("3", scout.ArmyCards[0].transform.GetChild(1).GetComponent<UnityEngine.UI.Text>().text);
 
             DetectUIPanel.Instance.OnBtnBackToWorld();
