@@ -83,6 +83,10 @@ namespace DDay.Tests
             InteractController armory = game.OnIsland("Lab#1");
             Point home = armory.GridPoint;
             game.Tap(armory.transform.position);
+            game.Tap(armory.transform.position);
+            Assert.Equal(home, armory.GridPoint);
+            Assert.True(ActionPanel.Instance.gameObject.activeSelf);
+            Assert.False(islands.CanPlace(home, armory.Properties.Size));
             game.Drag(game.ScreenPoint(armory), game.ScreenPoint(game.OnIsland("BaseStation#1").GridPoint));
             Assert.Equal(home, armory.GridPoint);
             Assert.Equal(home, armory.Properties.CoreJson.Position);
@@ -99,7 +103,7 @@ namespace DDay.Tests
             Assert.Equal(radar, islands.OnSelectedBuilding);
             Point from = radar.GridPoint;
             Point to = islands.GetRandomPosition(radar.Properties.Type, new Point(40, 40));
-            game.Drag(game.ScreenPoint(radar), game.ScreenPoint(to));
+            game.Drag(game.ScreenPoint(radar.GridPoint), game.ScreenPoint(to));
             Assert.Equal(to, radar.Properties.CoreJson.Position);
             Assert.True(islands.CanPlace(from, radar.Properties.Size));
             Assert.False(islands.CanPlace(to, radar.Properties.Size));
@@ -352,7 +356,7 @@ namespace DDay.Tests
             cards.Single(c => c.BuildType == TypeManager.Residence).OnBuilding();
             InteractController pending = islands.OnPendingBuilding;
             Point headquarters = game.OnIsland("BaseStation#1").GridPoint;
-            game.Drag(game.ScreenPoint(pending), game.ScreenPoint(headquarters));
+            game.Drag(game.ScreenPoint(pending.GridPoint), game.ScreenPoint(headquarters));
             Assert.Equal(headquarters, pending.GridPoint);
             Assert.False(pending.ValidPostion);
             Assert.False(ActionPanel.Instance.Btn0_Layer2.isEnabled);

@@ -65,6 +65,7 @@ public class Islands : MonoBehaviour
     public InteractController OnPendingBuilding;
 
     InteractController _pressed;
+    Point _grab;
     bool _moved;
     bool _gestures;
 
@@ -568,7 +569,6 @@ public class Islands : MonoBehaviour
     {
         if (IslandsGestureDisabled || _moved)
         {
-            _moved = false;
             return;
         }
 
@@ -602,19 +602,39 @@ public class Islands : MonoBehaviour
         if (controller != null && controller.Properties.Moveable && (controller == OnPendingBuilding || controller == OnSelectedBuilding))
         {
             _pressed = controller;
+            CellUnder(fingerPos, out _grab);
+            _grab = new Point(_grab.X - controller.GridPoint.X, _grab.Y - controller.GridPoint.Y);
         }
     }
 
-    void Drag()
+    /// <summary>
+    /// The cell under the screen position on the ground of the pressed building; false when the ray misses the ground.
+    /// </summary>
+    bool CellUnder(Vector3 screenPosition, out Point cell)
     {
-        var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        var ray = Camera.main.ScreenPointToRay(screenPosition);
         var ground = new Plane(Vector3.up, _pressed.transform.position);
         float distance;
+        cell = new Point();
         if (!ground.Raycast(ray, out distance))
+        {
+            return false;
+        }
+        cell = Helper.ConvertPositionToPoint(ray.GetPoint(distance));
+        return true;
+    }
+
+    /// <summary>
+    /// Moves the pressed building with the finger, keeping the cell it was taken by under the finger.
+    /// </summary>
+    void Drag()
+    {
+        Point cell;
+        if (!CellUnder(Input.mousePosition, out cell))
         {
             return;
         }
-        Point point = Helper.ConvertPositionToPoint(ray.GetPoint(distance));
+        Point point = new Point(cell.X - _grab.X, cell.Y - _grab.Y);
         if (point == _pressed.GridPoint)
         {
             return;
