@@ -164,7 +164,7 @@ namespace DDay.Player
                     scene = main.AddComponent<AttackScene>();
                     break;
             }
-            GameObject attackLayer = Child(main, "AttackLayer");
+            GameObject attackLayer = Child(main, "AttackScene");
             scene.AttackLayer = attackLayer.AddComponent<Canvas>();
             attackLayer.AddComponent<GraphicRaycaster>();
             scene.BtnRetreat = UguiButton(attackLayer, "BtnRetreat", "T");
@@ -176,7 +176,7 @@ namespace DDay.Player
             scene.WeaponButtons = new List<Button>();
             for (int i = 0; i < 6; i++)
             {
-                scene.WeaponButtons.Add(UguiButton(attackLayer, "WeaponButton" + i, "IIT"));
+                scene.WeaponButtons.Add(UguiButton(attackLayer, i == 0 ? "MissileButton" : "WeaponButton" + i, "IIT"));
             }
             scene.TotalEnergyBackground = new List<Image>();
             for (int i = 0; i < 2; i++)

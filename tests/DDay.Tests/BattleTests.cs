@@ -138,7 +138,7 @@ namespace DDay.Tests
             Assert.True(game.RunBattle(() => replay.IsGameOver, 30));
             Assert.Equal(dead, BattleManager.Instance.DeployTroops.Where(t => t.IsDead).Select(t => t.name).ToArray());
             Assert.Subset(PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name).ToHashSet(), destroyed.ToHashSet());
-            Assert.Contains("Headquarters", PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name));
+            Assert.Contains("BaseStation#1", PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name));
             Assert.True(game.HomeThroughCloud());
         }
 

@@ -139,6 +139,18 @@ namespace DDay.Tests
             return building;
         }
 
+        /// <summary>The island's sniper tower, which the guide has the player build: built from the shop when the island has none.</summary>
+        public InteractController SniperTower()
+        {
+            if (OnIsland("ArrowTower#1") == null)
+            {
+                Holds(1500, 2000);
+                Build(1000020);
+                WorkDone();
+            }
+            return OnIsland("ArrowTower#1");
+        }
+
         /// <summary>Puts a building of that list (e.g. GemWorkShops) into the stored state unless one is there.</summary>
         public void AddStoredBuilding(string listName, string id, double x, double y)
         {

@@ -120,8 +120,8 @@ namespace DDay.Tests
             Islands islands = game.ReadyHomeIsland();
             int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
+            InteractController tower = game.SniperTower();
             game.Holds(1500, 2000);
-            InteractController tower = game.OnIsland("ArrowTower#1");
             game.Tap(tower.transform.position);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel panel = BuildingUpgradePanel.Instance;
@@ -296,7 +296,7 @@ namespace DDay.Tests
         {
             Islands islands = game.ReadyHomeIsland();
             int mark = game.GameLog.Length;
-            InteractController tower = game.OnIsland("ArrowTower#1");
+            InteractController tower = game.SniperTower();
             game.Tap(tower.transform.position);
             ActionPanel.Instance.OnButtonInfoClick();
             BuildingInfoPanel panel = BuildingInfoPanel.Instance;

@@ -265,18 +265,14 @@ namespace DDay.Tests
 
         // J40
         [Fact]
-        public void TheGuideTakesThePlayersNameAndGoesOnToTheTower()
+        public void ANewPlayerGoesThroughTheGuideFromItsNameToItsFirstBattleAndTheServerStoresItFinished()
         {
-            Assert.True(game.RunUntilHome());
+            using IDisposable device = game.AsNewDevice();
+            Game.LoadingChoice("GuestBtn").OnClick();
+            Assert.True(game.RunThroughLoadingToHome());
+            int mark = game.GameLog.Length;
             Assert.False(NetworkDataAcquisition.LogonUserJson.UserBase.LeaderInfo.FirtLogin);
             LeaderCanvas leader = UnityEngine.Object.FindObjectOfType<LeaderCanvas>();
-            if (leader == null)
-            {
-                // a reload hid the guide; the world map clears the shown guide and the home island shows it again
-                GlobalContext.Current.ShowLeaderType = LeaderType.None;
-                Assert.True(game.Run(() => UnityEngine.Object.FindObjectOfType<LeaderCanvas>() != null, 5));
-                leader = UnityEngine.Object.FindObjectOfType<LeaderCanvas>();
-            }
             Assert.Equal(LeaderType.FirstLogin, GlobalContext.Current.ShowLeaderType);
             int serverMark = game.ServerLog.Length;
             for (int step = 0; step < 3; step++)
@@ -303,14 +299,64 @@ namespace DDay.Tests
             Assert.Equal("Commander Lee", game.StoredPlayer.NickName);
             Assert.True(game.StoredPlayer.LeaderInfo.FirtLogin);
 
-            game.Run(() => leader.ButtonNext.interactable, 3);
+            Assert.True(game.Run(() => leader.ButtonNext.interactable, 3));
             leader.OnButtonNextClick();
             Assert.True(game.Run(() => leader == null, 3));
             Assert.Equal(LeaderType.BuildTower, GlobalContext.Current.ShowLeaderType);
             LeaderCanvas tower = UnityEngine.Object.FindObjectOfType<LeaderCanvas>();
             Assert.NotNull(tower);
             Assert.True(game.Run(() => tower.Description.text.Contains("Sniper Tower"), 3));
-            Assert.True(Game.AtHome);
+
+            Assert.True(FollowGuide(() => game.User.UserBase.LeaderInfo.FinishNewer && Game.AtHome));
+            Assert.True(game.ServerSawSince(serverMark, 5, " Leader ", "guide step FinishNewer done"));
+            PlayerStaticInfo stored = game.StoredPlayer;
+            var guide = stored.LeaderInfo;
+            Assert.True(guide.BuildTower && guide.BuildArmy && guide.BuildShip && guide.LoadArmy && guide.LeadWar && guide.LeadBackIsland && guide.FinishNewer);
+            Assert.Equal("ArrowTower#1", stored.ArrowTowers.Single().Id);
+            Assert.Equal(2, stored.LandingCrafts.Count);
+            Assert.NotNull(game.OnIsland("ArrowTower#1"));
+            Assert.Empty(game.ErrorsSince(mark));
+        }
+
+        /// <summary>
+        /// Does what the guide asks until the condition holds: confirms, reads on, taps what its arrow points at or its
+        /// battle text names, returns from the battle, and lets the work under way end.
+        /// </summary>
+        private bool FollowGuide(Func<bool> until)
+        {
+            string battleText = null;
+            for (int i = 0; i < 60 && !until(); i++)
+            {
+                LeaderCanvas leader = UnityEngine.Object.FindObjectOfType<LeaderCanvas>();
+                GameObject target = NewerGuidePanel.Instance != null && NewerGuidePanel.Instance.gameObject.activeSelf ? NewerGuidePanel.Instance.Target : null;
+                bool battle = Application.loadedLevelName == "newnpcbase";
+                if (game.Confirmation != null) game.Confirmation.OnButtonDiamondsClick();
+                else if (leader != null && leader.WarText.gameObject.activeSelf && leader.WarText.text != battleText)
+                {
+                    battleText = leader.WarText.text;
+                    if (battleText == DDayLocalization.GetString("Select artillery!")) ClickButton("MissileButton");
+                    else if (battleText == DDayLocalization.GetString("Select troops!")) ClickButton("ArmyButton0");
+                    else game.Tap(GameObject.Find(battleText == DDayLocalization.GetString("Tap on enemy building to fire your artillery!") ? "1000022=1" : "StartPoint1").transform.position);
+                }
+                else if (battle && AttackScene.Current.IsGameOver) Assert.True(game.ReturnToWorldMap(AttackScene.Current));
+                else if (leader != null && leader.ButtonNext.gameObject.activeSelf && leader.ButtonNext.interactable) leader.OnButtonNextClick();
+                else if (MainUIPanel.Instance != null && target == MainUIPanel.Instance.BtnBuilding) MainUIPanel.Instance.OnBtnBuilding();
+                else if (MainUIPanel.Instance != null && target == MainUIPanel.Instance.BtnMap) MainUIPanel.Instance.OnBtnMap();
+                else if (WorldUIPanel.Instance != null && target == WorldUIPanel.Instance.BtnMap) WorldUIPanel.Instance.OnBtnMap();
+                else if (target != null && target.GetComponent<BuildingShopCard>() != null) target.GetComponent<BuildingShopCard>().OnBuilding();
+                else if (target != null && target.GetComponent<TrainningCard>() != null) target.GetComponent<TrainningCard>().OnBtnTrainning();
+                else if (target != null && target.GetComponent<UIButton>() != null) target.GetComponent<UIButton>().OnClick();
+                else if (target != null) game.Tap(target.transform.position);
+                else if (Game.AtHome && Islands.BuildOrUpgradeList.Count > 0) game.WorkDone();
+                if (battle) game.RunBattle(() => false, 0.5);
+                else game.Travel(() => false, 0.5);
+            }
+            return until();
+        }
+
+        private static void ClickButton(string name)
+        {
+            GameObject.Find(name).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
         // J45

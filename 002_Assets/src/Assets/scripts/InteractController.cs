@@ -1185,6 +1185,11 @@ public class InteractController : MonoBehaviour
         {
             ShowPanel(TrainningTroopPanel.Instance, "TrainningTroopPanel");
             TrainningTroopPanel.Instance.Load(Properties, ToggleActionCanvas, ApplyReinforce);
+            if (GlobalContext.Current.ShowLeaderType == LeaderType.BuildArmy || GlobalContext.Current.ShowLeaderType == LeaderType.LoadArmy)
+            {
+                ActionPanel.Instance.SetActive(true);
+                GlobalContext.Current.GoonLeader();
+            }
         }
     }
 

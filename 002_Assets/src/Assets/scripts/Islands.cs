@@ -315,7 +315,7 @@ public class Islands : MonoBehaviour
 
     InteractController CreateController(FacilityJson json, int landingCraftIndex, bool pending)
     {
-        var go = new GameObject(NetworkDataAcquisition.BuildingsConfigs[json.Type].Name);
+        var go = new GameObject(json.Id);
         go.layer = BuildingLayer.layer;
         go.transform.parent = BuildingLayer.transform;
         var controller = go.AddComponent<InteractController>();
@@ -400,7 +400,7 @@ public class Islands : MonoBehaviour
     string NewObjectId(int type)
     {
         string name = TypeManager.TypeToServerName[type];
-        int index = 0;
+        int index = 1;
         while (_logonUser.Buildings.Facilitys.Any(f => f.Id == name + "#" + index))
         {
             index++;
