@@ -724,7 +724,7 @@ namespace DDay.Tests
             MapIslandsInfo doctor = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.First(i => i.BaseType == BaseType.DoctorAI);
             OwnerType before = doctor.OwnerType;
             int level = user.Level, serverMark = game.ServerLog.Length;
-            GlobalContext.Current.RefreshDrIsland();
+            Assert.True(game.HomeThroughCloud());
             Assert.True(game.ServerSawSince(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
             game.Wait(0.3);
             Assert.Equal(before, doctor.OwnerType);
@@ -732,7 +732,7 @@ namespace DDay.Tests
             {
                 user.Level = 4;
                 serverMark = game.ServerLog.Length;
-                GlobalContext.Current.RefreshDrIsland();
+                Assert.True(game.HomeThroughCloud());
                 Assert.True(game.ServerSawSince(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
                 Assert.True(game.Run(() => doctor.OwnerType == OwnerType.DrAI, 5));
                 int step = game.Server.World.Meta(game.DataId).DrStep;
@@ -740,6 +740,9 @@ namespace DDay.Tests
                 Assert.Equal(step, user.BossLevel);
                 Assert.False(string.IsNullOrEmpty(doctor.InvadeName));
                 Assert.NotNull(doctor.CurrentLoot);
+                Assert.True(game.OpenWorldMap());
+                Assert.NotNull(GameObject.Find(doctor.IslandId + "_UI").GetComponent<DoctorIslandsUI>());
+                Assert.True(GameObject.Find(doctor.IslandId).transform.Find("BossBase").gameObject.activeSelf);
             }
             finally
             {

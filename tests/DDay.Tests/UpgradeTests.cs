@@ -462,8 +462,8 @@ namespace DDay.Tests
         }
 
         /// <summary>
-        /// The game starts from a stored state with these victory points and no VP reward taken today, hears the
-        /// server's dynamic info as after a battle and comes home: the reward boat waits there.
+        /// The game starts from a stored state with these victory points and no VP reward taken today: the home island
+        /// asks for the server's dynamic info and the reward boat comes to its shore.
         /// </summary>
         private void StartWithRewardBoat(int medals)
         {
@@ -475,9 +475,7 @@ namespace DDay.Tests
                 game.Server.World.Meta(info.DataId).DailyRewards.Clear();
             });
             Assert.True(game.ReloadHome());
-            GlobalContext.Current.RefreshDrIsland();
-            Assert.True(game.Run(() => game.User.UserBase.DaliyRewardItemList != null));
-            Assert.True(game.HomeThroughCloud());
+            Assert.True(game.Run(() => Islands.buildingList.Any(b => b != null && b.Properties.Type == TypeManager.DailyRewardBoat)));
         }
 
         private static DailyAwardsItem DailyAward(string title)
@@ -523,11 +521,9 @@ namespace DDay.Tests
             Assert.Equal(1, game.User.GemstoneInfos[4000001]);
 
             Assert.True(game.ReloadHome());
-            GlobalContext.Current.RefreshDrIsland();
             Assert.True(game.ServerSawSince(line, "daily reward collected"));
             game.Wait(0.3);
             Assert.Null(game.User.UserBase.DaliyRewardItemList);
-            Assert.True(game.HomeThroughCloud());
             Assert.DoesNotContain(Islands.buildingList, b => b != null && b.Properties.Type == TypeManager.DailyRewardBoat);
             Assert.True(game.ReloadHome());
         }

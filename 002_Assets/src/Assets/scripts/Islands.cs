@@ -65,6 +65,7 @@ public class Islands : MonoBehaviour
     public InteractController OnPendingBuilding;
 
     InteractController _pressed;
+    InteractController _dailyRewardBoat;
     Point _grab;
     bool _moved;
     bool _gestures;
@@ -204,6 +205,10 @@ public class Islands : MonoBehaviour
 
     void Update()
     {
+        if (CurrentLanding == LandingType.Home)
+        {
+            CreateDailyRewardBoat();
+        }
         foreach (InteractController tree in TreesShouldHide.Keys)
         {
             SetAlpha(tree, 0.5f);
@@ -301,16 +306,24 @@ public class Islands : MonoBehaviour
                 CreateBoat(TypeManager.BoatList[i], i);
             }
         }
-        if (!userBase.DailyRewardHasGot && userBase.DaliyRewardItemList != null && userBase.DaliyRewardItemList.Count > 0)
+    }
+
+    /// <summary>
+    /// The daily boat brings the VP reward once the server has offered it (its dynamic info may come after the island is drawn).
+    /// </summary>
+    void CreateDailyRewardBoat()
+    {
+        UserBase userBase = _logonUser.UserBase;
+        if (_dailyRewardBoat == null && !userBase.DailyRewardHasGot && userBase.DaliyRewardItemList != null && userBase.DaliyRewardItemList.Count > 0)
         {
-            CreateBoat(TypeManager.DailyRewardBoat, 4);
+            _dailyRewardBoat = CreateBoat(TypeManager.DailyRewardBoat, 4);
         }
     }
 
-    void CreateBoat(int type, int berth)
+    InteractController CreateBoat(int type, int berth)
     {
         var json = new FacilityJson { Id = type.ToString(), Type = type, Level = 1, Position = new Point(berth * 4, -4) };
-        CreateController(json, 0, false);
+        return CreateController(json, 0, false);
     }
 
     InteractController CreateController(FacilityJson json, int landingCraftIndex, bool pending)

@@ -534,6 +534,7 @@ public class HomeIslands : MonoBehaviour
 			GlobalContext.Current.Invade();
 			GlobalContext.Current.GetResourceIslandFromNet();
 			GlobalContext.Current.GetRank();
+			GlobalContext.Current.RefreshDrIsland();
 			GlobalContext.Current.GetCombatListAction();
 		}
 		if (_islands != null && GlobalContext.Current.LoginGame)
