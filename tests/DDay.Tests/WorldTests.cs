@@ -284,14 +284,32 @@ namespace DDay.Tests
             Assert.False(Game.MapIsland("Island_4").UnLock);
             Assert.Equal(0, refreshes());
 
-            Assert.True(game.GoHome());
-            game.SetRadarLevel(2);
-            Assert.True(game.OpenWorldMap());
-            Assert.True(game.Run(() => refreshes() == 1 && Game.MapIsland("Island_4").UnLock, 10));
-            Assert.Equal(OwnerType.NormalAI, Game.MapIsland("Island_4").OwnerType);
-            Assert.True(GameObject.Find("Island_4").transform.Find("ResourceBase/Enemy").gameObject.activeSelf);
-            game.SetRadarLevel(1);
-            Assert.True(game.GoHome());
+            game.ChangeStoredPlayer(p => p.BaseStations[0].Level = 2);
+            try
+            {
+                Assert.True(game.ReloadHome());
+                game.ReadyHomeIsland();
+                int sent = game.ServerLog.Length;
+                game.Holds(1500, 2000);
+                game.SelectHomeBuilding(TypeManager.Radar).OnButtonUpgradeClick();
+                BuildingUpgradePanel.Instance.OnBtnUpgrade();
+                Assert.True(game.ServerSawSince(sent, "Detector#1 level 1 -> 2 in"));
+                Assert.True(game.ReloadHome());
+                Assert.True(game.OnIsland("Detector#1").Properties.CoreJson.IsUpgrading);
+                game.ReadyHomeIsland();
+                Assert.Equal(2, game.User.Radar);
+                Assert.Equal(2, game.LoadPlayer().Detectors[0].Level);
+                Assert.True(game.OpenWorldMap());
+                Assert.True(game.Run(() => refreshes() == 1 && Game.MapIsland("Island_4").UnLock, 10));
+                Assert.Equal(OwnerType.NormalAI, Game.MapIsland("Island_4").OwnerType);
+                Assert.True(GameObject.Find("Island_4").transform.Find("ResourceBase/Enemy").gameObject.activeSelf);
+            }
+            finally
+            {
+                game.ChangeStoredPlayer(p => p.BaseStations[0].Level = 1);
+                game.SetRadarLevel(1);
+                Assert.True(game.ReloadHome());
+            }
         }
     }
 }
