@@ -522,12 +522,21 @@ namespace DDay.Tests
                 game.ReadyHomeIsland();
                 InteractController boat = Islands.buildingList.Single(b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
                 game.Holds(500, 1000);
+                game.GoldBoatEmptied(3600);
                 game.Tap(boat.transform.position);
-                int capacity = game.User.UserBase.GoldCapacity;
-                Assert.Equal(capacity, game.User.UserBase.Gold);
+                int made = (int)(game.User.UserBase.GoldPerHourFromFreeIslands * (1 + game.User.GetIdolTechnologyGain(TypeManager.ProductionGold)));
+                Assert.InRange(game.User.UserBase.Gold, 500 + made, 501 + made);
                 Assert.InRange(boat.lastcollectTime, GlobalContext.ServerTime.UtcTimestamp - 2, GlobalContext.ServerTime.UtcTimestamp);
                 Assert.True(game.ServerSawSince(sent, "CollectResource flag"));
-                Assert.Equal(capacity, (int)game.LoadPlayer().Resource.Gold);
+                Assert.Equal(game.User.UserBase.Gold, (int)game.LoadPlayer().Resource.Gold);
+
+                // a new login: the boat brings what the island made since it was emptied, a few seconds ago
+                game.Holds(500, 1000);
+                Assert.True(game.ReloadHome());
+                game.ReadyHomeIsland();
+                game.Tap(Islands.buildingList.Single(b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat).transform.position);
+                Assert.InRange(game.User.UserBase.Gold, 500, 501);
+                Assert.Equal(game.User.UserBase.Gold, (int)game.LoadPlayer().Resource.Gold);
             }
             finally
             {

@@ -1785,6 +1785,7 @@ public class AttackScene : MonoBehaviour
 								{
 									NetworkDataAcquisition.LogonUserJson.UserBase.LastCollectIronBoatTime = GlobalContext.ServerTime.UtcTimestamp;
 								}
+								NetworkDataAcquisition.LogonUserJson.UserBase.SaveBoatTimes(NetworkDataAcquisition.LogonUserJson.UserId);
 							}
 							if (GlobalContext.Current.CurrentSelectedBaseUser.OwnerType != OwnerType.NormalAI)
 							{

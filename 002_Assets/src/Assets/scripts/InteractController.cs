@@ -1099,6 +1099,7 @@ public class InteractController : MonoBehaviour
                 userBase.LastCollectIronBoatTime = collected;
                 break;
         }
+        userBase.SaveBoatTimes(user.UserId);
         lastcollectTime = now;
         AddCollected(type, amount);
         OnlineActionHelper.CollectResource(ResourceOf(type, amount), new Action<string>(ActionCallback));

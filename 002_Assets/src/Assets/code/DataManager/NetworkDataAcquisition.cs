@@ -1467,6 +1467,7 @@ public class NetworkDataAcquisition
             try
             {
                 ConvertPlayerData(playerInfo.Result);
+                LogonUserJson.UserBase.LoadBoatTimes(LogonUserJson.UserId);
 
                 if (GlobalContext.Current.IsTest)
                 {

@@ -702,6 +702,29 @@ public class UserBase
         NetworkDataAcquisition.LogonUserJson.Version++;
     }
 
+    /// <summary>
+    /// Keeps on the device when each resource boat was last emptied, for the player's next sessions.
+    /// </summary>
+    internal void SaveBoatTimes(string userId)
+    {
+        Persistence.Save("BoatTimes" + userId, new[] { LastCollectGoldBoatTime, LastCollectWoodBoatTime, LastCollectStoneBoatTime, LastCollectIronBoatTime });
+    }
+
+    /// <summary>
+    /// Reads when each resource boat was last emptied, as the device kept it.
+    /// </summary>
+    internal void LoadBoatTimes(string userId)
+    {
+        int[] times = Persistence.Get<int[]>("BoatTimes" + userId);
+        if (times != null)
+        {
+            LastCollectGoldBoatTime = times[0];
+            LastCollectWoodBoatTime = times[1];
+            LastCollectStoneBoatTime = times[2];
+            LastCollectIronBoatTime = times[3];
+        }
+    }
+
     private int _maxVillagers = 1;
 
 
