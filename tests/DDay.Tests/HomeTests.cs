@@ -52,7 +52,16 @@ namespace DDay.Tests
             game.Holds(1500, 2000);
             int wood = game.User.UserBase.Wood;
             MainUIPanel.Instance.OnBtnBuilding();
-            BuildingShopCard card = BuildingShopPanel.Instance.GetComponentsInChildren<BuildingShopCard>(true).First(c => c.BuildType == TypeManager.Residence);
+            BuildingShopPanel shop = BuildingShopPanel.Instance;
+            GameObject[] tabs = { shop.BtnEconomy, shop.BtnDefense, shop.BtnSupport };
+            for (int tab = 3; tab > 0; tab--)
+            {
+                tabs[tab - 1].SendMessage("OnClick");
+                BuildingShopCard[] shown = shop.GetComponentsInChildren<BuildingShopCard>();
+                Assert.NotEmpty(shown);
+                Assert.All(shown, c => Assert.Equal(tab, c.OrderType));
+            }
+            BuildingShopCard card = shop.GetComponentsInChildren<BuildingShopCard>().First(c => c.BuildType == TypeManager.Residence);
             Assert.True(card.BoardType > BuildBoardType.Lock);
             card.OnBuilding();
             InteractController pending = islands.OnPendingBuilding;
