@@ -139,6 +139,18 @@ namespace DDay.Tests
             return building;
         }
 
+        /// <summary>The island's sniper tower, which the guide has the player build: built from the shop when the island has none.</summary>
+        public InteractController SniperTower()
+        {
+            if (OnIsland("ArrowTower#1") == null)
+            {
+                Holds(1500, 2000);
+                Build(1000020);
+                WorkDone();
+            }
+            return OnIsland("ArrowTower#1");
+        }
+
         /// <summary>Puts a building of that list (e.g. GemWorkShops) into the stored state unless one is there.</summary>
         public void AddStoredBuilding(string listName, string id, double x, double y)
         {
@@ -163,6 +175,13 @@ namespace DDay.Tests
             int time = GlobalContext.ServerTime.UtcTimestamp - seconds;
             producer.Properties.CoreJson.LastCollectTime = time;
             ChangeStoredPlayer(p => PlayerObjects.SetGatherTime(PlayerObjects.FindBuilding(p, producer.Properties.Id, out int type), time));
+        }
+
+        /// <summary>The gold boat was last emptied that many seconds ago, as the game keeps it on the device.</summary>
+        public void GoldBoatEmptied(int seconds)
+        {
+            User.UserBase.LastCollectGoldBoatTime = GlobalContext.ServerTime.UtcTimestamp - seconds;
+            User.UserBase.SaveBoatTimes(DataId);
         }
 
         /// <summary>The gold to train one troop of the type at the player's research level.</summary>

@@ -52,7 +52,16 @@ namespace DDay.Tests
             game.Holds(1500, 2000);
             int wood = game.User.UserBase.Wood;
             MainUIPanel.Instance.OnBtnBuilding();
-            BuildingShopCard card = BuildingShopPanel.Instance.GetComponentsInChildren<BuildingShopCard>(true).First(c => c.BuildType == TypeManager.Residence);
+            BuildingShopPanel shop = BuildingShopPanel.Instance;
+            GameObject[] tabs = { shop.BtnEconomy, shop.BtnDefense, shop.BtnSupport };
+            for (int tab = 3; tab > 0; tab--)
+            {
+                tabs[tab - 1].SendMessage("OnClick");
+                BuildingShopCard[] shown = shop.GetComponentsInChildren<BuildingShopCard>();
+                Assert.NotEmpty(shown);
+                Assert.All(shown, c => Assert.Equal(tab, c.OrderType));
+            }
+            BuildingShopCard card = shop.GetComponentsInChildren<BuildingShopCard>().First(c => c.BuildType == TypeManager.Residence);
             Assert.True(card.BoardType > BuildBoardType.Lock);
             card.OnBuilding();
             InteractController pending = islands.OnPendingBuilding;
@@ -83,6 +92,10 @@ namespace DDay.Tests
             InteractController armory = game.OnIsland("Lab#1");
             Point home = armory.GridPoint;
             game.Tap(armory.transform.position);
+            game.Tap(armory.transform.position);
+            Assert.Equal(home, armory.GridPoint);
+            Assert.True(ActionPanel.Instance.gameObject.activeSelf);
+            Assert.False(islands.CanPlace(home, armory.Properties.Size));
             game.Drag(game.ScreenPoint(armory), game.ScreenPoint(game.OnIsland("BaseStation#1").GridPoint));
             Assert.Equal(home, armory.GridPoint);
             Assert.Equal(home, armory.Properties.CoreJson.Position);
@@ -99,7 +112,7 @@ namespace DDay.Tests
             Assert.Equal(radar, islands.OnSelectedBuilding);
             Point from = radar.GridPoint;
             Point to = islands.GetRandomPosition(radar.Properties.Type, new Point(40, 40));
-            game.Drag(game.ScreenPoint(radar), game.ScreenPoint(to));
+            game.Drag(game.ScreenPoint(radar.GridPoint), game.ScreenPoint(to));
             Assert.Equal(to, radar.Properties.CoreJson.Position);
             Assert.True(islands.CanPlace(from, radar.Properties.Size));
             Assert.False(islands.CanPlace(to, radar.Properties.Size));
@@ -116,8 +129,8 @@ namespace DDay.Tests
             Islands islands = game.ReadyHomeIsland();
             int mark = game.GameLog.Length;
             int sent = game.ServerLog.Length;
+            InteractController tower = game.SniperTower();
             game.Holds(1500, 2000);
-            InteractController tower = game.OnIsland("ArrowTower#1");
             game.Tap(tower.transform.position);
             ActionPanel.Instance.OnButtonUpgradeClick();
             BuildingUpgradePanel panel = BuildingUpgradePanel.Instance;
@@ -292,7 +305,7 @@ namespace DDay.Tests
         {
             Islands islands = game.ReadyHomeIsland();
             int mark = game.GameLog.Length;
-            InteractController tower = game.OnIsland("ArrowTower#1");
+            InteractController tower = game.SniperTower();
             game.Tap(tower.transform.position);
             ActionPanel.Instance.OnButtonInfoClick();
             BuildingInfoPanel panel = BuildingInfoPanel.Instance;
@@ -352,7 +365,7 @@ namespace DDay.Tests
             cards.Single(c => c.BuildType == TypeManager.Residence).OnBuilding();
             InteractController pending = islands.OnPendingBuilding;
             Point headquarters = game.OnIsland("BaseStation#1").GridPoint;
-            game.Drag(game.ScreenPoint(pending), game.ScreenPoint(headquarters));
+            game.Drag(game.ScreenPoint(pending.GridPoint), game.ScreenPoint(headquarters));
             Assert.Equal(headquarters, pending.GridPoint);
             Assert.False(pending.ValidPostion);
             Assert.False(ActionPanel.Instance.Btn0_Layer2.isEnabled);
@@ -518,12 +531,21 @@ namespace DDay.Tests
                 game.ReadyHomeIsland();
                 InteractController boat = Islands.buildingList.Single(b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
                 game.Holds(500, 1000);
+                game.GoldBoatEmptied(3600);
                 game.Tap(boat.transform.position);
-                int capacity = game.User.UserBase.GoldCapacity;
-                Assert.Equal(capacity, game.User.UserBase.Gold);
+                int made = (int)(game.User.UserBase.GoldPerHourFromFreeIslands * (1 + game.User.GetIdolTechnologyGain(TypeManager.ProductionGold)));
+                Assert.InRange(game.User.UserBase.Gold, 500 + made, 501 + made);
                 Assert.InRange(boat.lastcollectTime, GlobalContext.ServerTime.UtcTimestamp - 2, GlobalContext.ServerTime.UtcTimestamp);
                 Assert.True(game.ServerSawSince(sent, "CollectResource flag"));
-                Assert.Equal(capacity, (int)game.LoadPlayer().Resource.Gold);
+                Assert.Equal(game.User.UserBase.Gold, (int)game.LoadPlayer().Resource.Gold);
+
+                // a new login: the boat brings what the island made since it was emptied, a few seconds ago
+                game.Holds(500, 1000);
+                Assert.True(game.ReloadHome());
+                game.ReadyHomeIsland();
+                game.Tap(Islands.buildingList.Single(b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat).transform.position);
+                Assert.InRange(game.User.UserBase.Gold, 500, 501);
+                Assert.Equal(game.User.UserBase.Gold, (int)game.LoadPlayer().Resource.Gold);
             }
             finally
             {

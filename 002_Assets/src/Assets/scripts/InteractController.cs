@@ -1099,6 +1099,7 @@ public class InteractController : MonoBehaviour
                 userBase.LastCollectIronBoatTime = collected;
                 break;
         }
+        userBase.SaveBoatTimes(user.UserId);
         lastcollectTime = now;
         AddCollected(type, amount);
         OnlineActionHelper.CollectResource(ResourceOf(type, amount), new Action<string>(ActionCallback));
@@ -1185,6 +1186,11 @@ public class InteractController : MonoBehaviour
         {
             ShowPanel(TrainningTroopPanel.Instance, "TrainningTroopPanel");
             TrainningTroopPanel.Instance.Load(Properties, ToggleActionCanvas, ApplyReinforce);
+            if (GlobalContext.Current.ShowLeaderType == LeaderType.BuildArmy || GlobalContext.Current.ShowLeaderType == LeaderType.LoadArmy)
+            {
+                ActionPanel.Instance.SetActive(true);
+                GlobalContext.Current.GoonLeader();
+            }
         }
     }
 

@@ -65,6 +65,8 @@ public class Islands : MonoBehaviour
     public InteractController OnPendingBuilding;
 
     InteractController _pressed;
+    InteractController _dailyRewardBoat;
+    Point _grab;
     bool _moved;
     bool _gestures;
 
@@ -203,6 +205,10 @@ public class Islands : MonoBehaviour
 
     void Update()
     {
+        if (CurrentLanding == LandingType.Home)
+        {
+            CreateDailyRewardBoat();
+        }
         foreach (InteractController tree in TreesShouldHide.Keys)
         {
             SetAlpha(tree, 0.5f);
@@ -300,21 +306,29 @@ public class Islands : MonoBehaviour
                 CreateBoat(TypeManager.BoatList[i], i);
             }
         }
-        if (!userBase.DailyRewardHasGot && userBase.DaliyRewardItemList != null && userBase.DaliyRewardItemList.Count > 0)
+    }
+
+    /// <summary>
+    /// The daily boat brings the VP reward once the server has offered it (its dynamic info may come after the island is drawn).
+    /// </summary>
+    void CreateDailyRewardBoat()
+    {
+        UserBase userBase = _logonUser.UserBase;
+        if (_dailyRewardBoat == null && !userBase.DailyRewardHasGot && userBase.DaliyRewardItemList != null && userBase.DaliyRewardItemList.Count > 0)
         {
-            CreateBoat(TypeManager.DailyRewardBoat, 4);
+            _dailyRewardBoat = CreateBoat(TypeManager.DailyRewardBoat, 4);
         }
     }
 
-    void CreateBoat(int type, int berth)
+    InteractController CreateBoat(int type, int berth)
     {
         var json = new FacilityJson { Id = type.ToString(), Type = type, Level = 1, Position = new Point(berth * 4, -4) };
-        CreateController(json, 0, false);
+        return CreateController(json, 0, false);
     }
 
     InteractController CreateController(FacilityJson json, int landingCraftIndex, bool pending)
     {
-        var go = new GameObject(NetworkDataAcquisition.BuildingsConfigs[json.Type].Name);
+        var go = new GameObject(json.Id);
         go.layer = BuildingLayer.layer;
         go.transform.parent = BuildingLayer.transform;
         var controller = go.AddComponent<InteractController>();
@@ -399,7 +413,7 @@ public class Islands : MonoBehaviour
     string NewObjectId(int type)
     {
         string name = TypeManager.TypeToServerName[type];
-        int index = 0;
+        int index = 1;
         while (_logonUser.Buildings.Facilitys.Any(f => f.Id == name + "#" + index))
         {
             index++;
@@ -568,7 +582,6 @@ public class Islands : MonoBehaviour
     {
         if (IslandsGestureDisabled || _moved)
         {
-            _moved = false;
             return;
         }
 
@@ -602,19 +615,39 @@ public class Islands : MonoBehaviour
         if (controller != null && controller.Properties.Moveable && (controller == OnPendingBuilding || controller == OnSelectedBuilding))
         {
             _pressed = controller;
+            CellUnder(fingerPos, out _grab);
+            _grab = new Point(_grab.X - controller.GridPoint.X, _grab.Y - controller.GridPoint.Y);
         }
     }
 
-    void Drag()
+    /// <summary>
+    /// The cell under the screen position on the ground of the pressed building; false when the ray misses the ground.
+    /// </summary>
+    bool CellUnder(Vector3 screenPosition, out Point cell)
     {
-        var ray = Camera.main.ScreenPointToRay(Input.mousePosition);
+        var ray = Camera.main.ScreenPointToRay(screenPosition);
         var ground = new Plane(Vector3.up, _pressed.transform.position);
         float distance;
+        cell = new Point();
         if (!ground.Raycast(ray, out distance))
+        {
+            return false;
+        }
+        cell = Helper.ConvertPositionToPoint(ray.GetPoint(distance));
+        return true;
+    }
+
+    /// <summary>
+    /// Moves the pressed building with the finger, keeping the cell it was taken by under the finger.
+    /// </summary>
+    void Drag()
+    {
+        Point cell;
+        if (!CellUnder(Input.mousePosition, out cell))
         {
             return;
         }
-        Point point = Helper.ConvertPositionToPoint(ray.GetPoint(distance));
+        Point point = new Point(cell.X - _grab.X, cell.Y - _grab.Y);
         if (point == _pressed.GridPoint)
         {
             return;
