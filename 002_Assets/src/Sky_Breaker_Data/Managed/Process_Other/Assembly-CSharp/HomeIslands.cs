@@ -253,6 +253,7 @@ public class HomeIslands : MonoBehaviour
 	{
 		Async = Application.LoadLevelAdditiveAsync("newplayerbase");
 		CreateBuildingListFromJson();
+		GlobalContext.Current.RefreshDrIsland();
 		InteractController.OnBuildListRefreshEvent += InteractController_OnBuildListRefreshEvent;
 		InteractController.OnSelectLandingCraftEvent += InteractController_OnSelectLandingCraftEvent;
 		for (int i = 0; i < NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.Count; i++)
@@ -534,7 +535,6 @@ public class HomeIslands : MonoBehaviour
 			GlobalContext.Current.Invade();
 			GlobalContext.Current.GetResourceIslandFromNet();
 			GlobalContext.Current.GetRank();
-			GlobalContext.Current.RefreshDrIsland();
 			GlobalContext.Current.GetCombatListAction();
 		}
 		if (_islands != null && GlobalContext.Current.LoginGame)
