@@ -195,6 +195,38 @@ namespace DDay.Tests
         }
 
         [Fact]
+        public void TheCannonMortarAndFlamethrowerOfAPlayersBaseFireAtTheTroopsUntilTheBattleEnds()
+        {
+            PlayerStaticInfo owner = game.OtherPlayer("battle-defences");
+            lock (game.Server.World.Sync)
+            {
+                Game.AddBuilding(owner, "Cannons", "Cannon#1", 10, 14);
+                Game.AddBuilding(owner, "Mortars", "Mortar#1", 14, 10);
+                Game.AddBuilding(owner, "FlameThrowers", "FlameThrower#1", 12, 4);
+                game.Server.World.Save(owner.DataId);
+            }
+            Assert.True(game.GoHome());
+            game.PutEnemyOn("Island_3", owner, 1);
+            game.LoadTroops(5);
+            int mark = game.GameLog.Length;
+            game.AttackFromWorldMap(Game.MapIsland("Island_3"));
+            Assert.True(game.WaitBattle());
+            AttackScene scene = AttackScene.Current;
+            string combatId = AttackScene.CombatID;
+            FacilityBulletBehavior[] shells = new[] { TypeManager.Cannon, TypeManager.Mortar, TypeManager.Flamethrower }
+                .Select(type => PublicData.Facilitys.First(f => f.CoreData.Type == type))
+                .Select(f => f.transform.parent.Find(f.name + "_Bullet_0").GetComponent<FacilityBulletBehavior>()).ToArray();
+            DeployOnTheShore();
+            Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
+            Assert.All(shells, shell => Assert.True(shell.SpeedX > 0, shell.name + " was not fired"));
+            Assert.True(game.Run(() => Combat(combatId).Ended, 10));
+            Assert.Equal(owner.DataId, Combat(combatId).TargetDataId);
+            Assert.True(game.ReturnToWorldMap(scene));
+            Assert.Empty(game.ErrorsSince(mark));
+            game.LoadTroops(0);
+        }
+
+        [Fact]
         public void AttackingTheBaseOfAPlayerWhoIsOnlineIsRefusedAndItsCostGivenBack()
         {
             Assert.True(game.GoHome());

@@ -727,6 +727,23 @@ namespace DDay.Tests
                 Assert.True(game.OpenWorldMap());
                 Assert.NotNull(GameObject.Find(doctor.IslandId + "_UI").GetComponent<DoctorIslandsUI>());
                 Assert.True(GameObject.Find(doctor.IslandId).transform.Find("BossBase").gameObject.activeSelf);
+
+                int mark = game.GameLog.Length;
+                game.LoadTroops(5);
+                game.Tap(GameObject.Find(doctor.IslandId).transform.position);
+                WorldMapUIPanel.Instance.OnAttack();
+                Assert.True(game.WaitBattle());
+                AttackScene scene = AttackScene.Current;
+                string combatId = AttackScene.CombatID;
+                FacilityBehavior cannon = PublicData.Facilitys.First(f => f.CoreData.Type == TypeManager.Cannon);
+                FacilityBulletBehavior shell = cannon.transform.parent.Find(cannon.name + "_Bullet_0").GetComponent<FacilityBulletBehavior>();
+                game.Tap(GameObject.Find("StartPoint1").transform.position);
+                Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
+                Assert.Equal(5, BattleManager.Instance.DeployTroops.Count);
+                Assert.True(shell.SpeedX > 0);
+                Assert.True(game.Run(() => game.Server.World.Combat(combatId).Ended, 10));
+                Assert.True(game.ReturnToWorldMap(scene));
+                Assert.Empty(game.ErrorsSince(mark));
             }
             finally
             {

@@ -215,8 +215,8 @@ public class InteractController : MonoBehaviour
         }
 
         Prefab = (GameObject)Instantiate(Resources.Load<GameObject>(prefabPath));
-        // the battle finds a landing craft's body and shadow under "Model", the gunboat's body under "model"
-        Prefab.name = Properties.Type == TypeManager.LandingCraft ? "Model" : "model";
+        // the battle finds a landing craft's body and shadow under "Model", the gunboat's body under "model", a mine's sprite as "Body"
+        Prefab.name = Properties.Type == TypeManager.LandingCraft ? "Model" : Properties.Type == TypeManager.Mine || Properties.Type == TypeManager.BoomMine ? "Body" : "model";
         Prefab.layer = gameObject.layer;
         Prefab.transform.parent = transform;
         Prefab.transform.localPosition = Vector3.zero;
