@@ -385,7 +385,7 @@ namespace DDay.Tests
         {
             int seen = game.ServerLog.Length;
             int mark = game.GameLog.Length;
-            game.Server.Settings.MinClientVersion = "1.2.5.0";
+            game.Server.Settings.MinClientVersion = "1.2.10.0";
             try
             {
                 Game.StartReload();

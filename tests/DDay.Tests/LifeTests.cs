@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using DDay.Server;
 using GameServer;
 using UnityEngine;
 using VelveNo.DDay.DataModels;
@@ -535,11 +536,11 @@ namespace DDay.Tests
             Assert.True(game.RunUntilHome());
             GlobalContext.Current.tryconnect = false;
             int serverMark = game.ServerLog.Length;
-            game.Server.Settings.MinClientVersion = "9";
+            game.Server.Settings.MinClientVersion = "9.0";
             try
             {
                 game.RestartServer();
-                Assert.True(game.ServerSawSince(serverMark, 10, " Login ", "older than 9"));
+                Assert.True(game.ServerSawSince(serverMark, 10, " Login ", "older than 9.0"));
                 Assert.True(game.Run(() => GameObject.Find("ConnectionTimeoutCanvas(Clone)") != null, 5));
                 Assert.True(DisablePanel.Instance.gameObject.activeSelf);
             }
@@ -715,6 +716,7 @@ namespace DDay.Tests
             try
             {
                 user.Level = 4;
+                game.ChangeStoredPlayer(p => game.Server.World.Meta(p.DataId).DrStartTime = GameWorld.Now() - 2 * 86400);
                 serverMark = game.ServerLog.Length;
                 Assert.True(game.HomeThroughCloud());
                 Assert.True(game.ServerSawSince(serverMark, 5, "DynamicInfo", "Dr. Terror step"));
@@ -725,7 +727,10 @@ namespace DDay.Tests
                 Assert.False(string.IsNullOrEmpty(doctor.InvadeName));
                 Assert.NotNull(doctor.CurrentLoot);
                 Assert.True(game.OpenWorldMap());
-                Assert.NotNull(GameObject.Find(doctor.IslandId + "_UI").GetComponent<DoctorIslandsUI>());
+                DoctorIslandsUI label = GameObject.Find(doctor.IslandId + "_UI").GetComponent<DoctorIslandsUI>();
+                Assert.Equal((GlobalContext.ServerTime.UtcTimestamp / 86400 + 1) * 86400, label.outDate);
+                game.Wait(0.2);
+                Assert.True(label.gameObject.activeSelf);
                 Assert.True(GameObject.Find(doctor.IslandId).transform.Find("BossBase").gameObject.activeSelf);
 
                 int mark = game.GameLog.Length;

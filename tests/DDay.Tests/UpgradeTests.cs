@@ -511,6 +511,31 @@ namespace DDay.Tests
         }
 
         [Fact]
+        public void AGoldPickIntoAFullStoragePaysNothingAndLeavesTheOfferForTheWoodPick()
+        {
+            StartWithRewardBoat(20);
+            int capacity = game.User.UserBase.GoldCapacity;
+            game.Holds(capacity, 100);
+            int line = game.ServerLog.Length;
+            game.SelectHomeBuilding(TypeManager.DailyRewardBoat);
+            game.Wait(0.2);
+
+            DailyAward(DDayLocalization.GetString("Gold")).OnSelectClick();
+
+            Assert.True(game.Warned("Upgrade your Gold Storages!"));
+            Assert.True(game.ServerSawSince(line, "daily reward Gold: storage full"));
+            Assert.Equal(capacity, (int)game.StoredPlayer.Resource.Gold);
+            Assert.True(game.OnIsland(TypeManager.DailyRewardBoat).gameObject.activeSelf);
+            game.SelectHomeBuilding(TypeManager.DailyRewardBoat);
+            game.Wait(0.2);
+            DailyAward(DDayLocalization.GetString("Wood")).OnSelectClick();
+            Assert.True(game.ServerSawSince(line, "daily reward Wood: +300"));
+            Assert.Equal(400, (int)game.StoredPlayer.Resource.Wood);
+            Assert.Equal(400, game.User.UserBase.Wood);
+            Assert.True(game.ReloadHome());
+        }
+
+        [Fact]
         public void DailyRewardIsOfferedOnceADay()
         {
             StartWithRewardBoat(0);

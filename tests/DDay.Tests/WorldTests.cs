@@ -194,7 +194,7 @@ namespace DDay.Tests
         public void AttacksOnTheBaseTakeItsLootCountInTheRadarReportAndABeatenBackOneAwardsDiamondsToClaimOnce()
         {
             Assert.True(game.GoHome());
-            PlayerStaticInfo attacker = game.OtherPlayer("world-attacker");
+            PlayerStaticInfo attacker = game.OtherPlayer("world-attacker", 120);
             game.Holds(1000, 800);
             double attackerGold = attacker.Resource.Gold;
             System.Func<DailyReportData> report = () => game.Server.World.Meta(game.DataId).DailyReports.OrderBy(r => r.ReportTime).LastOrDefault() ?? new DailyReportData();
@@ -225,6 +225,7 @@ namespace DDay.Tests
             card.SendMessage("OnClick");
             Assert.True(game.Run(() => WorldLogPanel.Instance.UserDefense.activeSelf, 5));
             Assert.Equal("5", WorldLogPanel.Instance.UserDefenseReward.text);
+            lock (game.Server.World.Sync) Assert.Equal(attacker.Medal.ToString(), WorldLogPanel.Instance.UserDefenseMedal.text);
             Assert.Equal(string.Format(DDayLocalization.GetString("Level {0}"), 1), WorldLogPanel.Instance.UserDefenseTroopGrid.GetComponentInChildren<EnemyLogTroopCard>().Level.text);
             int diamonds = NetworkDataAcquisition.LogonUserJson.UserBase.Diamonds;
             double serverDiamonds = game.StoredPlayer.Resource.Diamond;

@@ -561,7 +561,36 @@ namespace DDay.Server
             };
         }
 
-        /// <summary>{"DailyRewardId"}: the chosen reward of the day's offer (an AwardsType number) is given, one a day.</summary>
+        /// <summary>
+        /// What the player's storages hold of gold or wood, as UserBase.GoldCapacity and WoodCapacity reckon it: the
+        /// headquarters, the built vaults and storages (1000005 gold, 1000006 wood), the storages raised by the idol
+        /// technology (5000001 gold, 5000002 wood).
+        /// </summary>
+        int Capacity(PlayerStaticInfo info, bool gold)
+        {
+            var storage = gold ? 1000005 : 1000006;
+            double total = 0, storages = 0;
+            foreach (var pair in PlayerObjects.Buildings(info))
+            {
+                var stores = pair.Value == 1000000 || (pair.Key.CreateCompleteTime == null && (pair.Value == 1000009 || pair.Value == storage));
+                int level;
+                double? end;
+                if (!stores || !PlayerObjects.GetUpgrade(pair.Key, out level, out end))
+                    continue;
+                var capacity = Configs.Capacity(pair.Value, level - 1, gold ? "GoldCapacity" : "WoodCapacity");
+                total += capacity;
+                storages += pair.Value == storage ? capacity : 0;
+            }
+            int idol = 0;
+            if (info.IdolTechnologyInfos != null)
+                info.IdolTechnologyInfos.TryGetValue(gold ? 5000001 : 5000002, out idol);
+            return (int)total + (int)(storages * Configs.IdolGain(gold ? 5000001 : 5000002, idol));
+        }
+
+        /// <summary>
+        /// {"DailyRewardId"}: the chosen reward of the day's offer (an AwardsType number) is given, one a day: gold or
+        /// wood as far as the storages hold it, as the game credits it; when none fits, the day's reward stays untaken.
+        /// </summary>
         Reply CollectDailyReward(PlayerStaticInfo info, JObject request, double now)
         {
             var id = Int(request, "DailyRewardId");
@@ -571,9 +600,14 @@ namespace DDay.Server
                 return Error((int)DDayError.Unknown, "no daily reward " + id);
             if (meta.DailyRewards.Values.Any(day => day == Day(now)))
                 return Error((int)DDayError.Unknown, "daily reward already collected today");
+            var gold = id == (int)AwardsType.Gold;
+            if (gold || id == (int)AwardsType.Wood)
+                amount = Math.Min(amount, Capacity(info, gold) - (int)(gold ? info.Resource.Gold : info.Resource.Wood));
+            if (amount <= 0)
+                return Ok(null, string.Format("daily reward {0}: storage full, nothing paid", (AwardsType)id));
             meta.DailyRewards[id] = Day(now);
-            if (id == (int)AwardsType.Gold || id == (int)AwardsType.Wood)
-                Gain(info, ResourceExpress.From(id == (int)AwardsType.Gold ? amount : 0, id == (int)AwardsType.Wood ? amount : 0, 0, 0, 0));
+            if (gold || id == (int)AwardsType.Wood)
+                Gain(info, ResourceExpress.From(gold ? amount : 0, gold ? 0 : amount, 0, 0, 0));
             else
                 AddGems(info, id, amount);
             return Ok(null, string.Format("daily reward {0}: +{1}", (AwardsType)id, amount));

@@ -196,8 +196,6 @@ namespace DDay.Server
             return Configs.Doctors().FirstOrDefault(d => (int)d["Step"] == meta.DrStep);
         }
 
-        const double DoctorPeriod = 7 * 24 * 3600;
-
         /// <summary>
         /// {"IslandId","Cost","Force"}: a combat begins. Refused with -100007 while another combat holds the target player,
         /// with -100006 while that player is online and has not used up the day's online time; otherwise an online
@@ -392,7 +390,7 @@ namespace DDay.Server
                     InvadeName = NameOf(info),
                     TroopInfo = troops,
                     Lost = won ? new Plunder { Medal = plunder.Medal, Resource = loot } : new Plunder(),
-                    InvadeMedal = won ? plunder.Medal : 0,
+                    InvadeMedal = info.Medal,
                     DiamondAward = combat.ResourceIsland < 0 ? troops.Sum(t => t.Destroyed) : 0
                 });
                 _world.Save(target.DataId);
@@ -402,14 +400,14 @@ namespace DDay.Server
             return Ok(null, string.Format("combat {0} {1}", combatId, won ? "won" : "lost"));
         }
 
-        /// <summary>Dr. Terror of the player's current step (shown from level 4), renewed each week until beaten.</summary>
+        /// <summary>
+        /// Dr. Terror of the player's current step (shown from level 4), offered each day until beaten: his period lies
+        /// within the UTC day, as the game shows his island until the midnight after StartTime.
+        /// </summary>
         Reply DynamicInfo(PlayerStaticInfo info, double now)
         {
             var meta = _world.Meta(info.DataId);
-            if (meta.DrStartTime <= 0)
-                meta.DrStartTime = now;
-            while (meta.DrStartTime + DoctorPeriod <= now)
-                meta.DrStartTime += DoctorPeriod;
+            var today = Day(now) * 86400.0;
             var doctor = Doctor(meta);
             JObject dr = null;
             if (doctor != null)
@@ -418,8 +416,8 @@ namespace DDay.Server
                 {
                     ["Step"] = meta.DrStep,
                     ["Level"] = doctor["Level"],
-                    ["StartTime"] = meta.DrStartTime,
-                    ["EndTime"] = meta.DrStartTime + DoctorPeriod,
+                    ["StartTime"] = Math.Max(meta.DrStartTime, today),
+                    ["EndTime"] = today + 86400,
                     ["Detail"] = doctor["Details"],
                     ["Name"] = doctor["Name"],
                     ["Plunder"] = JToken.FromObject(PlunderOf(info, null, null, null, doctor))

@@ -75,7 +75,7 @@ namespace DDay.Server
             var now = GameWorld.Now();
             if (dataId.Length == 0)
                 return Error((int)DDayError.Unknown, "no DataId");
-            if (!string.IsNullOrEmpty(_settings.MinClientVersion) && string.CompareOrdinal(version, _settings.MinClientVersion) < 0)
+            if (!string.IsNullOrEmpty(_settings.MinClientVersion) && (!Version.TryParse(version, out var parsed) || parsed < Version.Parse(_settings.MinClientVersion)))
                 return Error((int)DDayError.ForceUpdate, "version " + version + " older than " + _settings.MinClientVersion);
             var combat = _world.RunningCombatAgainst(dataId, _settings.CombatTimeout, now);
             if (combat != null)

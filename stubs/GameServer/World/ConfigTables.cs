@@ -162,6 +162,20 @@ namespace DDay.Server
             return ResourceExpress.From(0, IntOf(entry, "UpgradeCostWood"), IntOf(entry, "UpgradeCostStone"), IntOf(entry, "UpgradeCostIron"), 0);
         }
 
+        /// <summary>What a type stores at level index+1 of the resource ("GoldCapacity", "WoodCapacity").</summary>
+        public int Capacity(int type, int index, string field)
+        {
+            return IntOf(LevelEntry(BuildingKinds, type, index), field);
+        }
+
+        /// <summary>Gain of the idol technology at that level (GemTechnologyConfig), 0 when it has none.</summary>
+        public double IdolGain(int id, int level)
+        {
+            var config = Config("GemTechnologyConfig") as JObject;
+            var entry = (config == null ? null : config[id.ToString()] as JArray)?.FirstOrDefault(l => (int)l["Level"] == level);
+            return entry == null ? 0 : (double)entry["Gain"];
+        }
+
         /// <summary>Gold to research a troop or warship weapon from level index to index+1.</summary>
         public int ResearchCost(int type, int index)
         {
