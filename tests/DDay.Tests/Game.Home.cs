@@ -180,13 +180,6 @@ namespace DDay.Tests
             ChangeStoredPlayer(p => PlayerObjects.SetGatherTime(PlayerObjects.FindBuilding(p, producer.Properties.Id, out int type), time));
         }
 
-        /// <summary>The gold boat was last emptied that many seconds ago, as the game keeps it on the device.</summary>
-        public void GoldBoatEmptied(int seconds)
-        {
-            User.UserBase.LastCollectGoldBoatTime = GlobalContext.ServerTime.UtcTimestamp - seconds;
-            User.UserBase.SaveBoatTimes(DataId);
-        }
-
         /// <summary>The gold to train one troop of the type at the player's research level.</summary>
         public int TrainingCost(int troopType)
         {

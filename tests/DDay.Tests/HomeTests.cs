@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using DDay.Server;
 using UnityEngine;
 using VelveNo.DDay.DataModels;
 using Xunit;
@@ -93,6 +94,11 @@ namespace DDay.Tests
             Point home = armory.GridPoint;
             game.Tap(armory.transform.position);
             game.Tap(armory.transform.position);
+            Assert.Equal(home, armory.GridPoint);
+            Vector3 line = Helper.ConvertPointToPosition(new Point(home.X + 1, home.Y)) + new Vector3(0f, 0f, 0.5f);
+            Vector3 press = game.ScreenPoint(line - new Vector3(0.1f, 0f, 0f)), release = game.ScreenPoint(line + new Vector3(0.1f, 0f, 0f));
+            Assert.InRange(Vector3.Distance(press, release), 1f, 9f);
+            game.Drag(press, release);
             Assert.Equal(home, armory.GridPoint);
             Assert.True(ActionPanel.Instance.gameObject.activeSelf);
             Assert.False(islands.CanPlace(home, armory.Properties.Size));
@@ -527,11 +533,13 @@ namespace DDay.Tests
             game.TakeResourceIsland("Island_2");
             try
             {
-                Assert.True(game.HomeThroughCloud());
+                // a device that holds no boat clock: the boat counts from when the island was taken, an hour ago
+                game.ChangeStoredPlayer(p => p.Islands["Island_2"].InvadeTime = GameWorld.Now() - 3600);
+                Persistence.RemoveKey("BoatTimes" + game.DataId);
+                game.Holds(500, 1000);
+                Assert.True(game.ReloadHome());
                 game.ReadyHomeIsland();
                 InteractController boat = Islands.buildingList.Single(b => b != null && b.Properties.Type == TypeManager.GoldResourceBoat);
-                game.Holds(500, 1000);
-                game.GoldBoatEmptied(3600);
                 game.Tap(boat.transform.position);
                 int made = (int)(game.User.UserBase.GoldPerHourFromFreeIslands * (1 + game.User.GetIdolTechnologyGain(TypeManager.ProductionGold)));
                 Assert.InRange(game.User.UserBase.Gold, 500 + made, 501 + made);

@@ -124,7 +124,14 @@ namespace DDay.Tests
             lock (game.Server.World.Sync) Assert.Equal(enemy.Resource.Gold, game.StoredPlayer.Islands["Island_3"].Plunder.Resource.Gold);
             scout = (DetectScene)AttackScene.Current;
             Assert.True(game.Run(() => Label(scout.IconGold) == ((int)enemy.Resource.Gold).ToString(), 5));
+            int cost = NetworkDataAcquisition.VariableConfigs.ExpLevels[game.User.UserBase.Level - 1].AttackCost;
+            game.Holds(cost - 10, game.User.UserBase.Wood, 100);
+            int sent = game.ServerLog.Length;
             scout.BtnAttack.onClick.Invoke();
+            game.Confirmation.OnButtonCloseClick();
+            Assert.False(game.ServerSawSince(sent, "BeginIslandCombat flag=", 1));
+            scout.BtnAttack.onClick.Invoke();
+            game.Confirmation.OnButtonDiamondsClick();
             Assert.True(game.Travel(() => Islands.CurrentLanding == LandingType.Attack) && game.WaitBattle());
             Assert.True(game.ServerSaw("combat " + AttackScene.CombatID + " on Island_3"));
             Assert.True(game.OpenWorldMap());

@@ -64,9 +64,15 @@ public class Islands : MonoBehaviour
     /// </summary>
     public InteractController OnPendingBuilding;
 
+    /// <summary>
+    /// How far, in pixels, a finger may slide from its press and still tap.
+    /// </summary>
+    const float TapRadius = 10f;
+
     InteractController _pressed;
     InteractController _dailyRewardBoat;
     Point _grab;
+    Vector2 _pressPosition;
     bool _moved;
     bool _gestures;
 
@@ -615,6 +621,7 @@ public class Islands : MonoBehaviour
         if (controller != null && controller.Properties.Moveable && (controller == OnPendingBuilding || controller == OnSelectedBuilding))
         {
             _pressed = controller;
+            _pressPosition = fingerPos;
             CellUnder(fingerPos, out _grab);
             _grab = new Point(_grab.X - controller.GridPoint.X, _grab.Y - controller.GridPoint.Y);
         }
@@ -638,12 +645,13 @@ public class Islands : MonoBehaviour
     }
 
     /// <summary>
-    /// Moves the pressed building with the finger, keeping the cell it was taken by under the finger.
+    /// Moves the pressed building with the finger, keeping the cell it was taken by under the finger, once the finger
+    /// has gone past the tap radius.
     /// </summary>
     void Drag()
     {
         Point cell;
-        if (!CellUnder(Input.mousePosition, out cell))
+        if ((!_moved && Vector2.Distance(_pressPosition, Input.mousePosition) <= TapRadius) || !CellUnder(Input.mousePosition, out cell))
         {
             return;
         }

@@ -1467,7 +1467,6 @@ public class NetworkDataAcquisition
             try
             {
                 ConvertPlayerData(playerInfo.Result);
-                LogonUserJson.UserBase.LoadBoatTimes(LogonUserJson.UserId);
 
                 if (GlobalContext.Current.IsTest)
                 {
@@ -1481,6 +1480,7 @@ public class NetworkDataAcquisition
                 }
 
                 PrepareUserMapIsland();
+                LogonUserJson.UserBase.LoadBoatTimes(LogonUserJson.UserId);
 
                 PrepareArmoryTechnologyConfig();
 
@@ -2167,6 +2167,7 @@ public class NetworkDataAcquisition
             else if (islandInfo.Value.Owner == 0 || islandInfo.Value.Owner == LogonUserJson.Id)
             {
                 mapIslandsInfo.OwnerType = OwnerType.User;
+                mapIslandsInfo.InvadedTime = (int) islandInfo.Value.InvadeTime;
                 var config = MapIslandsConfig.Get(mapIslandsInfo.IslandId);
                 if (config == null)
                 {

@@ -361,6 +361,7 @@ internal class DetectScene : AttackScene
                 ConfirmCanvasController.Confirm(ConfirmAction.GoldLack, caption, goldLack, lack, diaCount,
                     result =>
                     {
+                        canAttack = result != "1";
                         if (result == "1")
                         {
                             BeginIslandCombatAction(GlobalContext.Current.CurrentSelectedBaseUser,
@@ -388,6 +389,7 @@ internal class DetectScene : AttackScene
                 ConfirmCanvasController.Confirm(ConfirmAction.GoldLack, caption, goldLack, lack, diaCount,
                        result =>
                        {
+                           canAttack = result != "1";
                            if (result == "1")
                            {
                                BeginIslandCombatAction(GlobalContext.Current.CurrentSelectedBaseUser,

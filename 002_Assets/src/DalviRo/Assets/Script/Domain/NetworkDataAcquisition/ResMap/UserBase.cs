@@ -711,18 +711,22 @@ public class UserBase
     }
 
     /// <summary>
-    /// Reads when each resource boat was last emptied, as the device kept it.
+    /// Reads when each resource boat was last emptied, as the device kept it; a boat whose clock the device does not
+    /// hold starts from when the last island of its resource was taken, or from now when that is unknown.
     /// </summary>
     internal void LoadBoatTimes(string userId)
     {
-        int[] times = Persistence.Get<int[]>("BoatTimes" + userId);
-        if (times != null)
-        {
-            LastCollectGoldBoatTime = times[0];
-            LastCollectWoodBoatTime = times[1];
-            LastCollectStoneBoatTime = times[2];
-            LastCollectIronBoatTime = times[3];
-        }
+        int[] times = Persistence.Get<int[]>("BoatTimes" + userId) ?? new int[4];
+        LastCollectGoldBoatTime = times[0] > 0 ? times[0] : BoatStart(BaseType.Gold);
+        LastCollectWoodBoatTime = times[1] > 0 ? times[1] : BoatStart(BaseType.Wood);
+        LastCollectStoneBoatTime = times[2] > 0 ? times[2] : BoatStart(BaseType.Stone);
+        LastCollectIronBoatTime = times[3] > 0 ? times[3] : BoatStart(BaseType.Iron);
+    }
+
+    static int BoatStart(BaseType type)
+    {
+        int taken = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.Where(zone => zone.OwnerType == OwnerType.Mine && zone.BaseType == type).Select(zone => zone.InvadedTime).DefaultIfEmpty(0).Max();
+        return taken > 0 ? taken : GlobalContext.ServerTime.UtcTimestamp;
     }
 
     private int _maxVillagers = 1;
