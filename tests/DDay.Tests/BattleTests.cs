@@ -17,12 +17,6 @@ namespace DDay.Tests
             this.game = game;
         }
 
-        /// <summary>Taps the shore of the first landing point: the selected landing craft sails there.</summary>
-        private void DeployOnTheShore()
-        {
-            game.Tap(GameObject.Find("StartPoint1").transform.position);
-        }
-
         private CombatRecord Combat(string id)
         {
             lock (game.Server.World.Sync) return game.Server.World.Combat(id);
@@ -72,7 +66,7 @@ namespace DDay.Tests
             Assert.True(game.StartBattle(5));
             AttackScene scene = AttackScene.Current;
 
-            DeployOnTheShore();
+            game.DeployOnTheShore();
 
             Assert.True(scene.BattleShips[0].IsLanched);
             Assert.True(game.RunBattle(() => BattleManager.Instance.DeployTroops.Count == 5, 10));
@@ -99,7 +93,7 @@ namespace DDay.Tests
             int[] loot = GlobalContext.Current.NPCs.First(n => n.Name == "npcbase_1").Loot;
             string combatId = AttackScene.CombatID;
             int plunderMedal = Combat(combatId).Plunder.Medal;
-            DeployOnTheShore();
+            game.DeployOnTheShore();
             Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
             int dead = BattleManager.Instance.DeployTroops.Count(t => t.IsDead);
 
@@ -127,7 +121,7 @@ namespace DDay.Tests
             Assert.True(game.StartBattle(5));
             AttackScene scene = AttackScene.Current;
             string combatId = AttackScene.CombatID;
-            DeployOnTheShore();
+            game.DeployOnTheShore();
             Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
             string[] dead = BattleManager.Instance.DeployTroops.Where(t => t.IsDead).Select(t => t.name).ToArray();
             string[] destroyed = PublicData.Facilitys.Where(f => f.IsDead).Select(f => f.name).ToArray();
@@ -155,7 +149,7 @@ namespace DDay.Tests
             Assert.True(game.StartBattle(5));
             AttackScene scene = AttackScene.Current;
             string combatId = AttackScene.CombatID;
-            DeployOnTheShore();
+            game.DeployOnTheShore();
             Assert.True(game.RunBattle(() => BattleManager.Instance.DeployTroops.Count == 5, 10));
 
             scene.BtnRetreat.onClick.Invoke();
@@ -213,10 +207,8 @@ namespace DDay.Tests
             Assert.True(game.WaitBattle());
             AttackScene scene = AttackScene.Current;
             string combatId = AttackScene.CombatID;
-            FacilityBulletBehavior[] shells = new[] { TypeManager.Cannon, TypeManager.Mortar, TypeManager.Flamethrower }
-                .Select(type => PublicData.Facilitys.First(f => f.CoreData.Type == type))
-                .Select(f => f.transform.parent.Find(f.name + "_Bullet_0").GetComponent<FacilityBulletBehavior>()).ToArray();
-            DeployOnTheShore();
+            FacilityBulletBehavior[] shells = new[] { TypeManager.Cannon, TypeManager.Mortar, TypeManager.Flamethrower }.Select(Game.FirstBullet).ToArray();
+            game.DeployOnTheShore();
             Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
             Assert.All(shells, shell => Assert.True(shell.SpeedX > 0, shell.name + " was not fired"));
             Assert.True(game.Run(() => Combat(combatId).Ended, 10));

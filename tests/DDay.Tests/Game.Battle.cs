@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using DDay.Server;
 using UnityEngine;
@@ -66,6 +67,19 @@ namespace DDay.Tests
             LoadTroops(troops);
             AttackFromWorldMap(NpcIsland(BattleIsland));
             return WaitBattle();
+        }
+
+        /// <summary>Taps the shore of the first landing point: the selected landing craft sails there.</summary>
+        public void DeployOnTheShore()
+        {
+            Tap(GameObject.Find("StartPoint1").transform.position);
+        }
+
+        /// <summary>The first bullet of the battle's first defence of that type (its SpeedX is set once it is fired).</summary>
+        public static FacilityBulletBehavior FirstBullet(int type)
+        {
+            FacilityBehavior facility = PublicData.Facilitys.First(f => f.CoreData.Type == type);
+            return facility.transform.parent.Find(facility.name + "_Bullet_0").GetComponent<FacilityBulletBehavior>();
         }
 
         /// <summary>Runs engine frames, each with extra battle frames, until the condition holds.</summary>

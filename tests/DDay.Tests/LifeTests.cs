@@ -740,9 +740,8 @@ namespace DDay.Tests
                 Assert.True(game.WaitBattle());
                 AttackScene scene = AttackScene.Current;
                 string combatId = AttackScene.CombatID;
-                FacilityBehavior cannon = PublicData.Facilitys.First(f => f.CoreData.Type == TypeManager.Cannon);
-                FacilityBulletBehavior shell = cannon.transform.parent.Find(cannon.name + "_Bullet_0").GetComponent<FacilityBulletBehavior>();
-                game.Tap(GameObject.Find("StartPoint1").transform.position);
+                FacilityBulletBehavior shell = Game.FirstBullet(TypeManager.Cannon);
+                game.DeployOnTheShore();
                 Assert.True(game.RunBattle(() => scene.IsGameOver, 30));
                 Assert.Equal(5, BattleManager.Instance.DeployTroops.Count);
                 Assert.True(shell.SpeedX > 0);

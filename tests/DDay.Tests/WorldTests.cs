@@ -312,7 +312,7 @@ namespace DDay.Tests
             Assert.Equal(gold - cost, NetworkDataAcquisition.LogonUserJson.UserBase.Gold);
             Assert.Equal(serverGold - cost, game.StoredPlayer.Resource.Gold);
             Assert.True(game.WaitBattle());
-            game.Tap(GameObject.Find("StartPoint1").transform.position);
+            game.DeployOnTheShore();
             Assert.True(game.RunBattle(() => AttackScene.Current.IsGameOver, 30));
             Assert.True(game.ServerSawSince(sent, "EndIslandCombat flag="));
             lock (game.Server.World.Sync) Assert.True(game.Server.World.Combat(combat.Id).Ended);

@@ -569,6 +569,7 @@ namespace DDay.Server
         int Capacity(PlayerStaticInfo info, bool gold)
         {
             var storage = gold ? 1000005 : 1000006;
+            var idolId = gold ? 5000001 : 5000002;
             double total = 0, storages = 0;
             foreach (var pair in PlayerObjects.Buildings(info))
             {
@@ -583,8 +584,8 @@ namespace DDay.Server
             }
             int idol = 0;
             if (info.IdolTechnologyInfos != null)
-                info.IdolTechnologyInfos.TryGetValue(gold ? 5000001 : 5000002, out idol);
-            return (int)total + (int)(storages * Configs.IdolGain(gold ? 5000001 : 5000002, idol));
+                info.IdolTechnologyInfos.TryGetValue(idolId, out idol);
+            return (int)total + (int)(storages * Configs.IdolGain(idolId, idol));
         }
 
         /// <summary>
@@ -601,12 +602,13 @@ namespace DDay.Server
             if (meta.DailyRewards.Values.Any(day => day == Day(now)))
                 return Error((int)DDayError.Unknown, "daily reward already collected today");
             var gold = id == (int)AwardsType.Gold;
-            if (gold || id == (int)AwardsType.Wood)
+            var stored = gold || id == (int)AwardsType.Wood;
+            if (stored)
                 amount = Math.Min(amount, Capacity(info, gold) - (int)(gold ? info.Resource.Gold : info.Resource.Wood));
             if (amount <= 0)
                 return Ok(null, string.Format("daily reward {0}: storage full, nothing paid", (AwardsType)id));
             meta.DailyRewards[id] = Day(now);
-            if (gold || id == (int)AwardsType.Wood)
+            if (stored)
                 Gain(info, ResourceExpress.From(gold ? amount : 0, gold ? 0 : amount, 0, 0, 0));
             else
                 AddGems(info, id, amount);
