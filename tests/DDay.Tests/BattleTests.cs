@@ -191,15 +191,33 @@ namespace DDay.Tests
         [Fact]
         public void TheCannonMortarAndFlamethrowerOfAPlayersBaseFireAtTheTroopsUntilTheBattleEnds()
         {
+            // the player builds them from the shop at headquarters level 2, and they then stand on another player's base
             PlayerStaticInfo owner = game.OtherPlayer("battle-defences");
-            lock (game.Server.World.Sync)
+            game.ChangeStoredPlayer(p => p.BaseStations[0].Level = 2);
+            try
             {
-                Game.AddBuilding(owner, "Cannons", "Cannon#1", 10, 14);
-                Game.AddBuilding(owner, "Mortars", "Mortar#1", 14, 10);
-                Game.AddBuilding(owner, "FlameThrowers", "FlameThrower#1", 12, 4);
-                game.Server.World.Save(owner.DataId);
+                Assert.True(game.ReloadHome());
+                game.ReadyHomeIsland();
+                game.Holds(1500, 4000);
+                foreach (int type in new[] { TypeManager.Cannon, TypeManager.Mortar, TypeManager.Flamethrower }) game.Build(type);
+                game.WorkDone();
+                game.ChangeStoredPlayer(p =>
+                {
+                    foreach (var place in new[] { ("Cannons", 10, 14), ("Mortars", 14, 10), ("FlameThrowers", 12, 4) })
+                    {
+                        DDayObject building = (DDayObject)Assert.Single(PlayerObjects.List(p, place.Item1));
+                        PlayerObjects.SetPosition(building, place.Item2, place.Item3, 0);
+                        PlayerObjects.List(owner, place.Item1).Add(building);
+                        PlayerObjects.List(p, place.Item1).Clear();
+                    }
+                    game.Server.World.Save(owner.DataId);
+                });
             }
-            Assert.True(game.GoHome());
+            finally
+            {
+                game.ChangeStoredPlayer(p => p.BaseStations[0].Level = 1);
+                Assert.True(game.ReloadHome());
+            }
             game.PutEnemyOn("Island_3", owner, 1);
             game.LoadTroops(5);
             int mark = game.GameLog.Length;
