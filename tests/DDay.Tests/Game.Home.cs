@@ -154,22 +154,19 @@ namespace DDay.Tests
         /// <summary>Puts a building of that list (e.g. GemWorkShops) into the stored state unless one is there.</summary>
         public void AddStoredBuilding(string listName, string id, double x, double y)
         {
-            ChangeStoredPlayer(info => AddBuilding(info, listName, id, x, y));
-        }
-
-        /// <summary>Puts a building of that list into a player's state unless one is there (under the server's lock).</summary>
-        public static void AddBuilding(PlayerStaticInfo info, string listName, string id, double x, double y)
-        {
-            var list = PlayerObjects.List(info, listName);
-            if (list.Cast<DDayObject>().Any(b => b.Id == id))
+            ChangeStoredPlayer(info =>
             {
-                return;
-            }
-            var building = (DDayObject)Activator.CreateInstance(list.GetType().GetGenericArguments()[0]);
-            building.Id = id;
-            PlayerObjects.SetUpgrade(building, 1, null);
-            PlayerObjects.SetPosition(building, x, y, 0);
-            list.Add(building);
+                var list = PlayerObjects.List(info, listName);
+                if (list.Cast<DDayObject>().Any(b => b.Id == id))
+                {
+                    return;
+                }
+                var building = (DDayObject)Activator.CreateInstance(list.GetType().GetGenericArguments()[0]);
+                building.Id = id;
+                PlayerObjects.SetUpgrade(building, 1, null);
+                PlayerObjects.SetPosition(building, x, y, 0);
+                list.Add(building);
+            });
         }
 
         /// <summary>The producer was last collected that many seconds ago, on the server and in the game.</summary>
