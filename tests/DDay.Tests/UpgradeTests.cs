@@ -480,10 +480,24 @@ namespace DDay.Tests
             Assert.True(game.Run(() => Islands.buildingList.Any(b => b != null && b.Properties.Type == TypeManager.DailyRewardBoat)));
         }
 
+        /// <summary>The reward panel that is shown, or null.</summary>
+        private static UnityEngine.GameObject ShownDailyAwards
+        {
+            get { return UnityEngine.GameObject.Find("DailyAwardsCanvas(Clone)/DailyAwardsCanvas"); }
+        }
+
         private static DailyAwardsItem DailyAward(string title)
         {
-            return UnityEngine.Object.FindObjectOfType<DailyAwardsControl>().AwardsItemParent.GetComponentsInChildren<DailyAwardsItem>(true)
+            return ShownDailyAwards.GetComponentInParent<DailyAwardsControl>().AwardsItemParent.GetComponentsInChildren<DailyAwardsItem>(true)
                 .Single(i => i.TitleText.text == title);
+        }
+
+        /// <summary>The user taps the building of the home island: it is selected.</summary>
+        private bool TapSelects(int type)
+        {
+            InteractController building = game.OnIsland(type);
+            game.Tap(building.transform.position);
+            return game.HomeIsland.OnSelectedBuilding == building;
         }
 
         [Fact]
@@ -517,7 +531,10 @@ namespace DDay.Tests
             int capacity = game.User.UserBase.GoldCapacity;
             game.Holds(capacity, 100);
             int line = game.ServerLog.Length;
-            game.SelectHomeBuilding(TypeManager.DailyRewardBoat);
+            InteractController boat = game.OnIsland(TypeManager.DailyRewardBoat);
+            game.GuideDone();
+            game.ClosePanels();
+            game.Tap(boat.transform.position);
             game.Wait(0.2);
 
             DailyAward(DDayLocalization.GetString("Gold")).OnSelectClick();
@@ -525,13 +542,21 @@ namespace DDay.Tests
             Assert.True(game.Warned("Upgrade your Gold Storages!"));
             Assert.True(game.ServerSawSince(line, "daily reward Gold: storage full"));
             Assert.Equal(capacity, (int)game.StoredPlayer.Resource.Gold);
-            Assert.True(game.OnIsland(TypeManager.DailyRewardBoat).gameObject.activeSelf);
-            game.SelectHomeBuilding(TypeManager.DailyRewardBoat);
+            Assert.True(boat.gameObject.activeSelf);
+            Assert.Null(ShownDailyAwards);
+            game.Tap(boat.transform.position);
             game.Wait(0.2);
             DailyAward(DDayLocalization.GetString("Wood")).OnSelectClick();
             Assert.True(game.ServerSawSince(line, "daily reward Wood: +300"));
             Assert.Equal(400, (int)game.StoredPlayer.Resource.Wood);
             Assert.Equal(400, game.User.UserBase.Wood);
+            game.Wait(0.2);
+            Assert.Null(ShownDailyAwards);
+            Assert.False(boat.gameObject.activeSelf);
+            Assert.True(TapSelects(TypeManager.Headquarters));
+            Assert.True(game.OpenWorldMap());
+            Assert.True(game.GoHome());
+            Assert.True(TapSelects(TypeManager.Headquarters));
             Assert.True(game.ReloadHome());
         }
 

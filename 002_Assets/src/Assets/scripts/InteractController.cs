@@ -945,8 +945,13 @@ public class InteractController : MonoBehaviour
         else if (Properties.Type == TypeManager.DailyRewardBoat)
         {
             ToggleActionCanvas(false);
-            var canvas = (GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/New/DailyAwardsCanvas"), Vector3.zero, Quaternion.identity);
-            canvas.GetComponent<DailyAwardsControl>().SetInfo(this);
+            var panel = FindObjectOfType<DailyAwardsControl>();
+            if (panel == null)
+            {
+                panel = ((GameObject)Instantiate(Resources.Load<GameObject>("Prefabs/New/DailyAwardsCanvas"), Vector3.zero, Quaternion.identity)).GetComponent<DailyAwardsControl>();
+            }
+            panel.DailyAwardsCanvas.SetActive(true);
+            panel.SetInfo(this);
         }
         else if (TypeManager.BoatList.Contains(Properties.Type))
         {
