@@ -115,6 +115,7 @@ public class NewerGuidePanel : MonoBehaviour {
 			StopBeforeGuide();
 		}
 		
+		beforeGuide = true;
 		Arrow.transform.parent = _target.transform;
 		Arrow.transform.localPosition = offset;
 		Arrow.transform.localScale = new Vector3(1, 1, 1);
@@ -127,7 +128,7 @@ public class NewerGuidePanel : MonoBehaviour {
 	}
 	
 	public void StopBeforeGuide(){
-		if(beforeGuide == true && target != null)
+		if(beforeGuide == true)
 		{
 			beforeGuide = false;
 			
@@ -135,7 +136,10 @@ public class NewerGuidePanel : MonoBehaviour {
 			Arrow.transform.parent = transform;
 			Arrow.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
 			Arrow.transform.localScale = new Vector3(1, 1, 1);
-			Object.Destroy(target);
+			if(target != null)
+			{
+				Object.Destroy(target);
+			}
 			target = null;
 
 		}
