@@ -587,7 +587,7 @@ public class ArmoryCanvasController : MonoBehaviour
                 }
             }
 
-            if (isShowGold)
+            if (isShowGold && currentTechLevel < technology.Levels.Length)
             {
                 GoldNumber = gold.FindChild("GoldNumber").gameObject.GetComponent<Text>();
                 GoldNumber.text = technology.Levels[currentTechLevel].ResearchCost.ToString();
@@ -957,7 +957,7 @@ public class ArmoryCanvasController : MonoBehaviour
 
             var remainTime = NetworkDataAcquisition.LogonUserJson.ArmoryTechnologies[_isResearchingType].TotalResearchTime - (GlobalContext.ServerTime.UtcTimestamp - NetworkDataAcquisition.LogonUserJson.ArmoryTechnologies[_isResearchingType].BeginReseachTime);
 
-            if (remainTime == 0)
+            if (remainTime <= 0)
             {
                 NetworkDataAcquisition.LogonUserJson.ArmoryTechnologies[_isResearchingType].IsResearching = false;
                 NetworkDataAcquisition.LogonUserJson.ArmoryTechnologies[_isResearchingType].Level++;
