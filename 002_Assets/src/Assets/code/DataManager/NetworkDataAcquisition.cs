@@ -175,7 +175,7 @@ public class NetworkDataAcquisition
                             }
                             else
                             {
-                                compare = string.CompareOrdinal(_localVersionManager.Game, _serverVersionManager.Game);
+                                compare = CompareVersion(_localVersionManager.Game, _serverVersionManager.Game);
                             }
 
                             if (compare < 0)
@@ -205,6 +205,27 @@ public class NetworkDataAcquisition
                 }
             });
         });
+    }
+
+    private static int CompareVersion(string a, string b)
+    {
+        var pa = (a ?? string.Empty).Split('.', '_');
+        var pb = (b ?? string.Empty).Split('.', '_');
+        for (var i = 0; i < Math.Max(pa.Length, pb.Length); i++)
+        {
+            var sa = i < pa.Length ? pa[i] : "0";
+            var sb = i < pb.Length ? pb[i] : "0";
+            int na, nb;
+            var c = int.TryParse(sa, out na) && int.TryParse(sb, out nb)
+                ? na.CompareTo(nb)
+                : string.CompareOrdinal(sa, sb);
+            if (c != 0)
+            {
+                return c;
+            }
+        }
+
+        return 0;
     }
 
     /// <summary>
