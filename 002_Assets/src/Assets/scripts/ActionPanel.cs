@@ -380,7 +380,7 @@ public class ActionPanel : MonoBehaviour
                     }
                     if (dampro > 0)
                     {
-                        DamageDesc.text += "+" + ((int)(_interactController.Properties.DamagePerSecond * dampro)).ToString(CultureInfo.InvariantCulture);
+                        DamageDesc.text += "+" + ((int)((interactController.Properties.DamagePerSecond > 0 ? interactController.Properties.DamagePerSecond : (_interactController.Properties.Type == 1000030 ? interactController.Properties.DamagePerShoot / 6 : interactController.Properties.DamagePerShoot)) * dampro)).ToString(CultureInfo.InvariantCulture);
                     }
                 }
             }
