@@ -1603,7 +1603,7 @@ public class AttackScene : MonoBehaviour
 				OnlineActionHelper.Leader("LeadWar");
 			}
 
-			if (BattleManager.Instance.mode != LandingType.Replay)//回放没有奖励
+			if (BattleManager.Instance.mode != LandingType.Replay && _rewards != null)//回放没有奖励
 			{
 				_rewards.Gold += (int)GlobalContext.Current.Plunder.GainResource.Gold;
 				_rewards.Wood += (int)GlobalContext.Current.Plunder.GainResource.Wood;
