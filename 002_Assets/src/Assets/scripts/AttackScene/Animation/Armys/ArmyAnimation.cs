@@ -350,7 +350,8 @@ public class ArmyAnimation : FrameBehaviour
             {
                 spriteRendererTransform.localScale = new Vector3(-spriteRendererTransform.localScale.x, spriteRendererTransform.localScale.y, spriteRendererTransform.localScale.z);
 
-                _hp.Reset(-1);
+                if (_hp != null)
+                    _hp.Reset(-1);
             }
         }
         else
@@ -359,7 +360,8 @@ public class ArmyAnimation : FrameBehaviour
             {
                 spriteRendererTransform.localScale = new Vector3(-spriteRendererTransform.localScale.x, spriteRendererTransform.localScale.y, spriteRendererTransform.localScale.z);
 
-                _hp.Reset(1);
+                if (_hp != null)
+                    _hp.Reset(1);
             }
         }
     }
