@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: built-in components (camera, renderers, colliders, physics, animation,
-// legacy particles, navigation). They keep their state; nothing is drawn.
+// audio source, legacy particles, navigation). They keep their state; nothing is drawn or heard.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -220,6 +220,21 @@ namespace UnityEngine
         private readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public float speed { get; set; } = 1f;
 
+    }
+
+    /// <summary>Plays its clip on the game object; there is no sound device, so playing does nothing.</summary>
+    public sealed class AudioSource : Behaviour
+    {
+        public AudioClip clip { get; set; }
+        public bool loop { get; set; }
+        public float volume { get; set; } = 1f;
+        public bool mute { get; set; }
+
+        public void Play() { }
+
+        public void Pause() { }
+
+        public void UnPause() { }
     }
 
     /// <summary>Legacy particle emitter (Unity 4).</summary>

@@ -34,6 +34,7 @@ public class AudioManager : MonoBehaviour
         public bool Stopped;
         public bool Mute;
         public Action Callback;
+        public AudioSource Source;
     }
 
     private readonly List<AudioItem> _audios = new List<AudioItem>();
@@ -92,6 +93,7 @@ public class AudioManager : MonoBehaviour
             if (item.Name == name)
             {
                 item.Stopped = true;
+                item.Source.Pause();
             }
         }
     }
@@ -103,6 +105,7 @@ public class AudioManager : MonoBehaviour
             if (item.Name == name)
             {
                 item.Stopped = false;
+                item.Source.UnPause();
             }
         }
     }
@@ -128,13 +131,20 @@ public class AudioManager : MonoBehaviour
         var clip = Resources.Load<AudioClip>(path);
         if (isMusic)
         {
+            foreach (var a in _audios)
+            {
+                if (a.IsMusic && a.Name != clip.name)
+                {
+                    Destroy(a.Source);
+                }
+            }
             _audios.RemoveAll(a => a.IsMusic && a.Name != clip.name);
         }
 
         AudioItem item = multiple ? null : _audios.Find(a => a.Name == clip.name);
         if (item == null)
         {
-            item = new AudioItem { Name = clip.name, Clip = clip };
+            item = new AudioItem { Name = clip.name, Clip = clip, Source = gameObject.AddComponent<AudioSource>() };
             _audios.Add(item);
         }
         item.IsMusic = isMusic;
@@ -144,6 +154,11 @@ public class AudioManager : MonoBehaviour
         item.Stopped = false;
         item.Callback = callback;
         item.Mute = !IsOn(isMusic ? Constants.IsPlayMusic : Constants.IsPlaySound);
+        item.Source.clip = clip;
+        item.Source.loop = loop;
+        item.Source.volume = volume;
+        item.Source.mute = item.Mute;
+        item.Source.Play();
     }
 
     private static bool IsOn(string key)
@@ -164,6 +179,7 @@ public class AudioManager : MonoBehaviour
         foreach (var item in _audios)
         {
             item.Mute = item.IsMusic ? !music : !sound;
+            item.Source.mute = item.Mute;
             if (item.Stopped)
             {
                 continue;
@@ -186,6 +202,7 @@ public class AudioManager : MonoBehaviour
         foreach (var item in finished)
         {
             _audios.Remove(item);
+            Destroy(item.Source);
             if (item.Callback != null)
             {
                 item.Callback();
