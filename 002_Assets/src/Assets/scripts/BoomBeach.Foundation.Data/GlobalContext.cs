@@ -1037,7 +1037,7 @@ public class GlobalContext : MonoBehaviour
             {
                 island.ResourceStep = enemyResult.Result.Item2.ResourceStep;
 
-                ResourcesIslandLevelConfig ress = NetworkDataAcquisition.ResourcesIslandLevelConfigs.FirstOrDefault(c => c.BaseType == (int)island.BaseType && c.Level == island.ResourceStep);
+                ResourcesIslandLevelConfig ress = NetworkDataAcquisition.ResourcesIslandLevelConfigs.FirstOrDefault(c => c.BaseType == (int)island.BaseType && c.Steps.Contains(island.ResourceStep));
                 if (ress != null && ress.Steps != null)
                 {
                     island.ResourceLevel = ress.Level;

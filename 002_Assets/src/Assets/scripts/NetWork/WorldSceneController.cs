@@ -2520,7 +2520,7 @@ public partial class WorldSceneController : MonoBehaviour
         if (isResource)
         {
             island.ResourceStep = enemyResult.Result.Item2.ResourceStep;
-            ResourcesIslandLevelConfig resourceconfig = NetworkDataAcquisition.ResourcesIslandLevelConfigs.FirstOrDefault(c => c.BaseType == (int)island.BaseType && c.Level == island.ResourceStep);
+            ResourcesIslandLevelConfig resourceconfig = NetworkDataAcquisition.ResourcesIslandLevelConfigs.FirstOrDefault(c => c.BaseType == (int)island.BaseType && c.Steps.Contains(island.ResourceStep));
             if (resourceconfig != null && resourceconfig.Steps != null)
             {
                 island.ResourceLevel = resourceconfig.Level;
