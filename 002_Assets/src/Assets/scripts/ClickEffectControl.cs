@@ -6,21 +6,22 @@ public class ClickEffectControl : MonoBehaviour
     public GameObject Model;
     Dictionary<GameObject, float> _moveSpeed = new Dictionary<GameObject, float>();
     Vector3 _moveDirection;
+    Dictionary<GameObject, Vector3> _moveDirections = new Dictionary<GameObject, Vector3>();
     void Update()
     {
         if (_moveSpeed.Count > 0)
         {
             GameObject key = null;
-            foreach (var item in _moveSpeed.Keys)
+            foreach (var item in new List<GameObject>(_moveSpeed.Keys))
             {
                 key = item;
-                item.transform.localPosition += _moveDirection * _moveSpeed[key] * Time.deltaTime;
-                break;
-            }
-            if (Vector3.Distance(key.transform.localPosition, Vector3.zero) > 0.15f)
-            {
-                DestroyImmediate(key);
-                this._moveSpeed.Remove(key);
+                item.transform.localPosition += _moveDirections[key] * _moveSpeed[key] * Time.deltaTime;
+                if (Vector3.Distance(key.transform.localPosition, Vector3.zero) > 0.15f)
+                {
+                    DestroyImmediate(key);
+                    this._moveSpeed.Remove(key);
+                    _moveDirections.Remove(key);
+                }
             }
         }
 
@@ -31,6 +32,7 @@ public class ClickEffectControl : MonoBehaviour
         _moveDirection = direction;
         var moveObject = Instantiate(Model) as GameObject;
         _moveSpeed.Add(moveObject, Random.Range(1.0f, 3f));
+        _moveDirections.Add(moveObject, direction);
         moveObject.transform.parent = transform;
         moveObject.transform.localRotation = Quaternion.identity;
         moveObject.transform.localPosition = Vector3.zero;
