@@ -19,6 +19,7 @@ namespace GameServer.Responses
         {
             base.WriteToStream(stream);
             stream.WriteInt(Player == null?0:Player.OnlineTime);
+            stream.WriteInt(Player == null?0:Player.WaitForCombatEnd);
         }
 
         public override void ReadFromStream(NetworkEntityStream stream)
