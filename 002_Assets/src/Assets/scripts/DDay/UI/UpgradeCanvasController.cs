@@ -512,7 +512,8 @@ public class UpgradeCanvasController : MonoBehaviour
                             }
                             else
                             {
-                                buildCountDict[keys[i]] = 1;
+                                buildCountDict[keys[i]] = baseConfig.Levels[ind + 1].BuildingCount[keys[i]] -
+                                                          baseConfig.Levels[ind].BuildingCount[keys[i]];
                                 if (baseConfig.Levels[ind].BuildingCount[keys[i]] == 0)
                                 {
                                     newbuildTypeList.Add(keys[i]);

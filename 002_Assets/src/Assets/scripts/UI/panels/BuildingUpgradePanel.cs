@@ -322,7 +322,8 @@ public class BuildingUpgradePanel : PanelCommon
                         }
                         else
                         {
-                            unLockList[keyList[i]] = 1;
+                            unLockList[keyList[i]] = headquartersConfig.Levels[level].BuildingCount[keyList[i]] -
+                                                     headquartersConfig.Levels[level - 1].BuildingCount[keyList[i]];
                             if (headquartersConfig.Levels[level - 1].BuildingCount[keyList[i]] == 0)
                             {
                                 unLockListWithoutCount.Add(keyList[i]);
