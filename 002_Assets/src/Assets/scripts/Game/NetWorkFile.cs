@@ -348,21 +348,24 @@ public class UserAllInfo {
 			return;
 		}
 		_trytime = 0;
-		_uploadingVersion = _version;
+		var uploadingVersion = _version;
+		_uploadingVersion = uploadingVersion;
 		NetworkDataAcquisition.UploadUserInfo(s =>
 		{
 			Loom.QueueOnMainThread(() =>
 			{
 				if (s)
 				{
-					this._localVersion = this._uploadingVersion;
+					if (uploadingVersion > this._localVersion)
+						this._localVersion = uploadingVersion;
 					this.UserBase.UpdatePlayerInfo();
 				}
 				else
 				{
 					AEDebugger.Info("提交数据出错");
 				}
-				_uploadingVersion = 0;
+				if (_uploadingVersion == uploadingVersion)
+					_uploadingVersion = 0;
 			});
 		});
 	}
@@ -399,6 +402,7 @@ public class DownloadIslandHelper {
 
     public static UserAllInfo getIslandData(string id)
     {
+        read();
         if (UserAllInfos.ContainsKey(id))
             return UserAllInfos[id];
         else
