@@ -76,7 +76,7 @@ public class Http
             int index = 0;
             foreach (var item in parameters)
             {
-                pairs[index] = string.Format("{0}={1}", item.Key, item.Value);
+                pairs[index] = string.Format("{0}={1}", Uri.EscapeDataString(item.Key), Uri.EscapeDataString(item.Value ?? string.Empty));
                 index++;
             }
             string parms = string.Join("&", pairs);
@@ -432,8 +432,9 @@ internal class HttpRequest
             }
             else
             {
-                Stream stream = response.GetResponseStream();
                 byte[] fileData;
+                using (response)
+                using (Stream stream = response.GetResponseStream())
                 using (MemoryStream memory = new MemoryStream())
                 {
                     byte[] buffer = new byte[4096];
