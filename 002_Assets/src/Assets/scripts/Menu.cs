@@ -499,6 +499,18 @@ public class Menu : MonoBehaviour
                 targetName = "LevelBackground";
                 break;
         }
+
+        Refresh();
+
+        if (!string.IsNullOrEmpty(audioString))
+        {
+            AudioManager.Current.PlaySound(audioString, false, false);
+        }
+
+        if (callback != null)
+        {
+            callback();
+        }
     }
 
     void CompleteAction(Hashtable param)
