@@ -31,7 +31,7 @@ namespace BoomBeach
 
         void CheckRequestTimeout()
         {
-            while (true)
+            while (_RequestCheckThread == Thread.CurrentThread)
             {
                 Thread.Sleep(1000);
                 int nRequestTimeOut = 0;
@@ -50,7 +50,10 @@ namespace BoomBeach
                 }
                 if (nRequestTimeOut != 0)
                 {
-                    _Callbacks.Remove(nRequestTimeOut);
+                    lock (_Callbacks)
+                    {
+                        _Callbacks.Remove(nRequestTimeOut);
+                    }
                 }
                 //超时处理
                 if (callback != null && command != DDayCommand.DownloadRank)
@@ -77,7 +80,10 @@ namespace BoomBeach
             if (ClientStatus != ClientStatus.Disconnected)
                 return;
             ClientStatus = ClientStatus.Connecting;
-            _Callbacks.Clear();
+            lock (_Callbacks)
+            {
+                _Callbacks.Clear();
+            }
             if (_RequestCheckThread != null)
             {
                 try
@@ -129,6 +135,7 @@ namespace BoomBeach
 
         public void Dispose()
         {
+            _RequestCheckThread = null;
             if (_Session == null)
                 return;
             _manuallyDisconnected = true;
@@ -138,7 +145,10 @@ namespace BoomBeach
         private void SessionCreated(ClientSession session, Exception error, object state)
         {
             ClientStatus = ClientStatus.WaitLogin;
-            _Callbacks.Remove(-100);
+            lock (_Callbacks)
+            {
+                _Callbacks.Remove(-100);
+            }
             if (session == null)
             {
                 if (trytime)
@@ -146,6 +156,7 @@ namespace BoomBeach
                 ClientStatus = ClientStatus.WaitConnecting;
                 trytime = true;
                 Connect();
+                return;
             }
             if (session != null)
             {
@@ -167,7 +178,10 @@ namespace BoomBeach
                 return;
             _Session.Read -= DataReceived;
             _Session.Close -= SessionClosed;
-            _Callbacks.Clear();
+            lock (_Callbacks)
+            {
+                _Callbacks.Clear();
+            }
             _Session = null;
 
             //If this is manually disconnect, should not trigger on lost connection event
