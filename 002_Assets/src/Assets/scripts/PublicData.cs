@@ -116,9 +116,6 @@ public class PublicData
             BattleLogs.ArmyProcessJasons = new Dictionary<string, ArmyBattleProcessJason>();
         }
 
-        if (BattleLogs.ArmyProcessJasons.Count == 0)
-            return;
-
         if (!BattleLogs.ArmyProcessJasons.ContainsKey(id))
         {
             ArmyBattleProcessJason tmp = new ArmyBattleProcessJason();
