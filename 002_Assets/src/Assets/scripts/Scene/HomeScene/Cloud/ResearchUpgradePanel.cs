@@ -348,7 +348,7 @@ public class ResearchUpgradePanel : PanelCommon
 		baseData = _baseData;
 		interactController = _interactController;
 		level = data.Level;
-		nextLevel = ((level > baseData.Levels.Length) ? (baseData.Levels.Length - 1) : level);
+		nextLevel = ((level >= baseData.Levels.Length) ? (baseData.Levels.Length - 1) : level);
 		UpgradeLevelLabel.text = "Lv." + level;
 		UpgradeNextLevelLabel.text = "Lv." + (level + 1);
 		int num = 0;
