@@ -133,7 +133,7 @@ public class BuildingShopCard : MonoBehaviour {
 
         var ui = info.Buildings.Facilitys.First(p => p.Type == 1000000);
 
-        int maxCount = NetworkDataAcquisition.BuildingCountLimit[ui.Level - 1][data.Type];
+        int maxCount = NetworkDataAcquisition.BuildingCountLimit[ui.Level - 1].ContainsKey(data.Type) ? NetworkDataAcquisition.BuildingCountLimit[ui.Level - 1][data.Type] : 1;
 
         UnLock.gameObject.SetActive(false);
         Cost.SetActive(true);
