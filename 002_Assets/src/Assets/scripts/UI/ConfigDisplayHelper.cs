@@ -32,6 +32,6 @@ public class IslandNameHelper : MonoBehaviour {
                 count++;
             }
         }
-        return info.Substring(countarr[0],countarr[1]-countarr[0]-1);
+        return info.Substring(countarr[0]+1,countarr[1]-countarr[0]-1);
     }
 }
