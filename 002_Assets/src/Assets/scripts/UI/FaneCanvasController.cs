@@ -231,6 +231,10 @@ public class FaneCanvasController : MonoBehaviour
             _buildingTime = GetUserFaneConfig().TotalBuildingTime - (GlobalContext.ServerTime.UtcTimestamp - GetUserFaneConfig().StartBuildingTime);
             if (_buildingTime <= 0)
             {
+                AllCardLayer.gameObject.SetActive (false);
+                BuildCompleteLayer.gameObject.SetActive (true);
+                BuildingLayer.gameObject.SetActive (false);
+
                 BuildCompleteLayerAvatar.sprite = Resources.Load<Sprite> (_avatars[_typeIndex] + _size.ToString ());
                 Caption.text = DDayLocalization.GetString("暂缺");
 
@@ -492,6 +496,9 @@ public class FaneCanvasController : MonoBehaviour
     }
 
     public void OnBtnReclaimClick () {
+        if (NetworkDataAcquisition.LogonUserJson.UserFaneConfig.BuildingStatue == null) {
+            return;
+        }
         switch (_size) {
             case 0:
                 NetworkDataAcquisition.LogonUserJson.UserFaneConfig.CrystalFragments[_typeIndex * 3 + 1] += 7;
