@@ -29,8 +29,11 @@ public class UpgradeBarCanvasCard : MonoBehaviour
         Transform bottom = _interactController.Bottom;
         if (top == null || bottom == null)
         {
-            _top = Panel.position + new Vector3(0, 40, 0);
-            _bottom = Panel.position + new Vector3(0, -40, 0);
+            Vector3 center = Camera.main.WorldToScreenPoint(_target.position);
+            center.z = 0;
+            center = UICamera.mainCamera.ScreenToWorldPoint(center);
+            _top = center + new Vector3(0, 40, 0);
+            _bottom = center + new Vector3(0, -40, 0);
             return;
         }
         _top = Camera.main.WorldToScreenPoint(top.position);
