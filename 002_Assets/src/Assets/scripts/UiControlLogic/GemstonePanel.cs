@@ -269,6 +269,10 @@ public class GemstonePanel : PanelCommon
 
         System.Action todo = delegate
         {
+            if (NetworkDataAcquisition.LogonUserJson.ProductGemstoneLine.Count <= 0)
+            {
+                return;
+            }
             OnlineActionHelper.CancelProductGem(
                 NetworkDataAcquisition.LogonUserJson.ProductGemstoneLine[0].EndTime,
                 GlobalContext.ServerTime.UtcTimestamp);
