@@ -56,7 +56,7 @@ public class IdolResearchPanel : PanelCommon
     private void Refresh()
     {
         int nowLevel = NetworkDataAcquisition.LogonUserJson.IdolTechnologyInfos[Id];
-        string key = configs[nowLevel].Desc;
+        string key = configs[Mathf.Max(nowLevel, 0)].Desc;
         ResearchDescLb.text = DDayLocalization.GetString(key);
 
         if (nowLevel >= 10)
