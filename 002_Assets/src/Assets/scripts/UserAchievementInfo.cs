@@ -67,7 +67,7 @@ public class UserAchievementInfo
         {
             if (((AchieveType)key) == AchieveType.VictoryNoLostIsland)
             {
-                AllUserAchievementInfos[key].FinishStep = AllUserAchievementInfos[key].Count;
+                AllUserAchievementInfos[key].FinishStep = Math.Max(AllUserAchievementInfos[key].FinishStep, AllUserAchievementInfos[key].Count);
                 AllUserAchievementInfos[key].FinishStep = AllUserAchievementInfos[key].FinishStep > 3 ? 3 : AllUserAchievementInfos[key].FinishStep;
                 if (AllUserAchievementInfos[key].FinishStep > AllUserAchievementInfos[key].GetStep)
                 {
