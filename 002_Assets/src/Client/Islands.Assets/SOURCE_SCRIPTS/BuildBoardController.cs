@@ -180,7 +180,8 @@ public class BuildBoardController : MonoBehaviour
             GlobalContext.Current.BuildingsLeftCount = new System.Collections.Generic.Dictionary<int, int>();
         }
 
-        int nextLeftBuildingCount = NetworkDataAcquisition.BuildingCountLimit[NetworkDataAcquisition.LogonUserJson.Buildings.Facilitys.First(p => p.Type == (int)TypeManager.MineType.headquarters).Level - 1][_config.Type];
+        var currentLevelLimit = NetworkDataAcquisition.BuildingCountLimit[NetworkDataAcquisition.LogonUserJson.Buildings.Facilitys.First(p => p.Type == (int)TypeManager.MineType.headquarters).Level - 1];
+        int nextLeftBuildingCount = currentLevelLimit.ContainsKey(_config.Type) ? currentLevelLimit[_config.Type] : 1;
 
         switch (BoardType)
         {
@@ -220,6 +221,7 @@ public class BuildBoardController : MonoBehaviour
                 GlobalContext.Current.BuildingsLeftCount[_config.Type] = nextLeftBuildingCount - sameTypeCount;
                 TimeLayer.transform.GetChild(1).GetComponent<Text>().text = Formatter.TimeToString(_config.Levels[0].UpgradeTime);
                 BuildedLayer.transform.GetChild(1).GetComponent<Text>().text = string.Format("{0}/{1}", sameTypeCount, nextLeftBuildingCount);
+                MaterialLayer2.SetActive(true);
                 MaterialLayer2.transform.GetChild(0).GetChild(1).GetComponent<Text>().text = _config.Levels[0].UpgradeCostWood.ToString(CultureInfo.InvariantCulture);
                 MaterialLayer2.transform.GetChild(1).GetChild(1).GetComponent<Text>().text = _config.Levels[0].UpgradeCostStone.ToString(CultureInfo.InvariantCulture);
                 MaterialLayer2.transform.GetChild(0).GetChild(1).GetComponent<Text>().color = _config.Levels[0].UpgradeCostWood > NetworkDataAcquisition.LogonUserJson.UserBase.Wood ? NotEnoughColor : Color.white;
