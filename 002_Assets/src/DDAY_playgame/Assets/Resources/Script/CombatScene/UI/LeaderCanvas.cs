@@ -625,6 +625,7 @@ public class LeaderCanvas : MonoBehaviour
                                 ActionPanel.Instance.ButtonLayer2.gameObject.SetActive(false);
                             }
                             _tempButton = ActionPanel.Instance.transform;
+                            _tempOrigin = _tempButton.parent;
                             SetTargetParent(new Vector3(0, 50f, 0f), _tempButton);
                             this.Target.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
                             break;
@@ -730,6 +731,7 @@ public class LeaderCanvas : MonoBehaviour
                                 ActionPanel.Instance.ButtonLayer2.gameObject.SetActive(false);
                             }
                             _tempButton = ActionPanel.Instance.transform;
+                            _tempOrigin = _tempButton.parent;
                             SetTargetParent(new Vector3(70, 100f, 0f), _tempButton);
                             this.Target.transform.localEulerAngles = new Vector3(0f, 0f, 0f);
                             this.Target.transform.localScale = new Vector3(1f, 1f, 1f);
