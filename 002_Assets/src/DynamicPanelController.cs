@@ -58,7 +58,7 @@ public class DynamicPanelController : MonoBehaviour
                     panels[i].GetComponent<PanelCommon>().Delete();
                 }
             }
-            panels = null;
+            panels.Clear();
         }
     }
 }
