@@ -23,6 +23,8 @@ public class MedicArmyBehavior : ArmyBehavior
 		//延迟回收治疗效果
 		private void CureDelay ()
 		{
+				if (_fireEffect == null)
+						return;
 				_fireEffect.SetActive (false);
 				Destroy (_fireEffect);
 				_fireEffect = null;
