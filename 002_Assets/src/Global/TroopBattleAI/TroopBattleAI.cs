@@ -145,6 +145,9 @@ public class TroopBattleAI : FrameBehaviour {
         if (target != building.gameObject) {
             isArrive = false;
             troopAttack.Break();
+            if (target != null) {
+                target.GetComponent<TroopSlots>().ClearSlot(this.gameObject);
+            }
             target = building.gameObject;
 
             if (this.isFreeze) {
