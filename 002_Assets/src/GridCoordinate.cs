@@ -87,7 +87,7 @@ public class GridCoordinate : MonoBehaviour
         }
         _gridList.Clear();
 
-        for (int i = 0; i < (int)(Size.x * Size.y); i++)
+        for (int i = 0; i < (int)Mathf.Abs(Size.x * Size.y); i++)
         {
             _gridList.Add(false);
         }
