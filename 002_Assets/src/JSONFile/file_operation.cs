@@ -46,7 +46,7 @@ public class FileOperation
 
     public static void CreateFile(string filePath, string fileName, string content)
     {
-        CreateFile(filePath, fileName, Encoding.Default.GetBytes(content));
+        CreateFile(filePath, fileName, Encoding.UTF8.GetBytes(content));
     }
 
     /// <summary>
@@ -93,7 +93,7 @@ public class FileOperation
         }
         else
         {
-            FileStream File = new FileStream(filePath + fileName, FileMode.Open, FileAccess.Write, FileShare.Write);
+            FileStream File = new FileStream(filePath + fileName, FileMode.Truncate, FileAccess.Write, FileShare.Write);
             File.Write(by, 0, by.Length);
             File.Close();
         }
