@@ -81,6 +81,7 @@ public class NetworkTime : MonoBehaviour
     public void SetUtcTimestamp(double time)
     {
         _isSearch = false;
+        _lastRealtimeSinceStartup = Time.realtimeSinceStartup;
         UtcTimestamp = Convert.ToInt32(time, CultureInfo.InvariantCulture);
     }
 
