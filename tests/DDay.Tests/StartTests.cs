@@ -1,4 +1,11 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using GameServer.Network;
 using Xunit;
 
 namespace DDay.Tests
@@ -30,6 +37,36 @@ namespace DDay.Tests
             int buildings = NetworkDataAcquisition.LogonUserJson.Buildings.Facilitys.Count;
             Assert.True(buildings > 0);
             Assert.Equal(buildings, Islands.buildingList.Count(b => b != null && b.Properties.Type != 0));
+        }
+
+        /// <summary>
+        /// A reply that comes in the same read as the start of the next one, whose rest comes later, is read whole, and
+        /// so is the next: the game's session reads its server's frames as the TCP stream splits them.
+        /// </summary>
+        [Fact]
+        public void FramesSplitAcrossReadsReachTheGameWhole()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var read = new List<string>();
+            SwallowNet.SwallowClient<ClientSessionFactory, ClientSession>.CreateSession("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port,
+                (session, error, state) => session.Read += (s, data) => { lock (read) read.Add(data.ReadInt() + " " + data.ReadString(data.stringLength)); });
+            using TcpClient server = listener.AcceptTcpClient();
+            listener.Stop();
+            byte[] first = Frame(1, "{\"ErrorCode\":0}"), second = Frame(2, "{\"ErrorCode\":0,\"Result\":\"second\"}");
+            server.GetStream().Write(first.Concat(second.Take(7)).ToArray());
+            Assert.True(SpinWait.SpinUntil(() => { lock (read) return read.Count == 1; }, 5000));
+            Thread.Sleep(200);
+            server.GetStream().Write(second.Skip(7).Concat(Frame(3, "third")).ToArray());
+            Assert.True(SpinWait.SpinUntil(() => { lock (read) return read.Count == 3; }, 5000));
+            Assert.Equal(new[] { "1 {\"ErrorCode\":0}", "2 {\"ErrorCode\":0,\"Result\":\"second\"}", "3 third" }, read);
+        }
+
+        /// <summary>A frame as the game server writes it: 0xFF, the length of what follows, the flag, the text.</summary>
+        private static byte[] Frame(int flag, string text)
+        {
+            byte[] body = Encoding.UTF8.GetBytes(text);
+            return new byte[] { 0xFF }.Concat(BitConverter.GetBytes(4 + body.Length)).Concat(BitConverter.GetBytes(flag)).Concat(body).ToArray();
         }
     }
 }

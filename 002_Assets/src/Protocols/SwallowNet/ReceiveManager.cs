@@ -79,6 +79,7 @@ namespace SwallowNet {
                 }
 
                 _Buffer.MoveData();
+                _Offset = _Buffer.Offset + _Buffer.Count;
                 StartReceive();
             }
             catch (Exception e)
