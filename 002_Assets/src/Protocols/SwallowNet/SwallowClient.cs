@@ -36,9 +36,10 @@ namespace SwallowNet
 
         public static void CreateSession(string host, int port, ConnectionSessionCreatedHandler<TSession> callback, object state)
         {
+            Socket socket = null;
             try
             {
-                Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+                socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
                 ConnectInfo info = new ConnectInfo
                 {
@@ -68,8 +69,16 @@ namespace SwallowNet
                 if (endPoint == null) endPoint = new DnsEndPoint(host, port);
                 socket.BeginConnect(endPoint, ConnectCompleted, info);
             }
-            catch
+            catch (Exception e)
             {
+                if (socket != null)
+                {
+                    socket.Close();
+                }
+                if (callback != null)
+                {
+                    callback(default(TSession), e, state);
+                }
             }
         }
 
