@@ -172,12 +172,14 @@ public class WarShipBehavior : FacilityBehavior
                     case ElementActionType.LaunchMultiBarrelRocketGun:
                         {
                             List<Vector3> destination= Vector3ListFromString(ReplayProcessData.Actions[0].tag);
-                            GameObject model = (GameObject)Resources.Load("Prefab/Bullet/Bullet");
+                            GameObject model = (GameObject)Resources.Load(WarShipBehavior._bulletPaths[3000005]);
                             for (int i = 0; i < destination.Count; i ++)
                             {
-                                GameObject bullet = (GameObject)Instantiate(model, transform.localPosition, Quaternion.identity);
-                                bullet.transform.parent = transform;
-                                WarShipAidArmyBehavior bu = bullet.AddComponent<WarShipAidArmyBehavior>();
+                                GameObject bullet = (GameObject)Instantiate(model, _muzzle.transform.position, Quaternion.identity);
+                                bullet.transform.parent = gameObject.transform.parent;
+                                WarShipAidArmyBehavior bu = AddBulletBehavior(bullet, 3000005);
+                                bu.Initialize();
+                                bu.ParentBehavior = this;
                                 bu.DelayTime = 0.3f * i;
                                 bu.Fire(destination[i], 3000005);
                             }
@@ -207,7 +209,7 @@ public class WarShipBehavior : FacilityBehavior
     private List<Vector3> Vector3ListFromString(string str)
     {
         List<Vector3> vectors=new List<Vector3>();
-        string[] buffs=str.Split(';');
+        string[] buffs=str.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
         foreach (string s in buffs)
         {
             vectors.Add(Helper.Vector3FromString(s));
