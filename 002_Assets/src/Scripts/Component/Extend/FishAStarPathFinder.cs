@@ -225,15 +225,16 @@ public class FishAStarPathFinder
                 {
                     SetFatherDir(newX, newY, dir);
                     SetF(newX, newY, x, y, dir);
-                    UpdateFInBinaryHeap(openList[x, y, BINARYHEAP_INDEX]);
+                    openHeapList[openList[newX, newY, BINARYHEAP_INDEX]][HEAP_F] = openList[newX, newY, F];
+                    UpdateFInBinaryHeap(openList[newX, newY, BINARYHEAP_INDEX]);
                 }
             }
             else
             {
 
-                AddOpenList(newX, newY);
                 SetFatherDir(newX, newY, dir);
                 SetF(newX, newY, x, y, dir);
+                AddOpenList(newX, newY);
             }
         }
     }
@@ -581,13 +582,13 @@ public class FishAStarPathFinder
 
         length = openHeapListLength;
         int i = 1;
-        while ((i << 1) + 1 <= length)
+        while ((i << 1) < length)
         {
             int j = i << 1;
             int k = j + 1;
 
 
-            int p2 = (openHeapList[j][HEAP_F] < openHeapList[k][HEAP_F]) ? j : k;
+            int p2 = (k >= length || openHeapList[j][HEAP_F] < openHeapList[k][HEAP_F]) ? j : k;
 
             if (openHeapList[i][HEAP_F] > openHeapList[p2][HEAP_F])
             {
@@ -597,8 +598,6 @@ public class FishAStarPathFinder
                 openHeapList[p2] = temp;
 
                 i = p2;
-
-                length = length >> 1;
 
 
                 int temp3 = openList[temp[HEAP_X], temp[HEAP_Y], BINARYHEAP_INDEX];
