@@ -84,7 +84,7 @@ public class NavPathFinder : MonoBehaviour {
             {
                 centerPos.y += 1f;
             }
-            tempRect = new Rect(centerPos.x, centerPos.y,
+            tempRect = new Rect(centerPos.x - tempRect.width / 2, centerPos.y - tempRect.height / 2,
                 tempRect.width, tempRect.height);
         }
     }
