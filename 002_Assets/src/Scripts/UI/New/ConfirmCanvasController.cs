@@ -993,6 +993,7 @@ public class ConfirmCanvasController : MonoBehaviour
 		if(_logonUser.UserBase.Gold >= _goldCost)
 		{
 			gameObject.SetActive(false);
+			Islands.IslandsGestureDisabled = false;
 			if (_callback != null)
             {
                 _logonUser.UserBase.Gold -= _goldCost;
