@@ -172,6 +172,7 @@ public class BuildingInfoPanel : PanelCommon
                     data.Properties.IronCapacity
                 };
                 int count = caps.Count(c => c != 0);
+                var capIndices = Enumerable.Range(0, caps.Count).Where(c => caps[c] != 0).ToList();
 
                 for (int i = 0; i < count + 2; i++)
                 {
@@ -192,9 +193,9 @@ public class BuildingInfoPanel : PanelCommon
                     else
                     {
                         titles.Add(GetString("Storage capacity"));
-                        logoTypes.Add(protectedLogos[i - 1]);
-                        ns.Add(caps[i - 1].ToString());
-                        objNames.Add(protectedNames[i - 1]);
+                        logoTypes.Add(protectedLogos[capIndices[i - 1]]);
+                        ns.Add(caps[capIndices[i - 1]].ToString());
+                        objNames.Add(protectedNames[capIndices[i - 1]]);
                     }
                 }
 
