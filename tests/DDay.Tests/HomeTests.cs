@@ -7,7 +7,7 @@ using Xunit;
 
 namespace DDay.Tests
 {
-    /// <summary>The jobs of the home island (J10-J19): the island and its HUD, and what the player does with buildings and troops.</summary>
+    /// <summary>The jobs of the home island: the island and its HUD, and what the player does with buildings and troops.</summary>
     [Collection("Game")]
     public class HomeTests
     {

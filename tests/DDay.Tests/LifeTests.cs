@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DDay.Tests
 {
-    /// <summary>The game's own life: guide, shop, settings, support, connection, timers, tracking and reports (J40-J52).</summary>
+    /// <summary>The game's own life: guide, shop, settings, support, connection, timers, tracking and reports.</summary>
     [Collection("Game")]
     public class LifeTests
     {
@@ -19,7 +19,6 @@ namespace DDay.Tests
             this.game = game;
         }
 
-        // J42
         [Fact]
         public void SoundAndMusicButtonsSwitchTheSavedSettings()
         {
@@ -45,7 +44,6 @@ namespace DDay.Tests
             Assert.False(panel.gameObject.activeSelf);
         }
 
-        // J44
         [Fact]
         public void ContactUsWritesTheSupportMailWithThePlayersIds()
         {
@@ -64,7 +62,6 @@ namespace DDay.Tests
             ConnectToUsPanel.Instance.OnClose();
         }
 
-        // J41
         [Fact]
         public void BuyingDiamondsIsAnsweredUnpaidAndGrantsNothing()
         {
@@ -93,7 +90,6 @@ namespace DDay.Tests
             GlobalContext.Current.isPurchase = false;
         }
 
-        // J52
         [Fact]
         public void AnExceptionInAFrameSendsACrashMailAndTheGameGoesOn()
         {
@@ -109,7 +105,6 @@ namespace DDay.Tests
             Assert.True(Game.AtHome);
         }
 
-        // J43
         [Fact]
         public void ChoosingChineseReloadsTheScreensInChineseWithoutLoggingInAgain()
         {
@@ -161,7 +156,6 @@ namespace DDay.Tests
             Assert.False(GlobalContext.Current.kickOutUser);
         }
 
-        // J46
         [Fact]
         public void PauseDropsTheConnectionAndResumeLogsInAgain()
         {
@@ -183,7 +177,6 @@ namespace DDay.Tests
             Assert.True(game.RunUntilHome());
         }
 
-        // J47
         [Fact]
         public void FiveIdleMinutesLogTheGameOutUntilThePlayerComesBack()
         {
@@ -205,7 +198,6 @@ namespace DDay.Tests
             Assert.Null(GameObject.Find("AFKCanvas"));
         }
 
-        // J47
         [Fact]
         public void ATouchOrAFightKeepsTheIdleTimerFromKicking()
         {
@@ -233,7 +225,6 @@ namespace DDay.Tests
             Assert.True(Game.AtHome);
         }
 
-        // J46
         [Fact]
         public void LoggingInOnAnotherDeviceKicksTheGameUntilThePlayerLogsInAgain()
         {
@@ -255,7 +246,6 @@ namespace DDay.Tests
             }
         }
 
-        // J40
         [Fact]
         public void ANewPlayerGoesThroughTheGuideFromItsNameToItsFirstBattleAndTheServerStoresItFinished()
         {
@@ -351,7 +341,6 @@ namespace DDay.Tests
             GameObject.Find(name).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
         }
 
-        // J45
         [Fact]
         public void RatingTheGameGivesFifteenDiamondsAtTheNextLogin()
         {
@@ -391,7 +380,6 @@ namespace DDay.Tests
             Assert.Equal(2, PlayerPrefs.GetInt("Rate"));
         }
 
-        // J49
         [Fact]
         public void ATrackingRecordLeftFromBeforeIsSentAndForgotten()
         {
@@ -419,7 +407,6 @@ namespace DDay.Tests
             Assert.DoesNotContain(game.ServerLog.Skip(serverMark), l => l.Contains("tracking.example"));
         }
 
-        // J50
         [Fact]
         public void TheOnlineTimeCountsDownToTheTimeTheBaseCanBeAttacked()
         {
@@ -469,7 +456,6 @@ namespace DDay.Tests
             return seconds;
         }
 
-        // J51
         [Fact]
         public void QuittingSchedulesTheUpgradeNoticeOnTheDeviceAndQuits()
         {
@@ -508,7 +494,6 @@ namespace DDay.Tests
             Assert.Equal(string.Empty, PlayerPrefs.GetString("PeriodicMessage"));
         }
 
-        // J46
         [Fact]
         public void ALostConnectionIsMadeAgainOnceInPlaceThenByReloading()
         {
@@ -529,7 +514,6 @@ namespace DDay.Tests
             Assert.True(game.RunUntilHome());
         }
 
-        // J46
         [Fact]
         public void ARefusedLoginAfterAReconnectShowsTheTimeOutCanvas()
         {
@@ -555,7 +539,6 @@ namespace DDay.Tests
             Assert.False(DisablePanel.Instance.gameObject.activeSelf);
         }
 
-        // J46
         [Fact]
         public void ARefusedCommandLogsOutAndShowsTheTimeOutCanvas()
         {
@@ -573,7 +556,6 @@ namespace DDay.Tests
             Assert.True(game.RunUntilHome());
         }
 
-        // J46
         [Fact]
         public void AnAttackOnTheBaseKicksTheGameUntilTheCombatEnds()
         {
@@ -613,7 +595,6 @@ namespace DDay.Tests
             }
         }
 
-        // J48
         [Fact]
         public void AResourceIslandComingInTheRadarsReachGetsItsEnemy()
         {
@@ -636,7 +617,6 @@ namespace DDay.Tests
             Assert.Equal((int)stored.InvadeTime, gold.InvadedTime);
         }
 
-        // J48
         [Fact]
         public void FromLevelFiveOtherPlayersTakeFreeIslandsEveryTwentyMinutes()
         {
@@ -700,7 +680,6 @@ namespace DDay.Tests
             }
         }
 
-        // J48
         [Fact]
         public void FromLevelFourDrTerrorShowsOnHisIsland()
         {

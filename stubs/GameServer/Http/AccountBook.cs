@@ -1,6 +1,6 @@
 // Stand-in for the ALTEVEL account server.
 // The ALTEVEL accounts of AELoginHelper (register, log in, forgotten password, change password), kept in
-// accounts.json with SHA-256 password hashes. The encrypted "message" parameter is read as PROTOCOL.md 3.2 says:
+// accounts.json with SHA-256 password hashes. The encrypted "message" parameter is read as AELoginHelper writes it:
 // AES-128-CBC (PKCS7), key = IV = the 16 characters the client inserted into the base64 at index (length-16) % 16.
 using System;
 using System.Collections.Generic;

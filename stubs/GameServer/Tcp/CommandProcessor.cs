@@ -1,4 +1,4 @@
-// Stand-in for the game server: answers each DDayCommand (PROTOCOL.md section 2) from the stored state. JSON requests
+// Stand-in for the game server: answers each DDayCommand from the stored state. JSON requests
 // get a JSON reply with ErrorCode, as GZipHelper compresses it; NetworkEntity requests (their payload is not a JSON
 // object) get the bytes of the matching Response class, base64(bzip2(...)). One line of log per command.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the game server, the NetworkEntity requests of PROTOCOL.md 2.3: the payload is the request class's
+// Stand-in for the game server, the NetworkEntity requests: the payload is the request class's
 // WriteToStream bytes and the reply is the matching Response class (Int16 ErrorCode first).
 using System.Linq;
 using GameServer;

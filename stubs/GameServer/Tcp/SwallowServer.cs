@@ -1,4 +1,4 @@
-// Stand-in for the game server, its TCP side: SwallowNet frames (PROTOCOL.md 1.2/1.3) on 127.0.0.1.
+// Stand-in for the game server, its TCP side: SwallowNet frames on 127.0.0.1.
 // Request: 0xFF, int32 L, int32 flag, int32 command, L-8 bytes of payload. Reply: 0xFF, int32 L, int32 flag, text.
 // The client's receive buffer (ReceiveManager) breaks on partial or oversized reads, so each frame is written whole
 // in one write, below 64 KiB, one at a time per connection, with a short gap between frames.
