@@ -47,7 +47,7 @@ namespace DDay.Server
             World = new GameWorld(_settings.DataFolder, configs, _log);
             Accounts = new AccountBook(_settings.DataFolder);
             var processor = new CommandProcessor(World, _settings, _log);
-            _tcp = new SwallowServer(processor, _settings.FrameGap, _log);
+            _tcp = new SwallowServer(processor, _log);
             _tcp.Start(_settings.TcpPort);
             var routes = new HttpRoutes(configs, Accounts, _settings.DataFolder, () => TcpPort, () => HttpPort);
             _http = new HttpFrontEnd(routes.Handle, _log);

@@ -33,9 +33,6 @@ namespace DDay.Server
         /// <summary>Seconds a day that a player may stay online before an attack on their base kicks them.</summary>
         public int DailyOnlineAllowance = 4 * 60 * 60;
 
-        /// <summary>Milliseconds left between two frames sent on one connection.</summary>
-        public int FrameGap = 15;
-
         public static readonly string Usage = "GameServer [--tcp-port N] [--http-port N] [--data DIR] [--min-version VERSION]";
 
         /// <summary>Reads the settings from the command line; unknown options throw.</summary>

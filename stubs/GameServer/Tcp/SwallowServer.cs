@@ -1,7 +1,7 @@
 // Stand-in for the game server, its TCP side: SwallowNet frames on 127.0.0.1.
 // Request: 0xFF, int32 L, int32 flag, int32 command, L-8 bytes of payload. Reply: 0xFF, int32 L, int32 flag, text.
-// The client's receive buffer (ReceiveManager) breaks on partial or oversized reads, so each frame is written whole
-// in one write, below 64 KiB, one at a time per connection, with a short gap between frames.
+// The client's receive buffer (ReceiveManager) holds 64 KiB, so each frame is written whole in one write, below 64 KiB,
+// one at a time per connection.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,16 +18,14 @@ namespace DDay.Server
 
         readonly CommandProcessor _processor;
         readonly Action<string> _log;
-        readonly int _frameGap;
         readonly LoopbackListener _listener;
         readonly List<SwallowConnection> _connections = new List<SwallowConnection>();
         readonly List<Thread> _readers = new List<Thread>();
         int _nextConnection;
 
-        public SwallowServer(CommandProcessor processor, int frameGap, Action<string> log)
+        public SwallowServer(CommandProcessor processor, Action<string> log)
         {
             _processor = processor;
-            _frameGap = frameGap;
             _log = log;
             _listener = new LoopbackListener("tcp", Accepted);
         }
@@ -45,7 +43,7 @@ namespace DDay.Server
         void Accepted(Socket socket)
         {
             socket.NoDelay = true;
-            var connection = new SwallowConnection(Interlocked.Increment(ref _nextConnection), socket, _frameGap, _log);
+            var connection = new SwallowConnection(Interlocked.Increment(ref _nextConnection), socket, _log);
             lock (_connections)
                 _connections.Add(connection);
             _log(string.Format("tcp #{0} connected from {1}", connection.Number, socket.RemoteEndPoint));
@@ -129,10 +127,8 @@ namespace DDay.Server
     {
         public readonly int Number;
         public readonly Socket Socket;
-        readonly int _frameGap;
         readonly Action<string> _log;
         readonly object _sendLock = new object();
-        DateTime _lastSend = DateTime.MinValue;
 
         /// <summary>DataId logged in on this connection, or null.</summary>
         public string DataId;
@@ -143,11 +139,10 @@ namespace DDay.Server
         /// <summary>Device id the client named in GetBindStatus on this connection, or null.</summary>
         public string DeviceId;
 
-        public SwallowConnection(int number, Socket socket, int frameGap, Action<string> log)
+        public SwallowConnection(int number, Socket socket, Action<string> log)
         {
             Number = number;
             Socket = socket;
-            _frameGap = frameGap;
             _log = log;
         }
 
@@ -163,7 +158,7 @@ namespace DDay.Server
             return frame;
         }
 
-        /// <summary>Sends one frame: whole, in one write, after the gap since the previous one. False if it could not.</summary>
+        /// <summary>Sends one frame: whole, in one write. False if it could not.</summary>
         public bool Send(int flag, string text)
         {
             var frame = Frame(flag, text);
@@ -174,13 +169,9 @@ namespace DDay.Server
             }
             lock (_sendLock)
             {
-                var wait = _lastSend.AddMilliseconds(_frameGap) - DateTime.UtcNow;
-                if (wait > TimeSpan.Zero)
-                    Thread.Sleep(wait);
                 try
                 {
                     var sent = Socket.Send(frame, 0, frame.Length, SocketFlags.None);
-                    _lastSend = DateTime.UtcNow;
                     return sent == frame.Length;
                 }
                 catch (Exception)
