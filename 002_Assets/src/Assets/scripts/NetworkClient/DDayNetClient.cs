@@ -47,10 +47,7 @@ namespace BoomBeach
                     nRequestTimeOut = data.Key;
                     callback = data.Value.Callback;
                     command = data.Value.Command;
-                }
-                if (nRequestTimeOut != 0)
-                {
-                    lock (_Callbacks)
+                    if (nRequestTimeOut != 0)
                     {
                         _Callbacks.Remove(nRequestTimeOut);
                     }
