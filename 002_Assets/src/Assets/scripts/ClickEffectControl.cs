@@ -5,17 +5,14 @@ public class ClickEffectControl : MonoBehaviour
 {
     public GameObject Model;
     Dictionary<GameObject, float> _moveSpeed = new Dictionary<GameObject, float>();
-    Vector3 _moveDirection;
     Dictionary<GameObject, Vector3> _moveDirections = new Dictionary<GameObject, Vector3>();
     void Update()
     {
         if (_moveSpeed.Count > 0)
         {
-            GameObject key = null;
-            foreach (var item in new List<GameObject>(_moveSpeed.Keys))
+            foreach (var key in new List<GameObject>(_moveSpeed.Keys))
             {
-                key = item;
-                item.transform.localPosition += _moveDirections[key] * _moveSpeed[key] * Time.deltaTime;
+                key.transform.localPosition += _moveDirections[key] * _moveSpeed[key] * Time.deltaTime;
                 if (Vector3.Distance(key.transform.localPosition, Vector3.zero) > 0.15f)
                 {
                     DestroyImmediate(key);
@@ -29,7 +26,6 @@ public class ClickEffectControl : MonoBehaviour
 
     internal void AddMoveObject(Vector3 direction)
     {
-        _moveDirection = direction;
         var moveObject = Instantiate(Model) as GameObject;
         _moveSpeed.Add(moveObject, Random.Range(1.0f, 3f));
         _moveDirections.Add(moveObject, direction);
