@@ -62,6 +62,31 @@ namespace DDay.Tests
             Assert.Equal(new[] { "1 {\"ErrorCode\":0}", "2 {\"ErrorCode\":0,\"Result\":\"second\"}", "3 third" }, read);
         }
 
+        /// <summary>Requests written faster than the socket sends them all reach the server, in the order they were written.</summary>
+        [Fact]
+        public void RequestsWrittenAtOnceAllReachTheServer()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            ClientSession client = null;
+            SwallowNet.SwallowClient<ClientSessionFactory, ClientSession>.CreateSession("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port,
+                (session, error, state) => client = session);
+            using TcpClient server = listener.AcceptTcpClient();
+            listener.Stop();
+            Assert.True(SpinWait.SpinUntil(() => client != null, 5000));
+            for (int i = 1; i <= 10; i++)
+            {
+                var request = new NetworkEntityStream();
+                request.WriteInt(i);
+                client.NetworkWrite(request);
+            }
+            var received = new byte[40];
+            server.ReceiveTimeout = 5000;
+            int read = 0, count;
+            while (read < received.Length && (count = server.GetStream().Read(received, read, received.Length - read)) > 0) read += count;
+            Assert.Equal(Enumerable.Range(1, 10), Enumerable.Range(0, 10).Select(i => BitConverter.ToInt32(received, 4 * i)));
+        }
+
         /// <summary>A frame as the game server writes it: 0xFF, the length of what follows, the flag, the text.</summary>
         private static byte[] Frame(int flag, string text)
         {

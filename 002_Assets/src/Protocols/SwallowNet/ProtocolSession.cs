@@ -35,7 +35,7 @@ namespace SwallowNet {
 
             _Socket = socket;
 
-            _SendTask = new QueueTask<SendInfo<TData>>(3);
+            _SendTask = new QueueTask<SendInfo<TData>>();
             _SendTask.Work = StartSending;
         }
 
