@@ -540,7 +540,6 @@ namespace DDay.Tests
             DailyAward(DDayLocalization.GetString("Gold")).OnSelectClick();
 
             Assert.True(game.Warned("Upgrade your Gold Storages!"));
-            Assert.True(game.ServerSawSince(line, "daily reward Gold: storage full"));
             Assert.Equal(capacity, (int)game.StoredPlayer.Resource.Gold);
             Assert.True(boat.gameObject.activeSelf);
             Assert.Null(ShownDailyAwards);
@@ -548,6 +547,7 @@ namespace DDay.Tests
             game.Wait(0.2);
             DailyAward(DDayLocalization.GetString("Wood")).OnSelectClick();
             Assert.True(game.ServerSawSince(line, "daily reward Wood: +300"));
+            Assert.DoesNotContain(game.ServerLog.Skip(line), l => l.Contains("daily reward Gold"));
             Assert.Equal(400, (int)game.StoredPlayer.Resource.Wood);
             Assert.Equal(400, game.User.UserBase.Wood);
             game.Wait(0.2);

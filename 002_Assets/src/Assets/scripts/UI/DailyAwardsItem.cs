@@ -139,10 +139,9 @@ public class DailyAwardsItem : MonoBehaviour {
             }
         }
         
-        CollectDailyRewardAction((int)_itemType);
-
         if (canGet)
         {
+            CollectDailyRewardAction((int)_itemType);
             NetworkDataAcquisition.LogonUserJson.UserBase.DailyRewardHasGot = true;
             panel.OnCloseClick(true);
         }
