@@ -217,7 +217,7 @@ public class GlobalContext : MonoBehaviour
             }
         }
 
-        DDayNetClient.SendCommand(DDayCommand.RateUs,
+        DDayNetClient.SendCommand(DDayCommand.GetCombatList,
                                   new DownloadCombatListRequest()
                                   {
                                       StartTimestamp = startTime,
