@@ -579,7 +579,7 @@ public partial class WorldSceneController : MonoBehaviour
                 ZoomIn();
                 IslandInfoModel currentIsland = Selection.GetComponent<IslandInfoModel>();
                 AttackScene.NPCID = currentIsland.JsonFilename;
-                GlobalContext.Current.CurrentSelectedBaseUser = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.FirstOrDefault(c => c.IslandId == currentIsland.islandsInfo.InvadePlayerId);
+                GlobalContext.Current.CurrentSelectedBaseUser = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.FirstOrDefault(c => c.IslandId == currentIsland.islandsInfo.IslandId);
                 GlobalContext.Current.IsIsland = false;
                 WaitLoadingCloud("AttackScene");
                 return;
