@@ -987,7 +987,7 @@ public partial class WorldSceneController : MonoBehaviour
         AttackScene.NPCID = currentIsland.JsonFilename;
         if (currentIsland.islandsInfo == null)
         {
-            GlobalContext.Current.CurrentSelectedBaseUser = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.FirstOrDefault(c => c.IslandId == currentIsland.islandsInfo.IslandId);
+            GlobalContext.Current.CurrentSelectedBaseUser = NetworkDataAcquisition.LogonUserJson.MapIslandsInfos.FirstOrDefault(c => c.IslandId == currentIsland.name);
         }
         else
         {
