@@ -2484,6 +2484,10 @@ public partial class WorldSceneController : MonoBehaviour
 
     private void RefreshEnemyPlayerActionCallback(string content, string islandId)
     {
+        if (WaitPanel.Instance != null)
+        {
+            WaitPanel.Instance.SetActive(false);
+        }
         var enemyResult = JsonHelper.ToObjects<RefreshEnemyResult>(content);
         if (enemyResult.ErrorCode != "0")
         {
@@ -2534,10 +2538,6 @@ public partial class WorldSceneController : MonoBehaviour
         else
         {
             DrawOtherPlayerInfo(enemyResult.Result.Item1);
-        }
-        if (WaitPanel.Instance != null)
-        {
-            WaitPanel.Instance.SetActive(false);
         }
     }
 
